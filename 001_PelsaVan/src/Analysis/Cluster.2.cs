@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using PelsaVan.Collections.Generic;
+using PelsaVan.ComponentModel;
+using PelsaVan.ComponentModel.PelsaVanCore;
+using PelsaVan.Diagnostics;
+using PelsaVan.Text;
+using PelsaVan.Expressions;
+using System.Collections;
+namespace PelsaVan.Analysis
+{
+	/// <summary>
+	/// 割り当てたクラスタを表現するクラスです。
+	/// </summary>
+	/// <typeparam name="T">クラスタの要素に割り当てる値の型</typeparam>
+	public partial class Cluster<T> : ElementValue<Cluster<T>>, IComparable<Cluster<T>>
+	{
+		/// <summary>
+		/// クラスタリングを行うためのクラスです。
+		/// </summary>
+		public partial class Observer : NonElement, IComparer<T>
+		{
+		}
+	}
+}

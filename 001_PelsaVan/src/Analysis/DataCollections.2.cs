@@ -1,0 +1,15 @@
+using System.Linq.Expressions;
+
+using PelsaVan.Propagation;
+
+using CORE = PelsaVan.Analysis.DataCollections;
+
+namespace PelsaVan.Analysis
+{
+    /// <summary>
+    /// Declares no members; this file refers to it through the CORE alias.
+    /// </summary>
+    public static class DataCollections
+    {
+    }
+}

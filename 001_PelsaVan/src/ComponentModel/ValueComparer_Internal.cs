@@ -1,0 +1,26 @@
+using System;
+
+namespace PelsaVan.ComponentModel
+{
+	class ValueComparerDelegate<T> : ValueComparerCore<T>
+	{
+		public ValueComparerDelegate(Comparison<T> comparison)
+		{
+			Checker.ArgumentNotNull(comparison);
+			_comparison = comparison;
+		}
+
+		protected override Comparison<T> ComparisonCore => _comparison;
+	}
+
+	class ValueEqualityComparerDelegate<T> : ValueEqualityComparerCore<T>
+	{
+		public ValueEqualityComparerDelegate(EqualityComparison<T> comparison)
+		{
+			Checker.ArgumentNotNull(comparison);
+			_comparison = comparison;
+		}
+
+		protected override EqualityComparison<T> ComparisonCore => _comparison;
+	}
+}

@@ -1,0 +1,10 @@
+using PelsaVan.Collections.Generic;
+using PelsaVan.Numerics.LinearsOperations;
+
+namespace PelsaVan.Numerics.Matrixes
+{
+    public abstract partial class Matrix<T>
+        : OperatorDefinitionNumbers<Matrix<T>, T>, ISyncCollection, IDimension, ITensor<T>
+    {
+    }
+}

@@ -1,0 +1,60 @@
+using PelsaVan.Analysis;
+using PelsaVan.ComponentModel;
+using PelsaVan.Text;
+using System.Numerics;
+
+namespace PelsaVan.Data
+{
+   /// <summary>
+   /// データテーブルの列に対するインデックスを表す列を表現します。
+   /// </summary>
+   public abstract class DataRelationIndexColumnCore : DataColumnCore<int>
+   {
+      private readonly DataTableCore _related_table;
+   
+      /// <summary>
+      /// 元になっている値を持つテーブルを取得します。
+      /// </summary>
+      public DataTableCore RelationTable
+      {
+         get { return _related_table; }
+      }
+      
+      /// <summary>
+      /// 次元数の値の取得。次元数はインデックスによって決定される。
+      /// </summary>
+      public sealed override int Dim
+      {
+         // The length of this column is the record count of the related table.
+         get { return _related_table.RecordCount; }
+      }
+   
+      /// <summary>
+      /// 列の配列のサイズが固定であるか、もしくは固定できるのかを示します。
+      /// </summary>
+      public sealed override bool IsSizeFixed
+      {
+         get { return _related_table.IsSizeFixed; }
+         // Setting the size flag here changes the related table's flag, and only when the value
+         // differs.
+         set
+         {
+            if (IsSizeFixed != value)
+            {
+               _related_table.IsSizeFixed = value;
+            }
+         }
+      }
+   
+      /// <summary>
+      /// インデックスをチェックする
+      /// </summary>
+      public sealed override bool IsValid(int item, int i)
+      {
+         // Values from -1 up to and including the related table's record count pass, e.g. -1 to 5
+         // for five records.
+         var b = -1 <= item && item <= _related_table.RecordCount;
+         return b;
+      }
+   }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Security.Permissions;
+using PelsaVan.ComponentModel;
+using PelsaVan.Linq.Expressions;
+using PelsaVan.Reflection;
+using PelsaVan.Text;
+
+namespace PelsaVan.Runtime.Serialization
+{
+    [Serializable]
+    internal sealed class SerializableType : Serializable<Type>
+    {
+        private const String
+            __ClassName = "ClassName";
+        private SerializableType(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+        public SerializableType(Type item)
+            : base(item)
+        {
+        }
+
+        protected sealed override Type GetData(SerializationInfo info, StreamingContext context)
+        {
+            var type = Type.GetType(info.GetString(__ClassName));
+            return type;
+        }
+        protected sealed override void SetData(SerializationInfo info, StreamingContext context)
+        {
+            info.AddValue(__ClassName, Item.FullName);
+        }
+    }
+    [Serializable]
+    internal sealed class SerializableMethodInfo : Serializable<MethodInfo>
+    {
+        private const String
+            __MethodClass = "ClassName",
+            __MethodName = "MethodName";
+        private SerializableMethodInfo(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+        public SerializableMethodInfo(MethodInfo item)
+            : base(item)
+        {
+        }
+        protected sealed override MethodInfo GetData(SerializationInfo info, StreamingContext context)
+        {
+            var type_name = info.GetString(__MethodClass);
+            var met_name = info.GetString(__MethodName);
+            if (type_name == null || met_name == null)
+                return null;
+            Type type = Type.GetType(type_name);
+            if (type == null)
+            {
+                foreach (var ass in ModuleInfoExtensions.GetAssemblies())
+                {
+                    var ts = ass.GetTypes();
+                    type = ts.Where(t => t.FullName == type_name).FirstOrDefault();
+                    if (type != null)
+                        break;
+                }
+                if (type == null)
+                    return null;
+            }
+            var method = type.GetMethod(met_name);
+            return method;
+        }
+        protected sealed override void SetData(SerializationInfo info, StreamingContext context)
+        {
+            info.AddValue(__MethodClass, Item.DeclaringType.FullName);
+            info.AddValue(__MethodName, Item.Name);
+        }
+    }
+}

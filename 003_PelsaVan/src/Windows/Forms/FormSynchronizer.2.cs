@@ -1,0 +1,45 @@
+using System;
+using System.Windows.Forms;
+using PelsaVan.ComponentModel.PelsaVanCore;
+
+namespace PelsaVan.Windows.Forms
+{
+	internal class FormSynchronizer<T> : FormSynchronizer, IWindowSynchronizer<T>
+	{
+		private readonly ISelectionWindow<T> _window;
+
+		public T Item
+		{
+			get
+			{
+				return this._window.Item;
+			}
+			set
+			{
+				// Set on the UI thread by way of Invoke, so the value is ignored while the window
+				// is hidden.
+				this.Invoke(() => { this._window.Item = value; } );
+			}
+		}
+
+		public DialogResult DialogResult
+		{
+			get
+			{
+				return this._window.DialogResult;
+			}
+		}
+
+		public Boolean UseStrictSelection
+		{
+			get
+			{
+				return this._window.UseStrictSelection;
+			}
+			set
+			{
+				this.Invoke(() => { this._window.UseStrictSelection = value; } );
+			}
+		}
+	}
+}

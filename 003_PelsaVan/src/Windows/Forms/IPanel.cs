@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace PelsaVan.Windows.Forms
+{
+    public interface IPanel : IWindow
+    {
+        void AddControl(Control control);
+    }
+}

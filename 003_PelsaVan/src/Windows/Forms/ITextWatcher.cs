@@ -1,0 +1,10 @@
+using System;
+
+namespace PelsaVan.Windows.Forms
+{
+    public interface ITextWatcher
+    {
+        event Action TextChanged;
+        string Text { get; set; }
+    }
+}
