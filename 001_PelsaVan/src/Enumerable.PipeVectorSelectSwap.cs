@@ -1,6 +1,6 @@
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using System;
 namespace PelsaVan
 {

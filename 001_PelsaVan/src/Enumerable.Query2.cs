@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PelsaVan.Linq;
 using PelsaVan.Collections.Generic;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Collections.Generic.ReadOnly;
 using PelsaVan.ComponentModel.PelsaVanCore.Script;
 using PelsaVan.ComponentModel;

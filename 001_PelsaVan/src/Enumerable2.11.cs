@@ -1,4 +1,4 @@
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 namespace PelsaVan
 {
     public static partial class Enumerable2

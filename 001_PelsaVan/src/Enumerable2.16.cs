@@ -4,7 +4,7 @@ using System.Threading;
 using System.Runtime.CompilerServices;
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan
 {

@@ -1,4 +1,4 @@
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using System.Collections;
 using System.Collections.Generic;
 namespace PelsaVan

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using PelsaVan;
 using PelsaVan.ComponentModel;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Diagnostics;
 using PelsaVan.Analysis.Estimation;
 using PelsaVan.Text;

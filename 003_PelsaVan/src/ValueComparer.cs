@@ -10,7 +10,7 @@ using System.Text;
 using PelsaVan.Reflection;
 using PelsaVan.Runtime.Serialization;
 using PelsaVan.Text;
-using PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Diagnostics;
 using PelsaVan.Text;
 using PelsaVan.Expressions;

@@ -4,7 +4,7 @@ using System.Linq;
 using PelsaVan.Collections;
 using PelsaVan.Collections.Extensions;
 using PelsaVan.Collections.Generic;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan.Analysis
 {

@@ -1,6 +1,6 @@
 namespace PelsaVan.Analysis
 {
-    using ComponentModel.PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
 
     using Collections;
     using Collections.Generic;

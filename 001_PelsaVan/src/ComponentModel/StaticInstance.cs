@@ -1,7 +1,7 @@
 namespace PelsaVan.ComponentModel
 {
     using System;
-    using PelsaVan.ComponentModel.PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
     using PelsaVan.Reflection;
 
     /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using PelsaVan.Text;
-using PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan.ComponentModel
 {

@@ -1,5 +1,5 @@
 using PelsaVan.Collections.Generic;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Numerics.Matrixes;
 
 namespace PelsaVan.Numerics

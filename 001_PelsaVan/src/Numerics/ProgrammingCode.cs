@@ -5,7 +5,7 @@ using System.Linq.Expressions;
 using System.Security.Permissions;
 
 namespace PelsaVan.Numerics {
-    using ComponentModel.PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
 
     using Linq.Expressions;
 

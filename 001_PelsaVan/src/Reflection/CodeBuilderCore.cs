@@ -1,4 +1,4 @@
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using System.IO;
 using System.Linq;
 using System.Text; //StringBuilder

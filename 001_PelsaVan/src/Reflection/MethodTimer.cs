@@ -5,7 +5,7 @@ using System.Diagnostics;
 
 using PelsaVan.Text;
 using PelsaVan.ComponentModel;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan.Reflection {
 	/// <summary>メソッドの動作時間を数えます。</summary>

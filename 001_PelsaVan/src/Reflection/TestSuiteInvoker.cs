@@ -5,7 +5,7 @@ namespace PelsaVan.Reflection
     using System.Linq;
     using System.Reflection;
     using PelsaVan.ComponentModel;
-    using PelsaVan.ComponentModel.PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
 
     [Serializable]
     public partial class TestSuiteInvoker : NonElement

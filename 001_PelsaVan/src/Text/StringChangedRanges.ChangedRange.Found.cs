@@ -1,5 +1,5 @@
 using PelsaVan.ComponentModel;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan.Text
 {

@@ -4,7 +4,7 @@ namespace PelsaVan.ComponentModel {
     using System.Numerics;
 
     using PelsaVan.Text;
-    using PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
 
     /// <summary>
     /// Parses and formats BigInteger values in hexadecimal, octal, bit and two character-based

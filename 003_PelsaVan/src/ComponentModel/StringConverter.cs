@@ -2,7 +2,7 @@ namespace PelsaVan.ComponentModel {
     using System;
 
     using PelsaVan.Text;
-    using PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
 
     /// <summary>
     /// Converts text to T and back through the OperationInfo registered for T, using one shared

@@ -1,7 +1,7 @@
 namespace PelsaVan.ComponentModel {
     using System;
 
-    using PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
 
     /// <summary>
     /// Two-way converter whose subclasses supply one function per direction.

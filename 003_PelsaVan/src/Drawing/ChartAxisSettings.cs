@@ -1,5 +1,5 @@
 using System;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel.Generic;
 using PelsaVan.ComponentModel.Serialization;

@@ -8,7 +8,7 @@ using System.Runtime.Serialization;
 using PelsaVan.Collections.Generic;
 using PelsaVan.Analysis;
 using PelsaVan.Text;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using WindowForms = PelsaVan.Windows.Forms.WindowForms;
 
 namespace PelsaVan.Drawing

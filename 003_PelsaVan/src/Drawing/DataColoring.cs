@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Text;
 using T = PelsaVan.TypeInference;
 using D = PelsaVan.Drawing.Colors;

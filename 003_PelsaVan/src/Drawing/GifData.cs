@@ -10,7 +10,7 @@ using PelsaVan.Collections.Generic;
 using PelsaVan.IO;
 using System.Drawing;
 using PelsaVan.Collections.ObjectModel;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan.Drawing
 {

@@ -5,7 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using PelsaVan.IO;
 using PelsaVan.Actions;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.ColorModel.UnmanagedHandler;
 using ChartCreator;
 

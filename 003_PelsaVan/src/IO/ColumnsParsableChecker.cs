@@ -2,7 +2,7 @@ namespace PelsaVan.IO
 {
     using PelsaVan.Analysis;
     using PelsaVan.Collections.Generic;
-    using PelsaVan.ComponentModel.PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
     using PelsaVan.Reflection;
     using System;
     using System.Collections.Generic;

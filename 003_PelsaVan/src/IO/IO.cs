@@ -8,7 +8,7 @@ using PelsaVan.IO;
 using PelsaVan.Collections.ObjectModel;
 using PelsaVan.Collections.Generic;
 using PelsaVan.DataCompression;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using MoveExpressions;
 using PelsaVan.Text;
 using PelsaVan.Collections;

@@ -4,7 +4,7 @@ using PelsaVan.IO;
 using PelsaVan.Collections.ObjectModel;
 using PelsaVan.Collections.Generic;
 using PelsaVan.DataCompression;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Text;
 using System.Security.Permissions;
 using PelsaVan.Collections.ObjectModel.Layers;

@@ -5,7 +5,7 @@ using System.Text;
 using System.IO;
 using System.Linq.Expressions;
 using System.Xml;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Text;
 using PelsaVan.Collections.Generic;
 using PelsaVan.IO;

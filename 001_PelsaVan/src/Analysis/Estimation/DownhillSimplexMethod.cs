@@ -7,7 +7,7 @@ using PelsaVan.Analysis;
 using PelsaVan.Analysis.Estimation;
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Constraints;
 
 namespace PelsaVan.Analysis.Estimation

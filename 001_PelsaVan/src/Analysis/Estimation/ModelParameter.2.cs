@@ -1,4 +1,4 @@
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Reflection;
 using System;
 using System.Collections;

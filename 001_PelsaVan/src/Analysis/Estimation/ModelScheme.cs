@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using PelsaVan.Tables;
 
 using PelsaVan;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Collections;
 using PelsaVan.Collections.Generic;
 

@@ -1,7 +1,7 @@
 namespace PelsaVan.Collections.Generic
 {
     using System;
-    using PelsaVan.ComponentModel.PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
 
     #region CachedOf
 

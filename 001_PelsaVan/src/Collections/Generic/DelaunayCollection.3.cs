@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PelsaVan.Text;
 using PelsaVan.Numerics.Matrixes;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan.Collections.Generic
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 namespace PelsaVan.Collections.Generic
 {
 	public abstract partial class ExpandingList<T> : NonElement, IList<T>

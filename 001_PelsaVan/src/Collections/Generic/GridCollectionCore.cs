@@ -4,7 +4,7 @@ namespace PelsaVan.Collections.Generic
     using System.Collections.Generic;
     using System.Linq;
     using PelsaVan.ComponentModel;
-    using PelsaVan.ComponentModel.PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
 
     /// <summary>
     /// 表格集合在方法中與索引無關的底層抽象類型，

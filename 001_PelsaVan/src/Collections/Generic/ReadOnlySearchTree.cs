@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using PelsaVan;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan.Collections.Generic
 {

@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using PelsaVan;
 using System.Linq.Expressions;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.ComponentModel.PelsaVanLint;
 using PelsaVan.Collections.Generic;
 using PelsaVan.Collections.Generic.Linq.Expressions;

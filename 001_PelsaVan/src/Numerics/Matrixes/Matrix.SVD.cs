@@ -1,5 +1,5 @@
 using System;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan.Numerics.Matrixes
 {

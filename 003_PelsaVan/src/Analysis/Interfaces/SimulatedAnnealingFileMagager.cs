@@ -6,7 +6,7 @@ namespace PelsaVan.Analysis.Interfaces
     using System.Linq.Expressions;
     using PelsaVan.Analysis.Estimation;
     using PelsaVan.ComponentModel;
-    using PelsaVan.ComponentModel.PelsaVanCore;
+    using static PelsaVan.ComponentModel.PelsaVanCore;
     using PelsaVan.Text;
     using PelsaVan.IO;
     using System.Threading;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan.Windows.Forms
 {
