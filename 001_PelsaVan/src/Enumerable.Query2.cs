@@ -4,8 +4,6 @@ using System.Linq;
 using PelsaVan.Linq;
 using PelsaVan.Collections.Generic;
 using static PelsaVan.ComponentModel.PelsaVanCore;
-using PelsaVan.Collections.Generic.ReadOnly;
-using PelsaVan.ComponentModel.PelsaVanCore.Script;
 using PelsaVan.ComponentModel;
 
 namespace PelsaVan

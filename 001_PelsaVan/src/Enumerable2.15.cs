@@ -10,7 +10,7 @@ namespace PelsaVan
 {
 	///<summary>提供类型 System.Linq.Enumerable 的扩展方法。</summary>
 	///<remarks>如果在本类中找不到需要的方法，请到泛型集合类 PelsaVan.Collections.Generic.VeiledList 中找找。</remarks>
-	public static class Enumerable2
+	public static partial class Enumerable2
 	{
 		#region methods
 		#region 一般处理方法
@@ -209,6 +209,7 @@ namespace PelsaVan
 			}
 		}
 
+#if PELSAVAN_REPEATS // repeat of SkipLast in Enumerable2.6.cs (kept there, checks its arguments); not built
 		/// <summary>
 		/// 返回序列中除最后 count 个元素之外的所有元素。
 		/// </summary>
@@ -234,9 +235,11 @@ namespace PelsaVan
 				}
 			}
 		}
+#endif
 		#endregion
 
 		#region Reset
+#if PELSAVAN_REPEATS // repeat of Reset in Enumerable2.7.cs (kept there, tries IEnumerator.Reset first); not built
 		/// <summary>
 		/// 强制将一个枚举数重置。成功返回新的枚举数；失败返回 null 。
 		/// </summary>
@@ -250,6 +253,7 @@ namespace PelsaVan
 			// from source.
 			return source == null ? null : source.GetEnumerator();
 		}
+#endif
 		#endregion
 
 		#region ToFormatString
@@ -329,6 +333,7 @@ namespace PelsaVan
 		#endregion
 
 		#region Merge
+#if PELSAVAN_REPEATS // repeat of Merge in Enumerable2.7.cs (kept there, checks its arguments); not built
 		/// <summary>
 		/// 按照指定的方法合并两个有序序列。
 		/// </summary>
@@ -408,6 +413,7 @@ namespace PelsaVan
 				}
 			}
 		}
+#endif
 		#endregion
 
 		#region AddLast
@@ -726,6 +732,7 @@ namespace PelsaVan
 			return Enumerable2.ZipOffset<TSource, IEnumerable<TSource>>(sources, indexes, OperationInfoConverter.NoChange<IEnumerable<TSource>>());
 		}
 
+#if PELSAVAN_REPEATS // repeat of ZipOffset in Enumerable2.7.cs (kept there: sliding windows its callers use); not built
 		/// <summary>
 		/// 将序列中的每个值作为多个序列的首值，返回相应个数的序列。
 		/// </summary>
@@ -742,6 +749,7 @@ namespace PelsaVan
 			return from index in indexes
 				   select converter(sources.Skip(index).Concat(sources.Take(index)));
 		}
+#endif
 		#endregion
 
 		#region 不同集合相同的开头

@@ -38,6 +38,7 @@ namespace PelsaVan
 				);
 		}
 
+#if PELSAVAN_REPEATS // repeat of the member in Enumerable2.Keys.cs (kept there, checks both arguments); not built
 		/// <summary>
 		/// Gets the enumerator of the specified keys and transformed values.
 		/// </summary>
@@ -55,6 +56,8 @@ namespace PelsaVan
 			// Keys pass through unchanged, so duplicate keys stay duplicated in the result.
 			return pairs.Select(pair => TypeInference.KeyValuePair(pair.Key, valueSelector(pair.Value)));
 		}
+#endif
+#if PELSAVAN_REPEATS // repeat of the member in Enumerable2.Keys.cs (kept there, checks both arguments); not built
 		/// <summary>
 		/// Gets the enumerator of the specified keys and transformed values.
 		/// </summary>
@@ -72,6 +75,8 @@ namespace PelsaVan
 			// The index is the pair's position in the source sequence, starting at 0.
 			return pairs.Select((pair, i) => TypeInference.KeyValuePair(pair.Key, valueSelector(pair.Value, i)));
 		}
+#endif
+#if PELSAVAN_REPEATS // repeat of the member in Enumerable2.Keys.cs (kept there, checks both arguments); not built
 		/// <summary>
 		/// Gets the enumerator of the specified keys and transformed values.
 		/// </summary>
@@ -88,6 +93,7 @@ namespace PelsaVan
 
 			return pairs.Select((pair, i) => TypeInference.KeyValuePair(pair.Key, valueSelector(pair.Key, pair.Value, i)));
 		}
+#endif
 		/// <summary>
 		/// Gets the enumerator of the specified keys and values with supporting previoused key or value.
 		/// </summary>

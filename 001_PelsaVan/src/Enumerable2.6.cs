@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 
-using PelsaVan.Runtime.CompilerServices;
 using PelsaVan.Collections.Generic;
 
 namespace PelsaVan

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Linq;
-using PelsaVan.Cache;
-using PelsaVan.Operators;
 
 namespace PelsaVan
 {

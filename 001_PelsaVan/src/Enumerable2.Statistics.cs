@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PelsaVan;
-using PelsaVan.Operators;
-using PelsaVan.Cache;
 using System.Linq.Expressions;
+using PelsaVan.Collections.Generic;
 
 namespace PelsaVan
 {
@@ -22,6 +21,7 @@ namespace PelsaVan
             return average;
         }
 
+#if PELSAVAN_REPEATS // repeat of Average in Enumerable2.cs (kept there, checks its argument); not built
         /// <summary>
         /// Works for any type that the operator table supports; the count is built by repeated
         /// addition of one. For 2, 4 and 9 it gives 15 divided by 3, which is 5.
@@ -39,6 +39,7 @@ namespace PelsaVan
             // for floating point, an exception for integers.
             return f.div(sum, count);
         }
+#endif
 
         /// <summary>
         /// Population variance computed with the generic operators: for 2, 4 and 9 the mean is 5

@@ -480,6 +480,7 @@ namespace PelsaVan
 
 		#region SelectKeys
 
+#if PELSAVAN_REPEATS // repeat of the member in Enumerable2.Keys.cs (kept there, checks both arguments); not built
 		/// <summary>
 		/// Keys may collide after mapping, and the result is a plain sequence, so duplicates are
 		/// kept.
@@ -491,14 +492,18 @@ namespace PelsaVan
 				TypeInference.KeyValuePair(keySelector(pair.Key), pair.Value));
 			return result;
 		}
+#endif
 
+#if PELSAVAN_REPEATS // repeat of the member in Enumerable2.Keys.cs (kept there, checks both arguments); not built
 		public static IEnumerable<KeyValuePair<TKeyResult, TValue>> SelectKeys<TKey, TValue, TKeyResult>(this IEnumerable<KeyValuePair<TKey, TValue>> pairs, Func<TKey, int, TKeyResult> keySelector)
 		{
 			Checker.ArgumentNotNull(keySelector);
 			var result = pairs.Select((pair, i) => TypeInference.KeyValuePair(keySelector(pair.Key, i), pair.Value));
 			return result;
 		}
+#endif
 
+#if PELSAVAN_REPEATS // repeat of the member in Enumerable2.Keys.cs (kept there, checks both arguments); not built
 		public static IEnumerable<KeyValuePair<TKeyResult, TValue>> SelectKeys<TKey, TValue, TKeyResult>(this IEnumerable<KeyValuePair<TKey, TValue>> pairs, Func<TKey, TValue, int, TKeyResult> keySelector)
 		{
 			Checker.ArgumentNotNull(keySelector);
@@ -506,6 +511,7 @@ namespace PelsaVan
 			   TypeInference.KeyValuePair(keySelector(pair.Key, pair.Value, i), pair.Value));
 			return result;
 		}
+#endif
 
 		#endregion
 

@@ -10,7 +10,6 @@ namespace PelsaVan
 	using PelsaVan.Linq.Expressions;
 	using PelsaVan.Reflection;
 	using PelsaVan.Text;
-	using PelsaVan.Validation;
 
 	/// <summary>
 	/// <see cref="OperationInfo"/>に関する操作法に関して提供します。

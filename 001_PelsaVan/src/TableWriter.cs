@@ -100,6 +100,10 @@ namespace PelsaVan
         /// <summary>
         /// テーブルのヘッダーとして初期化します。
         /// </summary>
+        /// <summary>表書式の値を取得する。</summary>
+        /// <returns>書式の値。</returns>
+        public abstract object GetFormat();
+
         protected virtual void WriteTableHeaderImpl()
         {
         }

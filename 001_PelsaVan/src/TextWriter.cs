@@ -18,6 +18,11 @@ namespace PelsaVan
     [SuppressMessage( "Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses", Justification = "Intended use." )]
     public abstract partial class TextWriter<TWriter> : System.IO.TextWriter where TWriter : System.IO.TextWriter
     {
+        /// <summary>
+        /// Writer that every write is forwarded to.
+        /// </summary>
+        protected abstract TWriter Core { get; }
+
         #region TextWriter - public
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Linq;
 using PelsaVan;
 using PelsaVan.ComponentModel;
 using static PelsaVan.ComponentModel.PelsaVanCore;
-using PelsaVan.Diagnostics;
 using PelsaVan.Analysis.Estimation;
 using PelsaVan.Text;
 using PelsaVan.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PelsaVan.Collections;
-using PelsaVan.Collections.Extensions;
 using PelsaVan.Collections.Generic;
 using static PelsaVan.ComponentModel.PelsaVanCore;
 

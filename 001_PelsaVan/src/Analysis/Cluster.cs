@@ -14,7 +14,7 @@ namespace PelsaVan.Analysis
   /// 表示一个可被层次化聚类的元素以及当前聚类的信息
   /// </summary>
   /// <typeparam name="T">元素类型</typeparam>
-  public class Cluster<T> : PelsaVan.ComponentModel.PelsaVanCore.ElementValue<Cluster<T>>, IComparable<Cluster<T>>
+  public partial class Cluster<T> : PelsaVan.ComponentModel.PelsaVanCore.ElementValue<Cluster<T>>, IComparable<Cluster<T>>
   {
     Cluster(T element, double cost, double size)
     {
@@ -211,7 +211,7 @@ namespace PelsaVan.Analysis
       var queue = dividedCluster == null ? null : new Queue<Tree<Cluster<T>>>();
       // Splitting is driven by each subtree's merge cost; the predicate forces matching clusters
       // to be split.
-      var subTree = _tree.DivideTo(divideCount, cls => cls.Item.CombiningCost, dividable: f, dividedItem: queue);
+      var subTree = _tree.DivideTo(divideCount, cls => cls.Item.CombiningCost, divideWhile: f, dividedTree: queue);
       var array = subTree.Select(tree => tree.Item).ToArray();
       // Leftover subtrees from the split are only collected when the caller supplied a queue to
       // receive them.
@@ -288,7 +288,7 @@ namespace PelsaVan.Analysis
     /// <summary>
     /// 表示一个聚类系统的命名器，并且作为元素的比较器
     /// </summary>
-    public class Observer : PelsaVan.ComponentModel.PelsaVanCore.NonElement, IComparer<T>
+    public partial class Observer : PelsaVan.ComponentModel.PelsaVanCore.NonElement, IComparer<T>
     {
       readonly IComparer<T> _comparer;
       readonly System.Collections.Generic.HashSet<string> _name_set;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PelsaVan.Collections.Extensions;
 using PelsaVan.Collections.Generic;
 
 namespace PelsaVan.Analysis
@@ -10,7 +9,7 @@ namespace PelsaVan.Analysis
 	/// Each yielded function builds its snapshot lazily and caches it until the next round is
 	/// enumerated, so earlier functions reflect the latest round once enumeration moves on.
 	/// </summary>
-	public static class ClusterAnalysis
+	public static partial class ClusterAnalysis
 	{
 		public static IEnumerable<Func<ReadOnlyVector<Cluster<T, TCenter>>>> CreateKMeansClusteringCore<T, TCenter>(this IEnumerable<T> data, int serial,
 			Func<IEnumerable<T>, TCenter> center,
@@ -41,7 +40,7 @@ namespace PelsaVan.Analysis
 		}
 	}
 
-	public static class ProgressObservers
+	public static partial class ProgressObservers
 	{
 		public static Func<long, long, DateTime, TimeSpan> CreateIntoxAlgylBeautyEveLawAcidity(double stepCount)
 		{

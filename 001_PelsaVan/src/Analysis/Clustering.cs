@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 
 using PelsaVan.Collections.Generic;
-using PelsaVan.Operators;
 using PelsaVan.ComponentModel;
 
 
@@ -15,7 +14,7 @@ namespace PelsaVan.Analysis
 	/// <summary>
 	/// クラスタリング分析の機能を提供します。
 	/// </summary>
-	public static class ClusterAnalysis
+	public static partial class ClusterAnalysis
 	{
 		private const AggregationMethods CompareMask = AggregationMethods.CostOfSizeIncreation | AggregationMethods.CostOfFirst | AggregationMethods.CostOfFurthestNeighbor;
 		private const AggregationMethods SizeMask = AggregationMethods.SizeGroupAverate ;
@@ -293,10 +292,10 @@ namespace PelsaVan.Analysis
 				var size = clusterSize != null ? clusterSize(c1, c2) : double.NaN;
 				var combined_distance = euclideanDistance(c1, c2, size);
 				var combined_elem = makeElement != null ? makeElement(new[] { c1, c2 }) : default(T);
-				return core.Combine(combined_elem, combined_distance, c1, c2);
+				return c1.Combine(c2, combined_elem, combined_distance);
 			});
 
-			var cluster_candidate = item_list.SelectKey().Select(item => core.Create(item)).ToArray();
+			var cluster_candidate = item_list.SelectKey().Select(item => core.CreateElement(item)).ToArray();
 			foreach (var c in cluster_candidate)
 				result.Push(c);
 
@@ -435,7 +434,7 @@ namespace PelsaVan.Analysis
 			var aggregate = TypeInference<IEnumerable<double>>.Func<double>((x, y) => x.Zip(y, sub).Sum(square));
 
 			var factory = TypeInference<Cluster<T>>.Factory;
-			var vectors = factory.Func<IEnumerable<IEnumerable<double>>>(cluster => cluster.Items
+			var vectors = factory.Func<IEnumerable<IEnumerable<double>>>(cluster => cluster.BaseElements
 															.Select(item => vectorSelector(item).Zip(weight, mul).ToArray()));
 
 			// 各次元の標準偏差で正規化する
@@ -608,7 +607,7 @@ namespace PelsaVan.Analysis
 	/// <summary>
 	/// 処理状態の監視を提供します。
 	/// </summary>
-	public static class ProgressObservers
+	public static partial class ProgressObservers
 	{
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public static new bool Equals(object objA, object objB)

@@ -13,6 +13,7 @@ namespace PelsaVan.Analysis
     {
         private readonly double _size;
         private readonly TCenter _center;
+        private readonly ReadOnlyVector<T> _items;
 
 
         public double Size
@@ -56,7 +57,7 @@ namespace PelsaVan.Analysis
             // indexes k to 2k-1.
             var l_1 = Enumerable.Range(l_0.Length, l_0.Length).Select(i => lst[i]).ToArray();
 
-            return KMeansClusteringCore(data, l_0, l_1, center, distance);
+            return KMeans(data, l_0, l_1, center, distance);
         }
 
 

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 
-using PelsaVan.Propagation;
 
 using CORE = PelsaVan.Analysis.DataCollections;
 
@@ -9,7 +8,7 @@ namespace PelsaVan.Analysis
     /// <summary>
     /// Declares no members; this file refers to it through the CORE alias.
     /// </summary>
-    public static class DataCollections
+    public static partial class DataCollections
     {
     }
 }

@@ -12,7 +12,7 @@ using System.Reflection;
 
 namespace PelsaVan.Analysis
 {
-	public static class DataCollections
+	public static partial class DataCollections
 	{
 		public const string TemporaryAssemblyKey = "TEMPORARY ASSEMBLY";
 

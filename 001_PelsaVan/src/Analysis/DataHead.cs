@@ -17,11 +17,13 @@ namespace PelsaVan.Analysis
 
         private readonly Type _type;
 
+        private readonly ReadOnlyVector<IDataHeaderInformation> _additional;
+
         internal DataHead(IDataHead core)
             : this(core.Name, core.ValueType, core.GetAdditionalInformation())
         { }
 
-        internal DataHead(string name, Type type, IEnumerable<IDataHeaderInformation> additional)
+        internal DataHead(string name, Type type, IEnumerable<IDataHeaderInformation> additional = null)
         {
             // Both name and type are required; an empty name is rejected as well.
             Checker.NotNull(type);
@@ -359,6 +361,7 @@ namespace PelsaVan.Analysis
     public abstract class DataHeadCore<T> : DataHeadCore
     {
         private readonly string _name;
+        private readonly ReadOnlyVector<IDataHeaderInformation> _other;
 
         /// <summary>
         /// 初始化类型的新实例；

@@ -8,6 +8,10 @@ namespace PelsaVan.Analysis
 {
     public partial class DataHeadSet<T> : DataHeadSetCore<T>, IEqualityComparer<T> where T : class, IDataHead
     {
+        readonly Func<T, T, bool> _comparison;
+        readonly Func<T, int> _get_hash;
+        readonly ReadOnlyVector<T> _collection;
+
         /// <summary>
         /// A comparer passed in replaces the DataHead equality and hash, so both members always
         /// come from the same source.

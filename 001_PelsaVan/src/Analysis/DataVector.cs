@@ -8,6 +8,9 @@ namespace PelsaVan.Analysis
 {
     public abstract partial class DataVector<T> : VectorCollectionCore<T>, IDataVector<T>
     {
+        private readonly string _name;
+        private readonly IEnumerable<IDataHeaderInformation> _other;
+
         /// <summary>
         /// The name must be non-null and non-empty; both checks report argument 1.
         /// </summary>

@@ -10,6 +10,8 @@ namespace PelsaVan.Analysis
     [Serializable]
     sealed partial class DataVectorArray<T> : DataVector<T>, IComposite<T[]>
     {
+        private readonly T[] _data;
+
         #region Composite
 
         /// <summary>

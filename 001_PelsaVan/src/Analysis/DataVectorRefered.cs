@@ -8,6 +8,9 @@ namespace PelsaVan.Analysis
 {
     sealed partial class DataVectorRefered<T> : DataVector<T>, IComposite<IVector<T>>
     {
+        private readonly string _name;
+        private readonly IVector<T> _vector;
+
         #region Composite
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace PelsaVan.Analysis
 			var NN = f.Length;
 			// The inverse runs the transform with the opposite sign and divides each term by the
 			// length, e.g. by 8 for eight samples.
-			return FFT(f, -1).Select<T, T>(NFk => __f.div(NFk, NN)).ToArray();
+			return FFT(f, -1).Select<T, T>(NFk => __f.div(NFk, __f.cast(NN))).ToArray();
 		}
 
 		/// <summary>
@@ -33,7 +33,7 @@ namespace PelsaVan.Analysis
 			var N = f.Length;
 			var zero = default(T);
 			// Direct summation over all n for each k, so cost grows as N squared.
-			return Enumerable.Range(0, N).Select(k => f.Select((fn, n) => __f.mul(TwiddleFactor(inv * n * k, N), fn)).Aggregate(zero, __f.add)).ToArray();
+			return Enumerable.Range(0, N).Select(k => f.Select((fn, n) => __f.mul(TwiddleFactor((int)(inv * n * k), N), fn)).Aggregate(zero, __f.add)).ToArray();
 		}
 	}
 }

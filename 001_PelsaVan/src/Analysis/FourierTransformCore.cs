@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 
 using PelsaVan.Collections.Generic;
-using PelsaVan.Collections.ObjectModel;
 using PelsaVan.Numerics.Matrixes;
-using PelsaVan.MathFunctions;
-using PelsaVan.Data.Generic.BasicMath;
 namespace PelsaVan.Analysis
 {
 	/// <summary>
 	/// DFT and radix-2 FFT for a complex element type. The static constructor requires the element
 	/// info to provide complex conversion.
 	/// </summary>
-	internal static class FourierTransformCore<T>
+	internal static partial class FourierTransformCore<T>
 		where T : IEquatable<T>
 	{
 		private static readonly T __m2j_pi;

@@ -504,6 +504,7 @@ namespace PelsaVan.Analysis
         // IInterpolatingCollection
 
         private int _complete_method;
+        private readonly OperationInfo<T>.FunctionsSet _f;
         public int InterpolatingDimension
         {
             get

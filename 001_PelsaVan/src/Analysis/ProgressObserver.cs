@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace PelsaVan.Analysis
 {
-    public abstract class ProgressObserver : ComponentModel.PelsaVanCore.NonElement
+    public abstract partial class ProgressObserver : ComponentModel.PelsaVanCore.NonElement
     {
         /// <summary>
         /// Shared do-nothing instance: every setter discards its value and InnerProgress returns
@@ -39,6 +39,9 @@ namespace PelsaVan.Analysis
             Undefined,
             Start, Complete, Abort, StepChanged, StepLengthChanged, DescriptionChanged,
             InnerEvent = 1 << 3, InnerStart, InnerComplete, InnerAbort, InnerStepChanged, InnerStepLengthChanged, InnerDescriptionChanged,
+            Ready = Start, Completed = Complete, Aborted = Abort,
+            Halted = 1 << 4, ExceptionThrown, Cancelled, CancelRequested, CancelPreparating, Paused, Resumed,
+            Processing, Initializing, Checking, ReportPreparating, ReportOutputting,
         }
 
         public abstract string TaskName { get; }
@@ -68,7 +71,7 @@ namespace PelsaVan.Analysis
 
         private ProgressObserver() { }
 
-        public abstract class UpdatingCore : ProgressObserver
+        public abstract partial class UpdatingCore : ProgressObserver
         {
             protected UpdatingCore(Func<long, long, DateTime, TimeSpan> method = null)
             {

@@ -77,9 +77,9 @@ namespace PelsaVan.Analysis
 		}
 	}
 
-	public class StatisticalAggregatorForDistribution : StatisticalAggregator
+	public partial class StatisticalAggregatorForDistribution : StatisticalAggregator
 	{
-		public class OrganizerForDistribution : StatisticalAggregator.Organizer
+		public partial class OrganizerForDistribution : StatisticalAggregator.Organizer
 		{
 		}
 	}

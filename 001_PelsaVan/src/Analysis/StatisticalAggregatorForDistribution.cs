@@ -7,8 +7,10 @@ using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
 
 namespace PelsaVan.Analysis {
-	public class StatisticalAggregatorForDistribution : StatisticalAggregator {
+	public partial class StatisticalAggregatorForDistribution : StatisticalAggregator {
 		double _fluctuation = double.NaN;
+		ReadOnlyVector<double> _parcentile_values;
+		ReadOnlyVector<double> _class_weight_values;
 		protected StatisticalAggregatorForDistribution(OrganizerForDistribution organizer)
 			: base(organizer) {
 		}
@@ -34,12 +36,14 @@ namespace PelsaVan.Analysis {
 				.KeyLinerCompletion(key);
 		}
 		public new OrganizerForDistribution Core { get { return base.Core as OrganizerForDistribution; } }
-		public new class OrganizerForDistribution : StatisticalAggregator.Organizer {
+		public new partial class OrganizerForDistribution : StatisticalAggregator.Organizer {
 			readonly int _class_min;
 			readonly int _class_max;
 			readonly int _class_item_average;
 			double _class_value_span = 1;
 			double _class_value_min;
+			readonly ReadOnlyVector<double> _parcentile_keys;
+			ReadOnlyVector<double> _class_keys;
 			protected internal OrganizerForDistribution(string name, int classItemCountAverage, int classMin, int classMax, params double[] parcentile)
 				: base(name) {
 				if(parcentile == null || parcentile.Length == 0) {

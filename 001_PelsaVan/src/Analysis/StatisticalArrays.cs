@@ -1,5 +1,4 @@
 using PelsaVan;
-using PelsaVan.IO.Data;
 using PelsaVan.Collections.Generic;
 using PelsaVan.Numerics;
 using System;
@@ -19,6 +18,38 @@ namespace PelsaVan.Analysis
 	/// <typeparam name="T">演算可能な単純データ型。</typeparam>
 	public abstract partial class StatisticalValuesCore<T> : ReadOnlyPipeList<IDataHead>
 	{
+		internal readonly OperationInfo<T>.FunctionsSet f;
+		private readonly int _dim;
+
+		/// <summary>
+		/// 全体の重みを返します。
+		/// </summary>
+		public abstract T TotalWaight { get; }
+		/// <summary>
+		/// 列の平均値を返します。
+		/// </summary>
+		public abstract T Average( int index );
+		/// <summary>
+		/// 列の変動を返します。
+		/// </summary>
+		public abstract T[] FluctuationArray { get; }
+		/// <summary>
+		/// 列間の相関係数を返します。
+		/// </summary>
+		public abstract T[,] StandardFluctuationArray { get; }
+		/// <summary>
+		/// データ数を返します。
+		/// </summary>
+		public abstract int DataCount { get; }
+		/// <summary>
+		/// 統計量を更新します。
+		/// </summary>
+		public abstract bool Update( EditCounter source = null );
+		/// <summary>
+		/// 複製を作成します。
+		/// </summary>
+		public abstract StatisticalValuesCore<T> Clone();
+
 		/// <summary>
 		/// 整数をTに変換する操作をします。
 		/// </summary>
@@ -270,6 +301,17 @@ namespace PelsaVan.Analysis
 	/// <threadsafety static="false" instance="false"/>
 	public abstract partial class StatisticalValues<T> : StatisticalValuesCore<T>
 	{
+		private readonly EditCounter _counter;
+		private T _total_waight;
+		private readonly T[] _average;
+		private readonly T[] _fluctuation;
+		private readonly T[,] _correlation;
+
+		/// <summary>
+		/// 平均、変動、相関と全体の重みを集計します。
+		/// </summary>
+		protected abstract bool Update( T[] average, T[] fluctuation, T[,] correlation, ref T totalWaight );
+
 		public override sealed T[] FluctuationArray => _fluctuation;
 		public override sealed T[,] StandardFluctuationArray => _correlation;
 		public T[] AverageArray => _average;
@@ -343,6 +385,28 @@ namespace PelsaVan.Analysis
 		}
 
 		/// <summary>
+		/// 指定した列を除いたコピーを作成することで開始します。
+		/// </summary>
+		/// <param name="copy">元になるインスタンス。</param>
+		/// <param name="removeIndex">除外する列のインデックス。</param>
+		protected StatisticalValues( StatisticalValues<T> copy, int removeIndex ) : base( copy.Dim - 1 )
+		{
+			_counter = EditCounter.Create();
+
+			_total_waight = copy._total_waight;
+
+			var keep = Enumerable.Range( 0, copy.Dim ).Where( i => i != removeIndex ).ToArray();
+			_average = keep.Select( i => copy._average[i] ).ToArray();
+			_fluctuation = keep.Select( i => copy._fluctuation[i] ).ToArray();
+			_correlation = new T[keep.Length, keep.Length];
+			for( int i = 0; i < keep.Length; i++ )
+				for( int j = 0; j < keep.Length; j++ )
+					_correlation[i, j] = copy._correlation[keep[i], keep[j]];
+
+			_counter.Edited( copy._counter );
+		}
+
+		/// <summary>
 		/// 統計総量キャッシュを作成します。
 		/// </summary>
 		/// <param name="removeIndex">除外するデータのインデックス。</param>
@@ -382,6 +446,16 @@ namespace PelsaVan.Analysis
 	/// <threadsafety static="false" instance="false"/>
 	public abstract partial class StatisticalValues2D<T> : StatisticalValues<T>
 	{
+		private readonly IDataHead _x;
+		private readonly IDataHead _y;
+		private int _data_count;
+		private int _valid_data_count;
+
+		/// <summary>
+		/// X、Y と重みを定数倍した統計量を返します。
+		/// </summary>
+		public abstract StatisticalValues2D<T> Multiply( T mulX, T mulY, T mulWeight );
+
 		#region Core
 
 		/// <summary>
@@ -594,6 +668,13 @@ namespace PelsaVan.Analysis
 		public abstract partial class ApproximatedLine
 			: PelsaVan.ComponentModel.PelsaVanCore.NonElement
 		{
+			private readonly StatisticalValues2D<T> _owner;
+
+			/// <summary>
+			/// 傾き。
+			/// </summary>
+			public abstract T CoefficientParameter { get; }
+
 			ApproximatedLine( StatisticalValues2D<T> owner )
 				=> _owner = owner;
 			public T InterceptParameter
@@ -693,6 +774,11 @@ namespace PelsaVan.Analysis
 		/// </summary>
 		internal sealed partial class MementoSelected : StatisticalValues2D<T>
 		{
+			private readonly StatisticalValues2D<T> _base;
+			private readonly T _mul_x;
+			private readonly T _mul_y;
+			private readonly T _mul_w;
+
 			#region Administrator
 
 			public MementoSelected( StatisticalValues2D<T> @base, T mulX, T mulY, T mulWeight )
@@ -766,6 +852,11 @@ namespace PelsaVan.Analysis
 		/// <threadsafety static="true" instance="false"/>
 		internal sealed partial class Selected<TSource> : StatisticalValues2D<T>
 		{
+			private readonly IEnumerable<TSource> _data;
+			private readonly Func<TSource, T> _x_selector;
+			private readonly Func<TSource, T> _y_selector;
+			private readonly Func<TSource, T> _w_selector;
+
 			private Selected( Selected<TSource> copy )
 				: base( copy )
 			{
@@ -817,6 +908,11 @@ namespace PelsaVan.Analysis
 	/// </summary>
 	public partial class StatisticalArrays : StatisticalValues<double>
 	{
+		protected readonly double[][] _arrays;
+		private readonly DataVector<double>[] _columns;
+		private int _data_count;
+		private readonly int _data_count_max;
+
 		private StatisticalArrays( IDataVector<double>[] columns ) : base( columns.Length )
 		{
 			_arrays = columns.Select( p => p.ToArrayCast<double>() ).ToArray();

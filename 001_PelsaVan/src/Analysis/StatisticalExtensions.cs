@@ -14,7 +14,7 @@ using System.ComponentModel;
 
 
 namespace PelsaVan.Analysis {
-	public static class StatisticalExtensions {
+	public static partial class StatisticalExtensions {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public new static bool Equals(object objA, object objB) { return object.Equals(objA, objB); }
 		[EditorBrowsable(EditorBrowsableState.Never)]

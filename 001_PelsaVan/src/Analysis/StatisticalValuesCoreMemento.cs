@@ -8,6 +8,15 @@ namespace PelsaVan.Analysis
 {
     internal sealed partial class StatisticalValuesCoreMemento<T> : StatisticalValuesCore<T>
     {
+        private readonly T[] _average;
+        private readonly T[] _fluctuation;
+        private readonly T[,] _fluctuation_std;
+        private readonly T _total_waight;
+        private readonly int _valid_data_count;
+        private readonly int _data_count;
+        private readonly IDataHead[] _data_types;
+        private readonly Dictionary<Indexes2, T> _differences_fluctuation;
+
         private StatisticalValuesCoreMemento(T[] average, T[] fluctuation, T[,] fluctuationStd, T totalWaight, int dataCount, int validDataCount, Dictionary<Indexes2, T> differencesFluctuation, IDataHead[] dataTypes)
             : base(average.Length)
         {
@@ -228,6 +237,29 @@ namespace PelsaVan.Analysis
             _data_types = Enumerable.Range(0, copy.Dim)
                                     .Select(i => copy.GetDataType(i))
                                     .ToArray();
+
+            _differences_fluctuation = copy.DifferenceFluctuationDictionary();
+        }
+
+        /// <summary>
+        /// Snapshot with one series removed; the differences dictionary is copied unchanged, as in
+        /// StatisticalValuesMemento.
+        /// </summary>
+        public StatisticalValuesCoreMemento(StatisticalValuesCore<T> copy, int removeIndex)
+            : base(copy.Dim - 1)
+        {
+            var keep = Enumerable.Range(0, copy.Dim).Where(i => i != removeIndex).ToArray();
+            _average = keep.Select(i => copy.Average(i)).ToArray();
+            _fluctuation = keep.Select(i => copy.FluctuationArray[i]).ToArray();
+            _fluctuation_std = new T[keep.Length, keep.Length];
+            for (int i = 0; i < keep.Length; i++)
+                for (int j = 0; j < keep.Length; j++)
+                    _fluctuation_std[i, j] = copy.StandardFluctuationArray[keep[i], keep[j]];
+            _total_waight = copy.TotalWaight;
+            _valid_data_count = copy.ValidDataCount;
+            _data_count = copy.DataCount;
+
+            _data_types = keep.Select(i => copy.GetDataType(i)).ToArray();
 
             _differences_fluctuation = copy.DifferenceFluctuationDictionary();
         }

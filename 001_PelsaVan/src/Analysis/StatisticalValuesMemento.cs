@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using PelsaVan.Numerics;
 using PelsaVan.Numerics.Matrixes;
@@ -7,6 +8,10 @@ namespace PelsaVan.Analysis
 {
     internal sealed partial class StatisticalValuesMemento<T> : StatisticalValues<T>
     {
+        private readonly int _data_count;
+        private readonly IDataHead[] _data_types;
+        private readonly Dictionary<Indexes2, T> _differences_fluctuation;
+
         public StatisticalValuesMemento(StatisticalValues<T> copy)
             : base(copy)
         {

@@ -13,6 +13,10 @@ namespace PelsaVan.Analysis
     /// </summary>
     public sealed partial class StatisticalWaightedArrays : StatisticalArrays
     {
+        private readonly double[] _waight_array;
+        private readonly DataVector<double> _waight;
+        private int _valid_count;
+
         #region Constructor
 
         /// <param name="parameters">パラメータ</param>

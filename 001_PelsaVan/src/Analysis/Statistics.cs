@@ -1,9 +1,6 @@
 using System;
 using System.ComponentModel;
 using PelsaVan.Collections.Generic;
-using PelsaVan.Collections.ObjectModel;
-using PelsaVan.MathFunctions;
-using PelsaVan.Data.Generic.BasicMath;
 
 namespace PelsaVan.Analysis
 {
@@ -52,7 +49,7 @@ namespace PelsaVan.Analysis
 		/// gives 500. Zero or negative input makes Log10 return -infinity or NaN, so the result is
 		/// not usable.
 		/// </summary>
-		public static double Floor125(double value)
+		public static double Floor125(this double value)
 		{
 			double digit = Math.Pow(10, Math.Floor(Math.Log10(value)));
 			value /= digit;
@@ -64,7 +61,7 @@ namespace PelsaVan.Analysis
 		/// Rounds up to a 2, 5 or 10 step: 0.37 gives 0.5, 730 gives 1000. An exact 2 or 5 is kept,
 		/// but an exact 1 rounds up to 2.
 		/// </summary>
-		public static double Ceiling125(double value)
+		public static double Ceiling125(this double value)
 		{
 			double digit = Math.Pow(10, Math.Floor(Math.Log10(value)));
 			value /= digit;
@@ -515,10 +512,9 @@ namespace PelsaVan.Analysis
 			if (negativeFlag)
 				X = fs.n(X);
 			var z = fs.add(fs.p1, fs.mul(X, fs.add(C1, fs.mul(X, fs.add(C2, fs.mul(X, fs.add(C3, fs.mul(X, fs.add(C4, fs.mul(X, fs.add(C5, fs.mul(X, C6))))))))))));
-			// For a negative X, fs.inv is used where the double overload subtracts from one.
 			z = fs.div(fs.pow(z, -16), fs.p2);
 			if (negativeFlag)
-				z = fs.inv(z);
+				z = fs.sub(fs.p1, z);
 			return z;
 		}
 

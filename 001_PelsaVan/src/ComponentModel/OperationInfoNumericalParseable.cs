@@ -11,6 +11,19 @@ namespace PelsaVan.ComponentModel
 	{
 		protected OperationInfoNumericalParseable() { }
 
+		/// <summary>整数型であるかどうか。</summary>
+		protected abstract bool IsInteger { get; }
+		/// <summary>無限大であるかどうか。</summary>
+		protected abstract bool IsInfinity(T value);
+		/// <summary><see cref="double"/> に変換します。</summary>
+		protected abstract double ToDouble(T value);
+		/// <summary>ラウンドトリップ形式の文字列に変換します。できない場合は null。</summary>
+		protected abstract string TryRoundTrip(T value, NumberFormat format);
+		/// <summary>型の ToString(string, IFormatProvider) で文字列に変換します。</summary>
+		protected abstract string ToStringBase(T value, string format, System.Globalization.NumberFormatInfo formatInfo);
+		/// <summary>型の TryParse(string, NumberStyles, IFormatProvider, out T) で解析します。</summary>
+		protected abstract bool TryParseBase(string s, System.Globalization.NumberStyles style, IFormatProvider provider, out T result);
+
 		public sealed override bool IsParseDefined
 		{
 			get { return true; }

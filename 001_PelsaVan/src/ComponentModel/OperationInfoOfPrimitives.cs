@@ -228,6 +228,18 @@ namespace PelsaVan.ComponentModel
 		}
 
 		/// <summary>複素数型標準 の絶対値を取得します。</summary>
+		/// <summary>変換式を取得します。</summary>
+		public abstract IComplexConverter<TComplex, TComplex> Cast { get; }
+
+		/// <summary>実数部を取得します。</summary>
+		public abstract T Real(TComplex complex);
+
+		/// <summary>虚数部を取得します。</summary>
+		public abstract T Imaginary(TComplex complex);
+
+		/// <summary>実数部と虚数部から値を作成します。</summary>
+		public abstract TComplex FromParts(T real, T imaginary);
+
 		public virtual T Magnitude(TComplex complex)
 		{
 			var real = Real(complex);
@@ -316,7 +328,7 @@ namespace PelsaVan.ComponentModel
 	}
 
 	/// <summary>複素数型 に関する情報</summary>
-	public class OperationInfoComplex<T> : OperationInfoComplex<Complex<T>, T>
+	public class OperationInfoComplex<T> : OperationInfoComplex<Complex<T>, T>, IComplexConverter<Complex<T>, Complex<T>>
 		where T : IEquatable<T>
 	{
 		/// <summary>変換式取得する。利便性のため。</summary>

@@ -151,6 +151,8 @@ namespace PelsaVan.ComponentModel
             return base.GetHashCode();
         }
 
+        protected abstract EqualityComparison<T> ComparisonCore { get; }
+
         /// <summary>
         /// Internal view of the equality delegate, mirroring Comparison on ValueComparerCore.
         /// </summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using PelsaVan.ComponentModel;
-using PelsaVan.Threading;
 
 namespace PelsaVan.Linq {
   static partial class MatchingMethods {

@@ -12,6 +12,19 @@ namespace PelsaVan.Linq {
   /// </summary>
   /// <typeparam name="T">列挙する型です。</typeparam>
   public abstract partial class NodeIterator<T> : PelsaVanCore.NonElement, IEnumerator<T> {
+    private T _current;
+    private int _start_index;
+    private int _index;
+
+    /// <summary>指定した位置から始まる新しいインスタンスを作成します。</summary>
+    protected abstract NodeIterator<T> StartsAtCurrentCore(int currentIndex);
+    /// <summary>指定した開始位置に戻した新しいインスタンスを作成します。</summary>
+    protected abstract NodeIterator<T> CopyResetedCore(int startIndex);
+    /// <summary>指定した位置の要素に進みます。</summary>
+    protected abstract bool MoveNextCore(int nextIndex, ref T current);
+    /// <summary>指定した開始位置に戻ります。</summary>
+    protected abstract bool ResetCore(int startIndex, ref T current);
+
     /// <summary>
     /// すべての派生クラスで共通して使用される<see cref="NodeIterator&lt;T&gt;"/>クラスの新しいインスタンスを初期化します。
     /// </summary>

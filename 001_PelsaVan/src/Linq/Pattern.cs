@@ -5,7 +5,7 @@ using System.Linq;
 using PelsaVan.ComponentModel;
 
 namespace PelsaVan.Linq {
-  partial class MatchingPattern<T> : PelsaVanCore.NonElement {
+  partial class MatchingPattern<T> : PelsaVanCore.NonElement, IMatchingPattern<T> {
     public MatchingPattern(Predicate<T> itemChecker) {
       Checker.ArgumentNotNull(itemChecker);
 

@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Text;
 using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Linq.Expressions;
-using PelsaVan.Text.RegularExpressions;
 using System;
 using System.Text.RegularExpressions; //RegexOptions
 

@@ -10,6 +10,11 @@ namespace PelsaVan.Reflection
     {
         #region Core Items
 
+        /// <summary>
+        /// This builder as its own type, returned by the chaining methods.
+        /// </summary>
+        protected abstract TBuilder Cast { get; }
+
         protected CodeBuilderCore(TextWriter writer = null)
             : base(writer)
         {

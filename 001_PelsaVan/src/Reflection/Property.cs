@@ -8,7 +8,7 @@ using Emit = System.Reflection.Emit;
 namespace PelsaVan.Reflection
 {
     internal partial class Property<T> : PelsaVanCore.NonElement,
-                                         IDynamicPropertyClass<T>
+                                         IProperty<T>
     {
         public PropertyInfo Info { get { return _info; } }
         public bool HasSetter { get { return _setter != null; } }
@@ -69,7 +69,7 @@ namespace PelsaVan.Reflection
     }
 
     internal partial class Property<TClass, T> : Property<T>,
-                                                 IDynamicProperty<TClass, T>
+                                                 IProperty<TClass, T>
     {
         /// <summary>
         /// A null value is ignored, which leaves the previous instance and its delegates in place.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using PelsaVan.Delegates.Generic;
 using PelsaVan.ComponentModel;
 namespace PelsaVan.Text
 {

@@ -6,8 +6,6 @@ using System.Runtime.CompilerServices;
 
 namespace PelsaVan.Text
 {
-    using Extensibility;
-    using Threading.Tasks;
 
     /// <summary>
     /// <see cref="int.Parse(string, NumberStyles, IFormatProvider)"/>

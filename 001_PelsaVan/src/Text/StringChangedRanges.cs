@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
-using Enumerable2 = PelsaVan.Collections.Generic.Enumerable2;
+using Enumerable2 = PelsaVan.Enumerable2;
 using ReadOnlyVector_ChangedRange = PelsaVan.Collections.Generic.ReadOnlyVector<
 	PelsaVan.Text.StringChangedRanges.ChangedRange>;
 using Pair_IndexRange_string = System.Collections.Generic.KeyValuePair<
-	PelsaVan.Text.IndexRange, string>;
+	PelsaVan.IndexRange, string>;
 using ChangedTuple4_IndexRange = PelsaVan.Text.StringChangedRanges.ChangedTuple<
-	PelsaVan.Text.IndexRange, PelsaVan.Text.IndexRange,
-	PelsaVan.Text.IndexRange, PelsaVan.Text.IndexRange, PelsaVan.Text.IndexRange>;
+	PelsaVan.IndexRange, PelsaVan.IndexRange,
+	PelsaVan.IndexRange, PelsaVan.IndexRange, PelsaVan.IndexRange>;
 
 namespace PelsaVan.Text
 {

@@ -174,21 +174,21 @@ namespace PelsaVan.ComponentModel {
         }
 
         public override string ToOctString(BigInteger value) {
-            var z = ExtendedInteger.ExNumber(value, 8, funcExNumToChar: null);
+            var z = ExtendedInteger.ExNumber(value, 8, selector: null);
             return z;
         }
 
         public override string ToWordString(BigInteger value) {
             // Figure i prints as character 33 + i, so figure 0 is '!' and the output does not read
             // back through TryParseWord, which takes raw character codes.
-            var z = ExtendedInteger.ExNumber(value, baseNumber: 256, funcExNumToChar: i=>((char)(33 + i)).ToString());
+            var z = ExtendedInteger.ExNumber(value, 256, selector: i=>((char)(33 + i)).ToString());
             return z;
         }
 
         public override string ToWord5String(BigInteger value) {
             // Mirrors the figure table of TryParseWord5; 62 prints as '_' and anything larger as a
             // space.
-            var z = ExtendedInteger.ExNumber(value, baseNumber: 32, funcExNumToChar: i => {
+            var z = ExtendedInteger.ExNumber(value, 32, selector: i => {
                 if (i < 10) {
                     return ((char)('0' + i)).ToString();
                 }

@@ -232,6 +232,10 @@ namespace PelsaVan.Data
         /// 次元を持つことを表します。
         /// </summary>
         public interface IItemList : IDataVector, IKeyCollection<int>{ DataColumnCore Column { get; } }
+        /// <summary>
+        /// 値をテキストで表します。
+        /// </summary>
+        public interface ITextList : IItemList, IDataVector<string> { }
         [Serializable]
         public abstract class SchemeCore
         {

@@ -11,6 +11,15 @@ namespace PelsaVan.Data
    public abstract class DataRelationIndexColumnCore : DataColumnCore<int>
    {
       private readonly DataTableCore _related_table;
+
+      /// <summary>
+      /// 関連するテーブルの名前の列を、関連のない索引 -1 で作成します。
+      /// </summary>
+      protected DataRelationIndexColumnCore(DataTableCore relatedTable, DataTableCore table)
+         : base(table, relatedTable.Name, -1)
+      {
+         _related_table = relatedTable;
+      }
    
       /// <summary>
       /// 元になっている値を持つテーブルを取得します。

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using PelsaVan.Analysis;
 using PelsaVan.Collections.Generic;
 using PelsaVan.IO;
-using PelsaVan.IO.RecordSet;
+using static PelsaVan.IO.RecordSet;
 using PelsaVan.Reflection;
 using PelsaVan.Windows.Forms;
 

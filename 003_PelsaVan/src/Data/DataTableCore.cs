@@ -220,7 +220,7 @@ namespace PelsaVan.Data
       /// <param name="value">記述された補足情報値。</param>
       /// <param name="editable">編集可能であるか否かの値。</param>
       /// <returns>列情報を表す値の保存に適した DataHeaderAdapterCore の記述。</returns>
-      public static DataHeaderAdapterCore.SchemeCore HeaderScheme<T>(DataHeadKeys key, T value, bool editable)
+      public static DataHeaderAdapterCore.SchemeCore HeaderScheme<T>(DataHeadKeys key, T value, bool editable = true)
       {
          var sch = new DataHeaderAdapter<T>.Scheme(key, value, editable);
          return sch;

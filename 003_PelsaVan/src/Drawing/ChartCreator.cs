@@ -9,6 +9,7 @@ using PelsaVan.Collections.Generic;
 using PelsaVan.Analysis;
 using PelsaVan.Text;
 using static PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.Checker;
 using WindowForms = PelsaVan.Windows.Forms.WindowForms;
 
 namespace PelsaVan.Drawing

@@ -20,8 +20,7 @@ using TAlign = PelsaVan.Text.TextAlignment;
 
 namespace PelsaVan.Drawing
 {
-    using ChartCreator;
-    using ChartCreator.HistgramRevisions;
+    using static ChartCreator;
     using PelsaVan.Analysis;
     using PelsaVan.Collections.Generic;
     using PelsaVan.Numerics.Matrixes;

@@ -1021,6 +1021,8 @@ namespace PelsaVan.Drawing
 			Overlay,
 			Fill,
 			Redo,
+			// The GIF name of Redo: restore the area to what it was before the frame.
+			RestorePrevious = Redo,
 		}
 
 		public sealed class Animation : GifData

@@ -7,7 +7,7 @@ using PelsaVan.IO;
 using PelsaVan.Actions;
 using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.ColorModel.UnmanagedHandler;
-using ChartCreator;
+using static PelsaVan.Drawing.ChartCreator;
 
 using Bitmap = System.Drawing.Bitmap;
 

@@ -1,13 +1,10 @@
 using System;
 using PelsaVan;
 using PelsaVan.IO;
-using PelsaVan.Collections.ObjectModel;
 using PelsaVan.Collections.Generic;
-using PelsaVan.DataCompression;
 using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Text;
 using System.Security.Permissions;
-using PelsaVan.Collections.ObjectModel.Layers;
 using PelsaVan.Collections;
 using System.Security.AccessControl;
 using PelsaVan.ComponentModel;
@@ -15,10 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Runtime.Serialization.Formatters.Binary;
-using PelsaVan.Option;
-using PelsaVan.Collections.Generic.KeyValue;
 using System.Windows.Forms;
-using imd = MoveExpressions.IMD.MoveExpressions;
 
 namespace PelsaVan.IO
 {

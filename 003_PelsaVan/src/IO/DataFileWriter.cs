@@ -28,8 +28,8 @@ namespace PelsaVan.IO
 			{
 				options |= TextWriterOptions.Xsv;
 			}
-			_writer_detail = TextWriters.TableWriter( options | TextWriterOptions.TableHeader, textWriters: new StringWriter( _builder_detail ) );
-			_writer_abstract = TextWriters.TableWriter( optionsForAbstract | TextWriterOptions.TableHeader, textWriters: new StringWriter( _builder_abstract ) );
+			_writer_detail = TextWriters.TableWriter( options | TextWriterOptions.TableHeader, baseWriter: new StringWriter( _builder_detail ) );
+			_writer_abstract = TextWriters.TableWriter( optionsForAbstract | TextWriterOptions.TableHeader, baseWriter: new StringWriter( _builder_abstract ) );
 			_dir = Files.DeskTop;
 			_encoding_detail = encoding ?? _encoding_detail;
 			_encoding_abstract = _encoding_detail;

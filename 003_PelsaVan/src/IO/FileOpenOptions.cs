@@ -25,5 +25,15 @@ namespace PelsaVan.IO
         /// Combines to 0x2F.
         /// </summary>
         SaveDefault = Save | Backup | New | Override,
+
+        /// <summary>
+        /// Other names the callers use: Nothing and None are Load, Write is Save, WriteOverwrite is
+        /// Override, and CreateIfNotExist is Save, which creates a missing file.
+        /// </summary>
+        Nothing = Load, None = Load, Write = Save, WriteOverwrite = Override, CreateIfNotExist = Save,
+        /// <summary>
+        /// Lets a dialog take several files.
+        /// </summary>
+        MultiSelect = 0x400,
     }
 }

@@ -5,11 +5,8 @@ using System.Text;
 using System.IO;
 using PelsaVan;
 using PelsaVan.IO;
-using PelsaVan.Collections.ObjectModel;
 using PelsaVan.Collections.Generic;
-using PelsaVan.DataCompression;
 using static PelsaVan.ComponentModel.PelsaVanCore;
-using MoveExpressions;
 using PelsaVan.Text;
 using PelsaVan.Collections;
 using System.Windows.Markup;
@@ -17,7 +14,6 @@ using PelsaVan.ComponentModel;
 using System.Windows;
 using System.Collections;
 using System.Windows.Forms;
-using PelsaVan.Processes;
 using System.Runtime.Remoting;
 
 namespace PelsaVan.IO

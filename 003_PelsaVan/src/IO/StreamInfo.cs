@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using System.Collections.Generic;
 using static PelsaVan.ComponentModel.PelsaVanCore;
-using PelsaVan.Actions;
 
 namespace PelsaVan.IO
 {

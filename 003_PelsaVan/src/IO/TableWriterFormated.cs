@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using MoveExpressions;
-using PelsaVan.Collections.ObjectModel;
-using System.IO.OperationExtension;
 using PelsaVan.ComponentModel;
 using PelsaVan;
 using PelsaVan.Collections.Generic;
 using PelsaVan.Text;
-using PelsaVan.Globalization;
 using System.Collections;
 
 namespace PelsaVan.IO
@@ -54,7 +50,7 @@ namespace PelsaVan.IO
             return _table_writer.GetFormat();
         }
 
-        protected sealed override void WriteTableCoreImpl(IEnumerable items)
+        protected internal sealed override void WriteTableCoreImpl(IEnumerable items)
         {
             base.WriteTableCoreImpl(items);
         }

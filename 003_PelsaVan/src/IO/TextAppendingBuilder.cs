@@ -1,4 +1,3 @@
-using Several;
 
 using System;
 using System.IO;

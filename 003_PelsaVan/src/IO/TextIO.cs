@@ -5,6 +5,7 @@ using System.Text;
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
 using PelsaVan.Text;
+using PelsaVan.Reflection;
 
 namespace PelsaVan.IO
 {
@@ -12,7 +13,7 @@ namespace PelsaVan.IO
     /// このクラスはテキスト文字列を扱う IO を提供します。
     /// </summary>
     [Serializable]
-    internal partial class TextIO : FileKind, ITextIO, System.Runtime.Serialization.IDeserializationCallback
+    internal partial class TextIO : FileKind, ITextIO, IFileIO<string>, System.Runtime.Serialization.IDeserializationCallback
     {
         private System.Text.Encoding _encoding;
         /// <summary>
@@ -116,7 +117,7 @@ namespace PelsaVan.IO
             var list = @default as IList<string>;
             if (list != null && !list.IsReadOnly)
             {
-                result.CopyTo(list);
+                result.CopyTo(list, 0);
             }
             return result;
         }
@@ -166,7 +167,7 @@ namespace PelsaVan.IO
             var list = @default as IList<string[]>;
             if (list != null && !list.IsReadOnly)
             {
-                result.CopyTo(list);
+                result.CopyTo(list, 0);
             }
             return result;
         }
@@ -269,6 +270,17 @@ namespace PelsaVan.IO
         private readonly Type _type;
         private string _exception;
         private int _valid;
+
+        /// <summary>
+        /// A value passes when it parses as the type (see <see cref="OperationInfoConverter.IsParsable{T}"/>).
+        /// </summary>
+        public ColumnParsableChecker(Type type)
+        {
+            Checker.ArgumentNotNull(type);
+            _type = type;
+            var isParsable = typeof(OperationInfoConverter).GetMethod(nameof(OperationInfoConverter.IsParsable)).MakeGenericMethod(type);
+            _checker = value => value != null && (bool)isParsable.Invoke(null, new object[] { value });
+        }
 
         public void Check(string value)
         {

@@ -7,7 +7,7 @@ using PelsaVan.ComponentModel;
 namespace PelsaVan.IO
 {
 	[Serializable]
-	class TextIONamed : FileIONamed<IEnumerable<string>>, ITextIO
+	class TextIONamed : FileIONamed<IEnumerable<string>>, ITextIO, IFileIO<string>
 	{
 		readonly ITextIO _io;
 

@@ -2,13 +2,10 @@ using System;
 using System.IO;
 using PelsaVan;
 using PelsaVan.IO;
-using PelsaVan.Collections.ObjectModel;
 using PelsaVan.Collections.Generic;
-using PelsaVan.DataCompression;
 using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Text;
 using System.Security.Permissions;
-using PelsaVan.Collections.ObjectModel.Layers;
 using PelsaVan.Collections;
 using System.Security.AccessControl;
 using PelsaVan.ComponentModel;
@@ -16,10 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Runtime.Serialization.Formatters.Binary;
-using PelsaVan.Option;
-using PelsaVan.Collections.Generic.KeyValue;
 using System.Windows.Forms;
-using imd = MoveExpressions.IMD.MoveExpressions;
 
 namespace PelsaVan.IO
 {

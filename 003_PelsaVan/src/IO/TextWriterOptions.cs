@@ -38,5 +38,19 @@ namespace PelsaVan.IO
         /// </summary>
         CompoundConsoleErrorInformer = Console | ExceptionType | ExceptionMessage | ExceptionStackTrace | ExceptionInner,
         CompoundAllException = ExceptionType | ExceptionMessage | ExceptionStackTrace | ExceptionInner,
+        /// <summary>
+        /// The writer informs of errors with the full exception detail.
+        /// </summary>
+        ErrorInformer = CompoundAllException,
+        /// <summary>
+        /// TableHeader and StringBuilderOf join the writers handed in (the tables of DataFileWriter,
+        /// the builder of Consoles.ChangeOut), as JoinedOther does.
+        /// </summary>
+        TableHeader = JoinedOther, StringBuilderOf = JoinedOther,
+        /// <summary>
+        /// The table for a console writer handed in: CompoundConsoleExpandMatrix less the Console bit.
+        /// </summary>
+        CompoundConsoleTable = JoinedOther | FormatedNumber | FormatedNumberMinValueIsNull | ExpandTable | Matrix,
+        FlushToBuffer = 0x0100_0000,
     }
 }

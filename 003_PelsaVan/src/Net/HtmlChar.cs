@@ -8,7 +8,7 @@ namespace PelsaVan.Net
     {
         amp = 38, brvbar = 166, micro = 181, permil = 0x2030, 
         /* ターゲットの文字セットにない記号 */
-        curren = 164, euro = 0x0080, cent = 162, pound = 163, yen = 165, copy = 169, reg = 174, trade = 0x2122,
+        curren = 164, euro = 0x20AC, cent = 162, pound = 163, yen = 165, copy = 169, reg = 174, trade = 0x2122,
         uarr = 0x2191, rarr = 0x2192, darr = 0x2193, larr = 0x2190, harr = 0x2194,
         uArr = 0x21D1, rArr = 0x21D2, dArr = 0x21D3, lArr = 0x21D0, hArr = 0x21D4,
         spades = 0x2660, clubs = 0x2663, hearts = 0x2665, diams = 0x2666,

@@ -38,7 +38,7 @@ namespace PelsaVan.Net
             Core.Write("</body>"); Core.WriteLine();
             Core.Write("</html>"); Core.WriteLine();
         }
-        protected sealed override void WriteTableCoreImpl(IEnumerable items)
+        protected internal sealed override void WriteTableCoreImpl(IEnumerable items)
         {
             // The first row of each table is written as header cells.
             _first_row = true;

@@ -23,7 +23,7 @@ namespace PelsaVan.Net
         /// <summary>
         /// Uris are equal when their AbsolutePath strings match; host and query are ignored.
         /// </summary>
-        internal readonly static IEqualityComparer<Uri> __comparer = ComponentModel.ValueComparers.Comparer<Uri>(compare: Compare).ToEquality();
+        internal readonly static IEqualityComparer<Uri> __comparer = ComponentModel.ValueComparers.Comparer<Uri>(comparison: Compare).ToEquality();
         public static IEnumerable<Uri> GetLinks(this HtmlLocated input, int level, Predicate<HtmlTag> headerCheck = null)
         {
             Checker.NotNull(input);

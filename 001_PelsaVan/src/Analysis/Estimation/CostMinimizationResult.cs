@@ -7,6 +7,10 @@ namespace PelsaVan.Analysis.Estimation
     public class CostMinimizationResult<T>
         : CostMinimizationResultCore<T>
     {
+        private T _min_cost;
+        private readonly T _zero_cost;
+        private readonly IAssignableVector<T> _std_error;
+
 
         public CostMinimizationResult(ICostMinimizingFunction<T> function)
             : base(function)

@@ -9,6 +9,8 @@ namespace PelsaVan.Analysis.Estimation
 	/// </summary>
 	abstract public partial class CostMinimizationResultCore<T> : NonElement, ICostMinimizationResult<T>, IComposite<ICostMinimizingFunction<T>>
 	{
+		private readonly ICostMinimizingFunction<T> _function;
+
 		#region constructor
 
 		/// <summary>
@@ -77,6 +79,26 @@ namespace PelsaVan.Analysis.Estimation
 		#endregion
 
 		#region ICostMinimizationResult<T> メンバ
+
+		/// <summary>
+		/// 残差
+		/// </summary>
+		public abstract T CostMin { get; }
+
+		/// <summary>
+		/// 0値での残差
+		/// </summary>
+		public abstract T CostZero { get; }
+
+		/// <summary>
+		/// 標準誤差
+		/// </summary>
+		public abstract T StandardError(int i, bool quick = false);
+
+		/// <summary>
+		/// 複製
+		/// </summary>
+		public abstract ICostMinimizingFunction<T> Clone();
 
 		/// <summary>
 		/// 情報提供

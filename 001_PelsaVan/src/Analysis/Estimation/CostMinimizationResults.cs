@@ -16,6 +16,7 @@ namespace PelsaVan.Analysis.Estimation
 		Cost = 0x01,
 		Dimension = 0x02,
 		AdditionalResults = 0x04,
+		EpsilonForResult = 0x08,
 		FluctuationAnalysis = 0x10,
 		FluctuationAnalysisDetail = 0x20,
 		Parameter = 0x0100,
@@ -30,6 +31,7 @@ namespace PelsaVan.Analysis.Estimation
 		/// This flag is included in All but not in Simple.
 		/// </summary>
 		AllowLongCalcuration = 0x8000000,
+		IsAllExportDemandComplexFunction = AllowLongCalcuration,
 
 		Simple = Cost | Dimension | Parameter | ParameterTValue,
 		All = Cost | Dimension | AdditionalResults

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using PelsaVan.Collections.Generic;
-using PelsaVan.Collections.Generic.LinqEx;
 using PelsaVan.Numerics;
 using PelsaVan.Numerics.Matrixes;
 
@@ -9,6 +8,9 @@ namespace PelsaVan.Analysis.Estimation
     internal abstract partial class DecentMethodCore<T> : ICostMinimizationMethod<T>
     {
         internal readonly OperationInfo<T>.FunctionsSet _f;
+        private readonly CostMinimizationResult<T> _result;
+        private readonly IAssignableVector<T> _prev, _decent_prev, _current, _decent, _grad, _params;
+        private readonly Matrix<T>.Vector _decented;
 
         public abstract ICostMinimizationMethod<T> Clone();
 

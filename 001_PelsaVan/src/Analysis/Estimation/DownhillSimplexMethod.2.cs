@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using PelsaVan.ComponentModel;
 using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Collections.Generic;
-using PelsaVan.Diagnostics;
-using PelsaVan.Analysis.Estimation.CostFunctions;
 
 namespace PelsaVan.Analysis.Estimation
 {

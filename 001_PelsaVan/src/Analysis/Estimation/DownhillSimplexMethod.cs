@@ -8,7 +8,6 @@ using PelsaVan.Analysis.Estimation;
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
 using static PelsaVan.ComponentModel.PelsaVanCore;
-using PelsaVan.Constraints;
 
 namespace PelsaVan.Analysis.Estimation
 {
@@ -22,6 +21,7 @@ namespace PelsaVan.Analysis.Estimation
 		/// </summary>
 		internal readonly T _x_n = default(T);
 		internal readonly T _cost_zero;
+		private readonly DownhillSimplexResult<T> _result;
 		/// <summary>
 		/// Contraction factor; must stay in (cost_zero, 1), and _lambda_1_sub is always kept equal
 		/// to 1 - _lambda_1 so the blend weights sum to 1.

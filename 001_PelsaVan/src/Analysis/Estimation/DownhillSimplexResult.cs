@@ -2,12 +2,31 @@ using System;
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
 using PelsaVan.Runtime;
+using PelsaVan.Numerics.Matrixes;
 
 namespace PelsaVan.Analysis.Estimation
 {
     public partial class DownhillSimplexResult<T> 
         : CostMinimizationResultCore<T>
     {
+        private readonly DownhillSimplexMethod<T> _owner;
+        private readonly DownhillSimplexVector<T> _simplex;
+        private readonly IAssignableGenerl<T> _hessian;
+        private readonly Matrix<T>.Generl _std_inv;
+        private bool _std_updated;
+
+        /// <summary>
+        /// The inverse is built on the Hessian matrix, so it follows each update of the Hessian.
+        /// </summary>
+        private DownhillSimplexResult(DownhillSimplexMethod<T> owner, DownhillSimplexVector<T> simplex)
+            : base(simplex.Function)
+        {
+            _owner = owner;
+            _simplex = simplex;
+            _hessian = simplex.Function.NewMatrix();
+            _std_inv = _hessian.AsMatrix.Inverse();
+        }
+
         internal DownhillSimplexResult(DownhillSimplexMethod<T> owner, ICostMinimizingFunction<T> function)
             : this(owner, new DownhillSimplexVector<T>(function))
         {

@@ -9,6 +9,7 @@ namespace PelsaVan.Analysis.Estimation
 	{
 		private T _cost;
 		private ICostMinimizingFunction<T> _function;
+		private ParameterVector<T> _parameter;
 
 
 		internal DownhillSimplexVector( ICostMinimizingFunction<T> function )

@@ -1018,7 +1018,7 @@ namespace PelsaVan.Analysis.Estimation
 		/// estimator computes its own zero cost instead. When saveParameterValues is true, the
 		/// finally block restores the saved values even if the cost throws.
 		/// </summary>
-		public static T CalculateZeroCost<T>(this ICostMinimizingFunction<T> function, bool saveParameterValues)
+		public static T CalculateZeroCost<T>(this ICostMinimizingFunction<T> function, bool saveParameterValues = false)
 		{
 			Checker.NotNull(function, 1);
 			T value = OperationInfo.Zero<T>();

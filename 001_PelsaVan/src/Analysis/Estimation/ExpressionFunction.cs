@@ -7,6 +7,8 @@ using PelsaVan.Linq.Expressions;
 
 namespace PelsaVan.Analysis.Estimation {
 	public partial class ExpressionFunction<T> : ModelParameterValueSetArray<T>, ICostMinimizingFunction<T> {
+		private readonly ExpressionModel _model;
+
 		public ExpressionFunction(Expression<Func<T, T>> expression)
 			: this(expression.ReturnAs<LambdaExpression>()) {}
 		public ExpressionFunction(Expression<Func<T, T, T>> expression)
@@ -59,6 +61,9 @@ namespace PelsaVan.Analysis.Estimation {
 		}
 
 		private partial class ExpressionModel : ModelScheme {
+			internal readonly LambdaExpression _ex;
+			internal readonly Func<T[], T> _func;
+
 			/// <summary>
 			/// One model parameter of type T is created per lambda parameter, named after it, in
 			/// the same order as the array slots.

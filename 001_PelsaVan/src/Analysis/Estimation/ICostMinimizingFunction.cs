@@ -39,5 +39,10 @@ namespace PelsaVan.Analysis.Estimation
 		/// サブルーチンによる算出である結果に対応する、サブルーチンそのものの結果。
 		/// </summary>
 		IEnumerable<ICostMinimizationResult<T>> SubordinateResults { get; }
+
+		/// <summary>
+		/// 推定結果の情報を書き出す。
+		/// </summary>
+		void WriteInformation(TableWriter tableWriter, CostMinimizationResults contents);
 	}
 }

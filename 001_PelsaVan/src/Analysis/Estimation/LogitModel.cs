@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PelsaVan;
 using PelsaVan.Collections.Generic;
-using PelsaVan.Probability;
-using Err = PelsaVan.PelsaVanException;
 
 namespace PelsaVan.Analysis.Estimation
 {
@@ -13,6 +11,9 @@ namespace PelsaVan.Analysis.Estimation
 	/// </summary>
 	public partial class LogitModel : LogitModelCore<double>
 	{
+		private readonly Dictionary<string, double> _utilities;
+		private readonly string[] _keys;
+
 		/// <summary>
 		/// Initializes a new instance of the LogitModel class
 		/// </summary>

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PelsaVan;
 using PelsaVan.Collections.Generic;
-using PelsaVan.Probability;
-using Err = PelsaVan.PelsaVanException;
 
 namespace PelsaVan.Analysis.Estimation
 {
@@ -14,6 +12,10 @@ namespace PelsaVan.Analysis.Estimation
 	/// <typeparam name="T">The value-type.</typeparam>
 	public abstract partial class LogitModelCore<T> : ModelDataRecords<T>
 	{
+		private readonly IDictionary<string, ReadOnlyVector<ModelParameterValueDataPair<T, T>>> _params;
+		private readonly IDictionary<string, IDataValue<bool>> _selectable;
+		private readonly IDataValue<string> _result;
+
 		/// <summary>
 		/// Initializes a new instance of the LogitModelCore`1 class.
 		/// </summary>

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PelsaVan;
 using PelsaVan.Collections.Generic;
-using Err = PelsaVan.PelsaVanException;
-using IdVectors = System.Collections.Generic.IEnumerable<PelsaVan.IDataVector>;
+using IdVectors = System.Collections.Generic.IEnumerable<PelsaVan.Analysis.IDataVector>;
 
 namespace PelsaVan.Analysis.Estimation
 {
@@ -100,6 +99,16 @@ namespace PelsaVan.Analysis.Estimation
 		{
 			return answer;
 		}
+
+		/// <summary>
+		/// 集計の初期値。
+		/// </summary>
+		protected abstract T InitializeCalculation();
+
+		/// <summary>
+		/// 指定したグループ内のレコードの値を集計に加える。
+		/// </summary>
+		protected abstract T LoopCalculateAggregation(T answer, int id, int innerIndex, int totalIndex);
 
 		#endregion
 

@@ -14,6 +14,17 @@ namespace PelsaVan.Analysis.Estimation
 	/// </summary>
 	public abstract partial class ModelDataSet<T> : ModelParameterValueSetArray<T>, ICostMinimizingFunction<T>
 	{
+		internal readonly OperationInfo<T>.FunctionsSet f;
+		private readonly ModelScheme _scheme;
+		private readonly int _data_count;
+		private readonly DataHeadSet<IDataVector> _additional;
+		private readonly DataHeadSet<ModelValueCached> _cached_values;
+		private readonly DataHeadSet<IDataValue<T>> _calc_cached_values;
+		private readonly DataHeadSet<IDataValue<T>> _additional_values;
+		private readonly ReadOnlyVector<IModelParameterValue<T>> _param_dummys;
+		private readonly ReadOnlyVector<ModelParameterValueDataPair<T>> _param_pairs;
+		private readonly ReadOnlyVector<ModelParameterValueDataPair<T, T>> _param_calc_pairs;
+
 		/// <summary> モデルを返します。</summary>
 		public ModelScheme Model { get { return _scheme; } }
 
@@ -67,6 +78,23 @@ namespace PelsaVan.Analysis.Estimation
 		/// <param name="refferedParameters">パラメータの値の共有。</param>
 		protected ModelDataSet(ModelDataSet<T> topLevel, ModelScheme scheme, IEnumerable<IModelParameterValue<T>> refferedParameters = null)
 			: this(topLevel, scheme.Parameters.ToArrayCast<ModelParameter>(), scheme, refferedParameters) { }
+
+		/// <summary>
+		/// The values are made from the candidate vectors, with every parameter of the scheme given a new value.
+		/// </summary>
+		private ModelDataSet(int dataCount, DataHeadSet<IData> candicates, ModelScheme scheme, IEnumerable<IDataHead> additionalData,
+			IEnumerable<IModelParameterValue<T>> refferedParameters)
+			: this((head, usage, self) => ModelValueCached.MakeDataValue(head, candicates, self.Parameters, usage), scheme,
+				dataCount, (additionalData ?? additionalData.ToEmpty()).OfType<IData>(), scheme.AllParameters(), refferedParameters) { }
+
+		/// <summary>
+		/// The values already cached by the top level are shared; a value it lacks is made from its candidate vectors.
+		/// </summary>
+		private ModelDataSet(ModelDataSet<T> topLevel, IEnumerable<IModelParameter> newArrayParameters, ModelScheme scheme,
+			IEnumerable<IModelParameterValue<T>> refferedParameters)
+			: this((head, usage, self) => ModelValueCached.Matching(topLevel._cached_values, head, usage)
+					?? ModelValueCached.MakeDataValue(head, topLevel.Candicates().ToDataHeadSet(), self.Parameters, usage), scheme,
+				topLevel.DataCount, topLevel.AdditionalColumns, newArrayParameters, refferedParameters) { }
 
 		/// <param name="scheme">モデルの定義。</param>
 		/// <param name="dataCount">望むデータの最大値。</param>
@@ -171,6 +199,10 @@ namespace PelsaVan.Analysis.Estimation
 		{
 		}
 
+		public abstract ICostMinimizingFunction<T> Clone();
+
+		public abstract T CalculateCost();
+
 		public void SetIndex(int index, int groupStart = 0, int groupCount = int.MaxValue)
 		{
 			// All cached columns move together, so every value read afterwards refers to the same
@@ -188,6 +220,8 @@ namespace PelsaVan.Analysis.Estimation
 
 		public sealed partial class Partial : ModelDataSet<T>, ICostMinimizingFunctionWithInnerEstimator<T>
 		{
+			private readonly ModelDataSet<T> _owner;
+
 			/// <summary>
 			/// 親のコストを最小化する問題を解くクラスを取り出す。
 			/// </summary>
@@ -339,6 +373,16 @@ namespace PelsaVan.Analysis.Estimation
 		{
 			return answer;
 		}
+
+		/// <summary>
+		/// 集計の初期値。
+		/// </summary>
+		protected abstract T InitializeCalculation();
+
+		/// <summary>
+		/// 指定したレコードの値を集計に加える。
+		/// </summary>
+		protected abstract T LoopCalculateAggregation(T answer, int index);
 
 		public sealed override void WriteInformation(TableWriter tableWriter, CostMinimizationResults contents)
 		{

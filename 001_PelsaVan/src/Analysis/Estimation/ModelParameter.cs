@@ -18,6 +18,7 @@ namespace PelsaVan.Analysis.Estimation
         readonly string _name;
         readonly Type _type;
         readonly ParameterUsage _usage;
+        readonly DataHeadSet _targets;
         #endregion
 
         #region constructors

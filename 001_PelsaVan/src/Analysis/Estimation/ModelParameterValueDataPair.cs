@@ -38,7 +38,7 @@ namespace PelsaVan.Analysis.Estimation
         {
             // Chooses FromData<TData> at run time from data.ValueType, so the typed pair matches
             // the data's actual value type.
-            var result = Reflection.ModuleInfo.InvokeStaticMethod<ModelParameterValueDataPair<TParam>>(() => FromData<object>(data, param), data.ValueType, new object[] { data, param });
+            var result = ModuleInfo.InvokeStaticMethod<ModelParameterValueDataPair<TParam>>(() => FromData<object>(data, param), data.ValueType, new object[] { data, param });
             return result;
         }
 

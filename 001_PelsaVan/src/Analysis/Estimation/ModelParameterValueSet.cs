@@ -4,6 +4,8 @@ using PelsaVan.Collections.Generic;
 
 namespace PelsaVan.Analysis.Estimation {
 	public partial class ModelParameterValueSet<T> : VectorAssignableCollectionCore<T>, IModelParameterValueSet<T> {
+		private readonly ReadOnlyVector<IModelParameterValue<T>> _parameters;
+
 		public ModelParameterValueSet(IEnumerable<IModelParameterValue<T>> parameters) {
 			Checker.ArgumentNotNull(parameters);
 			// Parameters with the same identity are kept once, so each slot of this set maps to

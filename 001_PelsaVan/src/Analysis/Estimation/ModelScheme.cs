@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using PelsaVan.Tables;
 
 using PelsaVan;
 using static PelsaVan.ComponentModel.PelsaVanCore;
@@ -15,6 +14,9 @@ namespace PelsaVan.Analysis.Estimation
 	public partial class ModelScheme : ElementValue<ModelScheme>
 	{
 		private readonly string _name;
+		private readonly ReadOnlyVector<ModelParameter> _parameters;
+		private readonly ReadOnlyVector<ModelScheme> _sub_models;
+		private readonly DataHeadSet _using_data;
 
 		public ReadOnlyVector<ModelParameter> Parameters
 		{

@@ -11,6 +11,21 @@ namespace PelsaVan.Analysis.Estimation
 
         partial class ModelValueVectorCached<T> : ModelValueCached, IDataValue<T>
         {
+            private T _value;
+            private readonly string _name;
+            private readonly IDataVector<T> _data;
+            private readonly ParameterUsage _usage;
+            private readonly FundamentalUnaryFunctions _function;
+            private readonly Func<T, T> _func;
+
+            /// <summary>
+            /// The calculation implemented for this value as a delegate, or null when it has none.
+            /// </summary>
+            private Func<T, T> MakeImplementedDelegate()
+            {
+                return _function.ToDelegate<T>();
+            }
+
             static readonly Func<T, bool> __is_valid = OperationInfo.Info<T>().IsValid;
             static readonly T __zero = OperationInfo.Zero<T>();
             static readonly T __one = OperationInfo.One<T>();
@@ -92,6 +107,8 @@ namespace PelsaVan.Analysis.Estimation
         partial class ModelValueArrayCached<T> :
             ModelValueVectorCached<T>, PelsaVan.ComponentModel.IComposite<T[]>
         {
+            private readonly T[] _array;
+
             public T[] CompositeBase { get { return _array; } }
 
             public ModelValueArrayCached(string name, T[] array, IDataVector<T> data, ParameterUsage usage)
@@ -108,6 +125,8 @@ namespace PelsaVan.Analysis.Estimation
 
         partial class ModelDelayedValueVectorCached : ModelValueVectorCached<double>
         {
+            private readonly IModelParameterValue<double> _delay;
+
             public ModelDelayedValueVectorCached(string name, IDataVector<double> data, IModelParameterValue<double> delayedIndex, ParameterUsage usage)
                 : base(name, data, usage)
             {
@@ -132,6 +151,8 @@ namespace PelsaVan.Analysis.Estimation
 
         partial class ModelDelayedValueArrayCached : ModelValueArrayCached<double>
         {
+            private readonly IModelParameterValue<double> _delay;
+
             public ModelDelayedValueArrayCached(string name, double[] array, IDataVector<double> data, IModelParameterValue<double> delayedIndex, ParameterUsage usage)
                 : base(name, array, data, usage)
             {

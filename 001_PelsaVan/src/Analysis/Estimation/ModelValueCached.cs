@@ -4,11 +4,9 @@ using System.Linq;
 using System.Linq.Expressions;
 
 using PelsaVan.Collections.Generic;
-using PelsaVan.Collections.Generic.LinqEx;
 using PelsaVan.ComponentModel;
 using PelsaVan.Numerics.Matrixes;
 using PelsaVan.Reflection;
-using PelsaVan.Xml.Linq;
 
 namespace PelsaVan.Analysis.Estimation
 {
@@ -127,6 +125,7 @@ namespace PelsaVan.Analysis.Estimation
         public abstract void SetIndex(int index, int groupStart = 0, int groupCount = int.MaxValue);
         public abstract int DataCount { get; }
         public abstract ParameterUsage Usage { get; }
+        public abstract FundamentalUnaryFunctions Function { get; }
 
         public abstract IDataVector DataVector();
 

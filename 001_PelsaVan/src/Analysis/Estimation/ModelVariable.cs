@@ -4,10 +4,8 @@ using System.Linq;
 using System.Linq.Expressions;
 
 using PelsaVan.Collections.Generic;
-using PelsaVan.Collections.Generic.LinqEx;
 using PelsaVan.ComponentModel;
 using PelsaVan.Numerics.Matrixes;
-using PelsaVan.Xml.Linq;
 
 namespace PelsaVan.Analysis.Estimation
 {

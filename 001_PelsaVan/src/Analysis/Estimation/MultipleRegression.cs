@@ -12,6 +12,18 @@ namespace PelsaVan.Analysis.Estimation
     public sealed partial class MultipleRegression :
         PelsaVanCore.NonElement, ICostMinimizationMethod<double>
     {
+        private double _epsilon;
+        private readonly IModelParameterValue<double> _const_parameter;
+        private readonly ModelParameterValueSet<double> _result_parameters;
+        private readonly StatisticalValuesCore<double> _values;
+        private double _const_standard_error;
+        private double _regression_error;
+        private readonly ResultParameterSet _result;
+        private readonly Func<bool, bool> _result_update;
+        private readonly Matrix<double>.Generl _normalized_inverse;
+        private readonly Matrix<double>.Vector _normalized_parameter;
+        private readonly ModelScheme _model;
+
         #region Private
 
         /// <summary>
@@ -283,6 +295,8 @@ namespace PelsaVan.Analysis.Estimation
         public partial class ResultParameterSet
             : ModelParameterValueSet<double>, ICostMinimizationResult<double>
         {
+            private readonly MultipleRegression _owner;
+
             internal ResultParameterSet(MultipleRegression owner, IEnumerable<IModelParameterValue<double>> parameters)
                 : base(parameters)
             {

@@ -29,5 +29,6 @@ namespace PelsaVan.Analysis.Estimation
 		/// 位相や遅れとしての使用
 		/// </summary>
 		PhaseIndexDelay = 0x05,
+		CooperativeInteraction = PhaseIndexDelay,
 	}
 }

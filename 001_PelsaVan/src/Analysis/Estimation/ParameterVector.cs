@@ -7,6 +7,8 @@ namespace PelsaVan.Analysis.Estimation
 {
     sealed partial class ParameterVector<T> : VectorAssignableCollectionCore<T>
     {
+        private readonly ReadOnlyVector<IModelParameterValue<T>> _parameters;
+
         /// <summary>
         /// The parameters are snapshotted into a fixed vector, so later changes to the source
         /// sequence are not seen, while the values are read and written through to each parameter.

@@ -1,4 +1,3 @@
-using PelsaVan.Diagnostics;
 
 namespace PelsaVan.Analysis.Estimation
 {

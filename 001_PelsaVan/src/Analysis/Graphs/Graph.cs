@@ -1,5 +1,4 @@
 using System.Linq;
-using PelsaVan.Analysis.Graphs.NodeEdgeInformation;
 
 namespace PelsaVan.Analysis.Graphs
 {
@@ -10,7 +9,7 @@ namespace PelsaVan.Analysis.Graphs
 	/// <summary>
 	///  グラフに関する汎用操作を提供します。
 	/// </summary>
-	public static class Graph
+	public static partial class Graph
 	{
 		/// <summary>
 		///  同一のオブジェクト同士を比較します。
@@ -354,7 +353,7 @@ namespace PelsaVan
 			/// <summary>
 			///  集計機の設定や生成を行います。
 			/// </summary>
-			public class Organizer : PelsaVanCore.NonElement, IDataHead, System.IEquatable<IDataHead>
+			public partial class Organizer : PelsaVanCore.NonElement, IDataHead, System.IEquatable<IDataHead>
 			{
 				/// <summary>
 				///  明示された名称。

@@ -17,6 +17,10 @@ namespace PelsaVan.Analysis.Graphs
         public sealed partial class SubGraph : Graph<TNodeData, TEdgeData>
         {
             private readonly Graph<TNodeData, TEdgeData> _owner;
+            private readonly IDictionary<string, Node> _head_node_list;
+            private readonly IDictionary<string, Node> _tail_node_list;
+            private readonly IDictionary<string, Node> _node_list;
+            private readonly IDictionary<string, Edge> _edge_list;
 
             /// <summary>
             /// 元となる<see cref="Graph{TNodeData,TEdgeData}"/>全体を取得します。

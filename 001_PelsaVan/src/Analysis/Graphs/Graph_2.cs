@@ -628,6 +628,8 @@ namespace PelsaVan.Analysis.Graphs
             // これらは同じリストを参照している
             private IList<Edge> _out_core;
             private IList<Edge> _in_core;
+            private readonly ReadOnlyVector<Edge> _outgoing;
+            private readonly ReadOnlyVector<Edge> _incoming;
 
             /// <summary>
             /// The base constructor runs before these lists are created, so a NewNodeMade handler
@@ -860,6 +862,9 @@ namespace PelsaVan.Analysis.Graphs
         /// </summary>
         public partial class ReadOnlyGraph : Graph<TNodeData, TEdgeData>
         {
+            private readonly IDictionary<string, Node> _nodes;
+            private readonly IDictionary<string, Edge> _edges;
+
             protected internal ReadOnlyGraph(GraphScheme scheme)
             {
                 var fact = new Factory(this);

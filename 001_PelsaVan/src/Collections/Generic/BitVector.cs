@@ -2224,4 +2224,111 @@ namespace PelsaVan.Collections.Generic
 			}
 		}
 	}
+
+	partial class BitVector
+	{
+		/// <summary>
+		/// The bits from skipBit, takeBit of them, packed into bytes; startsWithLower puts the low
+		/// bits first.
+		/// </summary>
+		public abstract IEnumerable<byte> GetBytes(bool startsWithLower, int skipBit, int takeBit);
+
+		/// <summary>
+		/// bitLength bits (at most 32) read from bitIndex as an integer.
+		/// </summary>
+		public abstract int GetInt(int bitIndex, int bitLength);
+
+		/// <summary>
+		/// Writes the low bitLength bits (at most 32) of data from bitIndex.
+		/// </summary>
+		public abstract void SetInt(int bitIndex, int bitLength, int data);
+
+		/// <summary>
+		/// The index of the highest set bit, or -1 when no bit is set.
+		/// </summary>
+		public abstract int MaxOneBitIndex();
+
+		/// <summary>
+		/// The bits as 32-bit words from the lowest.
+		/// </summary>
+		public abstract IEnumerable<int> GetInt32();
+
+		/// <summary>
+		/// The bits as 64-bit words from the lowest.
+		/// </summary>
+		public abstract IEnumerable<long> GetInt64();
+
+		partial class PartOfByteArray
+		{
+			private readonly byte[] _base_array;
+			private int _start_index;
+			private int _count_index;
+		}
+
+		partial class ListOfByteCore
+		{
+			/// <summary>
+			/// The bytes holding the bits, lowest first.
+			/// </summary>
+			internal abstract IList<byte> _data { get; }
+
+			/// <summary>
+			/// The count of unused high bits in the last byte.
+			/// </summary>
+			internal abstract int _ignore_length { get; }
+		}
+
+		partial class ListOfByte
+		{
+			private readonly List<byte> _f_data;
+			private int _f_ignore_length;
+		}
+
+		partial class ArrayOfByte
+		{
+			private readonly byte[] _f_data;
+			private int _f_ignore_length;
+
+			public override sealed int GetInt(int bitIndex, int bitLength)
+			{
+				var length = Math.Min(32, Math.Min(bitLength, this.CountImpl() - bitIndex));
+
+				if (length <= 0 || bitIndex < 0)
+				{
+					return 0;
+				}
+
+				var i = 0;
+				var result = 0;
+
+				foreach (var b in this.GetBytes(true, bitIndex, length))
+				{
+					// GetBytes yields the lowest byte first, so byte i fills bits 8i and up.
+					result |= b << (8 * i);
+
+					i++;
+				}
+
+				return result;
+			}
+		}
+
+		partial class ArrayOfInt32
+		{
+			private const int __value_bit = 32;
+			private const int __value_index_mask = __value_bit - 1;
+			private readonly int[] _data;
+			private readonly int _ignore_length;
+			private readonly byte[] _bytes;
+		}
+
+		partial class ArrayOfInt64
+		{
+			private const int __value_bit = 64;
+			private const int __value_index_mask = __value_bit - 1;
+			private readonly long[] _data;
+			private readonly int _ignore_length;
+			private readonly byte[] _bytes;
+		}
+	}
 }

@@ -21,8 +21,7 @@ namespace PelsaVan.Collections.Generic
 }
 namespace PelsaVan.Collections.Generic
 {
-	[Serializable]
-	public abstract class GridCollectionCore<T> : GridCollectionCore<IEnumerable<T>, IEnumerable<T>>, IGridCollection<T>
+	public abstract partial class GridCollectionCore<T> : GridCollectionCore<IEnumerable<T>, IEnumerable<T>>, IGridCollection<T>
 	{
 	}
 }

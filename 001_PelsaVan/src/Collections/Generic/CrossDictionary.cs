@@ -14,6 +14,17 @@ namespace PelsaVan.Collections.Generic
 	public abstract partial class CrossDictionary<TOuterKey, TInnerKey, TValue>
 		: EditableDictionary<CrossKey<TOuterKey, TInnerKey>, TValue>
 	{
+		private readonly TValue _default;
+
+		/// <summary>
+		/// 値を持つ組の外部キー。
+		/// </summary>
+		public abstract TOuterKey[] GetOuterKeys();
+		/// <summary>
+		/// 値を持つ組の内部キー。
+		/// </summary>
+		public abstract TInnerKey[] GetInnerKeys();
+
 		public  TValue Default { get { return _default; } }
 		internal CrossDictionary(TValue @default)
 		{

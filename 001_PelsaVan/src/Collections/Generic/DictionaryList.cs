@@ -15,6 +15,7 @@ namespace PelsaVan.Collections.Generic {
     public class DictionaryList<TKey, TValue>
         : EditableDictionary<TKey, TValue>
         , IEditableList<KeyValuePair<TKey, TValue>>
+        , IList<KeyValuePair<TKey, TValue>>
         , IWithEqualityComparer<TKey> {
         ///////////////////////////////////////////////////////////
         private IndexedList<KeyValuePair<TKey, TValue>> _list;
@@ -206,6 +207,8 @@ namespace PelsaVan.Collections.Generic {
     public class IndexedList<T>
         : EditableKeyValueCollection<int, T, IndexedList<T>.Node>
         , ISyncCollection
+        , IEditableList<IndexedList<T>.Node>
+        , IList<IndexedList<T>.Node>
         , IKeyCollection<int> {
         /// <summary>
         /// A node stays with its element through moves, so callers holding a node, as

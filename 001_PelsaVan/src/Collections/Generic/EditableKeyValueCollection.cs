@@ -14,7 +14,7 @@ namespace PelsaVan.Collections.Generic
     /// <typeparam name="TValue">The value type of this collection.</typeparam>
     [Serializable]
     public abstract class EditableKeyValueCollection<TKey, TValue, T>
-        : KeyValueCollection<TKey, TValue, T>, IEditableKeyValueCollection<TKey, TValue>
+        : KeyValueCollection<TKey, TValue, T>, IEditableKeyValueCollection<TKey, TValue>, ICollection<T>, ICollection
     {
 
         #region IEditableKeyCollection<TKey,TValue> members

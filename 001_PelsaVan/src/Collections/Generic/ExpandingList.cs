@@ -13,7 +13,7 @@ namespace PelsaVan.Collections.Generic
   /// インデックスから見て無限に拡張された構造を持ったリストを表します。
   /// </summary>
   /// <typeparam name="T">値の方を指定します。</typeparam>
-  public abstract class ExpandingList<T> : PelsaVan.ComponentModel.PelsaVanCore.NonElement, IList<T>
+  public abstract partial class ExpandingList<T> : PelsaVan.ComponentModel.PelsaVanCore.NonElement, IList<T>
   {
     /// <summary>
     /// 読み取り専用の true 、読み取りと上書きの両方が可能な場合は false が返ります。読み取りと上書きの両方が可能であっても上書き自体はオーバーライド先で上書きされます。
@@ -358,15 +358,6 @@ namespace PelsaVan.Collections.Generic
     /// </summary>
     /// <param name="index">新たにオーバーライドになった場合のインデックスを示します。</param>
     protected virtual void OverItemRemoved( int index ) { }
-    /// <summary>
-    /// 列挙体を返します。
-    /// </summary>
-    /// <returns>列挙体を返します。</returns>
-    public IEnumerator<T> GetEnumerator()
-    {
-      for( int i = 0; ; i++ )
-        yield return this[ i ];
-    }
     /// <summary>
     /// 列挙体を返します。
     /// </summary>

@@ -352,7 +352,7 @@ namespace PelsaVan.Collections.Generic
     /// 每個元素的型別。
     /// </typeparam>
     [Serializable]
-    public abstract class GridCollectionCore<T> : GridCollectionCore<IEnumerable<T>, IEnumerable<T>>, IGridCollection<T>
+    public abstract partial class GridCollectionCore<T> : GridCollectionCore<IEnumerable<T>, IEnumerable<T>>, IGridCollection<T>
     {
         /// <summary>
         /// 實作的行型別。

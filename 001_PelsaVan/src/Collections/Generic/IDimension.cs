@@ -9,5 +9,10 @@ namespace PelsaVan.Collections.Generic
 		/// 次元
 		/// </summary>
 		int Dim { get; }
+
+		/// <summary>
+		/// 種類
+		/// </summary>
+		TensorTypes Type { get; }
 	}
 }

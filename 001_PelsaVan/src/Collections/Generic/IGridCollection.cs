@@ -108,6 +108,14 @@ namespace PelsaVan.Collections.Generic
 	}
 
 	/// <summary>
+	/// 行と列の取得と挿入の提供。
+	/// </summary>
+	public interface IGridCollection<TRow, TColumn>
+		: IGridCollectionRows<TRow>, IGridCollectionColumns<TColumn>
+	{
+	}
+
+	/// <summary>
 	/// 行列の操作の提供。
 	/// </summary>
 	public interface IGridCollection<T>

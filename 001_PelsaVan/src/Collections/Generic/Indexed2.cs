@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using PelsaVan.Numerics.Matrixes;
-using PelsaVan.Delegates.Generic;
 namespace PelsaVan.Collections.Generic
 {
     /// <summary>

@@ -15,8 +15,47 @@ namespace PelsaVan.Collections.Generic
     /// <typeparam name="TValue">The value type of this collection.</typeparam>
     [Serializable]
     public abstract partial class KeyValueCollection<TKey, TValue, T>
-        : NonElement, IKeyValueCollection<TKey, TValue>
+        : NonElement, IKeyValueCollection<TKey, TValue>, IEnumerable<T>
     {
+
+        #region Members the derived classes give
+
+        /// <summary>
+        /// Gets the value with the key; false and default when the key is not in this collection.
+        /// </summary>
+        public abstract bool TryGetValue(TKey key, out TValue value);
+
+        /// <summary>
+        /// The number of items.
+        /// </summary>
+        protected abstract int CountImpl();
+
+        /// <summary>
+        /// Enumerates the items.
+        /// </summary>
+        protected abstract IEnumerator<T> GetEnumeratorImpl();
+
+        /// <summary>
+        /// The key of an item.
+        /// </summary>
+        protected abstract TKey KeySelector(T item);
+
+        /// <summary>
+        /// The value of an item.
+        /// </summary>
+        protected abstract TValue ValueSelector(T item);
+
+        /// <summary>
+        /// The item made of a key and its value.
+        /// </summary>
+        protected abstract T ItemSelector(TKey key, TValue value);
+
+        private IDimension<TValue> _values;
+        private IEnumerable<TKey> _keys;
+        private ICollection<TValue> _values_collection;
+        private ICollection<TKey> _keys_collection;
+
+        #endregion
 
         #region Index
 

@@ -162,4 +162,22 @@ namespace PelsaVan.Collections.Generic
 			}
 		}
     }
+
+	partial class ReadOnlySearchTree<T>
+	{
+		partial class ReadOnlySearchTreeImpl
+		{
+			private readonly T _item;
+		}
+
+		partial class ReadOnlySearchTreeCountImpl
+		{
+			private readonly int _count;
+		}
+
+		partial class ReadOnlySearchTreeComparerImpl
+		{
+			private readonly IComparer<T> _comparer;
+		}
+	}
 }

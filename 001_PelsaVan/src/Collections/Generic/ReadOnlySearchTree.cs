@@ -1147,4 +1147,26 @@ namespace PelsaVan.Collections.Generic
             return new ReadOnlySearchTreeImpl();
         }
 	}
+
+	partial class ReadOnlySearchTree<T>
+	{
+		private readonly bool _red;
+		private readonly ReadOnlySearchTree<T> _l;
+		private readonly ReadOnlySearchTree<T> _u;
+
+		/// <summary>
+		/// The item held by this node.
+		/// </summary>
+		public abstract T Item { get; }
+
+		/// <summary>
+		/// Makes a node of the same kind as this one.
+		/// </summary>
+		protected abstract ReadOnlySearchTree<T> Create(bool red, T item, ReadOnlySearchTree<T> l = null, ReadOnlySearchTree<T> u = null);
+
+		/// <summary>
+		/// Makes an empty tree of the same kind as this one.
+		/// </summary>
+		protected abstract ReadOnlySearchTree<T> CreateNull();
+	}
 }

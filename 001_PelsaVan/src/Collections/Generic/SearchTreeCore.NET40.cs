@@ -984,4 +984,77 @@ namespace PelsaVan.Collections.Generic
 			}
 		}
 	}
+
+	partial class SearchTreeCore<TKey, TValue, T>
+	{
+		/// <summary>
+		/// キーを比較する比較子を取得します。
+		/// </summary>
+		public abstract IComparer<TKey> Comparer { get; }
+
+		/// <summary>
+		/// キーが最大の要素を取得します。
+		/// </summary>
+		public abstract T Max { get; }
+
+		/// <summary>
+		/// キーが最小の要素を取得します。
+		/// </summary>
+		public abstract T Min { get; }
+
+		/// <summary>
+		/// <c>key</c> の要素(current)と、その直後(previous なら直前)の要素(next)を探索します。
+		/// </summary>
+		internal abstract SearchTreeVisitResult TryGetNextImpl(TKey key, bool previous, out TKey next, out TValue nextValue, out TKey current, out TValue currentValue);
+
+		// 補間に使う要素の一時置き場
+		[NonSerialized]
+		private LinkedList<T> _items;
+	}
+
+	partial class SearchTree<TKey, TValue, T>
+	{
+		private const string __key_comparer = "KeyComparer";
+		private const string __data = "Data";
+
+		private readonly SortedSet<Node> _tree;
+
+		/// <summary>
+		/// 値を設定する時に木に入れるノードを作成します。
+		/// </summary>
+		internal virtual Node CreateNodeForSet(TKey key, TValue value)
+		{
+			return Node.CreateItem(key, value);
+		}
+
+		partial class Node
+		{
+			internal readonly TKey _key;
+
+			/// <summary>
+			/// ノードの値。
+			/// </summary>
+			public abstract TValue Value { get; }
+
+			/// <summary>
+			/// キーの比較結果 <c>result</c> から、他のノードとの順序を決めます。
+			/// </summary>
+			public abstract int ResultSelect(Node other, int result);
+
+			partial class ItemNode
+			{
+				private readonly TValue _value;
+			}
+
+			partial class SearchNode
+			{
+				private readonly Func<Node, int, int> _result_selector;
+			}
+		}
+
+		partial class NodeComparer : IComparer<Node>
+		{
+			internal readonly IComparer<TKey> _base;
+		}
+	}
 }

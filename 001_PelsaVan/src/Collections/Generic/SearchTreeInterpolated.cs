@@ -15,6 +15,10 @@ namespace PelsaVan.Collections.Generic
 	public partial class SearchTreeInterpolated<TKey, TValue>
 		: SearchTree<TKey, TValue>, IInterpolatingCollection<TKey, TValue>
 	{
+		private readonly OperationInfo<TKey>.FunctionsSet _fk;
+		private readonly OperationInfo<TValue>.FunctionsSet _fv;
+		private readonly Func<TValue, TKey, TValue> _mul_key;
+		private int _complete_method;
 
 		public SearchTreeInterpolated(Func<TValue, TKey, TValue> multiplyKey = null, IComparer<TKey> comparer = null)
 			: base(comparer: null)

@@ -15,6 +15,9 @@ namespace PelsaVan.Collections.Generic
 	public partial class SearchTreeLinerInterpolated<TKey, TValue>
 		: SearchTree<TKey, TValue>, IInterpolatingCollection<TKey, TValue>
 	{
+		private readonly OperationInfo<TKey>.FunctionsSet _fk;
+		private readonly OperationInfo<TValue>.FunctionsSet _fv;
+		private readonly Func<TValue, TKey, TValue> _mul_key;
 
 		public SearchTreeLinerInterpolated(Func<TValue, TKey, TValue> multiplyKey = null, IComparer<TKey> comparer = null)
 			: base(comparer: null)

@@ -15,6 +15,10 @@ namespace PelsaVan.Collections.Generic
     /// <typeparam name="T">値の型です。</typeparam>
     public partial class Spline3DInterpolatedCollection<TKey, T> : KeyValueCollection<TKey, T, KeyValuePair<TKey, T>>, IWithComparer<TKey>
     {
+        private readonly OperationInfo<T>.FunctionsSet _f;
+        private readonly OperationInfo<TKey>.FunctionsSet _fk;
+        private readonly SearchTree<TKey, yu> _x_yu;
+        private readonly Func<T, TKey, T> _mul_key;
 
         /// <summary>
         /// Spline3DInterpolatedCollectionのインスタンスを初期化します。
@@ -383,6 +387,9 @@ namespace PelsaVan.Collections.Generic
 
         private partial struct yu
         {
+            public readonly T y;
+            public readonly T u;
+
             public yu(T yy, T uu)
             {
                 y = yy;

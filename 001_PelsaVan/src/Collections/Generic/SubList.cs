@@ -6,7 +6,6 @@ namespace PelsaVan.Collections.Generic {
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
     using PelsaVan.ComponentModel;
-    using PelsaVan.Diagnostics.CodeAnalysis;
 
     #region SubList<T>
     /// <summary>

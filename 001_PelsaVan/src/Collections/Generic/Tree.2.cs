@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using PelsaVan.Collections.ObjectModel;
 using PelsaVan.ComponentModel;
 namespace PelsaVan.Collections.Generic {
     public abstract partial class Tree<T> : PelsaVanCore.NonElement, IComposite<T> {
@@ -13,6 +12,13 @@ namespace PelsaVan.Collections.Generic {
             __no_branches = new ReadOnlyVector<Tree<T>>(new Tree<T>[] { });
         }
         private Tree<T> _parent = null;
+        private static readonly ReadOnlyVector<Tree<T>> __no_branches;
+        /// <summary>
+        /// The direct branches of this node.
+        /// </summary>
+        public abstract ReadOnlyVector<Tree<T>> Branches {
+            get;
+        }
         public abstract bool HasItem {
             get;
         }

@@ -10,6 +10,7 @@ namespace PelsaVan.Collections.Generic
     {
         sealed partial class Leaf : Tree<T>
         {
+            private readonly T _item;
             /// <summary>
             /// A leaf holds an item and always returns the shared empty branch list.
             /// </summary>
@@ -21,6 +22,7 @@ namespace PelsaVan.Collections.Generic
         }
         sealed partial class Branching : Tree<T>
         {
+            private readonly ReadOnlyVector<Tree<T>> _branches;
             /// <summary>
             /// The enumerable form filters branches through Where(), while the array form below
             /// rejects any null branch with argument 3.
@@ -44,6 +46,8 @@ namespace PelsaVan.Collections.Generic
         }
         sealed partial class BranchingLeaf : Tree<T>
         {
+            private readonly T _item;
+            private readonly ReadOnlyVector<Tree<T>> _branches;
             internal BranchingLeaf(T item, IEnumerable<Tree<T>> branches)
             {
                 this._item = item;

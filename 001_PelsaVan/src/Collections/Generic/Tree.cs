@@ -5,7 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using PelsaVan.Analysis;
 namespace PelsaVan.Collections.Generic {
-    public static class Tree {
+    public static partial class Tree {
         [EditorBrowsable(EditorBrowsableState.Never)]
         public static new bool Equals(object objA, object objB) {
             return object.Equals(objA, objB);

@@ -19,6 +19,14 @@ namespace PelsaVan.Collections.Generic
         {
         }
 
+        /// <summary>
+        /// Sets the item at the index; not supported unless a derived class overrides it.
+        /// </summary>
+        protected virtual void SetImpl(int index, T value)
+        {
+            throw Checker.NotSupported(2);
+        }
+
 
         #endregion
 

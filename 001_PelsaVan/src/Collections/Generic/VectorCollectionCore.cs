@@ -24,6 +24,11 @@ namespace PelsaVan.Collections.Generic
         {
         }
 
+        /// <summary>
+        /// Gets the item at the index, which is from 0 to count minus one.
+        /// </summary>
+        protected abstract T GetImpl(int index);
+
 
         #endregion
 

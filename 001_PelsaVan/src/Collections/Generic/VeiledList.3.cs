@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using PelsaVan.ComponentModel;
 
 
 namespace PelsaVan.Collections.Generic
@@ -301,4 +302,8 @@ namespace PelsaVan.Collections.Generic
 
         T IKeyValueCollection<int, T>.this[int a] { get { return this[a]; } }
     }
+
+    partial class VeiledListArrayOut<T> : IWithComparer<T>, IWithEqualityComparer<T> { }
+    partial class VeiledListVector<T> : IWithComparer<T>, IWithEqualityComparer<T> { }
+    partial class VeiledListOutVector<T> : IWithComparer<T>, IWithEqualityComparer<T> { }
 }

@@ -3,9 +3,7 @@ using System.Reflection;
 using PelsaVan;
 using System.Linq.Expressions;
 using static PelsaVan.ComponentModel.PelsaVanCore;
-using PelsaVan.ComponentModel.PelsaVanLint;
 using PelsaVan.Collections.Generic;
-using PelsaVan.Collections.Generic.Linq.Expressions;
 
 namespace PelsaVan.Linq.Expressions
 {

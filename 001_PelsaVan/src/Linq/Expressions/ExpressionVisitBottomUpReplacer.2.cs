@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using PelsaVan.Reflection;
-using PelsaVan.Linq.StructuredQuery;
 
 namespace PelsaVan.Linq.Expressions
 {

@@ -44,6 +44,17 @@ namespace PelsaVan.Linq.Expressions
         }
 
         /// <summary>
+        /// Decides whether the children of a node are visited. Returning false returns node, which
+        /// may have been replaced, without visiting its children.
+        /// </summary>
+        protected abstract bool VisitChildren(ref Expression node);
+
+        /// <summary>
+        /// Decides whether the children of a part that is not an expression are visited.
+        /// </summary>
+        protected abstract bool VisitChildrenObject(object node);
+
+        /// <summary>
         /// Each Visit override asks VisitChildren first. When it returns false, item is returned as
         /// it stands, which may be a replacement node set through the ref, and the children are
         /// never visited. When it returns true, the base visitor walks the original node, not item,

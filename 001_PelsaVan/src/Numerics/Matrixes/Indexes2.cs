@@ -24,6 +24,9 @@ namespace PelsaVan.Numerics.Matrixes {
         /// <value>無効な位置を表す構造体のインスタンス。</value>
         public static Indexes2 Invalid { get { return default(Indexes2); } }
 
+        private readonly int _i_inc;
+        private readonly int _j_inc;
+
         /// <summary>インデックスの遷移割合表における通し行目のインデックスを取得する。</summary>
         public int I { get { return _i_inc - 1; } }
         /// <summary>インデックスの遷移割合表における通し列目のインデックスを取得する。</summary>

@@ -100,7 +100,7 @@ namespace PelsaVan.Analysis.Interfaces
 
 			// The gradient epsilon is only scheduled when results repeat more than once and the
 			// result contents ask for it.
-			if (sa.ResultLoopCount > 1 && 0 != (sa.ResultContents & EstimationResultContents.EpsilonForResult)) {
+			if (sa.ResultLoopCount > 1 && 0 != (sa.ResultContents & CostMinimizationResults.EpsilonForResult)) {
 				double epsilon_grad = sa.EpsilonForResult;
 				// Each result update multiplies the epsilon, so it compounds. For example, a start
 				// of 0.1 with an update of 0.5 gives 0.05 and then 0.025.

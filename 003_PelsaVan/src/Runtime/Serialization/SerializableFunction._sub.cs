@@ -58,7 +58,7 @@ namespace PelsaVan.Runtime.Serialization
             Type type = Type.GetType(type_name);
             if (type == null)
             {
-                foreach (var ass in ModuleInfoExtensions.GetAssemblies())
+                foreach (var ass in ModuleInfoExtensions.GetAssemblies(CompilerOptions.CompoundAllAssemblies))
                 {
                     var ts = ass.GetTypes();
                     type = ts.Where(t => t.FullName == type_name).FirstOrDefault();

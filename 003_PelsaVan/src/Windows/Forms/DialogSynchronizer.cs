@@ -10,6 +10,11 @@ namespace PelsaVan.Windows.Forms
 		private DialogResult _answer;
 		private Func<DialogResult> _func;
 
+		internal DialogSynchronizer(CommonDialog dialog, IWin32Window owner, ADialogSyncCallback callBack)
+			: this(dialog, () => dialog.ShowDialog(owner), callBack)
+		{
+		}
+
 		protected DialogSynchronizer(Object form, Func<DialogResult> func, ADialogSyncCallback callBack)
 		{
 			Checker.ArgumentNotNull(form);

@@ -8,6 +8,12 @@ namespace PelsaVan.Windows.Forms
 	{
 		private readonly ISelectionWindow<T> _window;
 
+		internal FormSynchronizer(ISelectionWindow<T> window, ADialogSyncCallback callBack, IWin32Window owner, Boolean random, System.Drawing.Rectangle? bounds)
+			: base((Form)window, callBack, owner, random, bounds)
+		{
+			this._window = window;
+		}
+
 		public T Item
 		{
 			get

@@ -9,6 +9,12 @@ namespace PelsaVan.Windows.Forms
 	{
 		private readonly Form _form;
 
+		internal FormSynchronizer(Form form, ADialogSyncCallback callBack, IWin32Window owner, Boolean random, Rectangle? bounds)
+			: base(form, () => form.ShowDialogLocated(owner, random, bounds), callBack)
+		{
+			this._form = form;
+		}
+
 		public void Invoke(Action invokeMethod)
 		{
 			// A hidden form is skipped completely, so setters called before the form is shown have

@@ -5,6 +5,8 @@ namespace PelsaVan.Windows.Forms
         /// <summary>
         /// Mouse events the windows report.
         /// </summary>
-        LeftDown, RightDown, Drag, Leave
+        LeftDown, RightDown, Drag, Leave,
+        // The same events read under other names: a press of the left or right button.
+        Left = LeftDown, Right = RightDown, Down = LeftDown
     }
 }

@@ -14,5 +14,8 @@ namespace PelsaVan.Windows.Forms
         ToolLeft,
         ToolRight,
         Context,
+        /// <summary>The tool panel above the page, where its tool strips can be dragged about; read under this name for the same place as ToolTop.</summary>
+        MENU_BASE_DRAG = ToolTop,
+        Left = ToolLeft,
     }
 }

@@ -84,6 +84,12 @@ namespace PelsaVan.Windows.Forms
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property, Inherited = true)]
     public sealed class ContextStripItemAttribute : StripItemAttribute
     {
+        /// <summary>The item goes into the main context menu, index 0.</summary>
+        public ContextStripItemAttribute(int placeIndex)
+            : this(placeIndex, 0)
+        {
+        }
+
         /// <summary>
         /// With no base entry, the context index is passed as a one-element sequence and names
         /// which context menu receives the item.
