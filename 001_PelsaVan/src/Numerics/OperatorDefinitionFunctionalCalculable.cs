@@ -33,6 +33,18 @@ namespace PelsaVan.Numerics {
         #endregion
         #region IFunctionalCalculable<T> メンバ
 
+        /// <summary>自身の自然対数を返します。</summary>
+        public abstract T Ln();
+
+        /// <summary>自然対数の底を自身の数でべき乗した答えを返します。</summary>
+        public abstract T Exp();
+
+        /// <summary>この値の正弦を返します。</summary>
+        public abstract T Sin();
+
+        /// <summary>この値の逆余弦値を返します。</summary>
+        public abstract T Acos();
+
         /// <summary>指定された数を底とした、自身の対数を返します。</summary>
         /// <param name="newBase">底となる新規のニューペリア数。</param>
         /// <returns>自身を新規の底とした対数。</returns>

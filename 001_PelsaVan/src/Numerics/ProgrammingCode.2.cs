@@ -348,4 +348,8 @@ namespace PelsaVan.Numerics
         public ProgrammingCode<T> Tanh() { return new ProgrammingValue<T>(expr.Call(OperationInfo.Method.Tanh<T>(), this.Expression)); }
         #endregion
     }
+
+    partial class ProgrammingCode<T> : INumeric<ProgrammingCode<T>>, IInteger<ProgrammingCode<T>>, IBitValue<ProgrammingCode<T>>
+    {
+    }
 }

@@ -16,6 +16,11 @@ namespace PelsaVan.IO {
 			return new ColumnHeaderFormat(value);
 		}
 
+		/// <summary>No header rows: an empty format (a new one each time, as the format can be changed).</summary>
+		public static ColumnHeaderFormat None { get { return new ColumnHeaderFormat(-1); } }
+		/// <summary>Records only, from the first line on, with no label or other header rows.</summary>
+		public static ColumnHeaderFormat ValueOnly { get { return new ColumnHeaderFormat(0); } }
+
 		const int __header_max = 15;
 		/// <summary>
 		/// Sixteen header slots, indexes 0 to 15; __header_max doubles as the bit mask applied to

@@ -340,35 +340,6 @@ namespace PelsaVan.IO
 			Default.Out.WriteInformation(entryAssembly, options);
 		}
 		/// <summary>
-		/// 指定したアセンブリ（既定はエントリ アセンブリ）の情報を出力します。
-		/// </summary>
-		public static void WriteInformation(this TextWriter writer, Assembly entryAssembly = null, AssemblyInfoFormats options = PelsaVan.Reflection.AssemblyInfoFormats.All & ~PelsaVan.Reflection.AssemblyInfoFormats.DateInformations)
-		{
-			Checker.ArgumentNotNull(writer);
-			var assembly = entryAssembly ?? Assembly.GetEntryAssembly() ?? Assembly.GetCallingAssembly();
-			var name = assembly.GetName();
-			Func<Type, string> attribute = type =>
-			{
-				var found = assembly.GetCustomAttributes(type, false).FirstOrDefault();
-				if(found is AssemblyTitleAttribute) return ((AssemblyTitleAttribute)found).Title;
-				if(found is AssemblyCompanyAttribute) return ((AssemblyCompanyAttribute)found).Company;
-				if(found is AssemblyCopyrightAttribute) return ((AssemblyCopyrightAttribute)found).Copyright;
-				if(found is AssemblyDescriptionAttribute) return ((AssemblyDescriptionAttribute)found).Description;
-				return null;
-			};
-			if((options & AssemblyInfoFormats.Title) != 0) writer.WriteLine(attribute(typeof(AssemblyTitleAttribute)) ?? name.Name);
-			if((options & AssemblyInfoFormats.Version) != 0) writer.WriteLine("Version " + name.Version);
-			if((options & AssemblyInfoFormats.Company) != 0 && attribute(typeof(AssemblyCompanyAttribute)) != null) writer.WriteLine(attribute(typeof(AssemblyCompanyAttribute)));
-			if((options & AssemblyInfoFormats.Copyright) != 0 && attribute(typeof(AssemblyCopyrightAttribute)) != null) writer.WriteLine(attribute(typeof(AssemblyCopyrightAttribute)));
-			if((options & AssemblyInfoFormats.Description) != 0 && attribute(typeof(AssemblyDescriptionAttribute)) != null) writer.WriteLine(attribute(typeof(AssemblyDescriptionAttribute)));
-			if((options & AssemblyInfoFormats.Location) != 0) writer.WriteLine(assembly.Location);
-			if((options & AssemblyInfoFormats.DateInformations) != 0 && assembly.Location.Length > 0)
-			{
-				var file = new FileInfo(assembly.Location);
-				writer.WriteLine("Created " + file.CreationTime + ", Updated " + file.LastWriteTime);
-			}
-		}
-		/// <summary>
 		/// コンソールのコマンドプロンプトを生成します。
 		/// </summary>
 		public static void CommandPrompt(this IConsole console, Func<System.IO.DirectoryInfo, TextCommandSet, System.IO.DirectoryInfo> doCommand = null)

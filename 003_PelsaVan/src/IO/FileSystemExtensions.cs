@@ -199,6 +199,12 @@ namespace PelsaVan.IO
 			return StreamInfo.FromFile(file, option);
 		}
 
+		/// <summary>The stream as a <see cref="StreamInfo"/>: reads start from its beginning and it is left open.</summary>
+		public static StreamInfo ToStreamInfo(this Stream stream)
+		{
+			return StreamInfo.FromStream(stream);
+		}
+
 		#endregion
 		#region relative path
 

@@ -505,7 +505,7 @@ namespace PelsaVan.IO
                 //jpのような場合には、括弧内で(Shift-JIS)のように返される。
                 var web = name.Substring(range);
                 if (webname.Contains(web))
-                    return name.Substring(0, name.RangeOf("(", ")", default(IndexRange), StringSearchCatcherOptions.None).Before) + webname.ToCatched("()");
+                    return name.Substring(name.RangeOf("(", ")", default(IndexRange), StringSearchCatcherOptions.None).Before) + webname.ToCatched("()");
                 else 
                     return name.TrimEnd(") ".ToCharArray()) + NameSp + webname + ")";
             }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 
 using PelsaVan.Reflection;
+using PelsaVan.ComponentModel;
 
 namespace PelsaVan.IO
 {

@@ -71,9 +71,9 @@ namespace PelsaVan.Net
             Checker.ArgumentNotNull(path);
                 if (!path.StartsWith("http:") && !path.StartsWith("https:"))
                 {
-                    // A path that both starts and ends with a slash is joined to scheme and host;
-                    // any other non-http path is joined to the current page's directory.
-                    if (path.StartsWith("/") && path.EndsWith("/"))
+                    // A path that starts with a slash is joined to scheme and host; any other
+                    // non-http path is joined to the current page's directory.
+                    if (path.StartsWith("/"))
                     {
                         path = uri.GetLeftPart(UriPartial.Authority) + path;
                     }

@@ -138,4 +138,10 @@ namespace PelsaVan.Collections.Generic
 			return Index.ToString () + ":" + (Element == null ? "null" : Element.ToString ());
 		}
 	}
+
+	partial struct Indexed<T> : IComparable<Indexed<T>>, IEquatable<Indexed<T>>
+	{
+		private readonly int _index_inc;
+		private readonly T _element;
+	}
 }

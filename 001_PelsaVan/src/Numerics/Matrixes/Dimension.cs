@@ -4,7 +4,6 @@ using System.Text;
 
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
-using PelsaVan.Text.AdditionalComponent;
 
 namespace PelsaVan.Numerics.Matrixes
 {
@@ -122,7 +121,7 @@ namespace PelsaVan.Numerics.Matrixes
             public sealed override int GetHashCode() { return typeof(One).GetHashCode(); }
         }
 
-        public abstract class NotStaticOne : Dimension
+        public abstract partial class NotStaticOne : Dimension
         {
             /// <summary>
             /// Values 2 to 15 give shared static objects. Anything else, including 0 and negative
@@ -166,7 +165,12 @@ namespace PelsaVan.Numerics.Matrixes
             }
             private NotStaticOne() { }
 
-            public abstract class Constant : NotStaticOne
+            /// <summary>
+            /// The counter that tells when this dimension has changed.
+            /// </summary>
+            protected internal abstract EditCounter GetEditCounter();
+
+            public abstract partial class Constant : NotStaticOne
             {
                 private Constant() { }
                 public sealed override bool IsConstant { get { return true; } }
@@ -270,6 +274,61 @@ namespace PelsaVan.Numerics.Matrixes
             public DynamicConst(int dim) : base(dim) { }
             protected internal sealed override EditCounter GetEditCounter() { return EditCounter.NullCounter; }
             protected sealed override DynamicConst FromInt(int dim) { return new DynamicConst(dim); }
+        }
+    }
+
+    partial class Dimension
+    {
+        /// <summary>
+        /// The size of this dimension.
+        /// </summary>
+        public abstract int Dim { get; }
+
+        /// <summary>
+        /// True when the size never changes.
+        /// </summary>
+        public abstract bool IsConstant { get; }
+
+        /// <summary>
+        /// Converts another dimension to this dimension's kind.
+        /// </summary>
+        internal abstract Dimension ConvertCore(Dimension dim);
+
+        partial class NotStaticOne
+        {
+            partial class Constant
+            {
+                partial class StaticOverOne<T>
+                {
+                    private static readonly int __dim;
+                }
+
+                partial class Dynamic<T>
+                {
+                    private readonly int _dim;
+
+                    /// <summary>
+                    /// A dimension of this kind with the given size.
+                    /// </summary>
+                    protected abstract T FromInt(int dim);
+                }
+            }
+
+            partial class Variable
+            {
+                private static int _indexing;
+                private readonly int _index;
+
+                partial class Function
+                {
+                    private readonly Func<int> _dim_func;
+                }
+
+                partial class EditableValue
+                {
+                    private int _dim;
+                }
+            }
         }
     }
 }

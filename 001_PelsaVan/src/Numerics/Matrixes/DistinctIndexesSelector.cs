@@ -8,7 +8,6 @@ namespace PelsaVan.Numerics.Matrixes
   using System.Linq.Expressions;
   using System.Runtime.CompilerServices;
   using System.Collections;
-  using PelsaVan.Numerics.Matrixes.Tensor;
   using System.Diagnostics;
 
   /// <summary>
@@ -249,5 +248,16 @@ namespace PelsaVan.Numerics.Matrixes
     object ISyncCollection.SyncRoot { get { return null; } }
 
     IDictionary<Int32, Int32> ComponentModel.IComposite<IDictionary<Int32, Int32>>.CompositeBase { get { return null; } }
+  }
+
+  partial class DistinctIndexesSelector : IEditableVector<Int32>
+  {
+    private readonly EditCounter _counter;
+    // position -> value
+    private readonly int[] _indexes;
+    // value -> position
+    private readonly int[] _indexes_point;
+    // the count of selected values; they sit at positions 0 to _selected_length - 1
+    private int _selected_length;
   }
 }

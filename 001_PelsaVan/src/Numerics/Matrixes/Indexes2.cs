@@ -152,4 +152,7 @@ namespace PelsaVan.Numerics.Matrixes {
             return "[" + I + ", " + J + "]";
         }
     }
+
+    partial struct Indexes2 : IComparable<Indexes2>, IEquatable<Indexes2> {
+    }
 }

@@ -81,5 +81,15 @@ namespace PelsaVan.Numerics.Matrixes
            
         }
     }
+
+    partial class Matrix<T>
+    {
+        partial class Generl
+        {
+            partial class Array : IAssignableGenerl<T>
+            {
+            }
+        }
+    }
 }
 #pragma warning restore 1591

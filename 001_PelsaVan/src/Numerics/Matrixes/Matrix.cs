@@ -628,4 +628,11 @@ namespace PelsaVan.Numerics.Matrixes
 		#endregion
 		public sealed override Matrix<T> Cast { get { return this; } }
 	}
+
+	partial class Matrix<T> : IMatrix<T>, IComposite<IDictionary<Indexes2, T>>, ISquareMatrix<Matrix<T>, Matrix<T>, Matrix<T>, Matrix<T>, T, Dimension, Dimension>
+	{
+		partial class EditableMatrix : IComposite<Matrix<T>>
+		{
+		}
+	}
 }

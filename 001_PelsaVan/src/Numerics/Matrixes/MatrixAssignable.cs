@@ -439,4 +439,17 @@ namespace PelsaVan.Numerics.Matrixes
             get { return false; }
         }
     }
+
+    partial class AssignableSquare<T, TDI> : IAssignableGenerl<T>
+    {
+    }
+    partial class AssignableVector<T, TDI> : IAssignableVector<T>
+    {
+    }
+    partial class AssignableVecTrs<T, TDJ> : IAssignableVecTrs<T>
+    {
+    }
+    partial class AssignableScalar<T> : IAssignableMatrix<T>
+    {
+    }
 }

@@ -330,4 +330,30 @@ namespace PelsaVan.Numerics.Matrixes
             }
         }
     }
+
+    partial class Tensor<T>
+    {
+        /// <summary>
+        /// テンソルの階数を取得します。
+        /// </summary>
+        public abstract int TensorRank { get; }
+
+        /// <summary>
+        /// 指定した階での次元を取得します。
+        /// </summary>
+        public abstract int TensorDim( int rank );
+
+        /// <summary>
+        /// テンソルから値を読み取ります。
+        /// </summary>
+        protected abstract T GetValueImpl( IIndexes indexes );
+    }
+
+    partial class AssignableTensor<T>
+    {
+        /// <summary>
+        /// テンソルに値を代入します。
+        /// </summary>
+        protected abstract void SetValueImpl( IIndexes indexes, T value );
+    }
 }
