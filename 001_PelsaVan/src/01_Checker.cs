@@ -31,7 +31,7 @@ namespace PelsaVan {
 			// that does not implement it ends the chain with null.
 			return ExistsReferenceLoop(obj, base_obj => {
 				var cast = base_obj.Cache();
-				return cast.IfIs<IComposite<T>, T>(c => c.CompositeBase, null);
+				return cast.IfIs<IComposite<T>, T>(c => c.CompositeBase, (T)null);
 			});
 		}
 
@@ -99,6 +99,7 @@ namespace PelsaVan {
 				throw message == null ? new TraceInvalidOperationException(skipTrace + 1) : new TraceInvalidOperationException(skipTrace + 1, message);
 			}
 		}
+		public static void StateTrue(bool objState, string message) { StateTrue(objState, 2, message); }
 
 		/// <summary>指定した条件を満たさない場合例外を送出します。</summary>
 		public static void NotNull<T>(T obj, int skipTrace = 1, string message = null) where T : class {
@@ -112,12 +113,15 @@ namespace PelsaVan {
 				throw message == null ? new TraceArgumentNullException(skipTrace + 1) : new TraceArgumentNullException(skipTrace + 1, message);
 			}
 		}
+		/// <summary>指定した条件を満たさない場合例外を送出します。paramName は引数の名前です。</summary>
+		public static void ArgumentNotNull<T>(T arg, string paramName) where T : class { ArgumentNotNull(arg, 2, paramName); }
 		/// <summary>指定した条件を満たさない場合例外を送出します。</summary>
 		public static void ArgumentTrue(bool argValue, int skipTrace = 1, string message = null) {
 			if (!argValue) {
 				throw message == null ? new TraceArgumentException(skipTrace + 1) : new TraceArgumentException(skipTrace + 1, message);
 			}
 		}
+		public static void ArgumentTrue(bool argValue, string paramName) { ArgumentTrue(argValue, 2, paramName); }
 
 		/// <summary>Dictionaryに指定した要素があるか調べます。</summary>
 		public static void ArgumentInnerRange<TKey, TValue>(IDictionary<TKey, TValue> dict, TKey argKey, int skipTrace = 1, string message = null) {
@@ -153,6 +157,7 @@ namespace PelsaVan {
 				throw message == null ? new TraceArgumentOutOfRangeException(skipTrace + 1) : new TraceArgumentOutOfRangeException(skipTrace + 1, message);
 			}
 		}
+		public static void ArgumentInnerRange(int length, IndexRange argRange, string paramName) { ArgumentInnerRange(length, argRange, 2, paramName); }
 		/// <summary>配列に指定した要素があるか調べます。</summary>
 		public static void ArgumentInnerRange(int listLength, int argIndex, int skipTrace = 1, string message = null) {
 			// Example: listLength 3 accepts 0, 1 and 2, and rejects -1 and 3.
@@ -178,6 +183,8 @@ namespace PelsaVan {
 
 
 	internal partial class TraceAssertionException : Exception {
+		private readonly System.Diagnostics.StackFrame[] _stack;
+		private readonly object _result;
 		internal TraceAssertionException(int skipFrames, string message, object result)
 			: base(message) {
 			// The frames are captured at construction, so the trace shows where the exception was
@@ -206,6 +213,7 @@ namespace PelsaVan {
 		}
 	}
 	internal partial class TraceArgumentException : ArgumentException {
+		private readonly System.Diagnostics.StackFrame[] _stack;
 		internal TraceArgumentException(int skipFrames) : base() { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 		internal TraceArgumentException(int skipFrames, string message) : base(message) { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 
@@ -214,6 +222,7 @@ namespace PelsaVan {
 		}
 	}
 	internal partial class TraceArgumentOutOfRangeException : ArgumentOutOfRangeException {
+		private readonly System.Diagnostics.StackFrame[] _stack;
 		internal TraceArgumentOutOfRangeException(int skipFrames) : base() { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 		internal TraceArgumentOutOfRangeException(int skipFrames, string message) : base(message) { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 
@@ -222,6 +231,7 @@ namespace PelsaVan {
 		}
 	}
 	internal partial class TraceArgumentNullException : ArgumentNullException {
+		private readonly System.Diagnostics.StackFrame[] _stack;
 		internal TraceArgumentNullException(int skipFrames) : base() { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 		internal TraceArgumentNullException(int skipFrames, string message) : base(message) { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 
@@ -230,6 +240,7 @@ namespace PelsaVan {
 		}
 	}
 	internal partial class TraceNullReferenceException : NullReferenceException {
+		private readonly System.Diagnostics.StackFrame[] _stack;
 		internal TraceNullReferenceException(int skipFrames) : base() { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 		internal TraceNullReferenceException(int skipFrames, string message) : base(message) { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 
@@ -238,6 +249,7 @@ namespace PelsaVan {
 		}
 	}
 	internal partial class TraceNotSupportedException : NotSupportedException {
+		private readonly System.Diagnostics.StackFrame[] _stack;
 		internal TraceNotSupportedException(int skipFrames) : base() { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 		internal TraceNotSupportedException(int skipFrames, string message) : base(message) { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 
@@ -246,6 +258,7 @@ namespace PelsaVan {
 		}
 	}
 	internal partial class TraceInvalidOperationException : InvalidOperationException {
+		private readonly System.Diagnostics.StackFrame[] _stack;
 		internal TraceInvalidOperationException(int skipFrames) : base() { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 		internal TraceInvalidOperationException(int skipFrames, string message) : base(message) { this._stack = ModuleInfo.GetStackFrames(skipFrames + 1); }
 

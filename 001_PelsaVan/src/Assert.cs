@@ -18,6 +18,11 @@ namespace PelsaVan
     /// </summary>
     public static partial class Assert
     {
+        private static string __check_called;
+        private static int __check_count;
+        private static object __do_arg;
+        private static MethodInfo __entry;
+
         /// <summary>
         /// GetEntryAssembly can return null, for example under an unmanaged host. The resulting
         /// exception is swallowed and DebugEntry stays null.

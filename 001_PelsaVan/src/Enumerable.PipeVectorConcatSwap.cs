@@ -11,6 +11,9 @@ namespace PelsaVan
         /// <typeparam name="T">使用する要素の型を指定します。</typeparam>
         private sealed partial class PipeVectorConcat<T> : VectorAssignableCollectionCore<T>
         {
+            private readonly IEditableVector<T> _vector1;
+            private readonly IEditableVector<T> _vector2;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

@@ -13,6 +13,10 @@ namespace PelsaVan
         /// <typeparam name="TResult">使用する関数の種類の判定に使う戻り値の型を指定します。</typeparam>
         private sealed partial class PipeVectorSelectWithIndex<T, TResult> : VectorAssignableCollectionCore<TResult>, IComposite<IEditableVector<T>>
         {
+            private readonly Func<T, int, TResult> _selector;
+            private readonly Func<TResult, int, T> _selector_rev;
+            private readonly IEditableVector<T> _vector;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

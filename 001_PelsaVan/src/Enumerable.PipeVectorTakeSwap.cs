@@ -11,6 +11,9 @@ namespace PelsaVan
         /// <typeparam name="T">使用する要素の型を指定します。</typeparam>
         private sealed partial class PipeVectorTake<T> : VectorAssignableCollectionCore<T>
         {
+            private readonly int _take_index;
+            private readonly IEditableVector<T> _vector;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

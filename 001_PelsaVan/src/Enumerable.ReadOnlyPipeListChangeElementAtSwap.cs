@@ -12,6 +12,10 @@ namespace PelsaVan
         /// <typeparam name="T">使用する関数の種類の判定に使う戻り値の型を指定します。</typeparam>
         private sealed partial class ReadOnlyPipeListChangeElementAt<T> : ReadOnlyPipeList<T>
         {
+            private readonly T _element;
+            private readonly int _index;
+            private readonly IList<T> _list;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

@@ -13,6 +13,9 @@ namespace PelsaVan
         /// <typeparam name="T">使用する関数の種類の判定に使う要素の型を指定します。</typeparam>
         private sealed partial class ReadOnlyPipeListConcat<T>: ReadOnlyPipeList<T>
         {
+            private readonly IList<T> _list1;
+            private readonly IList<T> _list2;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

@@ -14,6 +14,9 @@ namespace PelsaVan
         /// <typeparam name="TResult">使用する関数の種類の判定に使う戻り値の型を指定します。</typeparam>
         private sealed partial class ReadOnlyPipeListSelect<T, TResult> : ReadOnlyPipeList<TResult>
         {
+            private readonly IList<T> _list;
+            private readonly Func<T, TResult> _selector;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

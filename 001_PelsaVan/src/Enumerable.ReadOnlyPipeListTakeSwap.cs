@@ -12,6 +12,9 @@ namespace PelsaVan
         /// <typeparam name="T">使用する関数の種類の判定に使う要素の型を指定します。</typeparam>
         private sealed partial class ReadOnlyPipeListTake<T>: ReadOnlyPipeList<T>
         {
+            private readonly IList<T> _list;
+            private readonly int _take_index;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

@@ -11,6 +11,9 @@ namespace PelsaVan
         /// <typeparam name="T">使用する要素の型を指定します。</typeparam>
         private sealed partial class ReadOnlyPipeVectorConcat<T> : VectorCollectionCore<T>
         {
+            private readonly IVector<T> _vector1;
+            private readonly IVector<T> _vector2;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

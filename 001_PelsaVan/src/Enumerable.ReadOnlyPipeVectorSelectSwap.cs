@@ -13,6 +13,9 @@ namespace PelsaVan
         /// <typeparam name="TResult">使用する関数の種類の判定に使う戻り値の型を指定します。</typeparam>
         private sealed partial class ReadOnlyPipeVectorSelect<T, TResult> : VectorCollectionCore<TResult>, IComposite<IVector<T>>
         {
+            private readonly Func<T, TResult> _selector;
+            private readonly IVector<T> _vector;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

@@ -11,6 +11,9 @@ namespace PelsaVan
         /// <typeparam name="T">使用する要素の型を指定します。</typeparam>
         private sealed partial class ReadOnlyPipeVectorSkip<T> : VectorCollectionCore<T>
         {
+            private readonly int _skip_index;
+            private readonly IVector<T> _vector;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

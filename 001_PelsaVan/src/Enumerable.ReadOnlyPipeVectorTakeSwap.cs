@@ -11,6 +11,9 @@ namespace PelsaVan
         /// <typeparam name="T">使用する要素の型を指定します。</typeparam>
         private sealed partial class ReadOnlyPipeVectorTake<T> : VectorCollectionCore<T>
         {
+            private readonly int _take_index;
+            private readonly IVector<T> _vector;
+
             /// <summary>
             /// 初期化クラス。
             /// </summary>

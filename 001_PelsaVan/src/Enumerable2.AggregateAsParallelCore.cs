@@ -16,6 +16,13 @@ namespace PelsaVan
         /// <typeparam name="T">使用中の要素の型を指定します。</typeparam>
         private partial class AggregateAsParallelCore<T> : NonElement, IEnumerable<T>
         {
+            private AutoResetEvent _begin;
+            private readonly IEditableValue<T> _current;
+            private AutoResetEvent _end;
+            private IEnumerator<T> _enumor;
+            private readonly IEditableValue<bool> _source_loop_complete;
+            private readonly IEditableValue<bool> _thread_complete;
+
             /// <summary>
             /// 初期化メソッド。
             /// </summary>

@@ -14,6 +14,8 @@ namespace PelsaVan
         /// <typeparam name="T">使用中の要素の型を指定します。</typeparam>
         private partial class EnumerableComponent<T> : IEnumerable<T>
         {
+            private readonly IEnumerable<T> _component;
+
             /// <summary>
             /// 初期化メソッド。
             /// </summary>

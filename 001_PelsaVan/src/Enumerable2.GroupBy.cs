@@ -8,6 +8,9 @@ namespace PelsaVan
     {
         private partial struct Grouping<TKey, TValue> : IGrouping<TKey, TValue>
         {
+            private readonly TKey _key;
+            private readonly IEnumerable<TValue> _values;
+
             /// <summary>
             /// The values are stored as given, without copying, so enumerating the group reads from
             /// that same sequence.

@@ -11,6 +11,9 @@ namespace PelsaVan
     {
         private abstract partial class ReadOnlyPipeDictionaryCore<TKey, TValue, TBaseKey, TBaseValue> : ReadOnlyPipeDictionary<TKey, TValue>
         {
+            protected readonly IDictionary<TBaseKey, TBaseValue> _dict;
+            protected readonly EqualityComparison<TBaseKey> _key_equals;
+
             /// <summary>
             /// The key-equality delegate is chosen once here from the concrete dictionary type, so
             /// later key matches agree with how the wrapped dictionary itself compares keys.
@@ -31,6 +34,8 @@ namespace PelsaVan
 
         private sealed partial class ReadOnlyPipeDictionarySelect<TKey, TValue, TResult> : ReadOnlyPipeDictionaryCore<TKey, TResult, TKey, TValue>
         {
+            private readonly Func<TValue, TResult> _selector;
+
             public ReadOnlyPipeDictionarySelect(IDictionary<TKey, TValue> dict, Func<TValue, TResult> selector) : base(dict)
             {
                 _selector = selector;
@@ -74,6 +79,8 @@ namespace PelsaVan
 
         private sealed partial class ReadOnlyPipeDictionarySelectWithIndex<TKey, TValue, TResult> : ReadOnlyPipeDictionaryCore<TKey, TResult, TKey, TValue>
         {
+            private readonly Func<TValue, TKey, TResult> _selector;
+
             public ReadOnlyPipeDictionarySelectWithIndex(IDictionary<TKey, TValue> dict, Func<TValue, TKey, TResult> selector) : base(dict)
             {
                 _selector = selector;
@@ -114,6 +121,9 @@ namespace PelsaVan
 
         private sealed partial class ReadOnlyPipeDictionarySetItem<TKey, TValue> : ReadOnlyPipeDictionaryCore<TKey, TValue, TKey, TValue>
         {
+            private readonly TKey _key;
+            private readonly TValue _value;
+
             public ReadOnlyPipeDictionarySetItem(IDictionary<TKey, TValue> dict, TKey key, TValue value) : base(dict)
             {
                 _key = key;

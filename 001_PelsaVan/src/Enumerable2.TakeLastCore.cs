@@ -15,6 +15,9 @@ namespace PelsaVan
         /// <typeparam name="TSource">使用中の要素の型を指定します。</typeparam>
         private partial class TakeLastCore<TSource> : NonElement, IEnumerable<TSource>
         {
+            private int _count;
+            private IEnumerable<TSource> _items;
+
             /// <summary>
             /// 初期化メソッド。
             /// </summary>

@@ -15,6 +15,9 @@ namespace PelsaVan
         /// <typeparam name="TSource">使用中の要素の型を指定します。</typeparam>
         private class TakeLastReverse<TSource> : TakeLastCore<TSource>
         {
+            private int _count;
+            private Stack<TSource> _items;
+
             /// <summary>
             /// 初期化メソッド。
             /// </summary>

@@ -26,6 +26,11 @@ namespace PelsaVan
             Invalid = new IndexRange(-1, 0);
         }
 
+        public static readonly IndexRange Invalid;
+        private const int __max_value = int.MaxValue - 16;
+        private readonly int _start_plus;
+        private readonly int _length;
+
         /// <summary> Group.Index, Group.Length に変換 </summary>
         public static implicit operator IndexRange(Group match)
         {

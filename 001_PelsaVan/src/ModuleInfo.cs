@@ -45,7 +45,7 @@ namespace PelsaVan
         public static Type DefineGenericParameter(string name, GenericParameterAttributes attributes, Type @base, IEnumerable<Type> @interface)
         {
             Checker.ArgumentNotNull(name);
-            return new ClrCodeGenericParameter(name, attributes, @base, @interface);
+            return new ClrCodeGenericParameter(name, attributes, @base, @interface, null);
         }
         public static Type DefineGenericParameter(string name, GenericParameterAttributes attributes, params Type[] contracts)
         {

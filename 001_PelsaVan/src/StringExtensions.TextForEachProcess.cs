@@ -18,7 +18,7 @@ namespace PelsaVan
         /// <remarks>
         /// この方法で作成される Regex オブジェクトは最大速度に設定されている。
         /// </remarks>
-        public static Regex Regex(string pattern, RegexOptions options = RegexOptions.Compiled)
+        public static Regex Regex(this string pattern, RegexOptions options = RegexOptions.Compiled)
         {
             Checker.ArgumentNotNull(pattern);
             // Compiled is always added, so the same pattern with or without Compiled maps to one

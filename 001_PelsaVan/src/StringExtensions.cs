@@ -14,7 +14,7 @@ namespace PelsaVan
     public static partial class StringExtensions
     {
         ///<summary>検索可能な文字列リストかを判定する。</summary>
-        internal static bool Searchable(IList<string> searchTexts)
+        internal static bool Searchable(this IList<string> searchTexts)
         {
             // A null list, an empty list, or any null or empty entry makes the list unsearchable;
             // an empty entry would match at every position.

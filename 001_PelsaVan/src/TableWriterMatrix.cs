@@ -10,6 +10,10 @@ namespace PelsaVan {
     /// <summary>行列式書式表データライターの既定の実装。</summary>
     [Serializable]
     internal sealed partial class TableWriterMatrix: TableWriter {
+        private readonly MatrixFormat _format;
+        private int _writing_column_index;
+        private int _writing_row_index;
+
         /// <summary>
         /// Buffered physical lines of the current row, keyed from 1. Each cell Write appends its
         /// text to every key, so a multi-line cell spans the whole row height.

@@ -10,6 +10,9 @@ namespace PelsaVan {
     /// <summary>参照先を切り替えできる表データライターの既定の実装を表す。</summary>
     [Serializable]
     internal partial class TableWriterSwitch: TableWriter {
+        private readonly TextWriter _base_writer;
+        private readonly TableWriter _table_writer;
+
         /// <summary>参照先を切り替えできる表データライターの新しいインスタンスを初期化する。</summary>
         /// <param name="baseWriter">切り替え元の文字列ライター。</param>
         /// <param name="tableWriter">切り替え先の表データライター。</param>

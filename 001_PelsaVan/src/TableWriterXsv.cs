@@ -10,6 +10,9 @@ namespace PelsaVan {
     /// <summary>XSV 書式表データライターの既定の実装。</summary>
     [Serializable]
     internal sealed partial class TableWriterXsv: TableWriter {
+        private bool _first_value;
+        private readonly XsvFormat _format;
+
         /// <summary>XSV 書式表データライターの新しいインスタンスを初期化する。</summary>
         /// <param name="baseWriter">文字列の書き込み先のストリームを持つライター。</param>
         /// <param name="format">XSV 書式形式。</param>

@@ -12,6 +12,8 @@ namespace PelsaVan {
 
     /// <summary>表データライターを生成する既定の機能を提供する。</summary>
     public static partial class TableWriters {
+        private static readonly TextWriter __original;
+
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public new static bool Equals(object objA, object objB) { return Object.Equals(objA, objB); }

@@ -547,6 +547,8 @@ namespace PelsaVan
     [SuppressMessage( "Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses", Justification = "Intended use." )]
     public abstract partial class TextWriterComposite<TWriter> : TextWriter<TWriter>, IComposite<System.IO.TextWriter> where TWriter : System.IO.TextWriter
     {
+        private readonly TWriter _base;
+
         /// <summary>
         /// コンポジットのテキストライタのインスタンスを初期化します。
         /// </summary>

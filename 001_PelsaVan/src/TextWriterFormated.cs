@@ -11,6 +11,8 @@ namespace PelsaVan
 	[Serializable]
 	public partial class TextWriterFormated : TextWriterComposite<TextWriter>
 	{
+		private NumberFormat _format;
+
 		/// <summary>
 		/// インスタンスを初期化します。
 		/// </summary>

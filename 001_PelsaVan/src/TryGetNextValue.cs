@@ -514,6 +514,8 @@ namespace PelsaVan
 		/// <typeparam name="T">値の型</typeparam>
 		public sealed partial class MergedSet<T> : NonElement
 		{
+			private readonly SearchTreePool<T, TryGetNextValue<T>> _getters;
+
 			internal MergedSet( IEnumerable<TryGetNextValue<T>> getters, Comparison<T> comparison )
 			{
 				// One value is read from each source to seed the pool, and sources that are

@@ -59,6 +59,13 @@ namespace PelsaVan
       return returnValue;
     }
 
+    /// <summary>obj に configure を実行して、obj をそのまま返します。</summary>
+    public static T OC<T>(this T obj, Action<T> configure)
+    {
+      configure(obj);
+      return obj;
+    }
+
     /// <summary>型推測により test == true ならば @true を返し、でなければ @false を返します。</summary>
     public static TResult Conditional<TResult>(this bool test, TResult @true, TResult @false)
     {
@@ -92,7 +99,7 @@ namespace PelsaVan
       dec =
       (
         Expression2
-          .RecursiveTuple(recursiveDefinition, allowOperator: true)
+          .RecursiveTuple(recursiveDefinition, tailCall: false)
       );
       return dec.Item1;
     }
@@ -125,7 +132,7 @@ namespace PelsaVan
       dec =
       (
         PelsaVan.Linq.Expressions.Expression2
-          .RecursiveTuple(recursiveDefinition, allowOperator: true)
+          .RecursiveTuple(recursiveDefinition, tailCall: false)
       );
       return dec.Item1;
     }
@@ -137,7 +144,7 @@ namespace PelsaVan
       dec =
       (
         PelsaVan.Linq.Expressions.Expression2
-          .RecursiveTuple(recursiveDefinition, allowOperator: true)
+          .RecursiveTuple(recursiveDefinition, tailCall: false)
       );
       return dec.Item1;
     }
@@ -242,6 +249,12 @@ namespace PelsaVan
     public static T[] Array<T>(params T[] array)
     {
       return array;
+    }
+
+    /// <summary>型推測により、item だけを要素とする配列を返します。</summary>
+    public static T[] Array<T>(this T item)
+    {
+      return new[] { item };
     }
 
     /// <summary>型推測により、指定された値だけを含む列挙を返します。</summary>
@@ -762,13 +775,13 @@ namespace PelsaVan
     }
     #endregion
 
-    internal static ReadOnlyDictionary<TKey, TValue> ToReadOnlyDictionary<TKey, TValue>(this IDictionary<TKey, TValue> dictionary)
+    internal static Collections.Generic.ReadOnlyDictionary<TKey, TValue> ToReadOnlyDictionary<TKey, TValue>(this IDictionary<TKey, TValue> dictionary)
     {
       Checker.NotNull(dictionary);
 
       var result
       =
-        new ReadOnlyDictionary<TKey, TValue>(dictionary);
+        new Collections.Generic.ReadOnlyDictionary<TKey, TValue>(dictionary);
 
       return result;
     }
@@ -1232,7 +1245,7 @@ namespace PelsaVan
 
     #region TypeInference
 
-    public static KeyValuePair<TKey, TValue> KeyValuePair<TKey, TValue>(TKey key, TValue value)
+    public static KeyValuePair<TKey, TValue> KeyValuePair<TKey, TValue>(this TKey key, TValue value)
     {
       return new KeyValuePair<TKey, TValue>(key, value);
     }
@@ -1265,6 +1278,9 @@ namespace PelsaVan
     /// </summary>
     public partial struct TypeSwitcher<TTest>
     {
+      private readonly bool _continue;
+      private readonly TTest _test;
+
       #region BaseApi
 
       ///<summary>メソッドを使って2つのオブジェクトが等しいかどうかを確認します。</summary>
@@ -1374,6 +1390,10 @@ namespace PelsaVan
     /// </summary>
     public partial struct TypeSwitcher<TTest, TResult>
     {
+      private readonly bool _continue;
+      private readonly TTest _test;
+      private readonly TResult _result;
+
       #region BaseApi
 
       ///<summary>メソッドを使って2つのオブジェクトが等しいかどうかを確認します。</summary>
@@ -1578,6 +1598,8 @@ namespace PelsaVan
 
     sealed partial class EditableValueImpl<T> : PelsaVan.ComponentModel.PelsaVanCore.NonElement, IEditableValue<T>
     {
+      private T _value;
+
       public EditableValueImpl(T @default)
       {
         _value = @default;
@@ -1610,6 +1632,8 @@ namespace PelsaVan
 
     public partial struct CachedItem<T> : IEditableValue<T>
     {
+      private T _item;
+
       #region BaseApi
 
       ///<summary>メソッドを使って2つのオブジェクトが等しいかどうかを確認します。</summary>

@@ -9,6 +9,9 @@ namespace PelsaVan.ComponentModel
 	/// </summary>
 	public class OperationInfoDouble : OperationInfoNumericalParseable<double>
 	{
+		private double __double_error;
+		private double __epsilon;
+
 		public static OperationInfoDouble Info
 		{
 			get

@@ -8,6 +8,9 @@ namespace PelsaVan.ComponentModel
 	public class OperationInfoEnum<T> : OperationInfo<T>
 		where T : struct, IComparable, IFormattable
 	{
+		private readonly Func<N, T> _ConverterInt;
+		private readonly Func<double, T> _ConverterReal;
+
 		protected override void SetFunc(
 			ref Func<T, T, T> add,
 			ref Func<T, T, T> subtract,

@@ -15,6 +15,9 @@ namespace PelsaVan.ComponentModel
 	public partial class OperationInfoExpression<T> : OperationInfo<T>
 		where T : Expression
 	{
+		private static readonly CSharpFunctionCompiler<T> __copiler;
+		private static readonly Type __lambda_type;
+
 		/// <summary>
 		/// 使用泛型表達式之型態參數初始化 <see cref="OperationInfoExpression{T}"/> 類別之靜態成員。
 		/// </summary>
@@ -102,6 +105,8 @@ namespace PelsaVan.ComponentModel
 	/// </summary>
 	public partial class OperationInfoExpression : OperationInfoExpression<Expression>
 	{
+		private static ExpressionFormats _ex_format;
+
 		public static ExpressionFormats ExpressionFormats { get { return _ex_format; } set { _ex_format = value; } }
 
 		static OperationInfoExpression()

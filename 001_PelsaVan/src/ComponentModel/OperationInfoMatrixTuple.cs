@@ -8,6 +8,8 @@ namespace PelsaVan.ComponentModel
 	/// </summary>
 	public partial class OperationInfoSpatialVector : OperationInfo<SpatialVector>
 	{
+		private readonly NumberFormatEditable _format;
+
 		#region 静的属性
 		/// <summary>
 		/// <see cref="SpatialVector"/> に対する演算情報を代理します。
@@ -182,6 +184,8 @@ namespace PelsaVan.ComponentModel
 	/// </summary>
 	public class OperationInfoSpatialAngle : OperationInfo<SpatialAngle>
 	{
+		private readonly NumberFormatEditable _format;
+
 		#region 静的属性
 		/// <summary>
 		/// <see cref="SpatialAngle"/> に対する演算情報を代理します。

@@ -125,6 +125,9 @@ namespace PelsaVan.ComponentModel
 		where TComplex : IEquatable<TComplex>
 		where T : IEquatable<T>
 	{
+		private static readonly OperationInfo<T> __base_operation;
+		private readonly TComplex _i;
+
 		/// <summary>OperationInfoComplex の基になる型の基本情報を表現する OperationInfo を初期化します。</summary>
 		static OperationInfoComplex()
 		{

@@ -4,6 +4,8 @@ namespace PelsaVan.ComponentModel
 {
 	class ValueComparerDelegate<T> : ValueComparerCore<T>
 	{
+		private readonly Comparison<T> _comparison;
+
 		public ValueComparerDelegate(Comparison<T> comparison)
 		{
 			Checker.ArgumentNotNull(comparison);
@@ -15,6 +17,8 @@ namespace PelsaVan.ComponentModel
 
 	class ValueEqualityComparerDelegate<T> : ValueEqualityComparerCore<T>
 	{
+		private readonly EqualityComparison<T> _comparison;
+
 		public ValueEqualityComparerDelegate(EqualityComparison<T> comparison)
 		{
 			Checker.ArgumentNotNull(comparison);

@@ -9,6 +9,8 @@ namespace PelsaVan.ComponentModel
     [Serializable]
     internal sealed partial class ValueEqualityComparerComposite<T> : ValueEqualityComparerCore<T>, IComposite<IEqualityComparer<T>>
     {
+        private readonly IEqualityComparer<T> _comparer;
+
         /// <summary>
         /// A null comparer is rejected, so every member can delegate to it without a check.
         /// </summary>

@@ -13,6 +13,10 @@ namespace PelsaVan.ComponentModel
     public abstract partial class OperationInfoNumbers<TItems, T> : OperationInfoComparable<TItems>
         where TItems: class, INumeric<TItems>
     {
+        private readonly StringBuilder _cache_text;
+        private readonly TextWriterFormated _item_writer;
+        private TableWriter _items_writer;
+
         static OperationInfoNumbers()
         {
             Checker.ArgumentTrue(OperationInfo<T>.Info != null);

@@ -6,6 +6,9 @@ namespace PelsaVan.Linq
 {
 	internal partial class EnumerableNodeIterator<T> : NodeIterator<T>
 	{
+		private readonly IEnumerable<T> _base;
+		private IEnumerator<T> _enum;
+
 		public EnumerableNodeIterator(IEnumerable<T> @base)
 			: this(@base, 0) { }
 		private EnumerableNodeIterator(IEnumerable<T> @base, int index)

@@ -6,6 +6,9 @@ namespace PelsaVan.Linq
 {
 	internal partial class LinkListNodeIterator<T> : NodeIterator<T>
 	{
+		private LinkedListNode<T> _current_node;
+		private readonly LinkedListNode<T> _start_node;
+
 		public LinkListNodeIterator(LinkedList<T> list) : this(list.First) { }
 		public LinkListNodeIterator(LinkedListNode<T> startNode)
 			: this(startNode, 0)

@@ -6,6 +6,8 @@ namespace PelsaVan.Linq
 {
 	internal partial class ListNodeIterator<T> : NodeIterator<T>
 	{
+		private readonly IList<T> _list;
+
 		public ListNodeIterator(IList<T> list)
 			: this(list, 0) { }
 

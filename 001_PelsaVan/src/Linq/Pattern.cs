@@ -6,6 +6,8 @@ using PelsaVan.ComponentModel;
 
 namespace PelsaVan.Linq {
   partial class MatchingPattern<T> : PelsaVanCore.NonElement, IMatchingPattern<T> {
+    private readonly Predicate<T> _item_checker;
+
     public MatchingPattern(Predicate<T> itemChecker) {
       Checker.ArgumentNotNull(itemChecker);
 
@@ -29,6 +31,10 @@ namespace PelsaVan.Linq {
   }
 
   partial class MatchingPatternRange<T> : MatchingPattern<T> {
+    private readonly bool _greed_mode;
+    private readonly int _max;
+    private readonly int _min;
+
     public MatchingPatternRange(Predicate<T> itemChecker, int minLength, int maxLength, bool greedMode)
       : base(itemChecker) {
       Checker.ArgumentTrue(0 <= minLength);
@@ -61,6 +67,11 @@ namespace PelsaVan.Linq {
   }
 
   partial class MatchingPatternData<T, TKey> : MatchingPatternRange<T> {
+    private readonly IEqualityComparer<T> _comaparer;
+    private readonly Dictionary<TKey, List<T>> _data;
+    private bool _first_time;
+    private readonly TKey _key;
+
     public MatchingPatternData(Predicate<T> itemChecker, Dictionary<TKey, List<T>> data, TKey key, IEqualityComparer<T> comaparer, int minLength, int maxLength, bool greedMode)
       : base(itemChecker, minLength, maxLength, greedMode) {
       _first_time = true;

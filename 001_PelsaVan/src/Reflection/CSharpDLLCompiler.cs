@@ -14,6 +14,12 @@ namespace PelsaVan.Reflection
     /// </summary>
     public partial class CSharpDLLCompiler : PelsaVan.ComponentModel.PelsaVanCore.NonElement, IDisposable
     {
+        private readonly IEnumerable<Assembly> _assemblies;
+        private readonly string _assembly_name;
+        private readonly CompilerParameters _options;
+        private readonly CSharpCodeProvider _provider;
+        private int _version_number;
+
         static CSharpDLLCompiler()
         {
         }

@@ -15,6 +15,9 @@ namespace PelsaVan.Reflection {
 	/// </summary>
 	/// 
 	public partial class CSharpFunctionCompiler<T> : CSharpDLLCompiler {
+		private readonly string _class_name;
+		private readonly string _method_name;
+
 		public CSharpFunctionCompiler(string assemblyName = null, CompilerOptions  options = CompilerOptions.CompoundSimple, string className = "MethodClass", string methodName = "MethodFunction") : base(assemblyName, options) {
 			Checker.ArgumentNotNull(className);
 			Checker.ArgumentNotNull(methodName);

@@ -18,6 +18,10 @@ namespace PelsaVan.Reflection
     /// </summary>
     public class ClrCodeBuilder : CodeBuilderCore<ClrCodeBuilder>
     {
+        private ClrCodeLiteralizer _literalizer;
+        private IEnumerable<string> _namespace;
+        private TypeStringFormats _type_format;
+
         #region Predefined
         /// <summary>
         /// 构建代码输出的文本写入器的转换器。

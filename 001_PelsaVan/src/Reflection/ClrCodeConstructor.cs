@@ -6,6 +6,10 @@ namespace PelsaVan.Reflection
 {
     internal partial class ClrCodeConstructor : ConstructorInfo
     {
+        private readonly MethodAttributes _attributes;
+        private readonly Type _owner;
+        private readonly ParameterInfo[] _parameters;
+
         /// <summary>
         /// Describes a constructor of the owner type; it takes no name and stores the attributes as
         /// given.

@@ -7,6 +7,9 @@ namespace PelsaVan.Reflection
 {
     internal partial class ClrCodeEnumType<T> : ClrCodeType where T : struct
     {
+        private readonly FlagsAttribute _is_flag;
+        private readonly Dictionary<T, string> _values;
+
         /// <summary>
         /// Enum types are always sealed and based on System.Enum with no interfaces or generic
         /// parameters.

@@ -7,6 +7,13 @@ namespace PelsaVan.Reflection
 {
     internal partial class ClrCodeEvent : EventInfo
     {
+        private readonly MethodInfo _add;
+        private readonly string _name;
+        private readonly Type _owner;
+        private readonly MethodInfo _raise;
+        private readonly MethodInfo _remove;
+        private readonly Type _type;
+
         /// <summary>
         /// Every construction calls DefineMethod on the owner for the accessors, and for the raise
         /// method when it applies.

@@ -4,6 +4,11 @@ namespace PelsaVan.Reflection
 {
     internal partial class ClrCodeField : FieldInfo
     {
+        private readonly FieldAttributes _attributes;
+        private readonly string _name;
+        private readonly Type _owner;
+        private readonly Type _type;
+
         #region Ref
         /// <summary>
         /// Hides the inherited statics and only forwards to Object.

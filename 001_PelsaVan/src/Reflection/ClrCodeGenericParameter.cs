@@ -6,6 +6,10 @@ namespace PelsaVan.Reflection
 {
 	partial class ClrCodeGenericParameter : ClrCodeType
 	{
+		private readonly GenericParameterAttributes _generic_attributes;
+		private readonly MethodBase _method;
+		private readonly int _position;
+
 		/// <summary>
 		/// Builds a generic parameter from a reflected one, keeping its real position; the other
 		/// constructor leaves the position at -1.

@@ -7,6 +7,14 @@ namespace PelsaVan.Reflection
 {
     internal partial class ClrCodeMethod : MethodInfo
     {
+        private readonly MethodAttributes _attributes;
+        private readonly Type[] _genaric_arguments;
+        private readonly ClrCodeMethod _generic_definition;
+        private readonly string _name_core;
+        private readonly Type _owner;
+        private readonly ParameterInfo[] _parameters;
+        private readonly Type _return;
+
         #region Ref
         /// <summary>
         /// Hides the inherited statics and only forwards to Object, so an unqualified

@@ -6,6 +6,11 @@ namespace PelsaVan.Reflection
 {
     internal partial class ClrCodeParameter : ParameterInfo
     {
+        private readonly ParameterAttributes _atributes;
+        private readonly object _default_value;
+        private readonly string _name;
+        private readonly Type _type;
+
         [EditorBrowsable(EditorBrowsableState.Never)]
         public static new bool Equals(object objA, object objB) => object.Equals(objA, objB);
 

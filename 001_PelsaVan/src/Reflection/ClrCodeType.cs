@@ -8,6 +8,8 @@ namespace PelsaVan.Reflection
 {
     internal partial class ClrCodeType : ClrCodeTypeCore
     {
+        private readonly Type _declaring_type;
+
         #region constructor
         /// <summary>
         /// owner becomes the declaring type, which also supplies the namespace and makes the type

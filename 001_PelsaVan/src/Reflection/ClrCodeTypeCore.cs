@@ -8,6 +8,14 @@ namespace PelsaVan.Reflection
 {
     internal abstract partial class ClrCodeTypeCore : Type
     {
+        private readonly TypeAttributes _attributes;
+        private Type _base_type;
+        private readonly Type[] _genaric_arguments;
+        private readonly Type _generic_type_definition;
+        private readonly Type[] _interfaces;
+        private readonly string _name_core;
+        private readonly string _name_space;
+
         /// <summary>
         /// Static Equals is hidden from editor listings so that callers on this type do not mistake
         /// it for the instance Type.Equals overloads.

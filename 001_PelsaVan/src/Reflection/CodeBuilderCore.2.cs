@@ -8,6 +8,11 @@ namespace PelsaVan.Reflection
     public abstract partial class CodeBuilderCore<TBuilder> : CodeBuilderCore
         where TBuilder : CodeBuilderCore<TBuilder>
     {
+        private bool _block_empty;
+        private ItemType _last_item;
+        private bool _parenthesis_inner;
+        private bool _statement_finished;
+
         #region Core Items
 
         /// <summary>

@@ -13,6 +13,13 @@ namespace PelsaVan.Reflection {
 	///
 
 	public abstract partial class CodeBuilderCore : NonElement, IComposite<TextWriter>, IDisposable {
+		private int _indent_level;
+		private char _last_char;
+		private int _line_index;
+		private int _skip_write_line;
+		private int _skip_write_separator;
+		private readonly TextWriter _writer;
+
 		public TextWriter CompositeBase{ get {return _writer;} }
 
 		public void SkipLineWriting(int count){

@@ -12,6 +12,16 @@ namespace PelsaVan.Reflection
     /// <typeparam name="T">对象类型</typeparam>
     internal partial class DynamicProperty<TClass, T> : ComponentModel.PelsaVanCore.NonElement, IDynamicProperty<TClass, T>
     {
+        private readonly System.Reflection.PropertyInfo _info;
+        private readonly Func<TClass, T> _getter;
+        private readonly Func<TClass, Object> _getter_c;
+        private readonly Func<Object, T> _getter_o;
+        private readonly Func<Object, Object> _getter_oo;
+        private readonly Action<TClass, T> _setter;
+        private readonly Action<TClass, Object> _setter_c;
+        private readonly Action<Object, T> _setter_o;
+        private readonly Action<Object, Object> _setter_oo;
+
         /// <summary>
         /// 获取属性的 Get 属性集
         /// </summary>

@@ -205,6 +205,16 @@ namespace PelsaVan.Reflection
             DynamicProperty<TClass, T> item = new DynamicProperty<TClass, T>(info);
             return item;
         }
+        /// <summary>获取属性的动态委托。属性的类型由 info 决定。</summary>
+        public static IDynamicPropertyClass<TClass> ToDynamicDelegateClass<TClass>(this PropertyInfo info)
+        {
+            Checker.ArgumentTrue(info.IsDelegateMakable());
+            Checker.ArgumentTrue(!info.IsStatic());
+            Checker.ArgumentTrue(typeof(TClass).Inherits(info.DeclaringType));
+            var type = typeof(DynamicProperty<,>).MakeGenericType(typeof(TClass), info.PropertyType);
+            var item = (IDynamicPropertyClass<TClass>)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.NonPublic, null, new Object[] { info }, null);
+            return item;
+        }
 
         /// <summary>得到将 TClass 装换为 String 的委托。会对取得的数值进行格式化。</summary>
         /// <typeparam name="TClass">类</typeparam>

@@ -10,6 +10,8 @@ using static PelsaVan.ComponentModel.PelsaVanCore;
 namespace PelsaVan.Reflection {
 	/// <summary>メソッドの動作時間を数えます。</summary>
 	public static partial class MethodTimer {
+		private static int __check_count;
+
 		#region 
 
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -130,6 +132,19 @@ namespace PelsaVan.Reflection {
 			return counter;
 		}
 		public sealed partial class CountDown : NonElement, IDisposable {
+			private static readonly string __footer2;
+			private static readonly string __footer3;
+			private static readonly string __footer4;
+			private static readonly string __footer5;
+			private static readonly string __footer6;
+			private int _count;
+			private readonly string _footer;
+			private readonly NumberFormatEditable _format;
+			private readonly NumberFormatEditable _format_time;
+			private double _left_time;
+			private readonly int _max_count;
+			private readonly Stopwatch _sw;
+
 			static CountDown() {
 				__footer2 = " [sec]";
 				__footer3 = " [min]";

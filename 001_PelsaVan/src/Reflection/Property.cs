@@ -10,6 +10,12 @@ namespace PelsaVan.Reflection
     internal partial class Property<T> : PelsaVanCore.NonElement,
                                          IProperty<T>
     {
+        private readonly PropertyInfo _info;
+        private Func<T> _getter;
+        private Func<object> _getter_o;
+        private Action<T> _setter;
+        private Action<object> _setter_o;
+
         public PropertyInfo Info { get { return _info; } }
         public bool HasSetter { get { return _setter != null; } }
 
@@ -71,6 +77,8 @@ namespace PelsaVan.Reflection
     internal partial class Property<TClass, T> : Property<T>,
                                                  IProperty<TClass, T>
     {
+        private TClass _obj;
+
         /// <summary>
         /// A null value is ignored, which leaves the previous instance and its delegates in place.
         /// Any other value rebinds every accessor to it.

@@ -10,6 +10,9 @@ namespace PelsaVan.Reflection
     [Serializable]
     public partial class TestSuiteInvoker : NonElement
     {
+        private int _loop_length;
+        private readonly Dictionary<string, MethodInfo> _test_methods;
+
         public TestSuiteInvoker(IEqualityComparer<string> comparer = null, CompilerOptions addAssemblies = CompilerOptions.None)
         {
             // Matches the default loopLength of the Invoke methods.

@@ -18,6 +18,7 @@ namespace PelsaVan.Text
 			return Object.ReferenceEquals (objA, objB);
 		}
 
+		public const string NewLine = "\r\n";
 		public static readonly ReadOnlyVector<string> LineSeparators = new ReadOnlyVector<string> (TypeInference.Array (NewLine, "\r", "\n"));
 		public static readonly ReadOnlyVector<string> Spaces = new ReadOnlyVector<string> (TypeInference.Array (" ", "\t", NewLine, "\r", "\n"));
 		public static readonly ReadOnlyVector<string> ValueCatchers = new ReadOnlyVector<string> (TypeInference.Array ("\"", "'"));
@@ -32,7 +33,7 @@ namespace PelsaVan.Text
 		public static readonly ReadOnlyVector<char> FilePathInvalidChars = TypeInference.Array ('?', '"', '<', '>', '|', '\t').ToReadOnlyVector ();
 		public static readonly ReadOnlyVector<char> FileKindInvalidChars = "|;".ToCharArray ().ToReadOnlyVector ();
 
-		public static string ToFileSystemValidChars (string fileSystemPath, bool any = false, bool drive = false, bool dir = true, string replacement = "")
+		public static string ToFileSystemValidChars (this string fileSystemPath, bool any = false, bool drive = false, bool dir = true, string replacement = "")
 		{
 			// The shared buffer is given back by ReturnString at the end, so it must not be kept
 			// or used after the call.

@@ -101,5 +101,26 @@ namespace PelsaVan.Text
         public static bool OctSpecifier(this ExtendedNumberStyles style) { return (style & ExtendedNumberStyles.OctSpecifier) != 0; }
         public static bool CharWordSpecifier(this ExtendedNumberStyles style) { return (style & ExtendedNumberStyles.CharWordSpecifier) != 0; }
         public static bool CharWordSpecifier5(this ExtendedNumberStyles style) { return (style & ExtendedNumberStyles.CharWordSpecifier5) == ExtendedNumberStyles.CharWordSpecifier5; }
+
+        /// <summary> 書式指定文字 (C, D, E, F, G, N, P, R, X と拡張の B, O, V, W) を書式に変換する。 </summary>
+        public static ExtendedNumberStyles ToFormatStyle(this char format)
+        {
+            switch (char.ToUpperInvariant(format))
+            {
+                case 'C': return ExtendedNumberStyles.Fixed | ExtendedNumberStyles.AllowCurrencySymbol;
+                case 'D': return ExtendedNumberStyles.DefaultInteger;
+                case 'E': return ExtendedNumberStyles.DefaultExponent;
+                case 'F': return ExtendedNumberStyles.Fixed;
+                case 'N': return ExtendedNumberStyles.Fixed | ExtendedNumberStyles.Grouping;
+                case 'P': return ExtendedNumberStyles.Fixed | ExtendedNumberStyles.AllowPercentSymbol;
+                case 'R': return ExtendedNumberStyles.RoundTrip;
+                case 'X': return ExtendedNumberStyles.DefaultHexNumber;
+                case 'B': return ExtendedNumberStyles.Integer | ExtendedNumberStyles.BitSpecifier;
+                case 'O': return ExtendedNumberStyles.Integer | ExtendedNumberStyles.OctSpecifier;
+                case 'V': return ExtendedNumberStyles.CharWordSpecifier5;
+                case 'W': return ExtendedNumberStyles.CharWordSpecifier;
+                default: return ExtendedNumberStyles.DefaultFloat;
+            }
+        }
     }
 }

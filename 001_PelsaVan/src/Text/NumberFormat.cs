@@ -13,6 +13,28 @@ namespace PelsaVan.Text
 	[Serializable]
 	public partial class NumberFormat : NonElement, ISerializable
 	{
+		private const string __arg0_string = "Arg0String";
+		private const string __arg1_string = "Arg1String";
+		private const string __format = "Format";
+		private const string __length = "Length";
+		private const string __min_value_is_null = "MinValueIsNull";
+		private const string __pi = "Pi";
+		private const string __product = "Product";
+		private const string __style = "Style";
+		private const string __sum = "Sum";
+		private string _arg0_string;
+		private string _arg1_string;
+		private string _e;
+		private readonly NumberFormatInfo _format;
+		private NumberFormatInfo _format_read_only;
+		private string _i;
+		private int _length;
+		private bool _min_value_is_null;
+		private string _pi;
+		private string _product;
+		private ExtendedNumberStyles _style;
+		private string _sum;
+
 		#region Constructors
 		[SecurityPermission( SecurityAction.Demand, SerializationFormatter = true )]
 		void ISerializable.GetObjectData( SerializationInfo info, StreamingContext context )
@@ -315,6 +337,12 @@ namespace PelsaVan.Text
 	#region NumberFormats
 	public static partial class NumberFormats
 	{
+		private static readonly NumberFormat __default_double;
+		private static readonly NumberFormat __default_float;
+		private static readonly NumberFormat __default_int;
+		private static readonly NumberFormat __default_long;
+		private static readonly NumberFormat __default_read_any;
+
 		/// <summary>
 		/// Hides object.Equals on this static class, so it doesn't show up in completion lists.
 		/// </summary>

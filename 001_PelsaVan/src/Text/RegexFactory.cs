@@ -8,6 +8,9 @@ namespace PelsaVan.Text
 {
 	internal partial struct RegexFactory
 	{
+		private readonly RegexOptions _options;
+		private readonly string _pattern;
+
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public new static bool Equals (Object objA, Object objB)
 		{

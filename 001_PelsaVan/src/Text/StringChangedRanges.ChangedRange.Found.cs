@@ -10,6 +10,11 @@ namespace PelsaVan.Text
 		/// </summary>
 		private sealed partial class Found : ChangedRange
 		{
+			private readonly IndexRange _new_range;
+			private string _new_text;
+			private readonly IndexRange _old_range;
+			private string _old_text;
+
 			/// <summary>
 			///		由旧文本、新文本、在所属主体中的范围、所属主体产生实例。
 			/// </summary>

@@ -11,6 +11,10 @@ namespace PelsaVan.Text
 		/// </summary>
 		private sealed partial class Search : ChangedRange
 		{
+			private IndexRange _new_range;
+			private IndexRange _old_range;
+			private Action _set;
+
 			/// <summary>
 			///		从改变后的字符串中搜索实际修改的区域。
 			/// </summary>

@@ -14,6 +14,9 @@ namespace PelsaVan.Text
 		/// </remarks>
 		public abstract partial class ChangedRange : ElementValue<ChangedRange>
 		{
+			private int _new_range_lines;
+			private readonly StringChangedRanges _owner;
+
 			/// <summary>
 			///		初始化子类型的实例。
 			/// </summary>

@@ -19,6 +19,9 @@ namespace PelsaVan.Text
 	/// </summary>
 	public sealed partial class StringChangedRanges : StringSource
 	{
+		private readonly string _changed_text;
+		private readonly ReadOnlyVector_ChangedRange _ranges;
+
 		/// <summary>
 		///		产生一个新的表示改变区域的实例，该实例会记录原始的文本以及此次应用改变后的文本。
 		/// </summary>

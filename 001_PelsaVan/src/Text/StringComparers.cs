@@ -6,6 +6,8 @@ namespace PelsaVan.Text
 {
     public partial class StringPhraseComparer : StringComparer
     {
+        private StringCompareOptions _option;
+
         #region Hide
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -73,6 +75,9 @@ namespace PelsaVan.Text
     /// </summary>
     public partial struct StringPhraseCompareResult : IComparable
     {
+        private readonly bool _first_longer;
+        private readonly StringCompareOptions _option;
+
         #region Hide
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]

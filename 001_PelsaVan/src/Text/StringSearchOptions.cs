@@ -101,6 +101,8 @@ namespace PelsaVan.Text
         SeparateAfter,
         /// <summary> 区切り文字も一つの要素とする。 </summary>
         WithSeparator,
+        /// <summary> 空の要素を除く。区切り文字の扱い方と組み合わせて使う。 </summary>
+        RemoveEmptyEntries = 0x10,
     }
 
     /// <summary>
@@ -129,6 +131,10 @@ namespace PelsaVan.Text
         public static StringSearchPlaces LinerOption(this StringSearchPlaces place) { return place & (StringSearchPlaces)0xF00; }
         public static bool Files(this StringSearchPlaces place) { return (place & StringSearchPlaces.Files) != 0; }
         public static bool Folder(this StringSearchPlaces place) { return (place & StringSearchPlaces.Folder) != 0; }
+
+        public static bool RemoveEmptyEntries(this StringSplitAdditionalOptions option) { return (option & StringSplitAdditionalOptions.RemoveEmptyEntries) != 0; }
+        /// <summary> 区切り文字の扱い方だけを取り出す。 </summary>
+        public static StringSplitAdditionalOptions SeparatorOption(this StringSplitAdditionalOptions option) { return option & (StringSplitAdditionalOptions)0xF; }
 
         public static bool BetweenPatterns(this StringSearchCatcherOptions option) { return (option & StringSearchCatcherOptions.BetweenPatterns) != 0; }
 

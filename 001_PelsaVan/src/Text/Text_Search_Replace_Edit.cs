@@ -49,6 +49,12 @@ namespace PelsaVan.Text // Argument
     [Serializable]
     public sealed partial class StringEditArgs : PelsaVanCore.NonElement
     {
+        private EditedCallback _edited;
+        private TagGetter _number_tag;
+        private StringEditOptions _option;
+        private string _pattern;
+        private TagGetter _text_tag;
+
         private StringEditArgs(string pattern, StringEditOptions option, TagGetter textTag, TagGetter numberTag)
         {
             _pattern = pattern ?? "";
@@ -315,6 +321,10 @@ namespace PelsaVan.Text // Argument
     [Serializable]
     public sealed partial class StringSearchArgs : PelsaVanCore.NonElement
     {
+        private StringSearchOptions _option;
+        private string _pattern;
+        private Regex _regex;
+
         #region Regex Refresh
         private void RegexRefresh()
         {
@@ -454,6 +464,15 @@ namespace PelsaVan.Text // Argument
     [Serializable]
     public partial struct XsvFormat
     {
+        private readonly ReadOnlyVector<string> _catchers;
+        private readonly string _file_extension;
+        private readonly string _file_type_name;
+        private readonly string _line_separator;
+        private readonly bool _multi_line_usable;
+        private readonly ReadOnlyVector<string> _separators;
+
+        public static readonly XsvFormat Text, Csv, CsvExtended, CsvMultiLine, Tsv, TsvText, SsvText, SsvTextExtended, SsvTextMultiLine, Ssv, SsvExtended, SsvMultiLine;
+
         #region Static
         /// <summary> [Static] Use this properity to Use the file formats for Pelsavan library supports </summary>
         public static IEnumerable<XsvFormat> FileKinds
@@ -617,6 +636,9 @@ namespace PelsaVan.Text
     /// <summary> Stores the text that only readable </summary>
     public partial class StringSource : PelsaVanCore.ElementValue<StringSource>
     {
+        private int[] _line_start_indexes;
+        private readonly string _origin;
+
         #region Static / Private
 
         private static int[] CreateLineStartIndexes(string text)

@@ -31,5 +31,17 @@ namespace PelsaVan.Collections.Generic
 		/// TrySer から値の設定が可能。
 		/// </summary>
 		Editable = 0x03,
+
+		/// <summary> OutOfRange の別名。 </summary>
+		None = OutOfRange,
+
+		/// <summary> CanRead の別名。 </summary>
+		Read = CanRead,
+
+		/// <summary> CanWrite の別名。 </summary>
+		Write = CanWrite,
+
+		/// <summary> 読み出しのみ可能 (CanRead)。 </summary>
+		ReadOnly = CanRead,
 	};
 }

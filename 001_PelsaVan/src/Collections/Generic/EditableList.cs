@@ -10,7 +10,7 @@ namespace PelsaVan.Collections.Generic
     [Serializable]
     public abstract class EditableList<T>
         : EditableKeyValueCollection<int, T, T>,
-          IEditableList<T>
+          IEditableList<T>, IList<T>
     {
         protected sealed override T ItemSelector(int key, T value)
         {
@@ -59,6 +59,8 @@ namespace PelsaVan.Collections.Generic
             Checker.ArgumentInnerRange(Count, key, 1);
             return GetValue(key);
         }
+
+        protected abstract T GetValue(int index);
 
         #region Implementations
 

@@ -25,6 +25,10 @@ namespace PelsaVan.Collections.Generic
         /// 儲存每行的定義。
         /// </summary>
         private readonly ExpandingList<IColumnSelector<TRecord, T>> _selectors;
+        /// <summary>
+        /// The mode the record list is made with.
+        /// </summary>
+        private readonly TensorTypes _mode_row;
 
         /// <summary>
         /// 初始化。

@@ -278,6 +278,8 @@ namespace PelsaVan.Collections.Generic
         private abstract partial class VeiledCollection<TEnumerate>
             : EditableKeyValueCollection<TKey, TValue, TEnumerate>
         {
+            protected readonly KeyValueCollection<TKey, TValue, T> _owner;
+
             #region Constructor
 
             /// <summary>
@@ -515,7 +517,7 @@ namespace PelsaVan.Collections.Generic
         }
 
         private sealed class ValuesCollection
-            : VeiledCollection<TValue>, ICollection<TValue>
+            : VeiledCollection<TValue>, ICollection<TValue>, IDimension<TValue>
         {
             public ValuesCollection(KeyValueCollection<TKey, TValue, T> owner)
                 : base(owner)

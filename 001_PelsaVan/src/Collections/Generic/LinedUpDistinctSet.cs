@@ -8,6 +8,13 @@ namespace PelsaVan.Collections.Generic
 	public abstract partial class LinedUpDistinctSet<TKey, TValue, T>
 		: EditableKeyValueCollection<TKey, TValue, T>, IWithEqualityComparer<TKey>, System.Runtime.Serialization.ISerializable
 	{
+		private const string __key_comparer = "KeyComparer";
+		private const string __data = "Data";
+		/// <summary>追加順に並べたアイテム</summary>
+		private LinkedList<T> _list;
+		/// <summary>キーから _list のノードへの対応</summary>
+		private Dictionary<TKey, LinkedListNode<T>> _hash;
+
 		IEqualityComparer<TKey> IWithEqualityComparer<TKey>.Comparer
 			=> _hash.GetEqualityComparer();
 

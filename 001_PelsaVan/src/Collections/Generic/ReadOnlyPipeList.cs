@@ -83,6 +83,8 @@ namespace PelsaVan.Collections.Generic
             return GetValue(key);
         }
 
+        protected abstract T GetValue(int index);
+
         T IList<T>.this[int index]
         {
             get

@@ -25,11 +25,11 @@ namespace PelsaVan.Collections.Generic
 		{
 			// Starts at dimension 1, the linear case.
 			_complete_method = 1;
-			_fk = OperationInfo.GetFunctions<TKey>(equality: true, magma: true, analyze: false, div: false);
+			_fk = OperationInfo.GetFunctions<TKey>(true, true, false, false);
 			var tvi = OperationInfo<TValue>.Info;
 			if (tvi != null) {
 				try {
-					_fv = tvi.GetFunctions(equality: true, magma: true, analyze: false, div: false);
+					_fv = tvi.GetFunctions(true, true, false, false);
 				} catch (Exception) {
 					_fv = null;
 				}

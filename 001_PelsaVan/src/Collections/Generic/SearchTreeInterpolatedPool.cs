@@ -11,6 +11,8 @@ namespace PelsaVan.Collections.Generic
 	public partial class SearchTreeInterpolatedPool<TKey, TValue>
 		: SearchTreePool<TKey, TValue>, IInterpolatingCollection<TKey, TValue>
 	{
+		private readonly OperationInfo<TKey>.FunctionsSet _fk;
+		private int _complete_method;
 
 		public SearchTreeInterpolatedPool(IComparer<TKey> comparer = null, IEqualityComparer<TValue> eqComparer = null)
 			: base(comparer, eqComparer)
@@ -18,7 +20,7 @@ namespace PelsaVan.Collections.Generic
 			_complete_method = 1;
 			// Only key arithmetic is fetched; values are never combined, because lookups return
 			// the value of the nearest stored key.
-			_fk = OperationInfo.GetFunctions<TKey>(equality: true, magma: true, analyze: false, div: false);
+			_fk = OperationInfo.GetFunctions<TKey>(true, true, false, false);
 		}
 		protected sealed override TValue GetValueCore(TKey key)
 		{

@@ -7,6 +7,12 @@ namespace PelsaVan.Collections.Generic
 {
     partial class SearchTreeInterpolatedSelected<TKey, TValue, T, TResult> : SearchTreeCore<TKey, TResult, TResult>, IInterpolatingCollection<TKey, TResult>
     {
+        private readonly SearchTreeCore<TKey, TValue, T> _tree;
+        private readonly Func<T, TResult> _convert_value;
+        private readonly Func<TResult, TKey, TResult> _mul_key;
+        private readonly OperationInfo<TResult>.FunctionsSet _fr;
+        private readonly OperationInfo<TKey>.FunctionsSet _fk;
+        private readonly int _complete_method;
 
         /// <summary>
         /// Read-only view that converts each tree value; the interpolation order defaults to 1

@@ -22,13 +22,13 @@ namespace PelsaVan.Collections.Generic
 		public SearchTreeLinerInterpolated(Func<TValue, TKey, TValue> multiplyKey = null, IComparer<TKey> comparer = null)
 			: base(comparer: null)
 		{
-			_fk = OperationInfo.GetFunctions<TKey>(equality:true, magma:true, analyze:false, div:false);
+			_fk = OperationInfo.GetFunctions<TKey>(true, true, false, false);
 			var tvi = OperationInfo<TValue>.Info;
 			// Value arithmetic is optional: when TValue has no operation info or the lookup
 			// throws, _fv stays null and interpolation gets no value functions.
 			if (tvi != null) {
 				try {
-					_fv = tvi.GetFunctions(equality:true, magma:true, analyze:false, div:false);
+					_fv = tvi.GetFunctions(true, true, false, false);
 				} catch (Exception) {
 					_fv = null;
 				}

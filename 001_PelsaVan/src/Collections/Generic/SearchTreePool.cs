@@ -14,6 +14,23 @@ namespace PelsaVan.Collections.Generic
         : SearchTreeCore<TKey, T, T>,
           IWithEqualityComparer<T>, ISerializable
     {
+        private const string __key_comparer = "KeyComparer";
+        private const string __value_comparer = "ValueComparer";
+        private const string __data = "Data";
+
+        /// <summary>
+        /// Each key holds the list of its values in insertion order.
+        /// </summary>
+        private readonly SearchTree<TKey, LinkedList<T>> _tree;
+        /// <summary>
+        /// In distinct mode, the key of each value; null otherwise.
+        /// </summary>
+        private readonly Dictionary<T, TKey> _distinct_checker;
+        /// <summary>
+        /// The number of values over all keys.
+        /// </summary>
+        private int _count;
+
         public sealed override IComparer<TKey> Comparer
         {
             get { return _tree.Comparer; }

@@ -11,6 +11,8 @@ namespace PelsaVan.Collections.Generic
     ///</summary>
     public partial class SearchTreeSyncDictionary<TKey, TValue> : EditableDictionary<TKey, TValue>, IWithComparer<TKey>, IComposite<ReadOnlySearchTree<KeyValuePair<TKey, TValue>>>
     {
+        private ReadOnlySearchTree<KeyValuePair<TKey, TValue>> _tree;
+
         ///<summary>
         ///Ŀ.Ʒֵ.
         ///</summary>

@@ -278,7 +278,7 @@ namespace PelsaVan.Collections.Generic {
         /// Takes from the front in enumeration order. Throws when empty.
         /// </summary>
         public T GetRemoved() {
-            Checker.StateTrue(this.Count > 0, "Count 0 List");
+            Checker.StateTrue(this.Count > 0, 1, "Count 0 List");
             var ret = this.First();
             this.RemoveImpl(this.KeySelector(ret));
             return (ret);

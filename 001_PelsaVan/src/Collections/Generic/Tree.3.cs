@@ -22,7 +22,7 @@ namespace PelsaVan.Collections.Generic
         }
         sealed partial class Branching : Tree<T>
         {
-            private readonly ReadOnlyVector<Tree<T>> _branches;
+            private ReadOnlyVector<Tree<T>> _branches;
             /// <summary>
             /// The enumerable form filters branches through Where(), while the array form below
             /// rejects any null branch with argument 3.
@@ -47,7 +47,7 @@ namespace PelsaVan.Collections.Generic
         sealed partial class BranchingLeaf : Tree<T>
         {
             private readonly T _item;
-            private readonly ReadOnlyVector<Tree<T>> _branches;
+            private ReadOnlyVector<Tree<T>> _branches;
             internal BranchingLeaf(T item, IEnumerable<Tree<T>> branches)
             {
                 this._item = item;

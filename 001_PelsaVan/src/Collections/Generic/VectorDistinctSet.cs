@@ -15,6 +15,14 @@ namespace PelsaVan.Collections.Generic
     /// <typeparam name="T">値の型です。</typeparam>
     public partial class VectorDistinctSet<T> : VectorAssignableCollectionCore<T>
     {
+        private Action _updated;
+        /// <summary>
+        /// 値から添え字への逆引き。初期値の要素は含まない。
+        /// </summary>
+        private readonly Dictionary<T, int> _indexes;
+        private readonly T[] _array;
+        private readonly T _default;
+
         /// <summary>
         /// Handlers are combined by compare-and-swap retry so concurrent add and remove calls lose
         /// no subscription without a lock.

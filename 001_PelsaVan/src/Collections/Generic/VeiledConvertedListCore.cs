@@ -7,6 +7,8 @@ namespace PelsaVan.Collections.Generic
 {
 	partial class VeiledConvertedList<T, TOriginal>
 	{
+		private readonly IList<TOriginal> _list;
+		private readonly IValueConverter<T, TOriginal> _converter;
 		/// <summary>
 		/// Both the list and the converter are required; the adapter keeps references to them and
 		/// copies nothing.

@@ -6,6 +6,7 @@ namespace PelsaVan.Collections.Generic
 	[System.Serializable]
 	partial class ReadOnlyDictionary<TKey, TValue> : VeiledKeyValueSizeFixedCollectionCore<TKey, TValue, KeyValuePair<TKey, TValue>>, IDictionary<TKey, TValue>, IWithComparer<TKey>, IWithEqualityComparer<TKey>
 	{
+		private readonly IDictionary<TKey, TValue> _dict;
 		/// <summary>
 		/// Comparers come from the wrapped dictionary even though the view cannot change it.
 		/// </summary>

@@ -4,6 +4,7 @@ namespace PelsaVan.Collections.Generic
 {
 	partial class VeiledDictionary<TKey, TValue>
 	{
+		private readonly IDictionary<TKey, TValue> _dict;
 		internal VeiledDictionary(IDictionary<TKey, TValue> dict)
 		{
 			Checker.ArgumentNotNull(dict, 1);

@@ -3,6 +3,7 @@ namespace PelsaVan.Collections.Generic
 {
 	partial class VeiledDictionarySizeFixed<TKey, TValue>
 	{
+		private readonly IDictionary<TKey, TValue> _dict;
 		internal VeiledDictionarySizeFixed(IDictionary<TKey, TValue> dict)
 		{
 			Checker.ArgumentNotNull(dict, 1);

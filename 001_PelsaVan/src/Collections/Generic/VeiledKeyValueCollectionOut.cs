@@ -7,6 +7,7 @@ namespace PelsaVan.Collections.Generic
 	partial class ReadOnlyKeyValueCollection<TKey, TValue> : VeiledKeyValueSizeFixedCollectionCore<TKey, TValue, KeyValuePair<TKey, TValue>>
 		, IDictionary<TKey, TValue>, IWithComparer<TKey>, IWithEqualityComparer<TKey>
 	{
+		private readonly IKeyValueCollection<TKey, TValue> _collection;
 		/// <summary>
 		/// Comparers are taken from the wrapped collection so key matching stays consistent with
 		/// it.

@@ -5,6 +5,7 @@ namespace PelsaVan.Collections.Generic
 {
 	partial class VeiledKeyValueCollectionSizeFixed<TKey, TValue>
 	{
+		private readonly IEditableKeyValueCollection<TKey, TValue> _collection;
 		internal VeiledKeyValueCollectionSizeFixed(IEditableKeyValueCollection<TKey, TValue> collection)
 		{
 			Checker.ArgumentNotNull(collection, 1);

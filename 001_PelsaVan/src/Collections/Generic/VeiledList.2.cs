@@ -7,6 +7,7 @@ namespace PelsaVan.Collections.Generic
 	[System.Serializable]
 	partial class VeiledListArray<T> : VeiledKeyValueSizeFixedCollectionCore<int, T, T>, IEditableList<T>, IList<T>, IWithComparer<T>, IWithEqualityComparer<T>
 	{
+		private readonly IList<T> _list;
 		IComparer<T> IWithComparer<T>.Comparer => _list.GetComparer();
 		IEqualityComparer<T> IWithEqualityComparer<T>.Comparer => _list.GetEqualityComparer();
 		IList<T> IComposite<IList<T>>.CompositeBase => _list;
@@ -57,6 +58,7 @@ namespace PelsaVan.Collections.Generic
 	[System.Serializable]
 	sealed partial class VeiledList<T> : VeiledKeyValueCollectionCore<int, T, T>, IList<T>, IEditableList<T>
 	{
+		private readonly IList<T> _list;
 		internal VeiledList(IList<T> list)
 		{
 			Checker.ArgumentNotNull(list, 1);

@@ -10,8 +10,10 @@ namespace PelsaVan.Collections.Generic
     [Serializable]
     internal sealed partial class VeiledListArrayOut<T>
         : VeiledKeyValueSizeFixedCollectionCore<int, T, T>,
-          IEditableList<T>
+          IEditableList<T>, IList<T>
     {
+        private readonly IList<T> _list;
+
         /// <summary>
         /// The comparers come from the wrapped list, so this view orders and matches items exactly
         /// as the list does.
@@ -113,16 +115,18 @@ namespace PelsaVan.Collections.Generic
     [Serializable]
     internal partial class VeiledListVector<T>
         : VeiledKeyValueSizeFixedCollectionCore<int, T, T>,
-          IEditableList<T>
+          IEditableList<T>, IList<T>
     {
+        private readonly IEditableVector<T> _list;
+
         IComparer<T> IWithComparer<T>.Comparer
         {
-            get { return _list.GetComparer(); }
+            get { return ((IEnumerable<T>)_list).GetComparer(); }
         }
 
         IEqualityComparer<T> IWithEqualityComparer<T>.Comparer
         {
-            get { return _list.GetEqualityComparer(); }
+            get { return ((IEnumerable<T>)_list).GetEqualityComparer(); }
         }
 
         IList<T> IComposite<IList<T>>.CompositeBase
@@ -212,18 +216,20 @@ namespace PelsaVan.Collections.Generic
     [Serializable]
     internal partial class VeiledListOutVector<T>
         : VeiledKeyValueSizeFixedCollectionCore<int, T, T>,
-          IEditableList<T>
+          IEditableList<T>, IList<T>
     {
+        private readonly IVector<T> _list;
+
         IComparer<T> IWithComparer<T>.Comparer
         {
-            get { return _list.GetComparer(); }
+            get { return ((IEnumerable<T>)_list).GetComparer(); }
         }
 
         IEqualityComparer<T> IWithEqualityComparer<T>.Comparer
         {
             get
             {
-                return _list.GetEqualityComparer();
+                return ((IEnumerable<T>)_list).GetEqualityComparer();
             }
         }
 

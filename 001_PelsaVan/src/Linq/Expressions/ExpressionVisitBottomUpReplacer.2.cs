@@ -9,6 +9,8 @@ namespace PelsaVan.Linq.Expressions
 {
     internal partial class ExpressionVisitBottomUpReplacer : ExpressionVisitor, IEqualityComparer<Expression>, IEqualityComparer<LabelTarget>
     {
+        private bool _missing;
+
         /// <summary>
         /// Once set, this flag is never cleared in the shown code. After that, every visit returns
         /// its input unchanged.

@@ -9,6 +9,10 @@ namespace PelsaVan.Linq.Expressions
     {
         internal abstract partial class ExpressionVisitTopDownTypeConverterCore : ExpressionVisitor
         {
+            private readonly Func<FundamentalFunction, Delegate> _get_delegate;
+            private readonly ExpressionVisitBottomUpReplacer _owner;
+            private readonly Type _to;
+
             /// <summary>
             /// Destination is the only type this converter accepts. A node counts as converted only
             /// when its Type is exactly this type.

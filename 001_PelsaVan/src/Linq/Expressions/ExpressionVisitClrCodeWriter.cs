@@ -15,6 +15,12 @@ namespace PelsaVan.Linq.Expressions
 	/// </summary>
 	internal partial class ExpressionVisitClrCodeWriter : ExpressionVisitor
 	{
+		private readonly ClrCodeBuilder _code;
+		private bool _expects_return;
+		private readonly ExpressionFormats _format;
+		private readonly HashSet<LabelTarget> _return_labels;
+		private bool _skip_parenthesis;
+
 		internal ExpressionVisitClrCodeWriter (ClrCodeBuilder codeBuilder, ExpressionFormats format)
 		{
 			_return_labels = new HashSet<LabelTarget> ();

@@ -11,6 +11,10 @@ namespace PelsaVan.Linq.Expressions {
 	/// 
 	/// 
 	internal partial class ExpressionVisitTreeWriter : ExpressionVisitor {
+		private string _header;
+		private readonly string _header_add;
+		private readonly TextWriter _writer;
+
 
 		public ExpressionVisitTreeWriter(TextWriter writer) {
 			// Each nesting level adds this prefix, so depth 2 lines start with "   |   |".

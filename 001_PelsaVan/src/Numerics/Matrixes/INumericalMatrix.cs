@@ -1,3 +1,5 @@
+using PelsaVan.Collections.Generic;
+
 namespace PelsaVan.Numerics.Matrixes
 {
 	/// <summary>
@@ -5,12 +7,19 @@ namespace PelsaVan.Numerics.Matrixes
 	/// 型引数は、自分自身(i×j)、転置(j×i)、i×i、j×j、i×1、j×1、1×i、1×j、1×1 の行列の型、要素の型、i、j、1 の次元の型。
 	/// </summary>
 	public interface INumericalMatrix<TMIJ, TMJI, TMII, TMJJ, TMI_, TMJ_, TM_I, TM_J, TM__, T, TDI, TDJ, TD_>
+		: IMatrix<T>, ITensor<T>, INumbers<TMIJ, T>
+		where TMIJ : INumbers<TMIJ, T>
 	{
 		/// <summary>
 		/// 転置行列。
 		/// </summary>
 		/// <param name="hermitian">共役も取るなら true</param>
 		TMJI Transpose(bool hermitian);
+
+		/// <summary>
+		/// 逆行列 (正方でない行列では一般逆行列)。
+		/// </summary>
+		TMJI Inverse(MatrixInverseMethod? method, T epshilon);
 
 		/// <summary>
 		/// 行列の積。value は j×k の行列、結果は i×k の行列。
@@ -24,6 +33,7 @@ namespace PelsaVan.Numerics.Matrixes
 	/// </summary>
 	public interface ISquareMatrix<TM, TV, TVT, TS, T, TD, TD_>
 		: INumericalMatrix<TM, TM, TM, TM, TV, TV, TVT, TVT, TS, T, TD, TD, TD_>
+		where TM : INumbers<TM, T>
 	{
 		/// <summary>
 		/// 行列式。
@@ -42,6 +52,7 @@ namespace PelsaVan.Numerics.Matrixes
 	/// </summary>
 	public interface IVectorMatrix<TV, TVT, TSQ, TS, T, TD, TD_>
 		: INumericalMatrix<TV, TVT, TSQ, TS, TV, TS, TVT, TS, TS, T, TD, TD_, TD_>
+		where TV : INumbers<TV, T>
 	{
 		/// <summary>
 		/// 要素を対角に並べた正方行列。
@@ -55,6 +66,7 @@ namespace PelsaVan.Numerics.Matrixes
 	/// </summary>
 	public interface IVecTrsMatrix<TVT, TV, TSQ, TS, T, TD, TD_>
 		: INumericalMatrix<TVT, TV, TS, TSQ, TS, TV, TS, TVT, TS, T, TD_, TD, TD_>
+		where TVT : INumbers<TVT, T>
 	{
 		/// <summary>
 		/// 要素を対角に並べた正方行列。
@@ -70,6 +82,7 @@ namespace PelsaVan.Numerics.Matrixes
 		: ISquareMatrix<TMIJ, TMIJ, TMIJ, TMIJ, T, Dimension.One, Dimension.One>,
 		  IVectorMatrix<TMIJ, TMIJ, TMIJ, TMIJ, T, Dimension.One, Dimension.One>,
 		  IVecTrsMatrix<TMIJ, TMIJ, TMIJ, TMIJ, T, Dimension.One, Dimension.One>
+		where TMIJ : INumbers<TMIJ, T>
 	{
 	}
 }

@@ -11,7 +11,7 @@ namespace PelsaVan.Numerics.Matrixes
 	/// </summary>
 	[Serializable]
 	public struct SpatialAngle :
-			IVector<double>, IKeyValueCollection<int, double>
+			IVector<double>, IKeyValueCollection<int, double>, ITensor<double>
 	{
 		#region 等価性
 

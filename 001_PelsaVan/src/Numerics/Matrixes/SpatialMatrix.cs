@@ -2,8 +2,6 @@ namespace PelsaVan.Numerics.Matrixes
 {
     using PelsaVan.Collections.Generic;
     using PelsaVan.Numerics._Dimensions;
-    using PelsaVan.Numerics.Scalars;
-    using PelsaVan.Numerics.Vectors;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -21,6 +19,10 @@ namespace PelsaVan.Numerics.Matrixes
         /// True when any column contains a NaN component.
         /// </summary>
         public Boolean IsNaN => X.IsNaN || Y.IsNaN || Z.IsNaN;
+
+        private readonly SpatialVector _x;
+        private readonly SpatialVector _y;
+        private readonly SpatialVector _z;
 
         public SpatialVector X => _x;
         public SpatialVector Y => _y;

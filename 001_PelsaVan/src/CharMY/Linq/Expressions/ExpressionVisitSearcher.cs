@@ -4,12 +4,14 @@ using System.Linq;
 using System.Reflection;
 using System.Linq.Expressions;
 using System.ComponentModel;
-using CharMY.Reflection;
+using PelsaVan.Reflection;
 
-namespace CharMY.Linq.Expressions
+namespace PelsaVan.Linq.Expressions
 {
     public abstract partial class ExpressionVisitSearcher : ExpressionVisitor
     {
+        private bool _found;
+
         /// <summary>
         /// Hides object's static helpers from member lists on this type; they still behave the
         /// same.
@@ -57,6 +59,8 @@ namespace CharMY.Linq.Expressions
 
     public abstract partial class ExpressionVisitItemSearcher<T> : ExpressionVisitSearcher
     {
+        private T _found_item;
+
         protected ExpressionVisitItemSearcher() => this._found_item = default!;
 
         public bool VisitContains(Expression node, out T value)
@@ -110,6 +114,8 @@ namespace CharMY.Linq.Expressions
 
     partial class ExpressionVisitMemberSearcher<T> : ExpressionVisitItemSearcher<T> where T : class
     {
+        private readonly Func<MemberInfo, T> _checker;
+
         public ExpressionVisitMemberSearcher(Func<MemberInfo?, T?> checker)
         {
             Checker.ArgumentNotNull(checker);
@@ -123,13 +129,15 @@ namespace CharMY.Linq.Expressions
             // Any non-null result from the checker counts as a match and is reported as the found
             // item.
             if (item != null)
-                return this.Find(node, item);
+                return this.Find(node, (T)item);
             return base.Visit(node);
         }
     }
 
     partial class ExpressionVisitMemberSearcherWithKey<T> : ExpressionVisitItemSearcher<T> where T : class
     {
+        private readonly Func<MemberInfo, Expression, T> _checker;
+
         public ExpressionVisitMemberSearcherWithKey(Func<MemberInfo?, Expression, T?> checker)
         {
             Checker.ArgumentNotNull(checker);
@@ -141,13 +149,15 @@ namespace CharMY.Linq.Expressions
             var member = node.GetMember();
             var item = member.Cache().IfNotNull(member => this._checker(member, node)).Cache();
             if (item != null)
-                return this.Find(node, item);
+                return this.Find(node, (T)item);
             return base.Visit(node);
         }
     }
 
     partial class ExpressionVisitExpressionSearcher : ExpressionVisitSearcher
     {
+        private readonly Expression _search_ex;
+
         public ExpressionVisitExpressionSearcher(Expression searchEx)
             => this._search_ex = searchEx;
 
@@ -238,6 +248,10 @@ namespace CharMY.Linq.Expressions
 
     partial class ExpressionVisitorToPublicMembers : ExpressionVisitor
     {
+        private readonly ExpressionVisitPrivateMemberSearcher _private_member_searcher;
+        private readonly System.IO.TextWriter _inform_change;
+        private readonly Predicate<Type> _is_changable;
+
         public ExpressionVisitorToPublicMembers(System.IO.TextWriter informChange, Predicate<Type> isChangable)
         {
             this._private_member_searcher = new ExpressionVisitPrivateMemberSearcher();
@@ -287,6 +301,9 @@ namespace CharMY.Linq.Expressions
 
     partial class ExpressionVisitReplacer : ExpressionVisitor
     {
+        private readonly Expression _before;
+        private readonly Expression _after;
+
         public ExpressionVisitReplacer(Expression before, Expression after)
         {
             this._before = before;
@@ -312,6 +329,8 @@ namespace CharMY.Linq.Expressions
 
     partial class ExpressionVisitConstReplacer : ExpressionVisitor
     {
+        private static readonly MethodInfo __method = typeof(Expression2).GetMethod(nameof(Expression2.Const));
+
         protected override System.Linq.Expressions.Expression VisitMethodCall(MethodCallExpression node)
         {
             // The match is by name and declaring type, so every overload of the marker method is
@@ -361,6 +380,11 @@ namespace CharMY.Linq.Expressions
 
     partial class ExpressionVisitTailCall : ExpressionVisitorSingle
     {
+        private readonly Expression _call_target;
+        private readonly System.Collections.ObjectModel.ReadOnlyCollection<ParameterExpression> _parameters;
+        private readonly LabelTarget _return_label;
+        private bool _convert_invokation;
+
         private ExpressionVisitTailCall(LambdaExpression node, Expression callTarget)
         {
             Checker.ArgumentNotNull(node);
@@ -484,6 +508,9 @@ namespace CharMY.Linq.Expressions
 
         partial class VisitLoopBreak : ExpressionVisitor
         {
+            private readonly ExpressionVisitTailCall _owner;
+            private readonly LabelTarget _break;
+
             public VisitLoopBreak(LoopExpression node, ExpressionVisitTailCall owner)
             {
                 this._owner = owner;
