@@ -72,7 +72,7 @@ namespace PelsaVan
                 typeof (Dictionary<TKey, TValue>),
                 typeof (VeiledDictionary<TKey, TValue>),
                 typeof (VeiledDictionarySizeFixed<TKey, TValue>),
-                typeof (ReadOnlyDictionary<TKey, TValue>),
+                typeof (Collections.Generic.ReadOnlyDictionary<TKey, TValue>),
                 typeof (ReadOnlyKeyValueCollection<TKey, TValue>));
         }
 

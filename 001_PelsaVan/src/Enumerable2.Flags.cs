@@ -14,7 +14,7 @@ namespace PelsaVan
         public static IEnumerable<TEnum> GetFlags<TEnum>(this TEnum flags) where TEnum : struct, IComparable, IFormattable
         {
             var op = EqualityComparer<TEnum>.Default;
-            var and = OperationInfo.Invoke.And<TEnum>();
+            var and = OperationInfo.Func<TEnum>.And;
             var checkFlags = OperationCache.GetEnumCheckFlags<TEnum>();
             return checkFlags.Where(flag => op.Equals(and(flags, flag), flag));
         }

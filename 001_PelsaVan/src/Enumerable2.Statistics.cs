@@ -16,7 +16,7 @@ namespace PelsaVan
         public static double AverageAndVariance<T>(this IEnumerable<T> sequence, Func<T, double> selector, out double variance)
         {
             double average = sequence.Average(selector);
-            variance = sequence.Select(x => (selector(x) - average)).Select(OperationInfo.Invoke.Square<double>())
+            variance = sequence.Select(x => (selector(x) - average)).Select(OperationInfo.Func<double>.Square)
                 .Average();
             return average;
         }
@@ -110,7 +110,7 @@ namespace PelsaVan
         /// </summary>
         public static Dictionary<TKey, TResult> Sum<TSource, TKey, TResult>(this IEnumerable<TSource> sequence, Func<TSource, TResult> valueSelector, Func<TSource, TKey> keySelector)
         {
-            var op = OperationInfo.Invoke.Add<TResult>();
+            var op = OperationInfo.Func<TResult>.Add;
             return (from n in sequence
                     let key = keySelector(n)
                     group valueSelector(n) by key
@@ -165,7 +165,7 @@ namespace PelsaVan
 
         public static Dictionary<TOuterKey, Dictionary<TInnerKey, TResult>> Sum<TSource, TOuterKey, TInnerKey, TResult>(this IEnumerable<TSource> sequence, Func<TSource, TResult> valueSelector, Func<TSource, TOuterKey> outerKeySelector, Func<TSource, TInnerKey> innerKeySelector)
         {
-            var op = OperationInfo.Invoke.Add<TResult>();
+            var op = OperationInfo.Func<TResult>.Add;
             return (from n in sequence
                     let outerKey = outerKeySelector(n)
                     group n by outerKey

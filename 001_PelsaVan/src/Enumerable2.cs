@@ -136,7 +136,7 @@ namespace PelsaVan
 		/// </summary>
 		public static TSource Variance<TSource>(this IEnumerable<TSource> sources, bool unbiasedByAverage = false)
 		{
-			var fixedOp = OperationInfo.GetFunctions<TSource>(isDivisionSupported: true, hasSquareSupport: true, hasSqrtSupport: false);
+			var fixedOp = OperationInfo.GetFunctions<TSource>(useAdd: true, useDiv: true);
 			// The sequence is enumerated twice, once for the average and once for the squared
 			// deviations, so it must yield the same items both times.
 			var average = sources.Average();
@@ -159,7 +159,7 @@ namespace PelsaVan
 		{
 			var averageA = sources.Select(aSelector).Average();
 			var averageB = sources.Select(bSelector).Average();
-			var fixedOp = OperationInfo.GetFunctions<TResult>(isDivisionSupported: true, hasSquareSupport: true, hasSqrtSupport: false);
+			var fixedOp = OperationInfo.GetFunctions<TResult>(useAdd: true, useDiv: true);
 			var pair = sources.Select(obj => fixedOp.mul(fixedOp.sub(aSelector(obj), averageA), fixedOp.sub(bSelector(obj), averageB))).SumCore();
 			var result = fixedOp.div(pair.Value, fixedOp.Info.ConstInt(pair.Key + (unbiasedByAverage ? -1 : 0)));
 			return result;

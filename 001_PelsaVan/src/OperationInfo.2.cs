@@ -284,6 +284,16 @@ namespace PelsaVan
 		/// <summary>
 		/// 指定された型が<see cref="String"/>などの文字列の解析をサポートするかどうか返します。
 		/// </summary>
+		/// <summary>
+		/// 指定された型が文字列の解析をサポートするかどうか返します。<see cref="IsParseDefined{T}"/> を type で呼びます。
+		/// </summary>
+		public static bool IsParseDefined(Type type)
+		{
+			Checker.ArgumentNotNull(type);
+			var generic = typeof(OperationInfo).GetMethods().First(method => method.Name == nameof(IsParseDefined) && method.IsGenericMethodDefinition);
+			return (bool)generic.MakeGenericMethod(type).Invoke(null, null);
+		}
+
 		public static bool IsParseDefined<T>()
 		{
 			// Types with no operation set report parsing as unsupported instead of failing.
@@ -1786,6 +1796,32 @@ namespace PelsaVan
 			/// Pow also takes an Int32 exponent, unlike Power, whose exponent has type T.
 			/// </summary>
 			public static MethodInfo Pow<T>() => TypeInference.Cache(OperationInfo<T>.Info).IfNotNull(info => info.Pow.GetPublicMethod());
+
+			#endregion
+
+			#region ForType
+
+			// 型を引数に取る形。同じ名前の型引数の形を type で呼びます。
+			public static MethodInfo UnaryPlus(Type type) => ForType(nameof(UnaryPlus), type);
+			public static MethodInfo Negate(Type type) => ForType(nameof(Negate), type);
+			public static MethodInfo Exp(Type type) => ForType(nameof(Exp), type);
+			public static MethodInfo Ln(Type type) => ForType(nameof(Ln), type);
+			public static MethodInfo Sin(Type type) => ForType(nameof(Sin), type);
+			public static MethodInfo Cos(Type type) => ForType(nameof(Cos), type);
+			public static MethodInfo Tan(Type type) => ForType(nameof(Tan), type);
+			public static MethodInfo Add(Type type) => ForType(nameof(Add), type);
+			public static MethodInfo Subtract(Type type) => ForType(nameof(Subtract), type);
+			public static MethodInfo Multiply(Type type) => ForType(nameof(Multiply), type);
+			public static MethodInfo Divide(Type type) => ForType(nameof(Divide), type);
+			public static MethodInfo Power(Type type) => ForType(nameof(Power), type);
+			public static MethodInfo Log(Type type) => ForType(nameof(Log), type);
+
+			private static MethodInfo ForType(string name, Type type)
+			{
+				Checker.ArgumentNotNull(type, 2);
+				var generic = typeof(Method).GetMethods().First(method => method.Name == name && method.IsGenericMethodDefinition && method.GetParameters().Length == 0);
+				return (MethodInfo)generic.MakeGenericMethod(type).Invoke(null, null);
+			}
 
 			#endregion
 		}

@@ -532,7 +532,7 @@ namespace PelsaVan
             var u = t
                 ?? type.ToUnaryDelegate<T>()
                 ?? type.ToBinaryDelegate<T>()
-                ?? type.ToBinaryBooleanDelegate<T>()
+                ?? (Delegate)type.ToBinaryBooleanDelegate<T>()
                 ?? type.ToBinaryIntegerDelegate<T>();
             return u;
         }

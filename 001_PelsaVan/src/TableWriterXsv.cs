@@ -55,7 +55,7 @@ namespace PelsaVan {
         public sealed override void Write(string text) {
             // The separator is written before every cell except the first in a row. WriteLine sets
             // the flag back.
-            if(_first_value == false && _format.Separator != null) ((TextWriterComposite<TextWriter>)this).Core.Write(_format.Separator);
+            if(_first_value == false && _format.Separator != null) this.Core.Write(_format.Separator);
 
             if(_format.IsCatchable) {
                 bool is_enclosing = false;
@@ -78,7 +78,7 @@ namespace PelsaVan {
                 text = text.Replace(_format.Separator, "");
             }
 
-            ((TextWriterComposite<TextWriter>)this).Core.Write(text);
+            this.Core.Write(text);
 
             _first_value = false;
         }
@@ -88,7 +88,7 @@ namespace PelsaVan {
             // The flag is reset so the next row starts without a separator.
             _first_value = true;
 
-            ((TextWriterComposite<TextWriter>)this).Core.WriteLine();
+            this.Core.WriteLine();
         }
     }
 }

@@ -1053,7 +1053,7 @@ namespace PelsaVan
       return result;
     }
 
-    public static T GetBase<T>(T obj) where T : class
+    public static T GetBase<T>(this T obj) where T : class
     {
       if (obj == null)
         return default(T);

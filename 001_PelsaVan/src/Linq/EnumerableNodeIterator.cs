@@ -13,6 +13,12 @@ namespace PelsaVan.Linq
 			: this(@base, 0) { }
 		private EnumerableNodeIterator(IEnumerable<T> @base, int index)
 			: this(@base, ToNext(@base.Skip(index).GetEnumerator()), index) { }
+		private EnumerableNodeIterator(IEnumerable<T> @base, IEnumerator<T> @enum, int index)
+			: base(@enum != null ? index : Int32.MaxValue, @enum != null ? @enum.Current : default(T))
+		{
+			_base = @base;
+			_enum = @enum;
+		}
 
 		static System.Collections.Generic.IEnumerator<T> ToNext(System.Collections.Generic.IEnumerator<T> @enum)
 		{

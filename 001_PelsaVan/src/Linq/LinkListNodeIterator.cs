@@ -13,6 +13,12 @@ namespace PelsaVan.Linq
 		public LinkListNodeIterator(LinkedListNode<T> startNode)
 			: this(startNode, 0)
 		{ }
+		private LinkListNodeIterator(LinkedListNode<T> startNode, int index)
+			: base(startNode != null ? index : Int32.MaxValue, startNode != null ? startNode.Value : default(T))
+		{
+			_start_node = startNode;
+			_current_node = startNode;
+		}
 		protected override NodeIterator<T> StartsAtCurrentCore(int currentIndex)
 		{
 			return new LinkListNodeIterator<T>(_current_node, currentIndex);

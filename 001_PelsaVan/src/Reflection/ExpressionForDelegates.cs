@@ -8,6 +8,7 @@ namespace PelsaVan.Reflection
     using System.Linq;
     using System.Linq.Expressions;
     using System.Reflection;
+    using Text;
 
     /// <summary>
     /// 列举委托生成中需要的表达式方法
@@ -302,7 +303,7 @@ namespace PelsaVan.Reflection
                 // must be Int32.
                 var body = Expression.MakeBinary(operation, x, y);
                 if (body == null) { return null; }
-                var result = Expression.Lambda<Func<TX, TY, TResult>>(body, operation.ToString(), new[] { x, y }.Array()).Compile();
+                var result = Expression.Lambda<Func<TX, TY, TResult>>(body, operation.ToString(), TypeInference.Array(x, y)).Compile();
                 return result;
             }
             catch (Exception) { return null; }
