@@ -9,6 +9,14 @@ namespace PelsaVan.Numerics {
     [Serializable]
     public abstract partial class Complex<TComplex, T>: OperatorDefinitionFunctionalCalculable<TComplex>, IFormattable
         where TComplex: Complex<TComplex, T> where T:System.IEquatable<T> {
+        /// <summary>無効な値を表す複素数。</summary>
+        public static readonly TComplex Invalid;
+        /// <summary>虚数単位。</summary>
+        public static readonly TComplex I;
+        /// <summary>実数部。</summary>
+        private readonly T _real;
+        /// <summary>虚数部。</summary>
+        private readonly T _image;
 
         /// <summary>指定した実数および虚数を含む複素数の新しいインスタンスを初期化する。</summary>
         /// <param name="real">複素数の実数の値。</param>

@@ -14,6 +14,11 @@ namespace PelsaVan.Numerics
 
 	public partial class EquivalentExpressions : OperatorDefinitionFunctionalCalculable<EquivalentExpressions>
 	{
+		/// <summary>式ツリー。Sum, Product, Powered では初めて使う時に作られる。</summary>
+		private Expression _ex;
+		private readonly Type _type;
+		private readonly EquateOptions _option;
+
 		public EquateOptions EquateOption { get { return _option; } }
 		public Type Type { get { return _type; } }
 
@@ -1303,6 +1308,8 @@ namespace PelsaVan.Numerics
 		#region Sum
 		internal sealed partial class Sum : EquivalentExpressions
 		{
+			private readonly RoVecType _sum;
+
 
 			/// <summary>
 			/// A Sum always holds at least one term, and every term has the same type as the Sum.
@@ -1465,6 +1472,8 @@ namespace PelsaVan.Numerics
 		#region Product
 		internal sealed partial class Product : EquivalentExpressions
 		{
+			private readonly RoVecType _prod;
+
 
 			/// <summary>
 			/// A Product always holds at least one factor, and every factor has the same type as
@@ -1627,6 +1636,9 @@ namespace PelsaVan.Numerics
 		#region Power
 		internal sealed partial class Powered : EquivalentExpressions
 		{
+			private readonly EquivalentExpressions _base;
+			private readonly EquivalentExpressions _power;
+
 			/// <summary>
 			/// The base and the exponent must both already have the result type.
 			/// </summary>

@@ -69,6 +69,8 @@ namespace PelsaVan.Numerics
 
 		public static partial class UseInfo<T>
 		{
+			private static readonly OperationInfo<T> __info;
+
 			[EditorBrowsable(EditorBrowsableState.Never)]
 			public new static bool Equals(object objA, object objB) { return object.Equals(objA, objB); }
 			[EditorBrowsable(EditorBrowsableState.Never)]
@@ -195,6 +197,9 @@ namespace PelsaVan.Numerics
 
 		public static partial class ForComplex<T, TBase>
 		{
+			private static readonly OperationInfo<TBase> __base;
+			private static readonly IComplexConverter<T, TBase> __converter;
+
 			/// <summary>
 			/// False when T's info does not implement the complex converter for TBase; the complex
 			/// factories return null then, so dispatch moves on to other kinds.
@@ -397,6 +402,8 @@ namespace PelsaVan.Numerics
 
 		public static partial class ForConvertible<T, TBase>
 		{
+			private static readonly IValueConverter<T, TBase> __converter;
+
 			static ForConvertible()
 			{
 				__converter = OperationInfo.Info<T>() as IValueConverter<T, TBase>;

@@ -11,6 +11,8 @@ namespace PelsaVan.Numerics {
 
     /// <summary>プログラミングのソース コードの既定の実装を提供する。</summary>
     public abstract partial class ProgrammingCode : ElementValue<ProgrammingCode> {
+        private readonly Expression _ex;
+
 
         internal ProgrammingCode(Expression ex) {
             Checker.ArgumentNotNull(ex, 1);

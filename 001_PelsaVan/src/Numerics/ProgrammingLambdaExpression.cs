@@ -12,6 +12,12 @@ namespace PelsaVan.Numerics
     /// <typeparam name="TD">デリゲートの型</typeparam>
     public partial class ProgrammingLambdaExpression<T, TD> : ProgrammingCode<TD> where TD : class
     {
+        private readonly Expression<TD> _ex;
+        /// <summary>コンパイルしたデリゲート。初めて使う時に作られる。</summary>
+        private TD _delegate;
+        /// <summary>コンパイルを試みたかどうか</summary>
+        private bool _compiled;
+
         /// <summary>
         /// The check runs once for each TD, the first time the type is used; a TD that is not a
         /// delegate makes the type initializer fail, so the closed type cannot be used afterwards.

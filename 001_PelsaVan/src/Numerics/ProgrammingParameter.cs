@@ -11,6 +11,8 @@ namespace PelsaVan.Numerics
     /// <typeparam name="T">計算の型</typeparam>
     public partial class ProgrammingParameter<T> : ProgrammingCode<T>
     {
+        private readonly expr _ex;
+
         /// <summary>
         /// パラメータ式を取得します。
         /// </summary>

@@ -1,5 +1,4 @@
 using PelsaVan.Collections.Generic;
-using PelsaVan.Numerics.LinearsOperations;
 
 namespace PelsaVan.Numerics.Matrixes
 {

@@ -12,6 +12,9 @@ namespace PelsaVan.Numerics.Matrixes
     /// <typeparam name="T">ベクトルの要素の型</typeparam>
     public partial class AssignableVectorInTensor<T> : VectorInTensor<T>, IEditableVector<T>
     {
+        private readonly IAssignableTensor<T> _tensor;
+        private object _sync_root;
+
         /// <summary>
         /// <see cref="AssignableVectorInTensor&lt;T&gt;"/> クラスのインスタンスを初期化し、
         /// 指定したテンソルから指定した次数のベクトルを生成するように設定します。

@@ -19,6 +19,27 @@ namespace PelsaVan.Numerics.Matrixes
     public partial class DistinctIndexesIterator : Dimension.NotStaticOne.Constant.Dynamic<DistinctIndexesIterator>, IIndexes,
         IKeyValueCollection<int, int>, IComposite<IDictionary<int, int>>, IEnumerator, IDictionary<int, int>
     {
+        private readonly EditCounter _counter;
+        /// <summary>現在の順列</summary>
+        private readonly int[] _indexes;
+        /// <summary>各段の入れ替え先</summary>
+        private readonly int[] _swap_set;
+        /// <summary>選択された位置を前から、選択されていない位置を後ろから並べたもの</summary>
+        private readonly int[] _selected_i;
+        /// <summary>各位置が選択されているかどうか</summary>
+        private readonly bool[] _selected_check;
+        /// <summary>順列の符号</summary>
+        private int _sigh;
+        /// <summary>選択の変更があり、選択表の作り直しが必要かどうか</summary>
+        private bool _selection_changed;
+        /// <summary>選択された位置の数</summary>
+        private int _selection_dim;
+        /// <summary>入れ替えの進んでいる段</summary>
+        private int _swap_level;
+        /// <summary>Reset の直後かどうか</summary>
+        private bool _reseted;
+        private object _sync_root;
+
         /// <summary>
         /// indexをidxにしてよいときにtrueを返す述語です。
         /// falseを返すと、今以降の述語は呼ばれず、その順列はバックトラックします。

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using C = System.Runtime.CompilerServices;
-using T = PelsaVan.Compatible;
 using S = PelsaVan.Numerics;
 using PelsaVan.Collections.Generic;
 using ValType = PelsaVan.Numerics.ValueReferenceType;

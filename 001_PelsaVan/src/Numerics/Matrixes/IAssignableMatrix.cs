@@ -18,7 +18,7 @@ namespace PelsaVan.Numerics.Matrixes
 	/// 値の代入が可能な行列
 	/// </summary>
 	public interface IAssignableMatrix<T>
-		: IMatrix<T>, IMatrixSetter<T>, IEditableKeyValueCollection<Indexes2, T>, IAssignableTensor<T>, IAssignable<IMatrix<T>>
+		: IEditableMatrix<T>, IMatrix<T>, IMatrixSetter<T>, IEditableKeyValueCollection<Indexes2, T>, IAssignableTensor<T>, IAssignable<IMatrix<T>>
 	{
 		/// <summary>
 		/// 行列としての自分自身

@@ -5,6 +5,8 @@ namespace PelsaVan.Numerics.Matrixes
 {
     public partial class Indexes : VectorAssignableCollectionCore<int>, IIndexes
     {
+        private readonly int _rank;
+        private readonly int[] _indexes;
         /// <summary>
         /// index配列から、その順列の符号を計算します。
         /// 同値のものが1つでもあった場合は0を返します。

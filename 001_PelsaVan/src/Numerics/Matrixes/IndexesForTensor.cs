@@ -6,6 +6,8 @@ namespace PelsaVan.Numerics.Matrixes
 {
     public partial class IndexesForTensor : VectorAssignableCollectionCore<int>, IIndexes
     {
+        private readonly ITensor _tensor;
+        private readonly int[] _indexes;
         /// <summary>
         /// tensor の持つ次元の数の分のIndexesをフィールドに持つ
         /// 独自の反復可能定数を作ります

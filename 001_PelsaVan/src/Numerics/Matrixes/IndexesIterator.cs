@@ -5,6 +5,8 @@ namespace PelsaVan.Numerics.Matrixes
     /// </summary>
     public partial class IndexesIterator : Indexes
     {
+        /// <summary>Reset の直後で、次の MoveNext が移動せずに true を返すかどうか</summary>
+        private bool _reseted;
         /// <summary>
         /// With no rank given, each digit counts from 0 to dim-1, giving dim^dim states in all.
         /// </summary>

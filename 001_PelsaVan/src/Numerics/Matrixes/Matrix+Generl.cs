@@ -1,6 +1,4 @@
 using PelsaVan.Collections.Generic;
-using PelsaVan.Evaluations;
-using PelsaVan.Numerics.LinearsOperations;
 
 namespace PelsaVan.Numerics.Matrixes
 {

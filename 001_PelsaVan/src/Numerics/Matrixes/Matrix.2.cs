@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using C = System.Runtime.CompilerServices;
-using T = PelsaVan.Compatible;
 using S = PelsaVan.Numerics;
 using PelsaVan.Collections.Generic;
 using ValType = PelsaVan.Numerics.ValueReferenceType;

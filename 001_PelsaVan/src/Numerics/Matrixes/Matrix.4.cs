@@ -28,7 +28,7 @@ namespace PelsaVan.Numerics.Matrixes
             /// <para>総称一般行列。</para>
             /// <para>General matrix.</para>
             /// </summary>
-            public abstract class Square<TDI> : Generl.Dim<TDI, TDI>, IComparable<Square<TDI>>, IEquatable<Square<TDI>>
+            public abstract partial class Square<TDI> : Generl.Dim<TDI, TDI>, IComparable<Square<TDI>>, IEquatable<Square<TDI>>
                 where TDI : Dimension.NotStaticOne
             {
                 #region !!! Calculate -------------------------------------------------------------------------------------
@@ -293,7 +293,7 @@ namespace PelsaVan.Numerics.Matrixes
 
     partial class Matrix<T>
     {
-        public abstract class Scalar : Matrix<T>
+        public abstract partial class Scalar : Matrix<T>
         {
         }
     }

@@ -222,8 +222,8 @@ namespace PelsaVan.Numerics.Matrixes
                 /// The &amp; operator is scaling by a scalar, and the two overloads let the scalar
                 /// sit on either side.
                 /// </summary>
-                public static Square<TDI> operator &(Square<TDI> left, Scalar right) { return right.Multiply(left); }
-                public static Square<TDI> operator &(Scalar left, Square<TDI> right) { return left.Multiply(right); }
+                public static Square<TDI> operator &(Square<TDI> left, Scalar right) { return right.Multiply<Square<TDI>>(left); }
+                public static Square<TDI> operator &(Scalar left, Square<TDI> right) { return left.Multiply<Square<TDI>>(right); }
                 protected sealed override Matrix<TResult>.Generl.Dim<TDI, TDI> CalculateImpl<TResult>(Func<T, TResult> calc, Func<TResult, T> reverse = null)
                 {
                     return CalculateImpl2(calc, reverse);

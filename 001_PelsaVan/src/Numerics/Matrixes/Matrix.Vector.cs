@@ -17,7 +17,7 @@ namespace PelsaVan.Numerics.Matrixes
             /// <summary>
             /// <para>N次元ベクトルを主体とした行列を定義する抽象クラス。</para>
             /// </summary>
-            public abstract class Dim<TDI> : Vector
+            public abstract partial class Dim<TDI> : Vector
                 where TDI : Dimension.NotStaticOne
             {
             }

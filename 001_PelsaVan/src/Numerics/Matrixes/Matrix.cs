@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PelsaVan.Collections.Generic;
-using PelsaVan.Collections.Reader;
 using PelsaVan.ComponentModel;
 using System.Collections;
 namespace PelsaVan.Numerics.Matrixes

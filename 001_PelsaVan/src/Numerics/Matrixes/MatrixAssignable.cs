@@ -8,6 +8,7 @@ namespace PelsaVan.Numerics.Matrixes
     public abstract partial class AssignableSquare<T, TDI> : Matrix<T>.Generl.Square<TDI>, IDimension, IEnumerable, ISyncCollection, ITensor<T>
         where TDI : Dimension.NotStaticOne
     {
+        private readonly EditCounter _counter;
         /// <summary>
         /// A null counter gets a fresh EditCounter, so GetEditCounterImpl never returns null.
         /// Passing a counter lets several matrices share edit tracking.
@@ -71,6 +72,7 @@ namespace PelsaVan.Numerics.Matrixes
 
         where TDI : Dimension.NotStaticOne
     {
+        private readonly EditCounter _counter;
         /// <summary>
         /// The column dimension is fixed to one, so every vector element is at column 0.
         /// </summary>
@@ -147,6 +149,7 @@ namespace PelsaVan.Numerics.Matrixes
     public abstract partial class AssignableVecTrs<T, TDJ> : Matrix<T>.VecTrs.Dim<TDJ>, IDimension, IEnumerable, ISyncCollection, ITensor<T>
         where TDJ : Dimension.NotStaticOne
     {
+        private readonly EditCounter _counter;
         /// <summary>
         /// The row dimension is fixed to one, which makes this a single-row matrix.
         /// </summary>
@@ -200,6 +203,7 @@ namespace PelsaVan.Numerics.Matrixes
     }
     public abstract partial class AssignableScalar<T> : Matrix<T>.Scalar, IDimension, IEnumerable, ISyncCollection, ITensor<T>
     {
+        private readonly EditCounter _counter;
         /// <summary>
         /// Both dimensions are fixed to one.
         /// </summary>
@@ -254,6 +258,7 @@ namespace PelsaVan.Numerics.Matrixes
         where TDI : Dimension.NotStaticOne
         where TDJ : Dimension.NotStaticOne
     {
+        private readonly T[,] _array;
         T[,] IComposite<T[,]>.CompositeBase { get { return _array; } }
         /// <summary>
         /// Dimensions are turned into constants before reaching the base. A supplied array is used
@@ -304,6 +309,7 @@ namespace PelsaVan.Numerics.Matrixes
     internal partial class _ArraySquare<T, TDI> : AssignableSquare<T, TDI>, IComposite<T[,]>
         where TDI : Dimension.NotStaticOne
     {
+        private readonly T[,] _array;
         T[,] IComposite<T[,]>.CompositeBase { get { return _array; } }
         /// <summary>
         /// This follows the same adopt-or-allocate rule as _ArrayMatrix, with the array checked
@@ -345,6 +351,7 @@ namespace PelsaVan.Numerics.Matrixes
     internal partial class _ArrayVector<T, TDI> : AssignableVector<T, TDI>, IComposite<T[]>
         where TDI : Dimension.NotStaticOne
     {
+        private readonly T[] _array;
         T[] IComposite<T[]>.CompositeBase { get { return _array; } }
         /// <summary>
         /// A supplied array is adopted without a copy and its Length must equal DimI. Otherwise a
@@ -384,6 +391,7 @@ namespace PelsaVan.Numerics.Matrixes
     internal partial class _ArrayVecTrs<T, TDJ> : AssignableVecTrs<T, TDJ>, IComposite<T[]>
         where TDJ : Dimension.NotStaticOne
     {
+        private readonly T[] _array;
         T[] IComposite<T[]>.CompositeBase { get { return _array; } }
         /// <summary>
         /// A supplied array is adopted without a copy and its Length must equal DimJ. Otherwise a
@@ -422,6 +430,13 @@ namespace PelsaVan.Numerics.Matrixes
     }
     internal partial class _ArrayScalar<T> : AssignableScalar<T>
     {
+        private T _array;
+
+        public _ArrayScalar(Dimension.One dimI, Dimension.One dimJ, EditCounter counter)
+            : base(dimI, dimJ, counter)
+        {
+        }
+
         /// <summary>
         /// The single value is held directly in _array, and reads never refresh anything.
         /// </summary>

@@ -14,6 +14,8 @@ namespace PelsaVan.Numerics.Matrixes
     where TDI : Dimension
     where TDJ : Dimension
   {
+     private readonly TDI _dim_i;
+     private readonly TDJ _dim_j;
     /// <summary>
     /// インスタンスを初期化します。
     /// </summary>

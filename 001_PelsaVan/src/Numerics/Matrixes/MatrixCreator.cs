@@ -8,6 +8,17 @@ namespace PelsaVan.Numerics.Matrixes
     public partial class MatrixCreator<T> :
         ComponentModel.PelsaVanCore.NonElement
     {
+        private EditCounter _edit_counter;
+        private Func<IEditableMatrix<T>, Func<int>> _assign_function;
+        private Func<int, int, T> _getter;
+        private Func<int, T> _getter_vector;
+        private Func<T> _getter_scalar;
+        private Action<int, int, T> _setter;
+        private Action<int, T> _setter_vector;
+        private Action<T> _setter_scalar;
+        private ValueReferenceType _type;
+        private object _data;
+
         /// <summary>
         /// True only when a matrix getter was set or has already been derived by reading Getter. A
         /// vector or scalar getter alone still gives false here until then.

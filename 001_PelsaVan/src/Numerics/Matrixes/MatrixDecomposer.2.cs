@@ -7,6 +7,26 @@ namespace PelsaVan.Numerics.Matrixes
 {
     internal sealed class MatrixDecomposer<T> : MatrixDecomposer<IEditableMatrix<T>, T>
     {
+        /// <summary>要素の演算</summary>
+        private readonly OperationInfo<T>.FunctionsSet _f;
+        /// <summary>複素共役 (共役の無い型では値そのもの)</summary>
+        private readonly Func<T, T> _cnjg;
+        /// <summary>ハウスホルダー変換のベクトル、特異値の作業領域</summary>
+        private readonly T[] _u;
+        /// <summary>ハウスホルダー行列</summary>
+        private readonly T[,] _H;
+        /// <summary>並べ替えの作業配列。初めて使う時に作られる。</summary>
+        private Int32[] _for_sort;
+
+        public MatrixDecomposer(IEditableMatrix<T> A)
+            : base(A.DimI, A.DimJ, A)
+        {
+            this._f = OperationInfo.GetFunctions<T>(true, true, false, false);
+            this._cnjg = OperationInfo.Func<T>.NullOrConjugate ?? (value => value);
+            this._u = new T[this.DimMax];
+            this._H = new T[this.DimMax, this.DimMax];
+        }
+
         #region Private: Matrix Library
         protected sealed override Int32 GetDimI(IEditableMatrix<T> mat)
         {
@@ -1642,6 +1662,12 @@ namespace PelsaVan.Numerics.Matrixes
         /// </summary>
         internal sealed class ForArray : MatrixDecomposer<T[,], T>
         {
+            /// <summary>配列の演算を受け持つ内部の変換</summary>
+            private readonly MatrixDecomposer<T> _impl;
+            private readonly Matrix<T>.Generl.Array _array_A;
+            private readonly Matrix<T>.Generl.Array _array_L;
+            private readonly Matrix<T>.Generl.Array _array_R;
+
             public ForArray(T[,] A)
                 : base(MatrixCreator.DimI(A), MatrixCreator.DimJ(A), A)
             {

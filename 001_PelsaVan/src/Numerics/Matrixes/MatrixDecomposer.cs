@@ -11,6 +11,36 @@ namespace PelsaVan.Numerics.Matrixes
   public abstract partial class MatrixDecomposerCore
     : ComponentModel.PelsaVanCore.NonElement
   {
+     /// <summary>行列の行数・列数の上限</summary>
+     protected readonly int _dim_i_limit;
+     protected readonly int _dim_j_limit;
+     /// <summary>変換に使う行数・列数</summary>
+     private int _dim_i;
+     private int _dim_j;
+     private int _iteration;
+     private int _iteration_max;
+     private int _iteration_inner;
+     private SingularValueDecompositionMethod _method;
+
+     /// <summary>L が設定されていて使えるかどうか。</summary>
+     protected abstract bool UseableL { get; }
+     /// <summary>R が設定されていて使えるかどうか。</summary>
+     protected abstract bool UseableR { get; }
+     /// <summary>拡張ヤコビ法による特異値分解を行う関数。戻り値は階数。</summary>
+     public abstract Func<int> SvdExtendedJacobiMethod();
+     /// <summary>QR シフト法による特異値分解を行う関数。戻り値は階数。</summary>
+     public abstract Func<int> SvdQRsMethod();
+     /// <summary>拡張 QR 法による特異値分解。戻り値は階数。</summary>
+     public abstract int SvdExtendedQRMethod();
+     /// <summary>QR 分解。戻り値は階数。</summary>
+     public abstract int QRDecomposition();
+     /// <summary>LQ 分解。戻り値は階数。</summary>
+     public abstract int LQDecomposition();
+     /// <summary>上二重対角化。戻り値は階数。</summary>
+     public abstract int UpperDoubleDiagonalDecomposition();
+     /// <summary>一般逆行列の転置を A に求める関数。戻り値は階数。</summary>
+     public abstract Func<int> GeneralInverseTranspose();
+
     /// <summary>
     /// 行数列数を小さい方を取得します。
     /// </summary>
@@ -137,6 +167,16 @@ namespace PelsaVan.Numerics.Matrixes
   public abstract partial class MatrixDecomposer<TMatrix, T> : MatrixDecomposerCore
     where TMatrix : class
   {
+     private readonly TMatrix _mat_A;
+     private TMatrix _mat_L;
+     private TMatrix _mat_R;
+     private T _threashould;
+
+     /// <summary>行列の行数。</summary>
+     protected abstract int GetDimI(TMatrix mat);
+     /// <summary>行列の列数。</summary>
+     protected abstract int GetDimJ(TMatrix mat);
+
     /// <summary>
     /// この行列演算の変換元行列 A を取得します。
     /// </summary>

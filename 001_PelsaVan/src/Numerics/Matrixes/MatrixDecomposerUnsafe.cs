@@ -6,6 +6,11 @@ namespace PelsaVan.Numerics.Matrixes
 {
     internal sealed partial class MatrixDecomposerUnsafe : MatrixDecomposer<double[,], double>
     {
+        /// <summary>ハウスホルダー行列</summary>
+        private readonly double[,] _H;
+        /// <summary>ハウスホルダー変換のベクトル、特異値の作業領域</summary>
+        private readonly double[] _u;
+
         /// <summary>
         /// These sort work arrays are kept between calls and grow only when too short.
         /// </summary>

@@ -433,13 +433,13 @@ namespace PelsaVan.Numerics.Matrixes
                 /// </summary>
                 public static Dim<TDI> operator &(Dim<TDI> left, Scalar right)
                 {
-                    return right.Multiply(left);
+                    return right.Multiply<Dim<TDI>>(left);
                 }
                 public static Dim<TDI> operator &(Scalar left, Dim<TDI> right)
                 {
                     // The product is cached here, so it is computed once rather than on every
                     // read.
-                    return left.Multiply(right).Cache();
+                    return left.Multiply<Dim<TDI>>(right).Cache();
                 }
                 #endregion
                 #region IInfomable

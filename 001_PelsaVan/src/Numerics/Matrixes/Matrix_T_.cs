@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using PelsaVan.Collections.Generic;
-using PelsaVan.Numerics.Matrixes.Values;
 
 #if !PCL
 using System.Runtime.Serialization;
-using PelsaVan.Serializations;
 #endif
 
 #if LINQ

@@ -2,20 +2,20 @@ using System.Collections;
 using System.Linq.Expressions;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using PelsaVan.Extensions;
 using PelsaVan.Collections.Generic;
-using PelsaVan.Numerics.Matrixes.Values;
 
 #if !PCL
-using PelsaVan.Serializations;
 #endif
 
 namespace PelsaVan.Numerics.Matrixes
 {
    partial class Matrix<T>
    {
-      private class ReadonlyVectorCollection : VectorCollectionCore<T>
+      private partial class ReadonlyVectorCollection : VectorCollectionCore<T>
       {
+         private readonly Matrix<T> _owner;
+         private readonly IKeyValueCollection<int, T> _owner_getter;
+
          public ReadonlyVectorCollection(Matrix<T> owner)
          {
             _owner = owner;
@@ -31,6 +31,10 @@ namespace PelsaVan.Numerics.Matrixes
 
       private sealed class EditableVectorCollection : VectorAssignableCollectionCore<T>
       {
+         private readonly Matrix<T> _owner;
+         private readonly IKeyValueCollection<int, T> _owner_getter;
+         private readonly IKeyValueSetter<int, T> _owner_setter;
+
          public Matrix<T> CompositeBase { get { return _owner; } }
 
          public EditableVectorCollection(Matrix<T> owner)

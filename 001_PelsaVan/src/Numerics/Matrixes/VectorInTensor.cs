@@ -11,6 +11,11 @@ namespace PelsaVan.Numerics.Matrixes
     /// <typeparam name="T">ベクトルの要素の型</typeparam>
     public partial class VectorInTensor<T> : VectorCollectionCore<T>
     {
+        private readonly ITensor<T> _tensor;
+        private readonly IndexesForTensor _indexes;
+        /// <summary>ベクトルとして扱うテンソルの次数</summary>
+        private int _target_rank;
+
         /// <summary>
         /// <see cref="PelsaVan.Numerics.Matrixes.VectorInTensor&lt;T&gt;"/> クラスのインスタンスを初期化します。
         /// </summary>

@@ -6,6 +6,10 @@ namespace PelsaVan.Numerics.Matrixes
 		where TDI : Dimension.NotStaticOne
 		where TDJ : Dimension.NotStaticOne
 	{
+		private readonly Func<int, int, T> _items;
+		private readonly Action<int, int, T> _items_setter;
+		private readonly Func<PelsaVan.Collections.Generic.IEditableMatrix<T>, Func<int>> _assigner;
+		private readonly ValueReferenceType _type;
 		/// <summary>
 		/// Wraps a caller-supplied getter and setter as an assignable matrix. Elements are never
 		/// stored here, so every read and write goes through the delegates, and an edit is visible
@@ -65,6 +69,10 @@ namespace PelsaVan.Numerics.Matrixes
 	internal partial class _FunctionalAssignableSquare<T, TDI> : AssignableSquare<T, TDI>
 		where TDI : Dimension.NotStaticOne
 	{
+		private readonly Func<int, int, T> _items;
+		private readonly Action<int, int, T> _items_setter;
+		private readonly Func<PelsaVan.Collections.Generic.IEditableMatrix<T>, Func<int>> _assigner;
+		private readonly ValueReferenceType _type;
 		/// <summary>
 		/// Square counterpart of the functional assignable matrix. Both dimensions share the type
 		/// TDI, and the behaviour is otherwise the same.
@@ -114,6 +122,10 @@ namespace PelsaVan.Numerics.Matrixes
 	internal partial class _FunctionalAssignableVector<T, TDI> : AssignableVector<T, TDI>
 		where TDI : Dimension.NotStaticOne
 	{
+		private readonly Func<int, T> _items;
+		private readonly Action<int, T> _items_setter;
+		private readonly Func<PelsaVan.Collections.Generic.IEditableMatrix<T>, Func<int>> _assigner;
+		private readonly ValueReferenceType _type;
 		/// <summary>
 		/// Column-vector form. The second dimension is fixed to one, so the delegates take only the
 		/// row index.
@@ -163,6 +175,10 @@ namespace PelsaVan.Numerics.Matrixes
 	internal partial class _FunctionalAssignableVecTrs<T, TDJ> : AssignableVecTrs<T, TDJ>
 		where TDJ : Dimension.NotStaticOne
 	{
+		private readonly Func<int, T> _items;
+		private readonly Action<int, T> _items_setter;
+		private readonly Func<PelsaVan.Collections.Generic.IEditableMatrix<T>, Func<int>> _assigner;
+		private readonly ValueReferenceType _type;
 		/// <summary>
 		/// Row-vector form. The first dimension is fixed to one, so the delegates take only the
 		/// column index.
@@ -211,6 +227,9 @@ namespace PelsaVan.Numerics.Matrixes
 
 	internal partial class _FunctionalAssignableScalar<T> : AssignableScalar<T>
 	{
+		private readonly Func<T> _items;
+		private readonly Action<T> _items_setter;
+		private readonly ValueReferenceType _type;
 		/// <summary>
 		/// Scalar form. It takes no assigner, because copying one element needs no caller-supplied
 		/// logic.

@@ -8,6 +8,10 @@ namespace PelsaVan.Numerics.Matrixes
 		where TDI : Dimension.NotStaticOne
 		where TDJ : Dimension.NotStaticOne
 	{
+		private readonly Func<int, int, T> _items;
+		private readonly Func<PelsaVan.Collections.Generic.IEditableMatrix<T>, Func<int>> _assigner;
+		private readonly EditCounter _counter;
+		private readonly ValueReferenceType _type;
 		/// <summary>
 		/// Read-only matrix whose elements come from a caller-supplied function. Unlike the
 		/// assignable views, it keeps the edit counter itself instead of passing it to the base.
@@ -73,6 +77,10 @@ namespace PelsaVan.Numerics.Matrixes
 	internal partial class _FunctionalSquare<T, TDI> : Matrix<T>.Generl.Square<TDI>
 		where TDI : Dimension.NotStaticOne
 	{
+		private readonly Func<int, int, T> _items;
+		private readonly Func<PelsaVan.Collections.Generic.IEditableMatrix<T>, Func<int>> _assigner;
+		private readonly EditCounter _counter;
+		private readonly ValueReferenceType _type;
 		/// <summary>
 		/// Square form of the read-only functional matrix, with both dimensions of type TDI.
 		/// </summary>
@@ -129,6 +137,10 @@ namespace PelsaVan.Numerics.Matrixes
 	internal partial class _FunctionalVector<T, TDI> : Matrix<T>.Vector.Dim<TDI>
 		where TDI : Dimension.NotStaticOne
 	{
+		private readonly Func<int, T> _items;
+		private readonly Func<PelsaVan.Collections.Generic.IEditableMatrix<T>, Func<int>> _assigner;
+		private readonly EditCounter _counter;
+		private readonly ValueReferenceType _type;
 		/// <summary>
 		/// Read-only column vector. The column dimension is fixed to one, so the function takes the
 		/// row index only.
@@ -186,6 +198,10 @@ namespace PelsaVan.Numerics.Matrixes
 	internal partial class _FunctionalVecTrs<T, TDJ> : Matrix<T>.VecTrs.Dim<TDJ>
 		where TDJ : Dimension.NotStaticOne
 	{
+		private readonly Func<int, T> _items;
+		private readonly Func<PelsaVan.Collections.Generic.IEditableMatrix<T>, Func<int>> _assigner;
+		private readonly EditCounter _counter;
+		private readonly ValueReferenceType _type;
 		/// <summary>
 		/// Read-only row vector. The row dimension is fixed to one, so the function takes the
 		/// column index only.
@@ -242,6 +258,9 @@ namespace PelsaVan.Numerics.Matrixes
 
 	internal partial class _FunctionalScalar<T> : Matrix<T>.Scalar
 	{
+		private readonly Func<T> _items;
+		private readonly EditCounter _counter;
+		private readonly ValueReferenceType _type;
 		/// <summary>
 		/// Read-only scalar. It has no assigner parameter because its copy is built in
 		/// AssignFunctionImpl below.

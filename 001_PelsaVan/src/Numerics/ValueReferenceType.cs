@@ -1,6 +1,6 @@
 using System;
 
-namespace PelsaVan.Numerics.Matrixes
+namespace PelsaVan.Numerics
 {
 	/// <summary>
 	/// 行列の値がどこから来るか。
