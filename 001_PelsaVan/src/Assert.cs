@@ -22,6 +22,8 @@ namespace PelsaVan
         private static int __check_count;
         private static object __do_arg;
         private static MethodInfo __entry;
+        private const string AssertionResultAbort = "Abort";
+        private const string AssertionResultRetry = "Retry";
 
         /// <summary>
         /// GetEntryAssembly can return null, for example under an unmanaged host. The resulting
@@ -143,11 +145,11 @@ namespace PelsaVan
         [Conditional("DEBUG")] 
         public static void WriteCallingStack(int skipTrace = 1, TextWriter writer = null)
         {
-            var stacks = PelsaVan.Reflection.ModuleInfo.GetStackFrames(skipTrace);
+            var stacks = ModuleInfo.GetStackFrames(skipTrace);
 
             writer = writer ?? Console.Out;
             writer.WriteLine(
-                stacks.
+                stacks.AsEnumerable().
                 Reverse().
                 ToInformationLines().
                 ToSingleStringLines());

@@ -764,7 +764,7 @@ namespace PelsaVan
 		/// <returns>按照相同的索引位置组成新的序列，并将它们逐个返回。</returns>
 		public static IEnumerable<TResult> ZipOffset<TSource, TResult>(this IEnumerable<IEnumerable<TSource>> sources, Func<TSource[], TResult> resultSelector)
 		{
-			return sources.Zip().Select(resultSelector);
+			return sources.Zip().Select(z => z.ToArray()).Select(resultSelector);
 		}
 
 		/// <summary>
@@ -775,7 +775,7 @@ namespace PelsaVan
 		/// <returns>按照相同的索引位置组成新的序列，并将它们逐个返回。</returns>
 		public static IEnumerable<TSource[]> ZipOffset<TSource>(this IEnumerable<IEnumerable<TSource>> sources)
 		{
-			return sources.Zip();
+			return sources.Zip().Select(z => z.ToArray());
 		}
 		#endregion
 		#endregion

@@ -41,9 +41,9 @@ namespace PelsaVan
             // which gets the previous result key and an index counted from 1. A null
             // firstKeySelector throws only once a first pair is actually enumerated.
             return Enumerable.Concat(
-                pairs.Take(1).Pipe(PelsaVan.Enumerable2.AsIndexed)
+                pairs.Take(1).Pipe(PelsaVan.Enumerable2.Indexed)
                     .Select(first => TypeInference.KeyValuePair(firstKeySelector(first.Element.Key), first.Element.Value)),
-                pairs.AsIndexed()
+                pairs.Indexed()
                     .Skip(1)
                     .Scan((prev, indexed) => TypeInference.KeyValuePair(keySelector(prev.Key, indexed.Element.Key, indexed.Index), indexed.Element.Value), default(KeyValuePair<TKeyResult, TValue>))
                     );
@@ -81,9 +81,9 @@ namespace PelsaVan
             // Same shape as ScanKeys, applied to values: the first value comes from
             // firstValueSelector and the rest come from the running valueSelector.
             return Enumerable.Concat(
-                pairs.Take(1).Pipe(PelsaVan.Enumerable2.AsIndexed)
+                pairs.Take(1).Pipe(PelsaVan.Enumerable2.Indexed)
                     .Select(first => TypeInference.KeyValuePair(first.Element.Key, firstValueSelector(first.Element.Value))),
-                pairs.AsIndexed()
+                pairs.Indexed()
                     .Skip(1)
                     .Scan((prev, indexed) => TypeInference.KeyValuePair(indexed.Element.Key, valueSelector(prev.Value, indexed.Element.Value, indexed.Index)), default(KeyValuePair<TKey, TValueResult>))
                     );
@@ -113,9 +113,9 @@ namespace PelsaVan
             // The keys pass through unchanged; values are built with the same first-then-scan
             // split, and a null first selector throws once enumerated.
             return Enumerable.Concat(
-                keys.Take(1).Pipe(PelsaVan.Enumerable2.AsIndexed)
+                keys.Take(1).Pipe(PelsaVan.Enumerable2.Indexed)
                     .Select(first => TypeInference.KeyValuePair(first.Element, firstValueSelector(first.Element))),
-                keys.AsIndexed()
+                keys.Indexed()
                     .Skip(1)
                     .Scan((prev, indexed) => TypeInference.KeyValuePair(indexed.Element, valueSelector(prev.Value, indexed.Element, indexed.Index)), default(KeyValuePair<TKey, TValue>))
                     );
@@ -145,9 +145,9 @@ namespace PelsaVan
             // Keys are built from values: the first comes from firstKeySelector, and later ones
             // are scanned starting from a default key.
             return Enumerable.Concat(
-                values.Take(1).Pipe(PelsaVan.Enumerable2.AsIndexed)
+                values.Take(1).Pipe(PelsaVan.Enumerable2.Indexed)
                     .Select(first => TypeInference.KeyValuePair(firstKeySelector(first.Element), first.Element)),
-                values.AsIndexed()
+                values.Indexed()
                     .Skip(1)
                     .Scan((prev, indexed) => TypeInference.KeyValuePair(keySelector(prev.Key, indexed.Element, indexed.Index), indexed.Element), default(KeyValuePair<TKey, TValue>))
                     );

@@ -108,6 +108,11 @@ namespace PelsaVan
             var mi = GetMember<MethodInfo>(methodLambda, member => member as MethodInfo);
             return mi;
         }
+        public static MethodInfo GetMethod<TDelegate>(Expression<TDelegate> methodLambda)
+        {
+            var mi = GetMember<MethodInfo>(methodLambda, member => member as MethodInfo);
+            return mi;
+        }
 
         public static T InvokeStaticMethod<T>(Expression<Func<T>> methodLambda, Type changeGenerics, params object[] args)
         {

@@ -415,6 +415,16 @@ namespace PelsaVan
 		}
 
 		/// <summary>
+		/// 指定された型の演算情報による比較を返します。
+		/// </summary>
+		public static System.Comparison<T> Comparison<T>() => Info<T>().Compare;
+
+		/// <summary>
+		/// 指定された型の演算情報による同値比較を返します。
+		/// </summary>
+		public static EqualityComparison<T> EqualityComparison<T>() => Info<T>().Equals;
+
+		/// <summary>
 		/// <para>指定された2つのオブジェクトが等しいかどうか返します。</para>
 		/// <para><see cref="Object.ReferenceEquals"/>は行いません。</para>
 		/// </summary>
@@ -1147,6 +1157,11 @@ namespace PelsaVan
 
 			#endregion
 
+			/// <summary>
+			/// 指定された型の全ての演算をまとめた関数の組を返します。
+			/// </summary>
+			public static OperationInfo<T>.FunctionsSet GetAll<T>() => OperationInfo.Info<T>().GetFunctionSet();
+
 			#region OnePrimary
 
 			/// <summary>
@@ -1815,6 +1830,21 @@ namespace PelsaVan
 			public static MethodInfo Divide(Type type) => ForType(nameof(Divide), type);
 			public static MethodInfo Power(Type type) => ForType(nameof(Power), type);
 			public static MethodInfo Log(Type type) => ForType(nameof(Log), type);
+			public static MethodInfo Sqrt(Type type) => ForType(nameof(Sqrt), type);
+			public static MethodInfo Acos(Type type) => ForType(nameof(Acos), type);
+			public static MethodInfo Asin(Type type) => ForType(nameof(Asin), type);
+			public static MethodInfo Atan(Type type) => ForType(nameof(Atan), type);
+			public static MethodInfo Sinh(Type type) => ForType(nameof(Sinh), type);
+			public static MethodInfo Cosh(Type type) => ForType(nameof(Cosh), type);
+			public static MethodInfo Tanh(Type type) => ForType(nameof(Tanh), type);
+			public static MethodInfo Modulo(Type type) => ForType(nameof(Modulo), type);
+			public static MethodInfo And(Type type) => ForType(nameof(And), type);
+			public static MethodInfo Or(Type type) => ForType(nameof(Or), type);
+			public static MethodInfo ExclusiveOr(Type type) => ForType(nameof(ExclusiveOr), type);
+			public static MethodInfo Not(Type type) => ForType(nameof(Not), type);
+			public static MethodInfo OnesComplement(Type type) => ForType(nameof(OnesComplement), type);
+			public static MethodInfo LeftShift(Type type) => ForType(nameof(LeftShift), type);
+			public static MethodInfo RightShift(Type type) => ForType(nameof(RightShift), type);
 
 			private static MethodInfo ForType(string name, Type type)
 			{

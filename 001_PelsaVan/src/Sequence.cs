@@ -176,7 +176,7 @@ namespace PelsaVan
         {
             // A single seed pair: key 0 is the lowest index still allowed, and the value is the
             // empty prefix.
-            var dummy = TypeInference.Cache(System.Linq.Enumerable.Empty<int>()).WithKey(0).Repeat(1);
+            var dummy = TypeInference.Cache(System.Linq.Enumerable.Empty<int>()).WithKey(0).Cache().Repeat(1);
 
             System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<int, System.Collections.Generic.IEnumerable<int>>> margin_enums = dummy;
             for (int i = 0; i < take; ++i)
@@ -269,7 +269,7 @@ namespace PelsaVan
         /// <param name="takeWhile">継続条件を指定します。[]申し訳ないが、実装から不変にしてもらう。 / Break-condition.</param>
         /// <param name="nextSelector">次の値を生成するコアとなる関数。 / Core function for generating next item.</param>
         /// <returns>項の列（無限の可能性あり） / sequense-of-the-items(infinate-sequence is possible).</returns>
-        public static System.Collections.Generic.IEnumerable<TSource> For<TSource>(TSource first, System.Predicate<TSource> takeWhile, System.Func<TSource, TSource> nextSelector)
+        public static System.Collections.Generic.IEnumerable<TSource> For<TSource>(this TSource first, System.Predicate<TSource> takeWhile, System.Func<TSource, TSource> nextSelector)
         {
             // For is not an iterator, so a null nextSelector is rejected at the call.
             Checker.ArgumentNotNull(nextSelector);

@@ -258,7 +258,7 @@ namespace PelsaVan
     }
 
     /// <summary>型推測により、指定された値だけを含む列挙を返します。</summary>
-    public static IEnumerable<TSource> Enumerate<TSource>(TSource first)
+    public static IEnumerable<TSource> Enumerate<TSource>(this TSource first)
     {
       yield
         return first;
@@ -315,6 +315,21 @@ namespace PelsaVan
     {
       return new CachedItem<T>(item);
     }
+    ///<summary>型推測により、値を指定された型に変換します。列挙型へは基になる値のまま変換します。</summary>
+    public static TResult ConvertAs<TResult>(this object value)
+    {
+      if (typeof(TResult).IsEnum)
+        return (TResult)System.Enum.ToObject(typeof(TResult), value);
+
+      return (TResult)System.Convert.ChangeType(value, typeof(TResult));
+    }
+
+    ///<summary>型推測により、引数が null の場合例外を送出します。</summary>
+    public static void ArgumentNotNull<T>(this T arg)
+      where T : class
+    {
+      Checker.ArgumentNotNull(arg, 2);
+    }
     #endregion
 
     #region Swither
@@ -328,10 +343,24 @@ namespace PelsaVan
     }
 
     ///<summary>型推測により、既定の結果を持つ型判定によるスイッチを返します。</summary>
-    public static TypeInference.TypeSwitcher<TTest, TResult> TypeSwitch<TTest, TResult>(this TypeInference.CachedItem<TTest> test, TResult @default)
+    public static TypeInference.TypeSwitcher<TTest, TResult> TypeSwitch<TTest, TResult>(this TypeInference.CachedItem<TTest> test, TResult @default = default(TResult))
       where TTest : class
     {
       return new TypeInference.TypeSwitcher<TTest, TResult>(test.Item, @default);
+    }
+
+    ///<summary>型推測により、値そのものの型判定によるスイッチを返します。</summary>
+    public static TypeInference.TypeSwitcher<TTest> TypeSwitch<TTest>(this TTest test)
+      where TTest : class
+    {
+      return new TypeInference.TypeSwitcher<TTest>(test);
+    }
+
+    ///<summary>型推測により、値そのものの既定の結果を持つ型判定によるスイッチを返します。</summary>
+    public static TypeInference.TypeSwitcher<TTest, TResult> TypeSwitch<TTest, TResult>(this TTest test, TResult @default)
+      where TTest : class
+    {
+      return new TypeInference.TypeSwitcher<TTest, TResult>(test, @default);
     }
 
     ///<summary>値を指定された最小値と最大値の範囲に制限します。</summary>
@@ -1067,7 +1096,7 @@ namespace PelsaVan
       return result;
     }
 
-    public static T GetBase<T>(T obj, Func<T, T> baseSelector) where T : class
+    public static T GetBase<T>(this T obj, Func<T, T> baseSelector) where T : class
     {
       Checker.ArgumentNotNull(baseSelector);
 

@@ -10,7 +10,7 @@ namespace PelsaVan.Analysis
     /// インデックスキーの整理
     /// </summary>
     [Serializable]
-    public abstract class DataHeadSetCore<T> : ReadOnlyPipeList<T> where T : class, IDataHead
+    public abstract class DataHeadSetCore<T> : ReadOnlyPipeList<T>, IVector<T> where T : class, IDataHead
     {
         #region Conbtrol Key 
 

@@ -71,8 +71,8 @@ namespace PelsaVan.Analysis
 				if ((AggregationMethods & AggregationMethods.Max) != 0) yield return (Name + "-Max").Cache().WithValue(sender.Max);
 				if ((AggregationMethods & AggregationMethods.Min) != 0) yield return (Name + "-Min").Cache().WithValue(sender.Min);
 				if ((AggregationMethods & AggregationMethods.TotalWaight) != 0) yield return (Name + "-TotalWaight").Cache().WithValue(sender.TotalWaight);
-				if ((AggregationMethods & AggregationMethods.ValidDataCount) != 0) yield return (Name + "-ValidDataCount").Cache().WithValue(sender.ValidDataCount);
-				if ((AggregationMethods & AggregationMethods.DataCount) != 0) yield return (Name + "-DataCount").Cache().WithValue(sender.DataCount);
+				if ((AggregationMethods & AggregationMethods.ValidDataCount) != 0) yield return (Name + "-ValidDataCount").Cache().WithValue<double>(sender.ValidDataCount);
+				if ((AggregationMethods & AggregationMethods.DataCount) != 0) yield return (Name + "-DataCount").Cache().WithValue<double>(sender.DataCount);
 			}
 		}
 	}

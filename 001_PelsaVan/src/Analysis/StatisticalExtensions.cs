@@ -162,7 +162,7 @@ namespace PelsaVan.Analysis {
 			var vec = (allowCast ? data as IEditableVector<T> : null) ?? data.ToVectorCache();
 			// The length is rounded up to a power of two for the FFT. For example, a length of 5
 			// gives 8, and a length of 8 stays 8.
-			var size = 1 << (vec.Dim - 1).Log2() + 1;
+			var size = 1 << BitLogic.Log2(vec.Dim - 1) + 1;
 			if(vec.Dim == size) { return vec; }
 			// The padding is default(T). Reference types are later replaced with zero in
 			// FourierTransform.
@@ -175,8 +175,8 @@ namespace PelsaVan.Analysis {
 				where T : IEquatable<T> {
 			Checking.NotNull(f);
 			IAssignableTensor<T> result;
-			var sizes = IndexesForTensor.GetTensorDimensions(f).Select(dim => 1 << dim.Log2()); ;
-			if(sizes.Select((a, i) => a != f.Dim(i)).Any()) {
+			var sizes = IndexesForTensor.GetTensorDimensions(f).Select(dim => 1 << BitLogic.Log2(dim)); ;
+			if(sizes.Select((a, i) => a != f.TensorDim(i)).Any()) {
 				result = AssignableTensor<T>.CreateArray(sizes.Select(i => (long)i).ToArray());
 				foreach (var index in IndexesForTensor.IterateIndexes(f)) {
 					result[index] = f[index];

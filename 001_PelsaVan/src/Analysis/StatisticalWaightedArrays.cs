@@ -28,7 +28,7 @@ namespace PelsaVan.Analysis
             // When the weight vector wraps a double array, that array is used directly, so later
             // edits to it change the weights seen here; any other source, null included, gets a
             // zero-filled array of DataCount entries.
-            _waight_array = waight.TypeSwitch()
+            _waight_array = waight.Cache().TypeSwitch()
                                     .Case((IComposite<double[]> cast) => cast.CompositeBase)
                                     .Default(() => new double[DataCount]);
 

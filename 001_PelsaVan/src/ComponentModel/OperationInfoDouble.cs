@@ -80,7 +80,7 @@ namespace PelsaVan.ComponentModel
 		}
 		protected sealed override string TryRoundTrip(double value, PelsaVan.Text.NumberFormat format)
 		{
-			return TryRoundTrip<double>(format.Style.RoundTrip(), value, format.Length);
+			return TryRoundTrip<double>(format.Style.HasFlag(PelsaVan.Text.ExtendedNumberStyles.RoundTrip), value, format.Length);
 		}
 		protected sealed override string ToStringBase(double value, string format, NumberFormatInfo formatInfo)
 		{

@@ -33,7 +33,7 @@ namespace PelsaVan.ComponentModel
 				if (tps.Length == 1 && tps[0].Inherits(typeof(Delegate)))
 				{
 					__lambda_type = tps[0];
-					__copiler = new CSharpFunctionCompiler<T>((Dictionary<string, Type>)null, CompilerOptions.CompoundSimple, "MethodClass", "MethodFunction");
+					__copiler = new CSharpFunctionCompiler<T>((string)null, CompilerOptions.CompoundSimple, "MethodClass", "MethodFunction");
 				}
 			}
 		}

@@ -136,6 +136,29 @@ namespace PelsaVan.ComponentModel
 			return result;
 		}
 		/// <summary>
+		/// Reads three numbers split by the separator, in the order ToString3 writes them. Each
+		/// part is parsed with the double rules and the given format; on failure all three are NaN.
+		/// </summary>
+		internal static bool TryPaese3(string s, out double a, out double b, out double c,
+			NumberFormat format, string[] separator)
+		{
+			Checker.ArgumentNotNull(format, 2);
+			a = b = c = double.NaN;
+			if (s == null)
+				return false;
+			var parts = s.Split(separator, System.StringSplitOptions.RemoveEmptyEntries);
+			var info = OperationInfo<double>.Info;
+			if (parts.Length != 3
+				|| !info.TryParse(parts[0].Trim(), format, out a)
+				|| !info.TryParse(parts[1].Trim(), format, out b)
+				|| !info.TryParse(parts[2].Trim(), format, out c))
+			{
+				a = b = c = double.NaN;
+				return false;
+			}
+			return true;
+		}
+		/// <summary>
 		/// Held as a one-element array because TryPaese3 and ToString3 take a string array. Only
 		/// index 0 is ever read or changed.
 		/// </summary>

@@ -25,27 +25,27 @@ namespace PelsaVan.ComponentModel
 		/// <returns>由無效鍵值與指定實質值組成之變數。</returns>
 		public override T ConstInt(Int32 value)
 		{
-			return Create(ConstInvalid<TKey>(), ConstInt<TValue>(value));
+			return Create(OperationInfo.ConstInvalid<TKey>(), OperationInfo.ConstInt<TValue>(value));
 		}
 		/// <summary>建立一個鍵值為無效值、實質值為指定實質數值之變數。</summary>
 		/// <param name="value">設定實質值之實質數值。</param>
 		/// <returns>由無效鍵值與指定實質值組成之變數。</returns>
 		public override T ConstReal(Double value)
 		{
-			return Create(ConstInvalid<TKey>(), ConstReal<TValue>(value));
+			return Create(OperationInfo.ConstInvalid<TKey>(), OperationInfo.ConstReal<TValue>(value));
 		}
 		/// <summary>建立一個鍵值與實質值皆為無效值之變數。</summary>
 		/// <returns>鍵值與實質值皆為無效值之變數。</returns>
 		public override T ConstInvalid()
 		{
-			return Create(ConstInvalid<TKey>(), ConstInvalid<TValue>());
+			return Create(OperationInfo.ConstInvalid<TKey>(), OperationInfo.ConstInvalid<TValue>());
 		}
 		/// <summary>取得一個值，指出變數之鍵值與實質值是否皆為有效值。</summary>
 		/// <param name="value">要檢查之變數。</param>
 		/// <returns>若鍵值與實質值皆為有效值，則為 TRUE，否則為 FALSE。</returns>
 		public override Boolean IsValid(T value)
 		{
-			return IsValid<TKey>(GetKey(value)) && IsValid<TValue>(GetValue(value));
+			return OperationInfo.IsValid<TKey>(GetKey(value)) && OperationInfo.IsValid<TValue>(GetValue(value));
 		}
 
 		#endregion
@@ -57,7 +57,7 @@ namespace PelsaVan.ComponentModel
 		/// <returns>實質值取整後之整數數值。</returns>
 		public override Int32 Floor(T value)
 		{
-			return Floor<TValue>(GetValue(value));
+			return OperationInfo.Floor<TValue>(GetValue(value));
 		}
 		/// <summary>
 		/// 檢查指定之變數之實質值是否與指定之數值相同。
@@ -67,7 +67,7 @@ namespace PelsaVan.ComponentModel
 		/// <returns>若兩個數值相同，便會返回 TRUE，否則便會傳回 FALSE。</returns>
 		public override Boolean IsSameValue(T value, Int32 compareValue)
 		{
-			return IsSameValue<TValue>(GetValue(value), compareValue);
+			return OperationInfo.IsSameValue<TValue>(GetValue(value), compareValue);
 		}
 
 		#endregion
@@ -193,8 +193,8 @@ namespace PelsaVan.ComponentModel
 			get
 			{
 				var cache1 = OperationInfo<TKey>.Info.Cache();
-				return cache1.IfNotNull(cache => cache.InputFormat, null) ??
-						OperationInfo<TValue>.Info.Cache().IfNotNull(cache => cache.InputFormat, null) ??
+				return cache1.IfNotNull(cache => cache.InputFormat) ??
+						OperationInfo<TValue>.Info.Cache().IfNotNull(cache => cache.InputFormat) ??
 							base.InputFormat;
 			}
 		}
@@ -207,8 +207,8 @@ namespace PelsaVan.ComponentModel
 			get
 			{
 				var cache1 = OperationInfo<TKey>.Info.Cache();
-				return cache1.IfNotNull(cache => cache.OutputFormat, null) ??
-						OperationInfo<TValue>.Info.Cache().IfNotNull(cache => cache.OutputFormat, null) ??
+				return cache1.IfNotNull(cache => cache.OutputFormat) ??
+						OperationInfo<TValue>.Info.Cache().IfNotNull(cache => cache.OutputFormat) ??
 							base.OutputFormat;
 			}
 		}

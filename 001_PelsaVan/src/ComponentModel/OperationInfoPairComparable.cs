@@ -21,7 +21,7 @@ namespace PelsaVan.ComponentModel
         /// <returns>若相等，則為 TRUE，否則為 FALSE。</returns>
         public sealed override bool Equals(T x, T y)
         {
-            return ValueEquals(x, y);
+            return OperationInfo.ValueEquals(x, y);
         }
         /// <summary>
         /// 以變數本身之大小比較比較兩個變數。
@@ -31,7 +31,7 @@ namespace PelsaVan.ComponentModel
         /// <returns>比較之結果。</returns>
         public sealed override int Compare(T x, T y)
         {
-            return ValueCompare(x, y);
+            return OperationInfo.ValueCompare(x, y);
         }
         #endregion
     }

@@ -203,7 +203,7 @@ namespace PelsaVan.ComponentModel
         {
             var c =
                 TypeInference.Cache(OperationInfo<T>.Info)
-                    .IfNotNull(info => ProgramCoding.Value<T>(value(info)), null);
+                    .IfNotNull(info => ProgramCoding.Value<T>(value(info)));
             return c;
         }
 
@@ -240,7 +240,7 @@ namespace PelsaVan.ComponentModel
 
         public sealed override bool IsValid(ProgrammingCode<T> value)
         {
-            var b = null != value;
+            var b = null != (object)value;
             return b;
         }
     }

@@ -1,6 +1,5 @@
 using PelsaVan.Collections.Generic;
 using PelsaVan.Linq.Expressions;
-using PelsaVan.Mathmatics;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

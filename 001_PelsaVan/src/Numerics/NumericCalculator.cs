@@ -76,6 +76,8 @@ namespace PelsaVan.Numerics
 			[EditorBrowsable(EditorBrowsableState.Never)]
 			public new static bool ReferenceEquals(object objA, object objB) { return object.ReferenceEquals(objA, objB); }
 
+			private static readonly OperationInfo<T> __info;
+
 			static UseInfo()
 			{
 				__info = OperationInfo.Info<T>();
@@ -205,6 +207,9 @@ namespace PelsaVan.Numerics
 			/// factories return null then, so dispatch moves on to other kinds.
 			/// </summary>
 			public static bool IsAvailable { get { return __converter != null && __base != null; } }
+
+			private static readonly OperationInfo<TBase> __base;
+			private static readonly IComplexConverter<T, TBase> __converter;
 
 			static ForComplex()
 			{
@@ -923,6 +928,18 @@ namespace PelsaVan.Numerics
 			if (ret == null)
 			{
 				ret = ExpressionForDelegates.ToFunc<T, int, T>(Expression2.ToExpressionType(func));
+			}
+
+			return ret;
+		}
+
+		public static Func<T, T, bool> ToBinaryBooleanFunc<T>(OperationInfo<T> info, FundamentalFunction func)
+		{
+			Func<T, T, bool> ret = ToFunc<Func<T, T, bool>, T>(info, func, null, null, ToBinaryBooleanFuncInfo<T>);
+
+			if (ret == null)
+			{
+				ret = ExpressionForDelegates.ToFunc<T, bool>(Expression2.ToExpressionType(func));
 			}
 
 			return ret;

@@ -58,6 +58,30 @@ namespace PelsaVan.Numerics {
                     .Default(() => new Numerics.ProgrammingValue<T>(ex));
         }
 
+        /// <summary>
+        /// The untyped form of <see cref="FromLambdaExpression{T, TD}(Expression{TD})"/>: the result
+        /// type and the delegate type are taken from the lambda.
+        /// </summary>
+        public static ProgrammingCode FromLambdaExpression(LambdaExpression ex) {
+            ex.ArgumentNotNull();
+
+            var method = new Func<Expression<Action>, ProgrammingLambdaExpression<object, Action>>(FromLambdaExpression<object, Action>)
+                .Method.GetGenericMethodDefinition().MakeGenericMethod(ex.ReturnType, ex.Type);
+            return (ProgrammingCode)method.Invoke(null, new object[] { ex });
+        }
+
+        /// <summary>
+        /// The untyped form of <see cref="FromExpression{T}(Expression)"/>: the type is the
+        /// expression's own static type.
+        /// </summary>
+        public static ProgrammingCode FromExpression(Expression ex) {
+            ex.ArgumentNotNull();
+
+            var method = new Func<Expression, ProgrammingCode<object>>(FromExpression<object>)
+                .Method.GetGenericMethodDefinition().MakeGenericMethod(ex.Type);
+            return (ProgrammingCode)method.Invoke(null, new object[] { ex });
+        }
+
         public static ProgrammingValue<T> Value<T>(T value) {
             return new Numerics.ProgrammingValue<T>(Expression.Constant(value, typeof(T)));
         }

@@ -303,7 +303,7 @@ namespace PelsaVan.Reflection
                     .NextAssignment()
                     .NextItem(p.Name)
                     .EndStatement()
-                : TypeInference.Null<Action<ParameterInfo>>();
+                : TypeInference.Null<Action<ParameterInfo>>().Item;
 
             Definition(property, getter, setter);
         }

@@ -198,7 +198,7 @@ namespace PelsaVan.Reflection {
             frames = frames ?? ModuleInfo.GetStackFrames(1);
             var selector = frames
                 .SelectMany((frame, i) => (frame == null) ? Enumerable.Empty<string>()
-                : new[] { "", i + ": " + frame.GetMethod().GetDifinition(), frame.GetFileName().Cache().IfNotNull(name => name.Split('\\', '/').LastOrDefault(""), null)}.ToArray()
+                : new[] { "", i + ": " + frame.GetMethod().GetDifinition(), frame.GetFileName().Cache().IfNotNull(name => name.Split('\\', '/').LastOrDefault(""))}.ToArray()
                 .Concat(CallCode(frame)))
                 .Where(element => element != null);
             return selector;
@@ -604,7 +604,7 @@ namespace PelsaVan.Reflection {
             // This fallback runs only when declaring is null and the member is not static.
             if(result == null && declaring == null && !IsStatic(origine))
                 result = parameterTypes.Concat(new[] { getReturnType(origine) })
-                    .Zip(parameters.Concat(new[] { returns }), Pair.Create<Type>)
+                    .Zip(parameters.Concat(new[] { returns }), TypeInference.KeyValuePair<Type, Type>)
                     .Where(pair => pair.Key != pair.Value && pair.Key == origine.DeclaringType)
                     .Select(pair => pair.Value)
                     .SelectMany(cand => cand.GetInheritTypes()).Distinct()

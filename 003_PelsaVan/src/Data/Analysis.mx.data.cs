@@ -28,7 +28,7 @@ namespace PelsaVan.Data
       params DataHeaderAdapterCore.SchemeCore[] otherHeaders)
       : this(
       converter
-      ?? ValueConverters.StringConverter<T>(initializeValue: initializeValue),
+      ?? ValueConverters.StringConverter<T>(defaultValue: initializeValue),
       otherHeaders.Any(header => header.Key == DataHeadKeys.Setter)
       ? otherHeaders
       : otherHeaders.ConcatItem(DataTableCore.SetterScheme(initializeValue)),

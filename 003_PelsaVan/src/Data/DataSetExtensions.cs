@@ -221,5 +221,29 @@ namespace PelsaVan.Data
                 });
             });
         }
+
+        // WriteClassCode が生成するクラスのメンバーを列から与える。名前と型だけが使われるので、
+        // 生成されるクラスが必ず継承する DynamicCandicate<> を宣言する型とする。
+        private static FieldInfo GetField(this IDataHead head)
+        {
+            return typeof(DynamicCandicate<>).DefineField("_" + ToArgumentName(head.Name), head.ValueType);
+        }
+        private static PropertyInfo GetProperty(this IDataHead head)
+        {
+            return head.GetProperty(head.Name);
+        }
+        private static PropertyInfo GetProperty(this IDataHead head, string name)
+        {
+            return typeof(DynamicCandicate<>).DefineProperty(DataCollections.ToCodeWord(name), head.ValueType);
+        }
+        private static ParameterInfo GetArgument(this IDataHead head)
+        {
+            return head.ValueType.ToParameter(ToArgumentName(head.Name));
+        }
+        private static string ToArgumentName(string name)
+        {
+            var word = DataCollections.ToCodeWord(name);
+            return char.ToLowerInvariant(word[0]) + word.Substring(1);
+        }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using PelsaVan.Collections.Generic;
 using PelsaVan.Analysis;
 using PelsaVan.ComponentModel;
+using PelsaVan.IO;
 
 namespace PelsaVan.Data {
 	/// <summary>
@@ -133,7 +134,7 @@ namespace PelsaVan.Data {
 		}
 
 		public System.Windows.Forms.DialogResult Show(System.Windows.Forms.IWin32Window owner = null) {
-			var view = PelsaVan.Windows.Forms.WindowForms.MatrixGridView(this, forcePrivateTable: true);
+			var view = PelsaVan.Windows.Forms.WindowForms.MatrixGridView(this, otherPages: false);
 			return view.ShowDialog(owner);
 		}
 		#endregion

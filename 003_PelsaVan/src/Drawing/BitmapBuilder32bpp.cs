@@ -5,10 +5,7 @@ namespace PelsaVan.Drawing
 {
 	using ComponentModel = global::PelsaVan.ComponentModel.PelsaVanCore;
 
-	using ExceptionTypes;
 
-	using PelsaVan.Caches;
-	using PelsaVan.Designing;
 	using PelsaVan.Text;
 
 	using PointF = global::System.Drawing.PointF;

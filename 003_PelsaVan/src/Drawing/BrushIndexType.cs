@@ -10,5 +10,7 @@ namespace PelsaVan.Drawing
         /// outside that range.
         /// </summary>
         Max, Undefined = -1,
+        /* hatch (values of System.Drawing.Drawing2D.HatchStyle, taken by SetIndex as the hatch) */
+        LargeGrid = 4, VerticalHorizontalHatch = 4, LargeCheckeredPattern = 50, Outline = 51,
     }
 }

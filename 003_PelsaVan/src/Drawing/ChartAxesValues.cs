@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using A = PelsaVan.TypeInference;
-using C = PelsaVan.Collections.CollectionExtensions;
 using D = PelsaVan.Collections.Generic.CollectionExtensions;
 
 namespace PelsaVan.Drawing

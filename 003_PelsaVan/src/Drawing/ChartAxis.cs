@@ -435,22 +435,22 @@ namespace PelsaVan.Drawing
 
             // 名前
             this.Label = this._label
-                         ?? TypeInference.Cache( header.GetInformationValue( DK.LABEL ) )
+                         ?? TypeInference.Cache( header.GetInformationValue( DK.Label ) )
                              .IfNotNull( label => label.ToSeparatedWords() );
-            this.Unit = this.Unit ?? header.GetInformationValue( DK.UNIT );
+            this.Unit = this.Unit ?? header.GetInformationValue( DK.Unit );
 
             // 値の上下限
             if ( (this.Options & ChartAxialValueOptions.MaximumFix) == 0 )
-                this.MaximumValue = OperationInfoConverter.To( header.GetInformationValue( DK.MAXIMUM ) ?? "", double.NaN );
+                this.MaximumValue = OperationInfoConverter.To( header.GetInformationValue( DK.AxialMaximumValue ) ?? "", double.NaN );
             if ( (this.Options & ChartAxialValueOptions.MinimumFix) == 0 )
-                this.MinimumValue = OperationInfoConverter.To( header.GetInformationValue( DK.MINIMUM ) ?? "", double.NaN );
+                this.MinimumValue = OperationInfoConverter.To( header.GetInformationValue( DK.AxialMinimumValue ) ?? "", double.NaN );
             // 目盛りの値
-            this.IntervalLabel = OperationInfoConverter.To( header.GetInformationValue( DK.LABEL_INTERVAL ) ?? "", this.IntervalLabel );
-            this.IntervalScale = OperationInfoConverter.To( header.GetInformationValue( DK.SCALE_INTERVAL ) ?? "", this.IntervalScale );
-            this.IntervalMain = OperationInfoConverter.To( header.GetInformationValue( DK.MAIN_INTERVAL ) ?? "", this.IntervalMain );
+            this.IntervalLabel = OperationInfoConverter.To( header.GetInformationValue( DK.AxialIntervalLabel ) ?? "", this.IntervalLabel );
+            this.IntervalScale = OperationInfoConverter.To( header.GetInformationValue( DK.AxialIntervalScale ) ?? "", this.IntervalScale );
+            this.IntervalMain = OperationInfoConverter.To( header.GetInformationValue( DK.AxialIntervalMain ) ?? "", this.IntervalMain );
             // 軸の位置と軸線のオプション
-            this.Cross = OperationInfoConverter.To( header.GetInformationValue( DK.AXIS_POSITION ) ?? "", this.Cross );
-            this.Options = OperationInfoConverter.To( header.GetInformationValue( DK.AXIS_OPTIONS ) ?? "", this.Options );
+            this.Cross = OperationInfoConverter.To( header.GetInformationValue( DK.AxialCross ) ?? "", this.Cross );
+            this.Options = OperationInfoConverter.To( header.GetInformationValue( DK.AxialOptions ) ?? "", this.Options );
         }
 
         // data の綱引きを行い、この XY 軸に反映します。
@@ -471,16 +471,16 @@ namespace PelsaVan.Drawing
 
             var NAN = new PointF( float.NaN, float.NaN );
 
-            information_label = TypeInference.Cache( header.GetInformationValue( DK.LABEL ) ).IfNotNull( label => label.ToSeparatedWords() );
-            information_unit = header.GetInformationValue( DK.UNIT );
+            information_label = TypeInference.Cache( header.GetInformationValue( DK.Label ) ).IfNotNull( label => label.ToSeparatedWords() );
+            information_unit = header.GetInformationValue( DK.Unit );
 
-            information_maximum = OperationInfoConverter.To( header.GetInformationValue( DK.MAXIMUM ) ?? "", NAN );
-            information_minimum = OperationInfoConverter.To( header.GetInformationValue( DK.MINIMUM ) ?? "", NAN );
-            interval_label = OperationInfoConverter.To( header.GetInformationValue( DK.LABEL_INTERVAL ) ?? "", NAN );
-            interval_scale = OperationInfoConverter.To( header.GetInformationValue( DK.SCALE_INTERVAL ) ?? "", NAN );
-            interval_main = OperationInfoConverter.To( header.GetInformationValue( DK.MAIN_INTERVAL ) ?? "", NAN );
-            position = OperationInfoConverter.To( header.GetInformationValue( DK.AXIS_POSITION ) ?? "", NAN );
-            options = header.GetInformationValue( DK.AXIS_OPTIONS ) ?? "";
+            information_maximum = OperationInfoConverter.To( header.GetInformationValue( DK.AxialMaximumValue ) ?? "", NAN );
+            information_minimum = OperationInfoConverter.To( header.GetInformationValue( DK.AxialMinimumValue ) ?? "", NAN );
+            interval_label = OperationInfoConverter.To( header.GetInformationValue( DK.AxialIntervalLabel ) ?? "", NAN );
+            interval_scale = OperationInfoConverter.To( header.GetInformationValue( DK.AxialIntervalScale ) ?? "", NAN );
+            interval_main = OperationInfoConverter.To( header.GetInformationValue( DK.AxialIntervalMain ) ?? "", NAN );
+            position = OperationInfoConverter.To( header.GetInformationValue( DK.AxialCross ) ?? "", NAN );
+            options = header.GetInformationValue( DK.AxialOptions ) ?? "";
 
             if ( information_label != null )
             {

@@ -1,8 +1,6 @@
 using System;
 using static PelsaVan.ComponentModel.PelsaVanCore;
 using PelsaVan.Collections.Generic;
-using PelsaVan.ComponentModel.Generic;
-using PelsaVan.ComponentModel.Serialization;
 
 namespace PelsaVan.Drawing
 {

@@ -990,7 +990,7 @@ namespace PelsaVan.Drawing
 
                 if (sub)
                 {
-                    lt |= ChartAxisType.Sub;
+                    lt = lt.ToSub();
                 }
 
                 var wd = (float)Values[lt];
@@ -2152,9 +2152,61 @@ namespace PelsaVan.Drawing
 
                 var message = OperationInfoConverter.ToString(statistics.CorrelationCoefficient, NumberFormats.DefaultFloat);
 
-                message += cosT.TestResultLevel();
+                message += Statistics.TestResultLevel(cosT);
 
                 TextInformation.__SetApproximatedLineInfo(message);
+            }
+        }
+
+        #endregion
+
+        #region .Multi
+
+        // LineRank2, LineRank3: the least-squares polynomial of that degree (y on x; x on y for MinimizingXError),
+        // drawn as a polyline through the unit square.
+        private void DrawApproximatedLineCoreRankMulti(Graphics2D g, IEnumerable<System.Drawing.PointF> records, FigureStyle style)
+        {
+            var degree = ((int)(Format.ApproximatedLineOptions & ChartApproximatedLineOptions.LineRankMask) >> 8) + 1;
+            var swap = (Format.ApproximatedLineOptions & __aproximated_line_mask) == ChartApproximatedLineOptions.MinimizingXError;
+            var points = records.Where(p => p.IsValid()).Select(p => swap ? new System.Drawing.PointF(p.Y, p.X) : p).ToArray();
+
+            if (points.Length <= degree) { return; }
+
+            // normal equations: Σ x^(i+j) c_j = Σ x^i y
+            var n = degree + 1;
+            var a = new double[n, n + 1];
+            foreach (var p in points)
+            {
+                for (int i = 0; i < n; i++)
+                {
+                    for (int j = 0; j < n; j++) { a[i, j] += Math.Pow(p.X, i + j); }
+                    a[i, n] += Math.Pow(p.X, i) * p.Y;
+                }
+            }
+            for (int k = 0; k < n; k++)
+            {
+                var pivot = Enumerable.Range(k, n - k).OrderByDescending(r => Math.Abs(a[r, k])).First();
+                if (Math.Abs(a[pivot, k]) < 1e-12) { return; }
+                for (int j = 0; j <= n; j++) { var t = a[k, j]; a[k, j] = a[pivot, j]; a[pivot, j] = t; }
+                for (int r = 0; r < n; r++)
+                {
+                    if (r == k) { continue; }
+                    var f = a[r, k] / a[k, k];
+                    for (int j = k; j <= n; j++) { a[r, j] -= f * a[k, j]; }
+                }
+            }
+
+            const int steps = 64;
+            var last = default(System.Drawing.PointF?);
+            for (int s = 0; s <= steps; s++)
+            {
+                var x = (double)s / steps;
+                var y = Enumerable.Range(0, n).Sum(i => a[i, n] / a[i, i] * Math.Pow(x, i));
+                var q = swap ? new System.Drawing.PointF((float)y, (float)x) : new System.Drawing.PointF((float)x, (float)y);
+                var inner = -0.0001 <= y && y <= 1.0001;
+                var point = ToImagePoint(q);
+                if (inner && last.HasValue) { g.DrawLine(last.Value.X, last.Value.Y, point.X, point.Y, style.Pen); }
+                last = inner ? point : default(System.Drawing.PointF?);
             }
         }
 
@@ -2699,6 +2751,25 @@ namespace PelsaVan.Drawing
 
         #region ImageCreatorFrom<TSource, T>
 
+        /// <summary>この作成オブジェクトの型を TCreator として、レコードからイメージ作成オブジェクトを作ります。</summary>
+        public ImageCreator ToImageCreator<T>(IEnumerable<T> records, Action<T, FigureStyle> styles, IEnumerable<KeyValuePair<ChartAxisType, IDataSelectorFrom<T>>> selectors)
+        {
+            return ToImageCreatorOfType(new[] { GetType(), typeof(T) }, records, styles, selectors);
+        }
+
+        /// <summary>この作成オブジェクトの型を TCreator として、selector で変換したレコードからイメージ作成オブジェクトを作ります。</summary>
+        public ImageCreator ToImageCreator<T, TSource>(IEnumerable<T> records, Func<IEnumerable<T>, IEnumerable<TSource>> selector, Action<TSource, FigureStyle> styles, IEnumerable<KeyValuePair<ChartAxisType, IDataSelectorFrom<TSource>>> selectors)
+        {
+            return ToImageCreatorOfType(new[] { GetType(), typeof(TSource), typeof(T) }, records, selector, styles, selectors);
+        }
+
+        private ImageCreator ToImageCreatorOfType(Type[] typeArguments, params object[] arguments)
+        {
+            var core = typeof(ChartCreator).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .First(m => m.Name == nameof(ToImageCreatorCore) && m.GetGenericArguments().Length == typeArguments.Length);
+            return (ImageCreator)core.MakeGenericMethod(typeArguments).Invoke(this, arguments);
+        }
+
         private ImageCreator ToImageCreatorCore<TCreator, T>(IEnumerable<T> records, Action<T, FigureStyle> styles, IEnumerable<KeyValuePair<ChartAxisType, IDataSelectorFrom<T>>> selectors)
             where TCreator : ChartCreator
         {
@@ -2741,7 +2812,7 @@ namespace PelsaVan.Drawing
         {
             // The axis comes from the selector's axis-type information, else from its name, else
             // Default.
-            return OperationInfoConverter.To(s.GetInformationValue(DataCollections.AxisType) ?? s.Name, ChartAxisType.Default);
+            return OperationInfoConverter.To(s.GetInformationValue(DataHeadKeys.AxialType) ?? s.Name, ChartAxisType.Default);
         }
 
         #endregion

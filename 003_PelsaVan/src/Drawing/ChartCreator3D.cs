@@ -6,14 +6,12 @@ using System.Drawing;
 namespace PelsaVan.Drawing
 {
 	using PelsaVan.Analysis;
-    using PelsaVan.Caches;
 	using PelsaVan.Collections;
 	using PelsaVan.Data;
 	using PelsaVan.Numerics;
 	using PelsaVan.Numerics.Matrixes;
 	using PelsaVan.Text;
 
-	using ExceptionTypes;
 
     /// <summary>グラフのイメージを生成します。</summary>
 	[Serializable()]

@@ -6,7 +6,9 @@ namespace PelsaVan.Drawing
         /// <summary>
         /// Hsv starts at 4, leaving 2 and 3 unused after RgbGammaCorrection.
         /// </summary>
-        Hsv = RgbGammaCorrection + 3, HsvForward, HsvReverse
+        Hsv = RgbGammaCorrection + 3, HsvForward, HsvReverse,
+        /// <summary>CIE L*a*b* 色空間で混合します。</summary>
+        Lab
     }
 
 }

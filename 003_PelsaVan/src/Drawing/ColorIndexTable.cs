@@ -304,7 +304,7 @@ namespace PelsaVan.Drawing
 			Checker.ArgumentTrue(_colors.Length > 0);
 			// + binds tighter than <<, so this is 1 << (Log2(length - 1) + 1), a power of two
 			// sized to hold every counted color.
-			var maxi = 1 << (_colors.Length - 1).Log2() + 1;
+			var maxi = 1 << BitLogic.Log2(_colors.Length - 1) + 1;
 			var res = new ColorIndexTable(maxi, args);
 			res._colors.Reset(_colors);
 			return res;

@@ -30,6 +30,28 @@ namespace PelsaVan.Drawing
             MaxIteration = iteration;
         }
 
+        /// <summary>
+        /// Default arguments (32 iterations, index margin 1).
+        /// </summary>
+        public static ColorTableMergeArguments Default { get { return new ColorTableMergeArguments(); } }
+
+        /// <summary>
+        /// Arguments that keep no index margin out of the merged colors.
+        /// </summary>
+        public static ColorTableMergeArguments IndexOut { get { return new ColorTableMergeArguments() { IndexMargin = 0 }; } }
+
+        /// <summary>
+        /// Combines two arguments: the larger iteration, the smaller index margin and the distance of the left.
+        /// </summary>
+        public static ColorTableMergeArguments operator |(ColorTableMergeArguments a, ColorTableMergeArguments b)
+        {
+            return new ColorTableMergeArguments(Math.Max(a.MaxIteration, b.MaxIteration))
+            {
+                IndexMargin = Math.Min(a.IndexMargin, b.IndexMargin),
+                ItemToCenterDistance = a.ItemToCenterDistance,
+            };
+        }
+
         Func<Color, Color, double> _distance2 = Colors.DistancePolerYuv;
         /// <summary>
         /// Distance function of two colors.

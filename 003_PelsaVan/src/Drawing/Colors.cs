@@ -93,11 +93,11 @@ namespace PelsaVan.Drawing
         /// <para>色相が一周すると明度が一周するのでクロマトキー用の色に使いやすくなる。</para>
         /// </remarks>
         /// <param name="color">対象の色。</param>
-        /// <param name="hueDif">色相差分(-255～255)</param>
-        /// <param name="saturationDif">彩度差分(-255～255)。無変更は0</param>
-        /// <param name="valueDif">明度差分(-255～255)。無変更は0</param>
+        /// <param name="hue">色相差分(-255～255)</param>
+        /// <param name="sat">彩度差分(-255～255)。無変更は0</param>
+        /// <param name="val">明度差分(-255～255)。無変更は0</param>
         /// <returns>色。</returns>
-        public static Color AddHsv(this Color color, int hueDif, int saturationDif = 0, int valueDif = 0)
+        public static Color AddHsv(this Color color, int hue, int sat = 0, int val = 0)
         {
             // アルファについて
             var alpha = color.A;
@@ -107,7 +107,7 @@ namespace PelsaVan.Drawing
             // Only the hue is left unclamped, because HsvtoRgb masks it and so it wraps around the
             // colour wheel. Saturation and value are clamped, since masking them would wrap 256 to
             // 0.
-            Color result = FromHsv(h + hueDif, (s + saturationDif).Limit(0, 255), (v + valueDif).Limit(0, 255), 255);
+            Color result = FromHsv(h + hue, (s + sat).Limit(0, 255), (v + val).Limit(0, 255), 255);
             // アルファ再計算
             result = result.AddRgbA(0, 0, 0, alpha - result.A);
             return result;
@@ -780,6 +780,15 @@ namespace PelsaVan.Drawing
                         (color.B + (int)((target.B - color.B) * ratio)).Limit(0, 255)
                         );
                     break;
+                case ColorBlendMode.Lab:
+                    var lab1 = color.SRgbToCieXyz50().CieXyz50ToLabs();
+                    var lab2 = target.SRgbToCieXyz50().CieXyz50ToLabs();
+                    result = new SpatialVector(
+                        lab1.X + (lab2.X - lab1.X) * ratio,
+                        lab1.Y + (lab2.Y - lab1.Y) * ratio,
+                        lab1.Z + (lab2.Z - lab1.Z) * ratio
+                        ).LabsToCieXyz50().CieXyz50TosRgb();
+                    break;
                 case ColorBlendMode.Hsv:
                 case ColorBlendMode.HsvForward:
                 case ColorBlendMode.HsvReverse:
@@ -1034,14 +1043,14 @@ namespace PelsaVan.Drawing
         /// <param name="a">値。彩度を100%にした時に一番近くにある色になる。</param>
         /// <param name="b">値。明度を上げる。</param>
         /// <returns>bを変更した色</returns>
-        public static Color MakeContrast(this Color a, Color b, int value, int satur = 0, int hue = 0)
+        public static Color MakeContrast(this Color a, Color b, int min, int sat = 0, int hue = 0)
         {
             int hA = 0, hB = 0;
             a.ToHsv(ref hA, out int sA, out int vA);
             b.ToHsv(ref hB, out int sB, out int vB);
             MakeContrast(hA, ref hB, hue);
-            MakeContrast(sA, ref sB, satur);
-            MakeContrast(vA, ref vB, value);
+            MakeContrast(sA, ref sB, sat);
+            MakeContrast(vA, ref vB, min);
             var result = FromHsv(hB, sB, vB, 255);
             return result;
         }

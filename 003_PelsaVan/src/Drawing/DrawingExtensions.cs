@@ -539,7 +539,7 @@ namespace PelsaVan.Drawing
             {
                 dsf = DataCollections.ToDataSelector(selector,
                 name: name ?? type.ToString(),
-                information: null);
+                dataHeaderInformation: null);
             }
             return dsf.WithKey(type);
         }
@@ -927,6 +927,16 @@ namespace PelsaVan.Drawing
         internal static ChartAxisType ToSub(this ChartAxisType type)
         {
             return type | ChartAxisType.Series;
+        }
+
+        internal static bool IsNaN(this double value)
+        {
+            return double.IsNaN(value);
+        }
+
+        internal static bool IsInfinity(this double value)
+        {
+            return double.IsInfinity(value);
         }
 
         internal static bool IsSub(this ChartAxisType type)

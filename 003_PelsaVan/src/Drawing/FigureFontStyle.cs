@@ -1,6 +1,5 @@
 using System;
 using PelsaVan.ComponentModel;
-using PelsaVan.Diagnostics;
 using System.Runtime.Serialization;
 
 namespace PelsaVan.Drawing

@@ -345,9 +345,9 @@ namespace PelsaVan.Drawing
                 // bits, and the color is passed to the pen.
                 PenIndexType type2 = (PenIndexType)((
                     (type & FigureIndexType.TwinLineHorizontalHatch) != 0
-                        ? (int)PenIndexType.Vertical : 0)
+                        ? (int)PenIndexType.Twin : 0)
                     | ((type & FigureIndexType.WideLineVerticalHatch) != 0
-                        ? (int)PenIndexType.Horizontal : 0));
+                        ? (int)PenIndexType.Wide : 0));
 
                 Pen.SetIndex(type2, color);
             }

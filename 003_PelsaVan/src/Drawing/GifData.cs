@@ -9,7 +9,6 @@ using System.IO;
 using PelsaVan.Collections.Generic;
 using PelsaVan.IO;
 using System.Drawing;
-using PelsaVan.Collections.ObjectModel;
 using static PelsaVan.ComponentModel.PelsaVanCore;
 
 namespace PelsaVan.Drawing
@@ -1693,7 +1692,7 @@ namespace PelsaVan.Drawing
 			do
 			{
 				Block block =
-					GifData.ImageBlock.CreateCore( this, reader ) ??
+					(Block)GifData.ImageBlock.CreateCore( this, reader ) ??
 					GifData.ExtendedBlock.CreateCore( this, reader );
 				if ( block == null )
 				{

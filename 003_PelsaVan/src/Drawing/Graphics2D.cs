@@ -319,8 +319,8 @@ namespace PelsaVan.Drawing
         {
             SizeF size = style.Area.Size;
             // Missing or invalid width or height defaults to 10 units.
-            float width = size.Width.Valid(defaultValue: 10);
-            float height = size.Height.Valid(defaultValue: 10);
+            float width = size.Width.Valid(10);
+            float height = size.Height.Valid(10);
             size = new SizeF(width, height);
             style.Area.RotateFlipAlignment(ref x, ref y, ref size);
             width = size.Width;

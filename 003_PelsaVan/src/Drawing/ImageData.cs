@@ -4,9 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using PelsaVan.IO;
-using PelsaVan.Actions;
 using static PelsaVan.ComponentModel.PelsaVanCore;
-using PelsaVan.ColorModel.UnmanagedHandler;
 using static PelsaVan.Drawing.ChartCreator;
 
 using Bitmap = System.Drawing.Bitmap;

@@ -298,7 +298,7 @@ namespace PelsaVan.IO
 			SetToConsole(writer, (Math.Max(valueLength, 10) + (separator ?? "").Length) * 16);
 			// The cached table is replaced by the one inside the new writer, or set to null if
 			// there is none.
-			__default_table = writer.GetBase((w) => w is TableWriter, false) as TableWriter;
+			__default_table = TypeInference.GetBase(writer, (w) => w is TableWriter, false) as TableWriter;
 			return str;
 		}
 		/// <summary>

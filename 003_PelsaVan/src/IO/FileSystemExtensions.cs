@@ -27,33 +27,6 @@ namespace PelsaVan.IO
 		#region string
 
 		/// <summary>
-		/// Replaces the characters a file or folder name may not hold. Wildcards (* ?), the drive
-		/// colon and the folder separators are kept only when allowed.
-		/// </summary>
-		public static string ToFileSystemValidChars(this string text, bool wildcard = false, bool drive = false, bool separator = false, string replacement = "")
-		{
-			if (text == null)
-				return null;
-			replacement = replacement ?? "";
-			var builder = new StringBuilder(text.Length);
-			foreach (var c in text)
-			{
-				bool valid;
-				switch (c)
-				{
-					case '*': case '?': valid = wildcard; break;
-					case ':': valid = drive; break;
-					case '\\': case '/': valid = separator; break;
-					case '"': case '<': case '>': case '|': valid = false; break;
-					default: valid = c >= ' '; break;
-				}
-				if (valid) builder.Append(c);
-				else builder.Append(replacement);
-			}
-			return builder.ToString();
-		}
-
-		/// <summary>
 		/// Windows paths use '\' while other systems use '/', so the separators are turned into
 		/// this system's one.
 		/// </summary>

@@ -438,6 +438,17 @@ namespace PelsaVan.IO
 		#region Selector Maker
 
 		#region AddSelector
+		/// <summary>Creates the selector for the next column index and adds it.
+		/// </summary>
+		private TSelector Add<TSelector> ( Func<Int32, TSelector> creator )
+			where TSelector : ColumnSelector
+		{
+			var selector = creator ( _selectors.Count );
+			_selectors.Add ( selector );
+
+			return selector;
+		}
+
 		/// <summary>Adds the selector to treat the next column as a string.
 		/// </summary>
 		/// <returns>The selector for the column.</returns>

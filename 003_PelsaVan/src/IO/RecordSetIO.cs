@@ -66,6 +66,17 @@ namespace PelsaVan.IO
 			:
 			this(table.Cache().Repeat(1), format, checkTypeValidRatio, typeOther)
 		{}
+
+		/// <summary>
+		/// The headers are made from the first table by the format (type checks included); the
+		/// records are the rows of every table after its header lines.
+		/// </summary>
+		private RecordSet(ColumnHeaderFormat format, IEnumerable<IEnumerable<string[]>> tables,
+			double checkTypeValidRatio, IEnumerable<Type> typeOther)
+			:
+			this(new RecordSelector(format.MakeColumnHeaders(tables.FirstOrDefault() ?? Enumerable.Empty<string[]>(), checkTypeValidRatio, typeOther)),
+				format, tables.SelectMany(table => table.Skip(format.FirstRecordLine)))
+		{}
 		#endregion
 
 		public IEnumerable<object> ToObjects(string name = "MyRecordClass", CompilerOptions compilerOptions = CompilerOptions.Basic, System.IO.FileInfo outputCode = null)

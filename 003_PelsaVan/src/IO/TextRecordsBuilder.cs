@@ -61,7 +61,7 @@ namespace PelsaVan.IO
     {
       Checker.ArgumentNotNull(header, 1);
       Checker.ArgumentNotNull(selector, 1);
-      this._selectors.Add(selector.WithKey(header));
+      this._selectors.Add(selector.Cache().WithKey(header));
       return this;
     }
     public TextRecordsBuilder<T> Add<TResult>(Object label, Func<T, TResult> selector, Func<TResult, String> toString = null, params IDataHeaderInformation[] dataHeaderInformation)

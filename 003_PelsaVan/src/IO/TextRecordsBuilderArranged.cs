@@ -22,7 +22,7 @@ namespace PelsaVan.IO
       get
       {
         return from r in this.RecordIndexes
-               select (from c in ColumnIndexes select OperationInfo.ToString(this.Element(r, c))).ToArray();
+               select (from c in ColumnIndexes select OperationInfo.ToStringFormated(this.Element(r, c))).ToArray();
       }
     }
 

@@ -505,14 +505,14 @@ namespace PelsaVan.Analysis.Estimation
 				text = OperationInfoConverter.ToString(value, format);
 			}
 			else if (value != null) { text = value.ToString(); }
-			var prop = method.GetProperty();
+			var prop = ModuleInfo.GetProperty(method);
 			if (prop != null)
 			{
 				tableWriter.WriteNextTableItems(prop.Name, text);
 			}
 			else
 			{
-				var m = method.GetMethod();
+				var m = ModuleInfo.GetMethod(method);
                 if (m != null)
 				{
 					tableWriter.WriteNextTableItems(m.Name, text);
@@ -544,12 +544,12 @@ namespace PelsaVan.Analysis.Estimation
 			object value;
             if (info.PropertyType == typeof(T))
 			{
-				var agent = info.ToDelegate<T>(result);
+				var agent = info.ToDelegate<ICostMinimizationResult<T>, T>(result);
 				value = OperationInfoConverter.ToString(agent.Get(), format);
 			}
 			else
 			{
-				var agent = info.ToDelegate(result);
+				var agent = info.ToDelegate<ICostMinimizationResult<T>, object>(result);
 				value = agent.Get();
 			}
 			tableWriter.WriteNextTableItems(info.Name, value);
@@ -842,7 +842,7 @@ namespace PelsaVan.Analysis.Estimation
 		/// </summary>
 		public static IAssignableGenerl<T> MakeHessianMatrix<T>(this ICostMinimizingFunction<T> function, double epsilonMul = 0.01)
 		{
-			var matrix = MatrixCreator.Dimensions(function.Parameters.Dim, function.Parameters.Dim).Create<T>(null);
+			var matrix = MatrixCreator.Dimensions(function.Parameters.Dim, function.Parameters.Dim).Create<T>((EditCounter)null);
 			function.MakeHessianMatrix(matrix, OperationInfo.ConstReal<T>(epsilonMul));
 			return matrix;
 		}

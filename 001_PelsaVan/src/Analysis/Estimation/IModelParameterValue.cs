@@ -3,12 +3,12 @@ namespace PelsaVan.Analysis.Estimation
 	/// <summary>
 	/// 値を参照・上書きできるモデルの数値要素。
 	/// </summary>
-	public interface IModelVariable<T> : IModelVariable
+	public interface IModelVariable<T> : IModelVariable, PelsaVan.Collections.Generic.IEditableValue<T>
 	{
 		/// <summary>
 		/// 値。
 		/// </summary>
-		T Value { get; set; }
+		new T Value { get; set; }
 	}
 
 	/// <summary>

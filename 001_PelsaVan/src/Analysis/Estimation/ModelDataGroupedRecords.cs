@@ -13,10 +13,50 @@ namespace PelsaVan.Analysis.Estimation
 	/// <typeparam name="T">An cost-value-type.</typeparam>
 	public abstract partial class ModelDataGroupedRecords<T> : ModelDataSet<T>
 	{
+		private readonly IDataVector _id;
+		private readonly ReadOnlyVector<int> _id_counts;
+
+		/// <summary>
+		/// <see cref="ModelDataGroupedRecords{T}"/>クラスの新しいインスタンスを初期化します。
+		/// </summary>
+		/// <param name="candicates">データの候補にしたい値ベクトルのコレクション。</param>
+		/// <param name="scheme">モデルの定義。</param>
+		/// <param name="id">レコードのグループを表す値ベクトル。同じ値のレコードが続けて並んでいること。</param>
+		/// <param name="additionalData">モデルの定義には含めないが、データセットには含めるデータ。</param>
+		/// <param name="refferedParameters">パラメータの値の共有。</param>
+		/// <param name="dataCount">取得するデータの最大値。</param>
+		protected ModelDataGroupedRecords(IEnumerable<IDataVector> candicates, ModelScheme scheme, IDataVector id, IEnumerable<IDataHead> additionalData = null,
+			IEnumerable<IModelParameterValue<T>> refferedParameters = null, int dataCount = int.MaxValue)
+			: base(candicates, scheme, additionalData, refferedParameters, dataCount)
+		{
+			Checker.ArgumentNotNull(id, 1);
+			this._id = id;
+			this._id_counts = CountIDs(id, this.DataCount);
+		}
+
+		/// <summary>
+		/// 複製を初期化します。
+		/// </summary>
+		protected ModelDataGroupedRecords(ModelDataGroupedRecords<T> copy)
+			: base(copy)
+		{
+			this._id = copy._id;
+			this._id_counts = CountIDs(this._id, this.DataCount);
+		}
+
 		public IDataVector IDVector { get { return this._id; } }
 		public ReadOnlyVector<int> IDCounts { get { return this._id_counts; } }
 
 		#region For IDCounts
+
+		private static ReadOnlyVector<int> CountIDs(IDataVector id, int length)
+		{
+			// IDCountsCore を値ベクトルの要素の型で呼ぶ。
+			var vector_type = id.GetType().GetInterfaces().First(type => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IDataVector<>));
+			var core = typeof(ModelDataGroupedRecords<T>).GetMethod(nameof(IDCountsCore), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+				.MakeGenericMethod(vector_type.GetGenericArguments());
+			return (ReadOnlyVector<int>)core.Invoke(null, new object[] { id, length });
+		}
 
 		/// <summary>
 		/// Gives run lengths of equal consecutive ids over the first length records. For example,

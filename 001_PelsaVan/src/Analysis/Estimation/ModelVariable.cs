@@ -180,6 +180,8 @@ namespace PelsaVan.Analysis.Estimation
 
                 internal partial class ManagerImpl : Manager
                 {
+                    private readonly LinedUpDictionary<string, ArrayManaged> _list;
+
                     internal ManagerImpl() 
                     {
                         _list = new LinedUpDictionary<string, ArrayManaged>(null, -1);

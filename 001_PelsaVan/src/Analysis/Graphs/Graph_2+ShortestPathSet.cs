@@ -120,6 +120,10 @@ namespace PelsaVan.Analysis.Graphs
         /// </summary>
         public partial class ShortestPathDelaySearch : ShortestPathSetCore
         {
+            private readonly Dictionary<Node, LinedUpDictionary<Node, PathCost>> _result_from_o;
+            private readonly Dictionary<Node, LinedUpDictionary<Node, PathCost>> _result_from_d;
+            private readonly TryGetNextValue.MergedSet<PathCost> _sorted_candicates;
+
             /// <summary>
             /// 要求されている経路がありその経路の被参照ポインタを保持している
             /// </summary>
@@ -276,11 +280,19 @@ namespace PelsaVan.Analysis.Graphs
         {
             private readonly Dictionary<Node, Queue<PathCost>> _result_from_o;
             private readonly Dictionary<Node, Queue<PathCost>> _result_from_d;
+            private readonly SearchTreeInterpolatedPool<double, PathCost> _sorted_candicates;
+            private readonly LinedUpDictionary<OriginAndDestination, PathCost> _result_from_od;
+            private readonly Func<TEdgeData, double> _cost_selector;
+            /// <summary>
+            /// <see cref="OrderdWarshallFloydCore"/>が確定させた始点と終点の組。
+            /// </summary>
+            private readonly HashSet<OriginAndDestination> _settled_od = new HashSet<OriginAndDestination>();
 
             public ShortestPathOrderdWarshallFloydDijkstra(Graph<TNodeData, TEdgeData> graph, Func<TEdgeData, double> costSelector) : base(graph)
             {
                 Checker.ArgumentNotNull(graph);
                 Checker.ArgumentNotNull(costSelector);
+                this._cost_selector = costSelector;
                 this._sorted_candicates = new SearchTreeInterpolatedPool<double, PathCost>
                     (OperationInfo.Info<double>(), OperationInfo.EqualityComparison<PathCost>().ToComparer());
 
@@ -313,6 +325,95 @@ namespace PelsaVan.Analysis.Graphs
             {
                 var query = this.OrderdWarshallFloydCore();
                 return query;
+            }
+
+            /// <summary>
+            /// 始点から確定した経路を費用の小さい順に列挙します。
+            /// 目的地が指定されていれば、そこへの経路を確定させた所で終わります。
+            /// <paramref name="minimumLeftCostForAStar"/>が指定されていれば、それを残りの費用の下限として探索の順に加えます(A*)。
+            /// </summary>
+            private IEnumerable<PathCost> DijkstraCore(Node origin, Node? dest, Func<Node, double>? minimumLeftCostForAStar)
+            {
+                var left_cost = minimumLeftCostForAStar ?? (node => 0d);
+                var settled = new HashSet<Node>();
+                var candicates = new SearchTreePool<double, PathCost>(null, EqualityComparer<PathCost>.Default);
+
+                foreach (var edge in origin.OutgoingEdges)
+                    PushCandicate(candicates, PathCost.FromEdge(edge, this._cost_selector(edge.Data)), left_cost);
+
+                while (candicates.Count > 0)
+                {
+                    var path = candicates.RemoveFirst().Value;
+                    if (!settled.Add(path.Destination))
+                        continue;
+
+                    var od = path.Origin.ToDestination(path.Destination);
+                    if (!this._result_from_od.ContainsKey(od))
+                        this._result_from_od[od] = path;
+
+                    yield return path;
+
+                    if (dest != null && path.Destination.Equals(dest))
+                        yield break;
+
+                    foreach (var edge in path.Destination.OutgoingEdges.Where(e => !settled.Contains(e.TailNode)))
+                        PushCandicate(candicates, path.CombineWith(PathCost.FromEdge(edge, this._cost_selector(edge.Data))), left_cost);
+                }
+            }
+
+            /// <summary>
+            /// 同じ始点と終点の候補がより安ければ、候補を置き換えます。
+            /// </summary>
+            private static void PushCandicate(SearchTreePool<double, PathCost> candicates, PathCost path, Func<Node, double> leftCost)
+            {
+                var key = path.Cost + leftCost(path.Destination);
+                if (candicates.TryGetKey(path, out var old) && old <= key)
+                    return;
+                candicates[key] = path;
+            }
+
+            /// <summary>
+            /// 費用の小さい候補から順に全ての始点と終点の組の最短経路を確定させ、確定した順に列挙します。
+            /// 確定した経路は、既に確定した経路と繋いで新しい候補になります。
+            /// </summary>
+            private IEnumerable<PathCost> OrderdWarshallFloydCore()
+            {
+                while (this._sorted_candicates.Count > 0)
+                {
+                    var path = this._sorted_candicates.RemoveFirst().Value;
+                    var od = path.Origin.ToDestination(path.Destination);
+                    if (!this._settled_od.Add(od))
+                        continue;
+
+                    // Dijkstra で既に見付かっていれば同じ費用なのでそれを使う
+                    if (this._result_from_od.TryGetValue(od, out var found))
+                        path = found;
+                    else
+                        this._result_from_od[od] = path;
+
+                    (this._result_from_o.ElementAtOrDefault(path.Origin) ?? (this._result_from_o[path.Origin] = new Queue<PathCost>())).Enqueue(path);
+                    (this._result_from_d.ElementAtOrDefault(path.Destination) ?? (this._result_from_d[path.Destination] = new Queue<PathCost>())).Enqueue(path);
+
+                    if (this._result_from_o.TryGetValue(path.Destination, out var nexts))
+                        foreach (var next in nexts.ToArray())
+                            this.PushCandicate(path.CombineWith(next));
+
+                    if (this._result_from_d.TryGetValue(path.Origin, out var prevs))
+                        foreach (var prev in prevs.ToArray())
+                            this.PushCandicate(prev.CombineWith(path));
+
+                    yield return path;
+                }
+            }
+
+            private void PushCandicate(PathCost path)
+            {
+                if (this._settled_od.Contains(path.Origin.ToDestination(path.Destination)))
+                    return;
+                var key = TypeInference.LimitMin(path.Cost, 0d);
+                if (this._sorted_candicates.TryGetKey(path, out var old) && old <= key)
+                    return;
+                this._sorted_candicates[key] = path;
             }
 
             public sealed override bool TrySearchShortestPath(OriginAndDestination od, out PathCost path)

@@ -152,6 +152,16 @@ namespace PelsaVan.Analysis.Graphs
             return scheme;
         }
 
+        /// <summary>
+        /// <see cref="Node"/>と<see cref="Edge"/>のパターン定義から参照専用の<see cref="Graph{TNodeData,TEdgeData}"/>を生成します。
+        /// </summary>
+        /// <returns></returns>
+        public static Graph<TNodeData, TEdgeData> BuildGraph(IEnumerable<Node.Scheme> nodeRecords, IEnumerable<Edge.Scheme> edgeRecords)
+        {
+            var scheme = new GraphScheme(nodeRecords, edgeRecords);
+            return scheme.CreateReadOnlyGraph();
+        }
+
         public sealed override string ToString()
         {
             return this.CountNode + "x" + this.CountEdge + "Graph";
@@ -363,7 +373,7 @@ namespace PelsaVan.Analysis.Graphs
                     }
                     else
                     {
-                        var node = (Node)this;
+                        var node = (Node)(object)this;
                         factory._nodes[_name] = node;
 
                         if (factory.NewNodeMade != null)
@@ -431,7 +441,7 @@ namespace PelsaVan.Analysis.Graphs
                     }
                     else
                     {
-                        var node = (Node)this;
+                        var node = (Node)(object)this;
                         if (data is INodeData node_data)
                             return node_data.SetNodeData(node);
                     }

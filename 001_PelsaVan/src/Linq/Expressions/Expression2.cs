@@ -1067,7 +1067,7 @@ namespace PelsaVan.Linq.Expressions
 		/// </summary>
 		/// <param name="x">The expression to compare.</param>
 		/// <param name="y">The expression to compare.</param>
-		public static int Compare(Expression x, Expression y)
+		public static int Compare(this Expression x, Expression y)
 		{
 			// Null sorts before any tree, and two nulls are equal.
 			if (x == null)

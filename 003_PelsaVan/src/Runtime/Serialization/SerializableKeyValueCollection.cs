@@ -91,8 +91,8 @@ namespace PelsaVan.Runtime.Serialization {
 		/// </summary>
 		protected sealed override void SetData(SerializationInfo info, StreamingContext context) {
 			info.AddValue(__type, Item.GetType().ToSerializable());
-			info.AddValue(__comparer, Item.GetComparer());
-			info.AddValue(__equality_comparer, Item.GetEqualityComparer());
+			info.AddValue(__comparer, ((IEnumerable<T>)Item).GetComparer());
+			info.AddValue(__equality_comparer, ((IEnumerable<T>)Item).GetEqualityComparer());
 			info.AddValue(__key_comparer, (Item as IDictionary<TKey, TValue>).GetComparer());
 			info.AddValue(__key_equality_comparer, (Item as IDictionary<TKey, TValue>).GetEqualityComparer());
 			info.AddValue(__items, Item.ToArray());

@@ -85,7 +85,28 @@ namespace PelsaVan.Windows.Forms
 			_lines.Font = _text.Font;
 			_text.TextChanged += (_, __) => { ResetLines(); PaintColors(); };
 			_text.VScroll += (_, __) => SyncLines();
+			_text.KeyDown += (_, e) =>
+			{
+				// Alt+Up / Alt+Down moves the current line up or down, when LineSwap allows it.
+				if (e.Alt && (e.KeyCode == Keys.Up || e.KeyCode == Keys.Down))
+				{
+					SwapLine(e.KeyCode == Keys.Up ? -1 : 1);
+					e.Handled = true;
+				}
+			};
 		}
+
+		/// <summary>Raised before CanColoring or ManualyColoring changes.</summary>
+		public event Action ColoringModeChanging;
+
+		/// <summary>Raised after CanColoring or ManualyColoring has changed.</summary>
+		public event Action ColoringModeChanged;
+
+		/// <summary>
+		/// Asked before two lines (their indexes) are swapped; a false result refuses the swap. Null
+		/// allows every swap.
+		/// </summary>
+		public Func<int, int, bool> LineSwap { get; set; }
 
 		/// <summary>A text editor over the rich text box.</summary>
 		public TextEditor GetEditor()
@@ -131,14 +152,14 @@ namespace PelsaVan.Windows.Forms
 		public bool CanColoring
 		{
 			get { return _can_coloring; }
-			set { _can_coloring = value; ResetColor(); }
+			set { ColoringModeChanging?.Invoke(); _can_coloring = value; ResetColor(); ColoringModeChanged?.Invoke(); }
 		}
 
 		/// <summary>Gets or sets whether the ranges set by SetManualColoringRange are shown.</summary>
 		public bool ManualyColoring
 		{
 			get { return _manualy_coloring; }
-			set { _manualy_coloring = value; }
+			set { ColoringModeChanging?.Invoke(); _manualy_coloring = value; ColoringModeChanged?.Invoke(); }
 		}
 
 		public ColoringArgs[] ColoringArguments
@@ -166,6 +187,27 @@ namespace PelsaVan.Windows.Forms
 		public void Copy() { _text.Copy(); }
 		public void Paste() { _text.Paste(DataFormats.GetFormat(DataFormats.UnicodeText)); }
 		public void Paste(string text) { _text.SelectedText = text; }
+
+		/// <summary>Makes the line labels anew from ListItems.</summary>
+		public void ResetList()
+		{
+			_lines.Items.Clear();
+			ResetLines();
+		}
+
+		private void SwapLine(int step)
+		{
+			var line = _text.GetLineFromCharIndex(_text.SelectionStart);
+			var other = line + step;
+			var lines = _text.Lines;
+			if (other < 0 || lines.Length <= other) return;
+			if (LineSwap != null && !LineSwap(line, other)) return;
+			var first = Math.Min(line, other);
+			_text.Select(_text.GetFirstCharIndexFromLine(first), lines[first].Length + 1 + lines[first + 1].Length);
+			_text.SelectedText = lines[first + 1] + "\n" + lines[first];
+			_text.Select(_text.GetFirstCharIndexFromLine(other), 0);
+			ResetList();
+		}
 
 		private void ResetLines()
 		{

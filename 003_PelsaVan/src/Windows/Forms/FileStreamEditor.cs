@@ -72,6 +72,11 @@ namespace PelsaVan.Windows.Forms
 		{
 		}
 
+		private FileStreamEditorCached(IFileIO<string> fileIO, FileInfo file, string newLine, string text) : base(fileIO, file, newLine)
+		{
+			_text = text;
+		}
+
 		private string _text;
 
 		/// <summary>

@@ -26,7 +26,7 @@ namespace PelsaVan.Windows.Forms {
 		protected override void OnClosing(CancelEventArgs e) {
 			base.OnClosing(e);
 			if(Initialize)
-				this.Export();
+				ApplicationStyleOptions.Export(this);
 		}
 		protected override void OnLoad(EventArgs e) {
 			WindowForms.DeleteSplashWindow();
@@ -34,7 +34,7 @@ namespace PelsaVan.Windows.Forms {
 			// designer layout in place.
 			try {
 				if(Initialize)
-					this.Import();
+					ApplicationStyleOptions.Import(this);
 			} catch(Exception) { }
 			base.OnLoad(e);
 		}

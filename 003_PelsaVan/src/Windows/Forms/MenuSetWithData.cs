@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using PelsaVan.Caches;
 using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
 using PelsaVan.IO;

@@ -380,10 +380,10 @@ namespace PelsaVan.Windows.Forms
 				var tool_each = base_tool.Cache();
 
 				// ToolStrip のメニューを作る。
-				var tool_collection = tool_each.IfIs((ToolStrip strip) => strip.Items, null);
+				var tool_collection = tool_each.IfIs((ToolStrip strip) => strip.Items);
 
 				// ToolStrip を含む ToolStripPanel のメニューを作る。
-				var tool_panel = tool_each.IfIs((ToolStripPanel panel) => panel.Controls, null);
+				var tool_panel = tool_each.IfIs((ToolStripPanel panel) => panel.Controls);
 
 				if (tool_collection != null)
 				{

@@ -104,7 +104,7 @@ namespace PelsaVan.Windows.Forms
         /// <param name="member">項目に割り当てるメソッドまたはプロパティ。</param>
         /// <param name="baseItem">同じ位置に既にある項目。無ければ null。</param>
         /// <returns>作成した項目。</returns>
-        public ToolStripItem MakeItem(object contains, MemberInfo member, ToolStripItem baseItem)
+        public ToolStripItem MakeItem(object contains, MemberInfo member, ToolStripItem baseItem = null)
         {
             var method = member as MethodInfo;
             var property = member as PropertyInfo;

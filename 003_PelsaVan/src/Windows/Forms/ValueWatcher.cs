@@ -10,6 +10,7 @@ namespace PelsaVan.Windows.Forms
     {
         private T _value;
         private readonly List<object> _bindings = new List<object>();
+        private int _event_off;
 
         /// <summary>既定値で初期化します。</summary>
         public ValueWatcher()
@@ -37,8 +38,16 @@ namespace PelsaVan.Windows.Forms
                 var coerced = Coerce(value);
                 if (EqualityComparer<T>.Default.Equals(_value, coerced)) return;
                 _value = coerced;
-                OnValueChanged();
+                if (_event_off == 0) OnValueChanged();
             }
+        }
+
+        /// <summary>ValueChanged を発生させずに指定した動作を行います。</summary>
+        public void DoOffEventTask(Action task)
+        {
+            _event_off++;
+            try { task(); }
+            finally { _event_off--; }
         }
 
         /// <summary>設定される値を変換します。既定では値をそのまま返します。</summary>

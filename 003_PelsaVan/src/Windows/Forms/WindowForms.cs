@@ -67,7 +67,7 @@ namespace PelsaVan.Windows.Forms
         #region [Window]
 
         /// <summary> 指定した <see cref="Form"/> をIWindow化したものを作成 </summary>
-        public static IPanel WindowArea(Form form) {
+        public static IPanel WindowArea(this Form form) {
             Checker.ArgumentNotNull(form, 1);
             var area = new BasePanelFormArea(form);
             return area;
@@ -381,8 +381,12 @@ namespace PelsaVan.Windows.Forms
             }
         }
 
-        /// <summary> TabForm を作成し, 指定したマトリックスを編集するための情報を表示します。 </summary>
-        public static TabForm MatrixGridView(object matrix = null, bool expand = true, bool otherPages = false) {
+        /// <summary> TabForm を作成し, 指定したマトリックスを編集するための情報を表示します。
+        /// forcePrivateTable を指定すると, グリッドのコレクションもその文字列の写しを表示し, 元のコレクションは編集しません。 </summary>
+        public static TabForm MatrixGridView(object matrix = null, bool expand = true, bool otherPages = false, bool forcePrivateTable = false) {
+            var grid = matrix as PelsaVan.Collections.Generic.IGridCollection;
+            if (forcePrivateTable && grid != null)
+                matrix = Enumerable.Range(0, grid.RowCount).Select(r => Enumerable.Range(0, grid.ColumnCount).Select(c => PelsaVan.Collections.Generic.CollectionExtensions.GetItemText(grid, c, r)).ToArray()).ToArray();
             var result = TabPages(null, otherPages);
             // With other pages on, TabForm holds DefaultPages in order, so the index refers to its
             // list; otherwise the list is empty and the factory itself has to be passed.
