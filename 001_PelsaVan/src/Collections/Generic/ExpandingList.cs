@@ -417,7 +417,7 @@ namespace PelsaVan.Collections.Generic
                               where object.Equals( index.Element, item )
                               select index ).SelectIndex().ToArray();
       if( removeIndices.Length == 0 ) return false;
-      foreach( var index in removeIndices.Reverse() )
+      foreach( var index in Enumerable.Reverse( removeIndices ) )
         this.RemoveAt( index );
       return true;
     }

@@ -21,7 +21,7 @@ namespace PelsaVan.Numerics.Matrixes
 
         #region Basic Matrix property
 
-        public AssignableMatrix(TDI dimI, TDJ dimJ, EditCounter counter)
+        public AssignableMatrix(TDI dimI, TDJ dimJ, EditCounter counter = null)
             : base(dimI, dimJ)
         {
             // A null counter gets a fresh one, so EditCounter is never null and writes are always

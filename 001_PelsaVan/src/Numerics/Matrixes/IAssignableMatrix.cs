@@ -51,6 +51,11 @@ namespace PelsaVan.Numerics.Matrixes
 		/// 列ベクトルとしての自分自身
 		/// </summary>
 		Matrix<T>.Vector AsVector { get; }
+
+		/// <summary>
+		/// 同じ値を読み書きする編集可能なベクトル
+		/// </summary>
+		IEditableVector<T> AsVectorCollection { get; }
 	}
 
 	/// <summary>

@@ -43,14 +43,14 @@ namespace PelsaVan.Numerics.Matrixes
 				// contents of value into cache_m first; the determinant therefore follows later
 				// edits to value.
 				cache_value();
-				// Neither pivot vector is reset here, so row swaps from one call carry over into
-				// the next; only the diagonal product is read back.
+				ResetPivot(pivot_y);
 				LUDecomposition(cache_m, info, pivot_y, pivot_x);
 				// The unit-lower/upper LU form puts the determinant in the product of U's
-				// diagonal, but row swaps in the decomposition are not counted, so the sign of the
-				// result does not account for them.
+				// diagonal; each row swap in the decomposition flips its sign.
 				val = ProductDiag(cache_m, info);
-				return val;
+				int swaps = 0;
+				PivotRerease((a, b) => swaps++, pivot_y);
+				return (swaps & 1) == 0 ? val : info.Negate(val);
 			};
 		}
 		/// <summary>

@@ -1111,16 +1111,19 @@ namespace PelsaVan.Numerics.Matrixes
             return () =>
             {
                 copy();
+                ResetPivot(pivot_y);
                 // double.Epsilon is passed as the threshold, so only an exact zero pivot counts as
                 // zero.
                 UnsafeLUDecomposition
                     (dim, cache_m_array, pivot_y, pivot_x, double.Epsilon);
                 // The determinant is read from the product of the diagonal of the decomposed
-                // matrix.
+                // matrix, with the sign of the row permutation.
                 double
                     answer = ProductDiag(dim, dim, cache_m_array);
+                int swaps = 0;
+                UnsafeSwapOrderValuesToIndexes(dim, (a, b) => swaps++, pivot_y);
                 return
-                    answer;
+                    (swaps & 1) == 0 ? answer : -answer;
             };
         }
         /// <summary>

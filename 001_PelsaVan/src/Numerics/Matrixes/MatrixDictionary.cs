@@ -69,6 +69,7 @@ namespace PelsaVan.Numerics.Matrixes
 		private IEnumerable<KeyValuePair<Indexes2, T>> Multiply(MatrixDictionary<T, TDJ, TDI> right)
 		{
 			var rights = right._search_from_i;
+			var mul = OperationInfo<T>.Info.Multiply;
 			return this.NonZeroValues().SelectMany(pair_ij =>
 			{
 				// Looks up the row of the right matrix whose index equals this entry's column. For

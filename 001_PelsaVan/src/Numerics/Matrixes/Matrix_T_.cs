@@ -167,7 +167,7 @@ namespace PelsaVan.Numerics.Matrixes
             creator.Getter = (i, j) => calc(this.GetItemCore(i, j));
             // 行列全体が同じ数なので
             if (reverse != null)
-               creator.Setter = this.CreateReverseSetter(ans => (i, j, v) => ans[i, j] = reverse(v));
+               creator.Setter = this.CreateReverseSetter<TResult>(ans => (i, j, v) => ans[i, j] = reverse(v));
             var ans = creator.Create(DimObjectI, DimObjectJ);
             return ans;
          }
@@ -189,7 +189,7 @@ namespace PelsaVan.Numerics.Matrixes
             creator.Getter = (i, j) => calc(this.GetItemCore(i, j), b.GetItemCore(i, j));
             // 行列全体が同じ数なので
             if (reverse != null)
-               creator.Setter = this.CreateReverseSetter(ans => (i, j, v) => ans[i, j] = reverse(v, b.GetItemCore(i, j)));
+               creator.Setter = this.CreateReverseSetter<TResult>(ans => (i, j, v) => ans[i, j] = reverse(v, b.GetItemCore(i, j)));
             var ans = creator.Create(DimObjectI.Min(b.DimObjectI), DimObjectJ.Min(b.DimObjectJ));
             return ans;
          }
@@ -212,7 +212,7 @@ namespace PelsaVan.Numerics.Matrixes
             creator.Getter = (i, j) => calc(this.GetItemCore(i, j), b.GetItemCore(i, j), c.GetItemCore(i, j));
             // 行列全体が同じ数なので
             if (reverse != null)
-               creator.Setter = this.CreateReverseSetter(ans => (i, j, v) => ans[i, j] = reverse(v, b.GetItemCore(i, j), c.GetItemCore(i, j)));
+               creator.Setter = this.CreateReverseSetter<TResult>(ans => (i, j, v) => ans[i, j] = reverse(v, b.GetItemCore(i, j), c.GetItemCore(i, j)));
             var ans = creator.Create(
                DimObjectI.Min(b.DimObjectI).Min(c.DimObjectI),
                DimObjectJ.Min(b.DimObjectJ).Min(c.DimObjectJ));
@@ -339,7 +339,7 @@ namespace PelsaVan.Numerics.Matrixes
             var mul = BaseInfo.Multiply;
             var div = BaseInfo.Divide;
             // CachedArray による返礼対策
-            var ans = value.Calculate(v => mul(v, this.GetItemCore(0, 0)), v => div(v, this.GetItemCore(0, 0)));
+            var ans = ((Matrix<T>)(object)value).Calculate(v => mul(v, this.GetItemCore(0, 0)), v => div(v, this.GetItemCore(0, 0)));
 
             return (TMIK)(object)ans;
          }

@@ -5,6 +5,7 @@ using PelsaVan.Collections.Generic;
 using PelsaVan.ComponentModel;
 using PelsaVan.Linq;
 using PelsaVan.Text;
+using static PelsaVan.OperationInfo;
 
 namespace PelsaVan.Numerics.Matrixes
 {
@@ -18,6 +19,8 @@ namespace PelsaVan.Numerics.Matrixes
         /// Every instance gets its own creator, so Getter and Type set by one factory call never
         /// leak into another operation-info object.
         /// </summary>
+        private MatrixCreator<T> _creator;
+
         protected OperationInfoMatrixCore() { _creator = new MatrixCreator<T>(); }
 
         public MatrixCreator<T> Creator
@@ -212,6 +215,29 @@ namespace PelsaVan.Numerics.Matrixes
             Creator.Type = ValueReferenceType.Constant;
             result = Creator.Create(dimI, dimJ) as TMatrix;
             return result != null;
+        }
+
+        /// <summary>
+        /// Splits the text into rows at line breaks and into items at blanks, commas, tabs and
+        /// semicolons; a trailing "|" that closes a row in the written form is dropped and blank
+        /// rows are skipped. Each item is parsed with the element type's info, and Key tells
+        /// whether that succeeded.
+        /// </summary>
+        private IEnumerable<IEnumerable<KeyValuePair<bool, T>>> ParseCore(string s, NumberFormat format)
+        {
+            if (s == null) { yield break; }
+            foreach (var row in s.Split('\n'))
+            {
+                var line = row.Trim().TrimEnd('|').Trim();
+                if (line.Length == 0) { continue; }
+                yield return line.Split(new[] { ' ', ',', '\t', ';' }, StringSplitOptions.RemoveEmptyEntries)
+                    .Select(item =>
+                    {
+                        T value;
+                        var ok = __ItemInfo.TryParse(item, format, out value);
+                        return new KeyValuePair<bool, T>(ok, value);
+                    }).ToArray();
+            }
         }
 
         /// <summary>この演算情報の文字列的表現を返します</summary>
