@@ -22,8 +22,8 @@ namespace PelsaVan
         private static int __check_count;
         private static object __do_arg;
         private static MethodInfo __entry;
-        private const string AssertionResultAbort = "Abort";
-        private const string AssertionResultRetry = "Retry";
+        private const string AssertionResultAbort = "ABORT";
+        private const string AssertionResultRetry = "RETRY";
 
         /// <summary>
         /// GetEntryAssembly can return null, for example under an unmanaged host. The resulting

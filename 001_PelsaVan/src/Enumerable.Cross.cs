@@ -101,6 +101,7 @@ namespace PelsaVan
 			}
 		}
 
+#if PELSAVAN_UNCOMPILABLE // not built: CrossJoinQuery and the AggregateItem/AggregateByKey overloads name types nothing declares (CrossJoinQuery<>, CrossKeyComparer<>, CrossComparer2<,>) and call GroupJoin2/AggregateByKey in forms whose types do not agree; nothing calls them
 		public static CrossJoinQuery<TSource> CrossJoinQuery<TSource>(this IEnumerable<TSource> source)
 		{
 			return new CrossJoinQueryCore<TSource>(source);
@@ -190,5 +191,6 @@ namespace PelsaVan
         {
             return source.AggregateByKey(outerKeySelector, innerKeySelector, seed, func, (TOuterKey x, TInnerKey y) => CrossKey.Create(x, y), comparer);
         }
+#endif
 	}
 }

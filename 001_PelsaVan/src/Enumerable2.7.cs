@@ -700,7 +700,7 @@ namespace PelsaVan
             offsets = offsets.ToArray();
             var min = offsets.Min();
 
-            var result = sources.ZipOffsetCore(offsets.ToArray(), min).Select(resultSelector);
+            var result = sources.GroupByOffsetCore(offsets.ToArray(), min).Select(resultSelector);
 
             return result;
         }

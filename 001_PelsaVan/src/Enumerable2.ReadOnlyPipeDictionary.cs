@@ -72,7 +72,7 @@ namespace PelsaVan
 
             protected sealed override IEnumerator<KeyValuePair<TKey, TResult>> GetEnumeratorImpl()
             {
-                return _dict.SelectValues(_selector)
+                return _dict.Select(pair => TypeInference.KeyValuePair(pair.Key, _selector(pair.Value)))
                     .GetEnumerator();
             }
         }
@@ -114,7 +114,7 @@ namespace PelsaVan
 
             protected sealed override IEnumerator<KeyValuePair<TKey, TResult>> GetEnumeratorImpl()
             {
-                return _dict.SelectValues(_selector)
+                return _dict.Select(pair => TypeInference.KeyValuePair(pair.Key, _selector(pair.Value, pair.Key)))
                     .GetEnumerator();
             }
         }

@@ -768,7 +768,8 @@ namespace PelsaVan
         /// <returns>検索文字の起始位置と長さのデリゲート。</returns>
         public static IEnumerable<IndexRange> AllRangeOf(this string text, IList<string> searchTexts, IndexRange range = default(IndexRange))
         {
-            return text.AllRangeOfCore(searchTexts.ToSearchNextMethod(), range.In(text));
+            if (Insearchable(text, ref range)) { return Enumerable.Empty<IndexRange>(); }
+            return text.AllRangeOfCore(searchTexts.ToSearchNextMethod(), range);
         }
 
         /// <summary>文字列中に現れる検索文字がある範囲をぜんぶ返す。</summary>
@@ -778,7 +779,8 @@ namespace PelsaVan
         /// <returns>検索文字の起始位置と長さのデリゲート。</returns>
         public static IEnumerable<IndexRange> AllRangeOf(this string text, string searchText, IndexRange range = default(IndexRange))
         {
-            return text.AllRangeOfCore(searchText.ToSearchNextMethod(), range.In(text));
+            if (Insearchable(text, ref range)) { return Enumerable.Empty<IndexRange>(); }
+            return text.AllRangeOfCore(searchText.ToSearchNextMethod(), range);
         }
 
         /// <summary>文字列中に現れるパターンがある範囲をぜんぶ返す。</summary>

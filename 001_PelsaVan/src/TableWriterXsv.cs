@@ -64,11 +64,12 @@ namespace PelsaVan {
                     is_enclosing |= text.Contains("\r");
                 }
                 // A cell containing the separator, or starting with the catcher, is enclosed in
-                // catchers. The text inside is written as is.
+                // catchers.
                 is_enclosing |= text.IndexOf(_format.Separator) >= 0;
                 is_enclosing |= text.StartsWith(_format.Catcher);
 
-                if(is_enclosing) text = _format.Catcher + text + _format.Catcher;
+                // Catchers inside an enclosed cell are doubled, so the cell reads back whole.
+                if(is_enclosing) text = _format.Catcher + text.Replace(_format.Catcher, _format.Catcher + _format.Catcher) + _format.Catcher;
             } else {
                 // Without catchers, line breaks become spaces and separators are removed, so each
                 // cell stays one field on one line. For example, "a,b" with separator "," becomes

@@ -1,8 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using PelsaVan.Collections.Generic;
+using PelsaVan.ComponentModel;
+using PelsaVan.Linq;
+using PelsaVan.Linq.Expressions;
+using PelsaVan.Numerics;
+using PelsaVan.Reflection;
 using PelsaVan.Text;
 using Xunit;
 
 namespace PelsaVan.Tests
 {
+	using Assert = Xunit.Assert;
+
 	public class CoreTests
 	{
 		[Fact]
@@ -12,6 +26,199 @@ namespace PelsaVan.Tests
 			builder.Append("de");
 			Assert.Equal("abcde", builder.ReturnString());
 			Assert.Equal(0, StaticStringBuilder.Take().Length);
+		}
+
+		// L12 complex numbers and generic arithmetic
+
+		[Fact]
+		public void ComplexNumbersMultiplyInTheirOwnArithmetic()
+		{
+			var product = new Complex<double>(3, 4).Multiply(new Complex<double>(1, 2));
+			Assert.Equal(-5, product.Real, 9);
+			Assert.Equal(10, product.Imaginary, 9);
+			Assert.Equal(5, new Complex<double>(3, 4).Magnitude, 9);
+			var root = new Complex<double>(-4, 0).Sqrt();
+			Assert.Equal(0, root.Real, 9);
+			Assert.Equal(2, root.Imaginary, 9);
+		}
+
+		[Fact]
+		public void ComplexArcSineOfARealValueIsTheRealArcSine()
+		{
+			var asin = new Complex<double>(0.5, 0).Asin();
+			Assert.Equal(Math.Asin(0.5), asin.Real, 9);
+			Assert.Equal(0, asin.Imaginary, 9);
+		}
+
+		[Fact]
+		public void GenericOperationsFollowTheTypeInfo()
+		{
+			Assert.Equal(5.0, OperationInfo<double>.Info.Add(2, 3));
+			Assert.Equal(81, OperationInfo<int>.Info.Pow(3, 4));
+			Assert.Equal(Math.Asin(0.5), OperationInfo<double>.Info.Asin(0.5), 12);
+			Assert.Equal(Math.Acos(0.5), OperationInfo<double>.Info.Acos(0.5), 12);
+			Assert.Equal(7, NumericCalculator.ToBinaryFunc<int>(FundamentalFunction.Add)(3, 4));
+			Assert.True(NumericCalculator.ToBinaryBooleanFunc<int>(FundamentalFunction.LessThan)(3, 4));
+
+			double parsed;
+			Assert.True("2.5".TryParse(out parsed));
+			Assert.Equal(2.5, parsed);
+			int wrong;
+			Assert.False("x1".TryParse(out wrong));
+		}
+
+		// L13 symbolic expressions
+
+		private static double Derivative(Expression<Func<double, double>> f, double at)
+		{
+			// Differentiation is internal to the library; its public callers are the equating rules.
+			var differentiate = typeof(Expression2).GetMethod("Differentiate", BindingFlags.NonPublic | BindingFlags.Static);
+			var d = (Expression)differentiate.Invoke(null, new object[] { f.Body, f.Parameters[0] });
+			return Expression.Lambda<Func<double, double>>(d, f.Parameters).Compile()(at);
+		}
+
+		[Fact]
+		public void ExpressionsAreWrittenAsCodeAndDifferentiated()
+		{
+			Expression<Func<double, double>> f = x => x * x + 3 * x;
+			Assert.Equal("x * x + 3.0 * x", f.Body.ToProgrammingCodetionText());
+			Assert.Equal(7, Derivative(f, 2), 9);
+		}
+
+		[Fact]
+		public void DerivativesOfTheElementaryFunctions()
+		{
+			Assert.Equal(0.25, Derivative(x => Math.Sqrt(x), 4), 9);
+			Assert.Equal(1, Derivative(x => Math.Tan(x), 0), 9);
+			Assert.Equal(2, Derivative(x => Math.Asin(2 * x), 0), 9);
+			Assert.Equal(-2, Derivative(x => Math.Acos(2 * x), 0), 9);
+			Assert.Equal(0.5, Derivative(x => Math.Atan(x), 1), 9);
+			Assert.Equal(Math.Cosh(1), Derivative(x => Math.Sinh(x), 1), 9);
+			Assert.Equal(Math.Sinh(1), Derivative(x => Math.Cosh(x), 1), 9);
+			Assert.Equal(1 - Math.Tanh(1) * Math.Tanh(1), Derivative(x => Math.Tanh(x), 1), 9);
+		}
+
+		// L14 run-time C# compilation
+
+		[Fact]
+		public void CSharpCodeIsCompiledAndRunAtRunTime()
+		{
+			Assert.Equal(42, new CSharpFunctionCompiler<int>().CompiledValue("return 6 * 7;"));
+		}
+
+		// L15 Checker, Assert, TestSuiteInvoker, MethodTimer
+
+		public static void PassingSuiteMethod() { }
+		public static void FailingSuiteMethod() { throw new InvalidOperationException(); }
+
+		[Fact]
+		public void ChecksThrowAndTheSuiteReportsFailures()
+		{
+			Assert.ThrowsAny<ArgumentNullException>(() => Checker.ArgumentNotNull((string)null));
+			var console = Console.Out;
+			Console.SetOut(TextWriter.Null);
+			var error = Console.Error;
+			Console.SetError(TextWriter.Null);
+			try
+			{
+				Assert.ThrowsAny<Exception>(() => PelsaVan.Assert.True(false, "broken"));
+				Assert.Null(TestSuiteInvoker.Invoke(typeof(CoreTests).GetMethod("PassingSuiteMethod")));
+				Assert.IsType<InvalidOperationException>(TestSuiteInvoker.Invoke(typeof(CoreTests).GetMethod("FailingSuiteMethod")).InnerException);
+				var runs = 0;
+				var timed = 0;
+				MethodTimer.Invoke("count", () => { runs++; }, invoked: span => timed++);
+				Assert.Equal(MethodTimer.CheckCount, runs);
+				Assert.Equal(runs, timed);
+			}
+			finally
+			{
+				Console.SetOut(console);
+				Console.SetError(error);
+			}
+		}
+
+		// L16 string search, replace and split; phrase comparison; number formats
+
+		[Fact]
+		public void StringsAreSearchedReplacedAndSplit()
+		{
+			var found = "hello world".RangeOf("wor");
+			Assert.Equal(6, found.Start);
+			Assert.Equal(3, found.Length);
+			Assert.Equal(new[] { 1, 3 }, "a-b-c".AllRangeOf("-").Select(r => r.Start));
+			Assert.Equal("hello there", "hello world".Replace(new IndexRange(6, 5), "there"));
+			Assert.Equal(new[] { "a", "b", "c" }, "a1b22c".SplitByRegex(@"\d+"));
+			Assert.True(StringCompareOptions.IgnoreCase.StringEquals("Abc", "aBC"));
+			Assert.False(StringCompareOptions.Ordinal.StringEquals("Abc", "aBC"));
+		}
+
+		[Fact]
+		public void NumbersAreFormatted()
+		{
+			Assert.Equal("1234.50", OperationInfoConverter.ToString<double>(1234.5, NumberFormats.Real(2)));
+			Assert.Equal("00FF", OperationInfoConverter.ToString<int>(255, NumberFormats.Hex(4)));
+		}
+
+		// L17 table writers
+
+		private static string WriteTable(Func<TextWriter, TableWriter> create, params object[][] rows)
+		{
+			var text = new StringWriter();
+			var writer = create(text);
+			foreach (var row in rows)
+				writer.WriteNextTableItems(row).WriteNextLine();
+			writer.Flush();
+			return text.ToString().Replace("\r\n", "\n");
+		}
+
+		[Fact]
+		public void TablesAreWrittenAsCsvTsvAndAlignedMatrix()
+		{
+			Assert.Equal("1\t2.5\nx\tyz\n", WriteTable(w => TableWriters.Xsv(w, XsvFormat.Tsv), new object[] { 1, 2.5 }, new object[] { "x", "y\tz" }));
+			Assert.Equal("a,\"b,c\",\"say \"\"hi\"\", x\"\n", WriteTable(w => TableWriters.Xsv(w, XsvFormat.CsvExtended), new object[] { "a", "b,c", "say \"hi\", x" }));
+			var format = MatrixFormat.FromSample(new[] { new[] { "1", "22" }, new[] { "333", "4" } }, TextAlignment.Right, " ");
+			Assert.Equal("  1 22\n333  4\n", WriteTable(w => TableWriters.Matrix(w, format), new object[] { "1", "22" }, new object[] { "333", "4" }));
+		}
+
+		// L18 bit logic
+
+		[Fact]
+		public void BitFieldsAndBitVectors()
+		{
+			Assert.Equal(0xB, BitLogic.GetBitRange(0xB0, 0xF0));
+			Assert.Equal(0x50, BitLogic.SetBitRange(0, 0xF0, 5));
+			Assert.True(BitLogic.GetBit(4, 2));
+			Assert.Equal(1, BitLogic.ModAdd(-7, 4));
+			BitVector bits = (byte)5;
+			Assert.Equal("10100000", string.Concat(bits.Select(b => b ? "1" : "0")));
+		}
+
+		// L20 Enumerable2 LINQ extensions and pattern matching
+
+		[Fact]
+		public void ZipOffsetGivesSlidingWindowsKeyedByOffset()
+		{
+			var windows = new[] { 1, 2, 3, 4 }.ZipOffset(0, 1).ToArray();
+			Assert.Equal(3, windows.Length);
+			Assert.Equal(new[] { 2, 3 }, new[] { windows[1][0], windows[1][1] });
+			Assert.Equal(4, windows[2][1]);
+		}
+
+		[Fact]
+		public void PairsAreMappedByKeyAndValue()
+		{
+			var pairs = new[] { 1, 2, 3 }.ComposeKeys(v => "k" + v).SelectValues(v => v * 10).ToArray();
+			Assert.Equal("k2", pairs[1].Key);
+			Assert.Equal(20, pairs[1].Value);
+		}
+
+		[Fact]
+		public void PatternMatchingCapturesTheWildcard()
+		{
+			// The wildcard stands for exactly one item.
+			var found = "abXcdbYc".ToCharArray().PatternMatching("b*c".ToCharArray(), EqualityComparer<char>.Default, new[] { '*' }).ToArray();
+			Assert.Equal(new[] { "bXc", "bYc" }, found.Select(match => new string(match.Item1)));
+			Assert.Equal("Y", new string(found[1].Item2['*']));
 		}
 	}
 }

@@ -5,6 +5,8 @@ using Xunit;
 
 namespace PelsaVan.Tests
 {
+	using Assert = Xunit.Assert;
+
 	public class FormsDrawingTests
 	{
 		[Fact]

@@ -6,6 +6,8 @@ using Xunit;
 
 namespace PelsaVan.Tests
 {
+	using Assert = Xunit.Assert;
+
 	public class IoTests
 	{
 		[Fact]

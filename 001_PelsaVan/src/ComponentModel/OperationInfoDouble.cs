@@ -160,8 +160,8 @@ namespace PelsaVan.ComponentModel
 			sin = Math.Sin;
 			cos = Math.Cos;
 			tan = Math.Tan;
-			asin = Math.Acos;
-			acos = Math.Asin;
+			asin = Math.Asin;
+			acos = Math.Acos;
 			atan = Math.Atan;
 			sinh = Math.Sinh;
 			cosh = Math.Cosh;

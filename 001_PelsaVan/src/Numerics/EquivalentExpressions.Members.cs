@@ -10,10 +10,6 @@ namespace PelsaVan.Numerics
 
 	public partial class EquivalentExpressions : IInteger<EquivalentExpressions>, IBitValue<EquivalentExpressions>
 	{
-		private Expression _ex;
-		private readonly Type _type;
-		private readonly EquateOptions _option;
-
 		/// <summary>
 		/// Whether this is a constant leaf whose value equals <paramref name="value"/> converted
 		/// to its type.
@@ -68,22 +64,6 @@ namespace PelsaVan.Numerics
 					return self.PowOrCompound( self.Create2Compound( option ), option );
 			}
 			return null;
-		}
-
-		internal sealed partial class Sum
-		{
-			private readonly RoVecType _sum;
-		}
-
-		internal sealed partial class Product
-		{
-			private readonly RoVecType _prod;
-		}
-
-		internal sealed partial class Powered
-		{
-			private readonly EquivalentExpressions _base;
-			private readonly EquivalentExpressions _power;
 		}
 	}
 }

@@ -76,8 +76,6 @@ namespace PelsaVan.Numerics
 			[EditorBrowsable(EditorBrowsableState.Never)]
 			public new static bool ReferenceEquals(object objA, object objB) { return object.ReferenceEquals(objA, objB); }
 
-			private static readonly OperationInfo<T> __info;
-
 			static UseInfo()
 			{
 				__info = OperationInfo.Info<T>();
@@ -208,9 +206,6 @@ namespace PelsaVan.Numerics
 			/// </summary>
 			public static bool IsAvailable { get { return __converter != null && __base != null; } }
 
-			private static readonly OperationInfo<TBase> __base;
-			private static readonly IComplexConverter<T, TBase> __converter;
-
 			static ForComplex()
 			{
 				__base = OperationInfo.Info<TBase>();
@@ -329,7 +324,7 @@ namespace PelsaVan.Numerics
 			public static T Asin(T value)
 			{
 				T i = ImaginaryOne();
-				return Multiply(i, Ln(Add(Multiply(i, value), Sqrt(Subtract(One(), Multiply(value, value))))));
+				return Multiply(Negate(i), Ln(Add(Multiply(i, value), Sqrt(Subtract(One(), Multiply(value, value))))));
 			}
 
 			public static T Atan(T value)

@@ -3,19 +3,7 @@ using System.Linq.Expressions;
 
 namespace PelsaVan.Numerics {
 
-    public abstract partial class ProgrammingCode {
-        private readonly Expression _ex;
-    }
-
-    public partial class ProgrammingParameter<T> {
-        private readonly ParameterExpression _ex;
-    }
-
     public partial class ProgrammingLambdaExpression<T, TD> {
-        private readonly Expression<TD> _ex;
-        private TD _delegate;
-        private bool _compiled;
-
         /// <summary>
         /// The recursive function as one lambda: the recursion argument of the defined lambda is
         /// bound to the compiled recursive delegate.

@@ -128,9 +128,10 @@ namespace PelsaVan.Reflection {
         /// </summary>
         private static readonly ReadOnlyVector<Assembly> __all_assembly = GetAssembliesCore(CompilerOptions.CompoundAllAssemblies).ToArray().ToReadOnlyVector();
         private static IEnumerable<Assembly> GetAssembliesCore(this CompilerOptions assemblySet) {
-            var entry = Assembly.GetEntryAssembly();
+            var entry = Assembly.GetEntryAssembly() ?? typeof(ModuleInfoExtensions).Assembly;
             var mscorlib = Assembly.GetAssembly(typeof(object));
-            var dependencies = new Func<Assembly, IEnumerable<Assembly>>(asm => asm.GetReferencedAssemblies().Select(Assembly.Load));
+            // A referenced assembly the runtime does not have (WPF under Mono) is skipped.
+            var dependencies = new Func<Assembly, IEnumerable<Assembly>>(asm => asm.GetReferencedAssemblies().Select(LoadOrNull).Where(loaded => loaded != null));
             // The ?? binds around the whole chain. With the cache filled, later calls reuse it;
             // before that, it takes the direct and second-level references of the entry assembly.
             var selector = __all_assembly ?? new[] { entry }
@@ -167,6 +168,13 @@ namespace PelsaVan.Reflection {
 
             return result;
         }
+        private static Assembly LoadOrNull(AssemblyName name) {
+            try {
+                return Assembly.Load(name);
+            } catch(System.IO.FileNotFoundException) {
+                return null;
+            }
+        }
         private static bool IsSameGroup(this Assembly assembly, string checkNamespace) {
             return assembly.GetNamespaces().Any(ns => ns.Contains(checkNamespace));
         }
@@ -185,7 +193,7 @@ namespace PelsaVan.Reflection {
             // linking.
             var assemblies = (options & ~CompilerOptions.AssemblyLevelInfinit).GetAssemblies();
             foreach(var file in assemblies.SelectMany(asm => asm.GetFiles())) {
-                parameters.LinkedResources.Add(file.Name);
+                // Referenced, not linked: mcs looks for a linked file beside its output and fails.
                 parameters.ReferencedAssemblies.Add(file.Name);
             }
         }
@@ -888,7 +896,7 @@ namespace PelsaVan.Reflection {
         }
 
         internal static MethodInfo GetPublicMethod(this Delegate operationDelegate) {
-            return (operationDelegate == null || operationDelegate.Method == null || !operationDelegate.Method.IsPublicAccessLevel()) ? null : operationDelegate.Method;
+            return (operationDelegate == null || operationDelegate.Method == null || operationDelegate.Target != null || !operationDelegate.Method.IsPublicAccessLevel()) ? null : operationDelegate.Method;
         }
         #endregion
         #region Inheritation State

@@ -321,7 +321,8 @@ namespace PelsaVan.Linq.Expressions
 						//dex / ex
 						return Expression2.Divide(dex, ex);
 					case FundamentalFunction.Sqrt:
-						return Expression2.Multiply(1.AsDivide(2, ex), Expression2.Divide(dex, ex.Pow(-1, 2)));
+						//dex / (2 * original)
+						return Expression2.Divide(dex, Expression2.Multiply(2, original));
 					// For example x ^ 2 gives 2 * 1 * x.
 					case FundamentalFunction.Square:
 						//2 * dex * ex
@@ -337,26 +338,26 @@ namespace PelsaVan.Linq.Expressions
 						//-sin(ex) * dex;
 						return Expression2.Multiply(ex.Sin().Negate(), dex);
 					case FundamentalFunction.Tan:
-						//-1 * dex / (cos(ex) ^ 2);
-						return Expression2.Divide(Expression2.Multiply(-1, dex), ex.Cos().Pow(2));
+						//dex / (cos(ex) ^ 2);
+						return Expression2.Divide(dex, ex.Cos().Pow(2));
 					case FundamentalFunction.Asin:
-						//1 / ((1 - ex ^ 2) ^ (1 / 2));
-						return Expression2.Divide(1, Expression2.Subtract(1, Expression2.Multiply(ex, ex)).Pow(1, 2));
+						//dex / ((1 - ex ^ 2) ^ (1 / 2));
+						return Expression2.Divide(dex, Expression2.Subtract(1, Expression2.Multiply(ex, ex)).Pow(1, 2));
 					case FundamentalFunction.Acos:
-						//-1 / ((1 - ex ^ 2) ^ (1 / 2));
-						return Expression2.Divide(-1, Expression2.Subtract(1, Expression2.Multiply(ex, ex)).Pow(1, 2));
+						//-dex / ((1 - ex ^ 2) ^ (1 / 2));
+						return Expression2.Divide(dex.Negate(), Expression2.Subtract(1, Expression2.Multiply(ex, ex)).Pow(1, 2));
 					case FundamentalFunction.Atan:
-						//1 / (1 - ex ^ 2);
-						return Expression2.Divide(1, Expression2.Subtract(1, Expression2.Multiply(ex, ex)));
+						//dex / (1 + ex ^ 2);
+						return Expression2.Divide(dex, Expression2.Add(1, Expression2.Multiply(ex, ex)));
 					case FundamentalFunction.Sinh:
-						//-i(ex) * ln(i(ex) * ex + (1 - ex ^ 2) ^ (1 / 2));
-						return Expression2.Multiply(ex.I().Negate(), Expression2.Add(Expression2.Multiply(ex.I(), ex), Expression2.Subtract(1, Expression2.Multiply(ex, ex)).Pow(1, 2)).Ln());
+						//dex * (exp(ex) + exp(-ex)) / 2, that is dex * cosh(ex);
+						return Expression2.Multiply(dex, Expression2.Divide(Expression2.Add(ex.Exp(), ex.Negate().Exp()), 2));
 					case FundamentalFunction.Cosh:
-						//-i(ex) * ln(ex + (ex ^ 2 - 1) ^ (1 / 2));
-						return Expression2.Multiply(ex.I().Negate(), Expression2.Add(ex, Expression2.Subtract(Expression2.Multiply(ex, ex), 1).Pow(1, 2)).Ln());
+						//dex * (exp(ex) - exp(-ex)) / 2, that is dex * sinh(ex);
+						return Expression2.Multiply(dex, Expression2.Divide(Expression2.Subtract(ex.Exp(), ex.Negate().Exp()), 2));
 					case FundamentalFunction.Tanh:
-						//i(ex) / 2 * ((i(ex) + ex) / (i(ex) - ex))
-						return Expression2.Multiply(Expression2.Divide(ex.I(), 2), Expression2.Divide(Expression2.Add(ex.I(), ex), Expression2.Subtract(ex.I(), ex)));
+						//dex * (1 - original ^ 2)
+						return Expression2.Multiply(dex, Expression2.Subtract(1, Expression2.Multiply(original, original)));
 					default:
 						return original.Differentiated(_x);
 				}
