@@ -128,13 +128,11 @@ namespace PelsaVan
 				if(!erator.MoveNext())
 					yield break;
 
-				// The first element goes through firstResult, and its result is not fed to
-				// selector.
-				yield return firstResult(erator.Current);
+				// The first element goes through firstResult or, without one, is paired with
+				// initialSeed; each later element is paired with the previous result.
+				TResult seed = firstResult != null ? firstResult(erator.Current) : selector(initialSeed, erator.Current);
+				yield return seed;
 
-				// The second element is paired with initialSeed, not with the first result; each
-				// later element is paired with the previous selector result.
-				TResult seed = initialSeed;
 				while(erator.MoveNext())
 					yield return seed = selector(seed, erator.Current);
 			}

@@ -119,15 +119,15 @@ namespace PelsaVan.Analysis {
 
 				}
 				var class_values = _class_keys.Select(_ => 0d).ToArray();
-				// This starts at 1 because each class receives the step in cumulative fraction
-				// between neighbouring entries. The first entry's own share is not counted.
-				for(int i = 1; i < sortWeightedCache.Count; i++) {
+				// Each class receives the step in cumulative fraction from the previous entry (from
+				// 0 for the first entry), so the classes add up to the total weight.
+				for(int i = 0; i < sortWeightedCache.Count; i++) {
 					var cache = sortWeightedCache[i];
 					var class_index = Math.Floor((cache.Value - _class_value_min) / _class_value_span);
 					// Values below the first class or above the last are clamped into the edge
 					// classes, so the 1% tails still get counted.
 					class_values[((int)class_index).Limit(0, class_values.Length - 1)]
-						+= (sortWeightedCache[i].Key - sortWeightedCache[i - 1].Key) * totalWeight;
+						+= (sortWeightedCache[i].Key - (i == 0 ? 0 : sortWeightedCache[i - 1].Key)) * totalWeight;
 				}
 				return class_values.ToReadOnlyVector();
 			}

@@ -219,9 +219,9 @@ namespace PelsaVan.Analysis
 		/// <returns>標準正規分布の累積確率。</returns>
 		public T TestDifferenceOfAverageValue( int index, T target )
 		{
-			// z is |mean − target| divided by the unbiased standard deviation and is passed to
+			// z is |mean − target| divided by the standard error of the mean and is passed to
 			// NormSDist.
-			T z = f.abs( f.div( f.sub( Average( index ), target ), StandardDeviation( index, true ) ) );
+			T z = f.abs( f.div( f.sub( Average( index ), target ), f.div( StandardDeviation( index, true ), f.sqrt( tFromInteger( DataCount ) ) ) ) );
 			T size = Statistics.NormSDist( z );
 			return size;
 		}
@@ -552,8 +552,8 @@ namespace PelsaVan.Analysis
 			{
 				return new
 				{
-					x = f.@add( seed.x, source.x ),
-					y = f.@add( seed.y, source.y ),
+					x = f.@add( seed.x, f.mul( source.xy, source.x ) ),
+					y = f.@add( seed.y, f.mul( source.xy, source.y ) ),
 					xy = f.@add( seed.xy, source.xy ),
 					_count = seed._count + source._count
 				};

@@ -661,12 +661,12 @@ namespace PelsaVan.Analysis
 		}
 
 		/// <summary>
-		/// Returns the upper-tail probability of the variance ratio A/B, with the sample counts
-		/// passed directly as the degrees of freedom.
+		/// Returns the upper-tail probability of the variance ratio A/B, with n-1 degrees of
+		/// freedom for each sample.
 		/// </summary>
 		public static T FTest<T>(T unbiasedVarianceA, T unbiasedVarianceB, int sampleCountA, int sampleCountB)
 		{
-			var probability = FDist(sampleCountA, sampleCountB, OperationInfo.Invoke.Divide(unbiasedVarianceA, unbiasedVarianceB));
+			var probability = FDist(sampleCountA - 1, sampleCountB - 1, OperationInfo.Invoke.Divide(unbiasedVarianceA, unbiasedVarianceB));
 			return probability;
 		}
 
@@ -715,8 +715,7 @@ namespace PelsaVan.Analysis
 				= OperationInfo.GetFunctions<T>(true, true, false, false);
 			T sr = fs.sqrt(fs.div(unbiasedVarianceOfDifference, fs.cast(sampleSize)));
 			T t = fs.div(unbiasedAverageOfDifference, sr);
-			// The sample size is passed as the degrees of freedom.
-			var probability = TDist(sampleSize, t);
+			var probability = TDist(sampleSize - 1, t);
 			return probability;
 		}
 

@@ -16,7 +16,7 @@ namespace PelsaVan.Reflection
     /// <summary>
     /// 表示 CLR 代码生成器。
     /// </summary>
-    public class ClrCodeBuilder : CodeBuilderCore<ClrCodeBuilder>
+    public partial class ClrCodeBuilder : CodeBuilderCore<ClrCodeBuilder>
     {
         private ClrCodeLiteralizer _literalizer;
         private IEnumerable<string> _namespace;
@@ -135,7 +135,7 @@ namespace PelsaVan.Reflection
         /// <param name="newClass">新类型的描述。</param>
         /// <param name="inner">新类型内淳代码。</param>
         /// <param name="optionEditor">格式化选项。</param>
-        public void Definition(Type newClass, Action inner, Func<MemberOptions, MemberOptions> optionEditor = null)
+        public void Definition(Type newClass, Action inner = null, Func<MemberOptions, MemberOptions> optionEditor = null)
         {
             Checker.ArgumentNotNull(newClass);
 
@@ -222,7 +222,7 @@ namespace PelsaVan.Reflection
                     DefinitionGenericsConstraints(newClass.GetGenericArguments());
                 }
 
-                NextBlock(inner);
+                NextBlock(() => DefiningMembers(newClass, inner));
             }
 
 

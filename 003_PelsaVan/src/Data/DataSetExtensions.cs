@@ -67,7 +67,7 @@ namespace PelsaVan.Data
         /// <param name="matrix">The matrix.</param>
         /// <param name="expand">if set to <c>true</c> [expand].</param>
         /// <returns> IGridCollection. </returns>
-        public static IGridCollection ToGridTextCollection(object matrix, bool expand) =>
+        public static IGridCollection ToGridTextCollection(this object matrix, bool expand) =>
             TypeInference.TypeSwitch(TypeInference.Cache<object>(matrix), (IGridCollection)null)
             .Case<IGridCollection>(OperationInfoConverter.NoChange<IGridCollection>())
             .Case<TextRecordsBuilderCore>(table => table.ToGridCollection())

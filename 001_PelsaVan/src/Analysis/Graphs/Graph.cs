@@ -298,18 +298,18 @@ namespace PelsaVan
 			public StatisticalAggregator Update<T>(System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<double, T>> sourceWithWeight, System.Func<T, double> selector)
 			{
 				// Builds a fresh aggregator from the organizer and feeds the whole source into it.
-				// Eval forces the lazy UpdatorCore sequence; without it nothing would be
+				// Eval forces the lazy Aggregate sequence; without it nothing would be
 				// aggregated.
 				Checker.ArgumentNotNull(selector);
 
 				var new_aggregator = this.Core.CreateAggregator();
-				new_aggregator.Core.UpdatorCore(new_aggregator, sourceWithWeight, selector).Eval();
+				new_aggregator.Core.Aggregate(sourceWithWeight, selector, new_aggregator).Eval();
 
 				return new_aggregator;
 			}
 
 			/// <summary>
-			/// Feeds one source into several aggregators in a single pass. Each UpdatorCore wraps
+			/// Feeds one source into several aggregators in a single pass. Each Aggregate wraps
 			/// the sequence yielded by the previous one, so forcing only the last chain enumerates
 			/// the source once and updates every aggregator in order.
 			/// </summary>
@@ -325,7 +325,7 @@ namespace PelsaVan
 					.Where(pair => pair.Key != null && pair.Value != null)
 					.SelectWithPrevious(
 						null,
-						(System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<double, T>> source, System.Collections.Generic.KeyValuePair<StatisticalAggregator, System.Func<T, double>> pair) => pair.Key.Core.UpdatorCore(pair.Key, source, pair.Value),
+						(System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<double, T>> source, System.Collections.Generic.KeyValuePair<StatisticalAggregator, System.Func<T, double>> pair) => pair.Key.Core.Aggregate(source, pair.Value, pair.Key),
 						sourceWithWeight)
 					.Last()
 					.Eval();

@@ -7,7 +7,7 @@ using PelsaVan.Text;
 
 namespace PelsaVan.Collections.Generic
 {
-    partial class DelaunayCollection<T>
+    partial class DelaunayCollection<T> : IComparer<DelaunayCollection<T>.Node>
     {
         /// <summary>
         /// Delaunay分割の三角形の頂点を表します。
@@ -172,10 +172,10 @@ namespace PelsaVan.Collections.Generic
             /// </summary>
             public IEnumerable<Edge> SurroundingEdges(double treashould)
             {
-                // Pairs neighbouring nodes into the third sides of triangles around this node,
-                // then keeps only the sides that no finite neighbour lies beyond. Those sides
-                // bound faces that really exist.
-                return this.NextNodes.ZipPairs((a, b) => a.GetCommonEdge(b)).Where().Where(edge =>
+                // Pairs every two neighbouring nodes into the third sides of triangles around
+                // this node, then keeps only the sides that no finite neighbour lies beyond. Those
+                // sides bound faces that really exist.
+                return this.NextNodes.SelectMany((a, i) => this.NextNodes.Skip(i + 1).Select(b => a.GetCommonEdge(b))).Where().Where(edge =>
                 {
                     EdgeForeward checker = new EdgeForeward(edge, this, null);
                     bool result = NextNodes.Where(n => !n.IsInfinity).

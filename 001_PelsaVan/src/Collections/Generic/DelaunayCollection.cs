@@ -236,27 +236,29 @@ namespace PelsaVan.Collections.Generic
             Checker.ArgumentTrue(!double.IsInfinity(yv));
             Node node = new Node(xv, yv, item);
             if (!_nodes.Contains(node)) return false;
+            // The stored node is the one that holds the edges.
+            _nodes.TryGetJustMatch(node, out node);
             // The node is removed from the ordered set before its edges are detached. Edges is
-            // copied with ToArray because __Removed changes the node's edge set while the loop
-            // runs.
+            // copied, sorted by angle, because __Removed changes the node's edge set while the
+            // loop runs.
             _nodes.Remove(node);
-            Edge[] surrounding_edges = node.Edges.ToArray();
+            Edge[] surrounding_edges = node.Edges.OrderBy(edge => Math.Atan2(edge.B.Y - node.Y, edge.B.X - node.X)).ToArray();
             foreach (var edge in surrounding_edges)
             {
                 _edges.Remove(edge);
                 edge.__Removed();
             }
 
-            // Closes the hole by joining every second neighbour in the order the node's edge set
-            // returns them, then queues both sides of each new edge for flipping. With fewer than
+            // Closes the hole by joining every second neighbour in angular order around the
+            // removed node, then queues both sides of each new edge for flipping. With fewer than
             // three neighbours no edge is added.
             for (int i = 2; i < surrounding_edges.Length; i += 2)
             {
                 Edge new_edge = surrounding_edges[i - 2].B.__CreateEdge(surrounding_edges[i].B);
                 _edges.Add(new_edge);
                 EdgeForeward triangle = new_edge.GetTriangle();
-                _check_edges.Enqueue(triangle);
-                _check_edges.Enqueue(triangle.Reverse());
+                __AddStack(triangle);
+                __AddStack(triangle?.Reverse());
             }
             __StackRemove();
             return true;

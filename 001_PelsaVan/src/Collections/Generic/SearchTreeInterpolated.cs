@@ -21,7 +21,7 @@ namespace PelsaVan.Collections.Generic
 		private int _complete_method;
 
 		public SearchTreeInterpolated(Func<TValue, TKey, TValue> multiplyKey = null, IComparer<TKey> comparer = null)
-			: base(comparer: null)
+			: base(comparer: comparer)
 		{
 			// Starts at dimension 1, the linear case.
 			_complete_method = 1;

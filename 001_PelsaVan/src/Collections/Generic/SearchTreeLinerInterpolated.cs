@@ -20,7 +20,7 @@ namespace PelsaVan.Collections.Generic
 		private readonly Func<TValue, TKey, TValue> _mul_key;
 
 		public SearchTreeLinerInterpolated(Func<TValue, TKey, TValue> multiplyKey = null, IComparer<TKey> comparer = null)
-			: base(comparer: null)
+			: base(comparer: comparer)
 		{
 			_fk = OperationInfo.GetFunctions<TKey>(true, true, false, false);
 			var tvi = OperationInfo<TValue>.Info;

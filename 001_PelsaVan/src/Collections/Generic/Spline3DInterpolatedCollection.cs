@@ -156,16 +156,15 @@ namespace PelsaVan.Collections.Generic
             TKey nextx0, nextx1, currentx;
             yu yu0, yu1, currentyu;
 
-            // An exact key match returns the coefficients d = 0, c = 1 with prevx = 0, so the
-            // polynomial evaluates to x itself rather than the stored y.
+            // An exact key match returns the constant polynomial d = y of that knot.
             var found0 = _x_yu.TryGetNextImpl(x, true, out nextx0, out yu0, out currentx, out currentyu);
             if (found0.HasFlag(SearchTreeVisitResult.FoundSearchKey))
             {
                 prevx = _fk.x0;
-                d = _f.x0;
+                d = currentyu.y;
                 b = _f.x0;
                 a = _f.x0;
-                c = _f.p1;
+                c = _f.x0;
                 return true;
             }
             var found1 = _x_yu.TryGetNextImpl(x, false, out nextx1, out yu1, out currentx, out currentyu);

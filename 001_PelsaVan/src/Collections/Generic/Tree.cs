@@ -54,10 +54,10 @@ namespace PelsaVan.Collections.Generic {
             });
             // Each record ID must be unique, since the records are keyed by it.
             var dict_data = dzf.ZipKey(obj => obj.ID).ToDictionary();
-            // Every ID that is named, whether as a record or only as a child reference, gets a
-            // slot first. A child ID with no record of its own will therefore hit an empty slot
-            // and become a Loop, not a missing-key lookup.
-            var dict_tree = dict_data.Values.SelectMany(obj => obj.SubID).Concat(dict_data.Keys).ZipValue(_ => null as Tree<TItem>).ToDictionary();
+            // Every ID that is named only as a child reference gets an empty slot first. A child
+            // ID with no record of its own will therefore hit an empty slot and become a Loop,
+            // not a missing-key lookup.
+            var dict_tree = dict_data.Values.SelectMany(obj => obj.SubID).Where(id => !dict_data.ContainsKey(id)).ZipValue(_ => null as Tree<TItem>).ToDictionary();
             Func<string, Tree<TItem>> factory = null;
             // The factory memoizes by ID. A slot that is still null means the record is being
             // built further up the call chain, so a reference back to it yields a Loop node
@@ -67,6 +67,8 @@ namespace PelsaVan.Collections.Generic {
                 if (dict_tree.TryGetValue(a, out result)) {
                     return result ?? (result = new Tree<TItem>.Loop());
                 }
+                // The empty slot marks this record as being built.
+                dict_tree[a] = null;
                 var branch_list = dict_data[a].SubID.Select(factory).ToArray();
                 result = itemSelector(dict_data[a].Object, a, branch_list).ToTree(treeSelector);
                 // The tree is stored before its branches are attached, so later references to this

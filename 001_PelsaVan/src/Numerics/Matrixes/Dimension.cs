@@ -83,7 +83,14 @@ namespace PelsaVan.Numerics.Matrixes
             public static void Set(T initialValue) { if (StaticInstance<T>.ItemCoreIsNull) StaticInstance<T>.ItemCore = initialValue; }
             public static T Dim { get { return StaticInstance<T>.ItemCore; } }
         }
-        public static T GetStaticObject<T>() where T : Dimension { return StaticObject<T>.Dim; }
+        public static T GetStaticObject<T>() where T : Dimension
+        {
+            // The shared objects are stored by the static constructors of the dimension kinds
+            // (One, StaticOverOne<T>); they are run here so the lookup finds the stored object.
+            for (var type = typeof(T); type != typeof(Dimension); type = type.BaseType)
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+            return StaticObject<T>.Dim;
+        }
 
         /// <summary>
         /// A null other gives this. When both are constant, the smaller one is returned and ties go

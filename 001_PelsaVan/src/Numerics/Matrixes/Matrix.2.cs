@@ -64,9 +64,9 @@ namespace PelsaVan.Numerics.Matrixes {
 					var creator = info.Creator;
 					creator.Type = GetAssignTypeImpl() | value.GetAssignTypeImpl() | ValType.PipeCalculated;
 					creator.EditCounter = GetEditCounterImpl();
-					// The getter multiplies only element (i, 0) by (0, j) instead of summing over
-					// J, and no dimension check is made here.
-					creator.Getter = (i, j) => mult(GetItemCore(i, 0), value.GetItemCore(0, j));
+					var add = Matrix<T>.BaseInfo.Add;
+					// The 1x1 result is the dot product of this row with the column over J.
+					creator.Getter = (i, j) => Enumerable.Range(0, DimJ).Select(k => mult(GetItemCore(i, k), value.GetItemCore(k, j))).Aggregate(add);
 					return creator.Create(DimObjectI, value.DimObjectJ);
 				}
 				/// <summary>

@@ -35,7 +35,7 @@ namespace PelsaVan.Numerics.Matrixes
 			pivot_x = new Matrix<int>.Vector.Array(value.DimI);
 			pivot_y = new Matrix<int>.Vector.Array(value.DimJ);
 			cache_m = new Matrix<T>.Generl.Array(value.DimI, value.DimJ);
-			cache_value = ()=>cache_m.Assign(value);
+			cache_value = ()=>AssignValues(cache_m, value);
 			return ()=>{
 				T val;
 

@@ -102,8 +102,8 @@ namespace PelsaVan.Numerics.Matrixes
                     {
                         var getter = _getter;
                         // A matrix getter serves a vector by reading column 0. Example: element 4
-                        // reads getter(4, 0). Transposed vectors use the same getter, so a matrix
-                        // getter meant for a single row is read down column 0.
+                        // reads getter(4, 0). Transposed vectors read along row 0 instead (see
+                        // CreateVecTrsImpl).
                         _getter_vector = i => getter(i, 0);
                     }
                     else if (_getter_scalar != null)
@@ -494,6 +494,9 @@ namespace PelsaVan.Numerics.Matrixes
             }
             else
             {
+                // A matrix accessor serves a row vector along row 0, not down column 0.
+                if (_getter_vector == null && _getter != null) { var g = _getter; _getter_vector = j2 => g(0, j2); }
+                if (_setter_vector == null && _setter != null) { var st = _setter; _setter_vector = (j2, v) => st(0, j2, v); }
                 var getter = GetterOfVector;
                 var setter = SetterOfVector;
 

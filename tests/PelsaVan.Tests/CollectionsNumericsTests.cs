@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PelsaVan.Collections.Generic;
+using PelsaVan.Numerics.Matrixes;
+using Xunit;
+
+namespace PelsaVan.Tests
+{
+	using Assert = Xunit.Assert;
+	public class CollectionsNumericsTests
+	{
+		static void Near(double expected, double actual) => Assert.Equal(expected, actual, 9);
+		static void Near(double[,] expected, IMatrix<double> actual)
+		{
+			Assert.Equal(expected.GetLength(0), actual.DimI);
+			Assert.Equal(expected.GetLength(1), actual.DimJ);
+			for (int i = 0; i < actual.DimI; i++)
+				for (int j = 0; j < actual.DimJ; j++)
+					Near(expected[i, j], actual[i, j]);
+		}
+		static readonly double[,] I3 = { { 1, 0, 0 }, { 0, 1, 0 }, { 0, 0, 1 } };
+		static Matrix<double>.Generl M() => new double[,] { { 4, -2, 1 }, { 3, 6, -4 }, { 2, 1, 8 } };
+
+		// L11 matrix algebra
+		[Fact]
+		public void MatrixInverseTransposeMultiplyAndDeterminant()
+		{
+			var m = M();
+			Near(I3, m.MultiplyMatrix(m.Inverse()));
+			Near(new double[,] { { 4, 3, 2 }, { -2, 6, 1 }, { 1, -4, 8 } }, m.Transpose());
+			Near(263, m.Determinant()[0, 0]);
+		}
+
+		[Fact]
+		public void DeterminantCountsTheSignOfRowSwapsOnBothPaths()
+		{
+			Matrix<double>.Generl swap = new double[,] { { 0, 1 }, { 1, 0 } };
+			Near(-1, swap.Determinant()[0, 0]);
+			// float goes through the generic calculator instead of the double array routines.
+			Matrix<float>.Generl swapF = new float[,] { { 0, 1 }, { 1, 0 } };
+			Near(-1, swapF.Determinant()[0, 0]);
+			Matrix<float>.Generl m = new float[,] { { 4, -2, 1 }, { 3, 6, -4 }, { 2, 1, 8 } };
+			Assert.Equal(263f, m.Determinant()[0, 0], 3);
+		}
+
+		[Theory]
+		[InlineData(MatrixInverseMethod.GaussJordan)]
+		[InlineData(MatrixInverseMethod.GaussElimination)]
+		[InlineData(MatrixInverseMethod.LUDecomposition)]
+		[InlineData(MatrixInverseMethod.LUDecomposition | MatrixInverseMethod.PivotSquare)]
+		public void EveryInverseMethodInverts(MatrixInverseMethod method)
+		{
+			var m = M();
+			Near(I3, m.MultiplyMatrix(m.Inverse(method)));
+		}
+
+		[Fact]
+		public void NonSquareMatrixGetsTheGeneralInverse()
+		{
+			Matrix<double>.Generl r = new double[,] { { 1, 2 }, { 3, 4 }, { 5, 7 } };
+			var pinv = r.Inverse();
+			Near(new double[,] { { 1, 0 }, { 0, 1 } }, pinv.MultiplyMatrix(r));
+		}
+
+		[Fact]
+		public void SingularValueDecompositionRebuildsTheSource()
+		{
+			var m = M();
+			var svd = m.SingularValueDecompose();
+			Near(new double[,] { { 4, -2, 1 }, { 3, 6, -4 }, { 2, 1, 8 } }, svd.U.MultiplyMatrix(svd.D).MultiplyMatrix(svd.Vt));
+			Assert.True(svd.D[0, 0] >= svd.D[1, 1] && svd.D[1, 1] >= svd.D[2, 2] && svd.D[2, 2] > 0);
+			Near(0, svd.D[0, 1]);
+		}
+
+		[Fact]
+		public void RowVectorFromTransposeAndItsDotProduct()
+		{
+			var v = new double[] { 1, 2, 3 }.ToAssignableVector().AsVector;
+			var vt = v.Transpose();
+			Near(new double[,] { { 1, 2, 3 } }, vt);
+			Near(14, vt.MultiplyMatrix(v)[0, 0]);
+		}
+
+		[Fact]
+		public void SpatialVectorProductsAndTensorShape()
+		{
+			var cross = new SpatialVector(1, 0, 0) ^ new SpatialVector(0, 1, 0);
+			Assert.Equal(new SpatialVector(0, 0, 1), cross);
+			Near(32, new SpatialVector(1, 2, 3) & new SpatialVector(4, 5, 6));
+			Near(5, new SpatialVector(3, 4, 0).Abs());
+			var t = AssignableTensor<double>.CreateArray(2, 3);
+			Assert.Equal(2, t.TensorRank);
+			Assert.Equal(3, t.TensorDim(1));
+		}
+
+		// L19 collections
+		[Fact]
+		public void SearchTreeKeepsKeysInOrderAndFindsNeighbours()
+		{
+			var tree = new SearchTree<int, string>();
+			tree.Add(5, "e"); tree.Add(1, "a"); tree.Add(3, "c");
+			Assert.Equal(new[] { 1, 3, 5 }, tree.Select(p => p.Key));
+			int next;
+			Assert.True(tree.TryGetNextKey(3, out next));
+			Assert.Equal(5, next);
+			Assert.True(tree.TryGetNextKey(3, out next, true));
+			Assert.Equal(1, next);
+			Assert.True(tree.Remove(3));
+			Assert.Equal(new[] { "a", "e" }, tree.Select(p => p.Value));
+		}
+
+		[Fact]
+		public void CrossDictionaryReadsDefaultForMissingPairs()
+		{
+			var cross = CrossDictionary<string, int, double>.Create(@default: -1);
+			cross["a", 1] = 10; cross["b", 2] = 20;
+			Assert.Equal(10, cross["a", 1]);
+			Assert.Equal(-1, cross["a", 2]);
+			Assert.True(cross.ContainsKey("b", 2));
+			Assert.True(cross.Remove("b", 2));
+			Assert.False(cross.ContainsKey("b", 2));
+		}
+
+		[Fact]
+		public void GridCollectionReadsRowsAndColumns()
+		{
+			var grid = new GridCollection<string>(new[] { new[] { "a", "b" }, new[] { "c", "d" } }, true, true);
+			Assert.Equal("b", grid[1, 0]);
+			Assert.Equal("c", grid[0, 1]);
+			var byColumns = new GridCollection<string>(new[] { new[] { "a", "b" }, new[] { "c", "d" } }, false, true);
+			Assert.Equal("c", byColumns[1, 0]);
+		}
+
+		[Fact]
+		public void DictionaryListKeepsOrderAndKeys()
+		{
+			var list = new DictionaryList<string, int>();
+			list.Add("a", 1); list.Add("b", 2); list.Insert(0, "z", 26);
+			Assert.Equal(new[] { "z", "a", "b" }, Enumerable.Range(0, 3).Select(i => list[i].Key));
+			Assert.Equal(2, list.IndexOf("b"));
+			list.Swap(0, 2);
+			Assert.Equal("b", list[0].Key);
+			Assert.Equal(1, list["a"]);
+		}
+
+		[Fact]
+		public void ExpandingListGrowsWithItsInitialiserAndEnumerationEnds()
+		{
+			var list = ExpandingList<int>.Create(i => -i, new List<int> { 10, 20, 30 });
+			Assert.Equal(-5, list[5]);
+			Assert.Equal(new[] { 10, 20, 30, -3, -4, -5 }, list.Take(10));
+		}
+
+		[Fact]
+		public void TreeCreateTreesLinksRecordsToTheirBranches()
+		{
+			var data = new[]
+			{
+				PelsaVan.Analysis.DataCollections.ToDataVector(new[] { "b", "c" }, "a"),
+				PelsaVan.Analysis.DataCollections.ToDataVector(new string[0], "b"),
+				PelsaVan.Analysis.DataCollections.ToDataVector(new string[0], "c"),
+			};
+			var trees = Tree.CreateTrees(data).Select(f => f()).ToArray();
+			Assert.Equal("a", trees[0].Item);
+			Assert.Equal(new[] { "b", "c" }, trees[0].Branches.Select(b => b.Item));
+			Assert.Same(trees[1], trees[0].Branches.First());
+		}
+
+		// L5 interpolation
+		[Fact]
+		public void SearchTreesInterpolateLinearlyAndByLagrange()
+		{
+			var linear = new SearchTreeLinerInterpolated<double, double>();
+			linear.Add(0, 0); linear.Add(2, 4); linear.Add(4, 0);
+			Near(2, linear[1]);
+			Near(2, linear[3]);
+			var lagrange = new SearchTreeInterpolated<double, double>();
+			foreach (var x in new[] { 0.0, 1, 2, 3 }) lagrange.Add(x, x * x);
+			lagrange.InterpolatingDimension = 2;
+			Near(2.25, lagrange[1.5]);
+		}
+
+		[Fact]
+		public void SplineGoesThroughItsKnotsAndBendsBetweenThem()
+		{
+			var tree = new SearchTree<double, double>();
+			foreach (var x in new[] { 0.0, 1, 2, 3, 4 }) tree.Add(x, x * x * x);
+			var spline = tree.SplineInterpolate((v, k) => v * k);
+			Near(8, spline[2]);
+			Near(27, spline[3]);
+			Assert.InRange(spline[2.5], 15.0, 16.0);
+		}
+
+		[Fact]
+		public void InterpolatingTreesUseTheGivenComparer()
+		{
+			var descending = Comparer<double>.Create((x, y) => y.CompareTo(x));
+			var linear = new SearchTreeLinerInterpolated<double, double>(comparer: descending);
+			var lagrange = new SearchTreeInterpolated<double, double>(comparer: descending);
+			foreach (var tree in new SearchTree<double, double>[] { linear, lagrange })
+			{
+				tree.Add(0, 0); tree.Add(2, 4);
+				Assert.Equal(new[] { 2.0, 0.0 }, tree.Select(p => p.Key));
+			}
+		}
+
+		// L10 Delaunay triangulation
+		[Fact]
+		public void DelaunayAddsAndRemovesPoints()
+		{
+			var points = new[] { Tuple.Create(0.0, 0.0), Tuple.Create(4.0, 0.3), Tuple.Create(1.0, 3.0), Tuple.Create(3.2, 2.9), Tuple.Create(2.1, 1.4) };
+			var delaunay = new DelaunayCollection<Tuple<double, double>>(p => p.Item1, p => p.Item2);
+			foreach (var p in points) delaunay.Add(p);
+			Assert.Equal(5, delaunay.Dim);
+			var center = delaunay.Nodes.Single(n => n.Item == points[4]);
+			Assert.Equal(4, center.NextNodes.Count(n => n.Item != null));
+			Assert.Equal(8, delaunay.Edges.Count());
+
+			Assert.True(delaunay.Remove(points[4]));
+			Assert.Equal(4, delaunay.Dim);
+			// The hull stays and the circumcircle rule picks the diagonal (4,0.3)-(1,3).
+			Assert.Equal(5, delaunay.Edges.Count());
+			Assert.Contains(delaunay.Edges, e => new[] { e.A.Item, e.B.Item }.Contains(points[1]) && new[] { e.A.Item, e.B.Item }.Contains(points[2]));
+			Assert.Same(points[0], delaunay.GetNearNode(0.9, 0.8).Item);
+		}
+	}
+}
