@@ -291,9 +291,6 @@ namespace PelsaVan
                         if (enumor == null)
                             continue;
 
-                        //更新 enumors
-                        enumor = Reset(enumor, args.ElementAt(i));
-
                         if (enumor.MoveNext() == false)
                         {
                             // An exhausted enumerator is set to null so later rounds skip it and

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PelsaVan;
+using PelsaVan.Text;
 using static PelsaVan.ComponentModel.PelsaVanCore;
 using Shell32;
 using PelsaVan.Windows.Forms;
@@ -234,7 +235,7 @@ namespace PelsaVan.Orca
 		{
 			// Parent names are put in front of the parts in reverse order and then turned back, so
 			// the order runs from the root to the file.
-			string s = divided.Reverse().Concat(
+			string s = divided.AsEnumerable().Reverse().Concat(
 				from _i in dirs.Skip(argLevel >= 0 ? argLevel : (divided.Length - 1)).Reverse().Skip(cutMust).Reverse().Take(level)
 				select _i.Name.Replace("\\", "")
 			).Reverse().ToSingleString("/");

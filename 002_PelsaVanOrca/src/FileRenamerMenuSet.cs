@@ -94,7 +94,8 @@ namespace PelsaVan.Orca
 
 		private void SetLinerEdit()
 		{
-			var keep_line = new ValueWatcher<bool>().SetSyncChecked(_keep_line_strip_item);
+			var keep_line = new ValueWatcher<bool>();
+			keep_line.SetSyncChecked(_keep_line_strip_item);
 
 			keep_line.ValueChanged += () => _line_keeper.KeepLine = keep_line.Value;
 

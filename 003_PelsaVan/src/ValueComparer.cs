@@ -100,7 +100,7 @@ namespace PelsaVan
 				return object.ReferenceEquals(objA, objB);
 			}
 			public static StringComparer DefaultStringComparer { get { return _default; } }
-			static readonly StringPhraseComparer _default = new StringPhraseComparer(StringCompareOptions.Ordinal & StringCompareOptions.IgnoreCase);
+			static readonly StringPhraseComparer _default = new StringPhraseComparer(StringCompareOptions.Ordinal | StringCompareOptions.IgnoreCase);
 
 
 			static public IComparer<T> Comparer<T, T1, T2>(

@@ -16,11 +16,10 @@ namespace PelsaVan.Analysis
 			Func<IEnumerable<T>, TCenter> center,
 			Func<T, TCenter, double> distance)
 		{
-			// Adding one keeps i / divc below the cluster count, e.g. 10 items in 3 clusters gives
-			// divc 4 and groups of 4, 4, 2.
-			var divc = data.Count / clusters_1.Length + 1;
+			// The items are dealt in order into groups of even size, e.g. 10 items in 3 clusters
+			// give groups of 4, 3, 3, so no cluster starts empty while there are enough items.
 			for (var i = 0; i < data.Count; i++)
-				clusters_1[i / divc].Enqueue(i);
+				clusters_1[i * clusters_1.Length / data.Count].Enqueue(i);
 			var centers = clusters_1.Select(indexes => center(indexes.Select(i => data[i]))).ToArray();
 
 			Func<IEnumerable<Cluster<T, TCenter>>> act = () => clusters_1.Zip(centers, (indexes, c) => new Cluster<T, TCenter>(c, indexes.Select(i => data[i]), distance));

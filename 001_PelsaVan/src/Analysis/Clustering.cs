@@ -292,7 +292,7 @@ namespace PelsaVan.Analysis
 				var size = clusterSize != null ? clusterSize(c1, c2) : double.NaN;
 				var combined_distance = euclideanDistance(c1, c2, size);
 				var combined_elem = makeElement != null ? makeElement(new[] { c1, c2 }) : default(T);
-				return c1.Combine(c2, combined_elem, combined_distance);
+				return c1.Combine(c2, combined_elem, combined_distance, size);
 			});
 
 			var cluster_candidate = item_list.SelectKey().Select(item => core.CreateElement(item)).ToArray();

@@ -59,10 +59,11 @@ namespace PelsaVan.ComponentModel {
             Checker.ArgumentNotNull(s, 1, null);
             Checker.ArgumentNotNull(format, 1, null);
 
-            // Each character code becomes one base-256 figure, so codes above 255 carry into the
-            // next figure instead of being rejected.
+            // Each character code less 33 (ToWordString writes figure 0 as '!') becomes one
+            // base-256 figure; characters below '!' are skipped, and figures above 255 carry into
+            // the next figure instead of being rejected.
             var figures =
-                s.Select(c => (int)c)
+                s.Select(c => (int)c - 33)
                 .Where(f => f >= 0);
             return ToExInt(figures, 256, out result);
         }
@@ -179,8 +180,8 @@ namespace PelsaVan.ComponentModel {
         }
 
         public override string ToWordString(BigInteger value) {
-            // Figure i prints as character 33 + i, so figure 0 is '!' and the output does not read
-            // back through TryParseWord, which takes raw character codes.
+            // Figure i prints as character 33 + i, so figure 0 is '!'; TryParseWord takes the 33
+            // off again.
             var z = ExtendedInteger.ExNumber(value, 256, selector: i=>((char)(33 + i)).ToString());
             return z;
         }

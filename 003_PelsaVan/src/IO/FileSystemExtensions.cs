@@ -156,7 +156,10 @@ namespace PelsaVan.IO
 			var backup = new FileInfo(file.FullName + ".bak");
 			if (backup.Exists)
 				backup.Delete();
-			file.MoveTo(backup.FullName);
+			// File.Move leaves the FileInfo on the old path, where the new file is written.
+			File.Move(file.FullName, backup.FullName);
+			file.Refresh();
+			backup.Refresh();
 			return backup;
 		}
 

@@ -272,8 +272,8 @@ namespace PelsaVan.IO
 			// ImageIOList is followed by an optional filter and by the catch-all reader from
 			// GetImageIO(null), which is appended last.
 			var ieans = ImageIO.ImageIOList(defaultForamt, adjustToData).AsEnumerable();
-			// When canWrite is false the list keeps only readers that can write.
-			if (!canWrite)
+			// When canWrite is true the list keeps only readers that can write.
+			if (canWrite)
 				ieans = ieans.Where(io => io.CanWrite);
 			if (any)
 				ieans = ieans.ConcatItem(ImageIO.GetImageIO(null));

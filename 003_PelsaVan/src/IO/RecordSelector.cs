@@ -255,7 +255,7 @@ namespace PelsaVan.IO
 			// as ColumnSelector<type>.
 			return ModuleInfo.InvokeInstanceMethod<ColumnSelector> (
 				() => MakeSelectorCore<Object> ( args, selectMethod, initializing, name )
-				, type, args, selectMethod, initializing, name );
+				, type, args, selectMethod, initializing, name.Length == 0 ? null : name );
 		}
 
 		private ColumnSelector<T> MakeSelectorCore<T> ( ColumnSelector[] args, MethodBase selectMethod, IDictionary<PropertyInfo, ColumnSelector> initializing, String name )

@@ -240,7 +240,7 @@ namespace PelsaVan.IO
         }
         /// <summary>
         /// Parses the text as HTML. Only the first table becomes rows, and each row is its td or th
-        /// cell texts.
+        /// cell texts with their character entities decoded.
         /// </summary>
         public sealed override IEnumerable<string[]> Sprit(IEnumerable<string> lines)
         {
@@ -251,7 +251,7 @@ namespace PelsaVan.IO
                     from htr in htable.GetTag("tr")
                     select (
                         from htd in htr.GetTag("td|th")
-                        select htd.Text
+                        select Net.WebPageExtensions.RepalceFromHtml(htd.Text)
                     ).ToArray()
                 select ples;
             var first = result.FirstOrDefault();

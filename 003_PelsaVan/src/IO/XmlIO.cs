@@ -18,7 +18,8 @@ namespace PelsaVan.IO
 			Checker.ArgumentNotNull( streamInfo, 1 );
 			Checker.ArgumentNotNull( data, 1 );
 
-			data.GetOwnerDocument().Save( streamInfo.GetWriter() );
+			using( var stream = streamInfo.GetWriter() )
+				data.GetOwnerDocument().Save( stream );
 
 			return true;
 		}

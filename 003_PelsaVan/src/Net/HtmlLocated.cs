@@ -153,7 +153,8 @@ namespace PelsaVan.Net
             {
                 // A tag without the attribute gives a null path, and it is skipped together with
                 // tags rejected by headerCheck.
-                var path = WebPageExtensions.MakeRelativePath(Path, tag.GetLinkPath(str));
+                var link = tag.GetLinkPath(str);
+                var path = link == null ? null : WebPageExtensions.MakeRelativePath(Path, link);
                 if (path == null || !headerCheck(tag))
                 {
                     return null;

@@ -58,7 +58,7 @@ namespace PelsaVan.Runtime.Serialization
         public SerializableFunctionExpression(String code)
             : base(code) { }
         public SerializableFunctionExpression(Expression<TFunc> value)
-            : this(value.ToPublicAccessMembers().ToProgrammingCodetionText(ExpressionFormats.RemonveEndLine | ExpressionFormats.All) + ";") { }
+            : this("return " + value.ToPublicAccessMembers().ToProgrammingCodetionText(ExpressionFormats.RemonveEndLine | ExpressionFormats.All) + ";") { }
 
         #endregion
         protected sealed override TFunc GetFunction(String data)
