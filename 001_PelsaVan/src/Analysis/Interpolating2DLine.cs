@@ -172,7 +172,7 @@ namespace PelsaVan.Analysis
                             new[] {
                                 new Point<T>(pair.Key, pair.Value.Previous),
                                 new Point<T>(pair.Key, pair.Value.Next) } :
-                            TypeInference.Cache(new Point<T>(pair.Key, pair.Value.Next)).Repeat())
+                            TypeInference.Cache(new Point<T>(pair.Key, pair.Value.Next)).Repeat(1))
                     select point;
             }
         }

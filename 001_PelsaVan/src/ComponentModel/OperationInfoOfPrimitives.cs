@@ -133,6 +133,10 @@ namespace PelsaVan.ComponentModel
 		{
 			__base_operation = OperationInfo.Info<T>();
 			Checker.NotNull(__base_operation);
+			// The complex type's statics read this info back while it is being built, so they are
+			// set up first; otherwise building the info first leaves them without one.
+			for (var type = typeof(TComplex); type != null; type = type.BaseType)
+				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
 		}
 
 		/// <summary>OperationInfoComplex の基になる型の基本情報を表現する OperationInfo を取得します。</summary>

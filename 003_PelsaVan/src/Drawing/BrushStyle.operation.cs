@@ -6,6 +6,7 @@ namespace PelsaVan.Drawing {
 	using System.Drawing.Drawing2D;
 	using System.Reflection;
 	using System.Linq.Expressions;
+	using PelsaVan.Reflection;
 	sealed partial class BrushStyle : DrawingStyle<BrushStyle>.Extended {
 
 		public BrushStyleType Type { get { return this._type; } set { SetCache(); this._type = value; } }
@@ -102,7 +103,7 @@ namespace PelsaVan.Drawing {
 				this._image_ref = null;
 				// Only a static, parameterless method returning an Image is accepted. Anything
 				// else, or an invocation that throws or returns null, leaves ImageMethod null.
-				if (value != null && value.IsStatic() && value.GetParameters().Length == 0 && value.ReturnType.Inherits(typeof(Image))) try {
+				if (value != null && value.IsStatic && value.GetParameters().Length == 0 && value.ReturnType.Inherits(typeof(Image))) try {
 						this._image = value.Invoke(null, null) as Image;
 						if (this.Image != null) {
 							this._image_ref = value;
@@ -126,8 +127,8 @@ namespace PelsaVan.Drawing {
 		/// </summary>
 		public Boolean SetImage(Expression<Func<Object>> imageGetter) {
 			Checker.ArgumentNotNull(imageGetter, 1);
-			MethodInfo method = PelsaVan.Reflection.ModuleInfo.GetMethod(imageGetter);
-			PropertyInfo property = PelsaVan.Reflection.ModuleInfo.GetProperty(imageGetter);
+			MethodInfo method = PelsaVan.ModuleInfo.GetMethod(imageGetter);
+			PropertyInfo property = PelsaVan.ModuleInfo.GetProperty(imageGetter);
 			this.ImageMethod = method ?? (property != null ? property.GetGetMethod() : null);
 			return this.ImageMethod != null;
 		}

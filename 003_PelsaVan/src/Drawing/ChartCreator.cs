@@ -690,9 +690,8 @@ namespace PelsaVan.Drawing
                         record.SetValue(v.Key, v.Value.GetValue(item));
                     }
 
-                    // This assumes an X/Y point selector exists; without an X/Y pair _points is
-                    // null.
-                    record.SetValue(_points.GetValue(item));
+                    // Without an X/Y value pair (a label axis, a radar chart) there is no point.
+                    if (_points != null) record.SetValue(_points.GetValue(item));
 
                     if (_styles != null)
                     {

@@ -53,7 +53,7 @@ namespace PelsaVan.Drawing {
 			} else {
 				// A null frame list is treated as empty. Duplicate frame numbers collapse into
 				// one, and numbers outside the range have no effect.
-				var local_indexes = new HashSet<int>( localTableFrame.ToEmpty() );
+				var local_indexes = new HashSet<int>( localTableFrame ?? new int[0] );
 				// 全フレームがローカルテーブルになる可能性を排除する。
 				if( Enumerable.Range( 0, src.Length ).All( i => local_indexes.Contains( i ) ) ) return Create( src, localTableFrame: localTableFrame ); // ローカルテーブルを再指定しているが大丈夫でしょう。
 
@@ -73,9 +73,8 @@ namespace PelsaVan.Drawing {
 			// An animation needs at least two frames after null images are dropped.
 			Checker.ArgumentTrue( indexed.Length >= 2, 1, null );
 			var ret = new GifAnimationSource( indexed.Select( image => new Frame( image ) ).ToArray() );
-			// With a shared table, frame 0 is expected to carry it. This assumes frame 0 is not in
-			// localTableFrame.
-			if( commonColorTable != null ) ret._global_table = ret[0].ColorIndexTable;
+			// With a shared table, the first frame not in localTableFrame carries it.
+			if( commonColorTable != null ) ret._global_table = indexed.Where( ( _, i ) => !( localTableFrame ?? new int[0] ).Contains( i ) ).First().ColorIndexTable;
 			return ret;
 		}
 
@@ -196,7 +195,7 @@ namespace PelsaVan.Drawing {
 		/// 色情報配列の最適化を実行します。
 		/// </summary>
 		public void ColorTableOptimize( Color? background, Boolean background0 = true, Boolean transparentCheck = true, ColorTableMergeArguments strictCommonTable = null, params int[] localTableFrame ) {
-			var hash = new HashSet<Int32>( localTableFrame.ToEmpty() );
+			var hash = new HashSet<Int32>( localTableFrame ?? new int[0] );
 			// ローカルテーブルを持つべきではないフレーム。
 			var cant_be_common = this._source.Where( ( _, i ) => !hash.Contains( i ) );
 			// ローカルテーブルを持つべきフレーム。

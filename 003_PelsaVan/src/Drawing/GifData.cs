@@ -481,11 +481,12 @@ namespace PelsaVan.Drawing
 
 				BitVector decompressed = this.GetDecompressesdData( );
 				int col = 0;
+				int row = 0;
 				int line = 0;
 				int linebyte = bitamp.ByteParLine;
-				// Writes one byte per pixel. At the end of each row the offset jumps by the bitmap
-				// stride, not by the width. Surplus decompressed data past the buffer end is
-				// dropped.
+				// Writes one byte per pixel. At the end of each row the offset jumps to the next
+				// row (in the interlaced order when the image is interlaced) by the bitmap stride,
+				// not by the width. Surplus decompressed data past the buffer end is dropped.
 				foreach ( var wb in decompressed.GetBytes( true, 0, decompressed.Count ) )
 				{
 					bitdata[ col + line ] = ( byte ) ( wb );
@@ -493,12 +494,28 @@ namespace PelsaVan.Drawing
 					if ( ++col >= _size.Width )
 					{
 						col = 0;
-						line += linebyte;
+						line = this.ImageRow( ++row ) * linebyte;
 					}
 					if ( col + line >= bitdata.Length )
 						break;
 				}
 				return bitamp;
+			}
+
+			// An interlaced image stores its rows in four passes: every 8th row from 0, every 8th
+			// from 4, every 4th from 2, then every 2nd from 1.
+			private int ImageRow( int fileRow )
+			{
+				if ( !_interlace )
+					return fileRow;
+				foreach ( var pass in new[ ] { new[ ] { 0, 8 }, new[ ] { 4, 8 }, new[ ] { 2, 4 }, new[ ] { 1, 2 } } )
+				{
+					int count = ( _size.Height - pass[ 0 ] + pass[ 1 ] - 1 ) / pass[ 1 ];
+					if ( fileRow < count )
+						return pass[ 0 ] + fileRow * pass[ 1 ];
+					fileRow -= count;
+				}
+				return _size.Height;
 			}
 
 			public BitVector GetDecompressesdData( )

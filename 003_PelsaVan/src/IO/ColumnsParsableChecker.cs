@@ -25,7 +25,7 @@ namespace PelsaVan.IO
         public ColumnsParsableChecker(IEnumerable<Type> other, int enumMax)
         {
             _counter_key_max = enumMax;
-            var types = other.ToEmpty().Where().
+            var types = (other ?? other.ToEmpty()).Where().
                 ConcatItem(typeof(int), typeof(long), typeof(float), typeof(double), typeof(decimal), typeof(TimeSpan), typeof(DateTime), typeof(bool)).Distinct();
             _check_list = types.Select(t => new ColumnParsableChecker(t)).ToArray();
         }

@@ -285,7 +285,7 @@ namespace PelsaVan.IO
 		/// <summary>The kind's name followed by its extensions as file patterns, as in "Text File (*.txt;*.log)".</summary>
 		public static string FileKindString(this IFileKind kind)
 		{
-			var patterns = kind.Extensions.ToEmpty()
+			var patterns = (kind.Extensions ?? Enumerable.Empty<string>())
 				.Select(ext => ext == "*" || ext.Length == 0 ? "*.*" : "*." + ext);
 			return kind.Name + " (" + string.Join(";", patterns) + ")";
 		}
@@ -294,7 +294,7 @@ namespace PelsaVan.IO
 		static bool IsKindOf(this IFileKind kind, FileInfo file)
 		{
 			var comparison = IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
-			return kind.Extensions.ToEmpty().Any(ext =>
+			return (kind.Extensions ?? Enumerable.Empty<string>()).Any(ext =>
 				ext == "*" || ext.Length == 0 || file.Name.EndsWith("." + ext, comparison));
 		}
 
@@ -310,7 +310,7 @@ namespace PelsaVan.IO
 		/// <summary>The files of the folder with the kind that each is of; a file of several kinds comes once for each.</summary>
 		public static IEnumerable<KeyValuePair<T, FileInfo>> GetFiles<T>(this DirectoryInfo dir, IEnumerable<T> kinds) where T : IFileKind
 		{
-			return kinds.ToEmpty().Where(kind => kind != null)
+			return (kinds ?? Enumerable.Empty<T>()).Where(kind => kind != null)
 				.SelectMany(kind => dir.GetFiles(kind).Select(file => new KeyValuePair<T, FileInfo>(kind, file)));
 		}
 
@@ -365,7 +365,7 @@ namespace PelsaVan.IO
 		/// </summary>
 		public static KeyValuePair<T, FileInfo> GetFile<T>(this IEnumerable<T> kinds, FileOpenOptions options = FileOpenOptions.SaveDefault, FileSystemInfo initial = null, string title = null, T defaultKind = default(T)) where T : IFileKind
 		{
-			var list = kinds.ToEmpty().Where(kind => kind != null).ToArray();
+			var list = (kinds ?? Enumerable.Empty<T>()).Where(kind => kind != null).ToArray();
 			var first = defaultKind != null ? defaultKind : list.FirstOrDefault();
 			if (first == null)
 				return default(KeyValuePair<T, FileInfo>);
@@ -388,7 +388,7 @@ namespace PelsaVan.IO
 			var files = WindowForms.FilesBrowser(kind).ShowDialogSelectOrDefault(
 				new[] { InitialFile(kind, initial ?? CurrentFileInfo.Data[kind].FirstOrDefault()) }.Where(file => file != null), null,
 				title: title ?? DialogTitle(kind, option));
-			var result = files.ToEmpty().Where(file => file != null).ToArray();
+			var result = (files ?? Enumerable.Empty<FileInfo>()).Where(file => file != null).ToArray();
 			if (result.Length > 0)
 				CurrentFileInfo.Data[kind] = result;
 			return result;
@@ -397,7 +397,7 @@ namespace PelsaVan.IO
 		/// <summary>Asks for several files of one of the kinds; both are null when none is chosen.</summary>
 		public static KeyValuePair<T, FileInfo[]> GetFiles<T>(this IEnumerable<T> kinds, FileSystemInfo initial = null, string title = null, FileOpenOptions option = FileOpenOptions.Select, T defaultKind = default(T)) where T : IFileKind
 		{
-			var list = kinds.ToEmpty().Where(kind => kind != null).ToArray();
+			var list = (kinds ?? Enumerable.Empty<T>()).Where(kind => kind != null).ToArray();
 			var first = defaultKind != null ? defaultKind : list.FirstOrDefault();
 			if (first == null)
 				return default(KeyValuePair<T, FileInfo[]>);
@@ -406,7 +406,7 @@ namespace PelsaVan.IO
 				new KeyValuePair<IFileKind, IEnumerable<FileInfo>>(first, new[] { initialFile }.Where(file => file != null)),
 				default(KeyValuePair<IFileKind, IEnumerable<FileInfo>>),
 				title: title ?? DialogTitle(first, option));
-			var files = selected.Value.ToEmpty().Where(file => file != null).ToArray();
+			var files = (selected.Value ?? Enumerable.Empty<FileInfo>()).Where(file => file != null).ToArray();
 			if (files.Length == 0 || !(selected.Key is T))
 				return default(KeyValuePair<T, FileInfo[]>);
 			CurrentFileInfo.Data[selected.Key] = files;
@@ -416,7 +416,7 @@ namespace PelsaVan.IO
 		/// <summary>Asks for a folder, under the special folders given as roots (all drives when none).</summary>
 		public static DirectoryInfo GetFolder(DirectoryInfo initialDir = null, string title = null, params Environment.SpecialFolder[] roots)
 		{
-			var dirs = roots.ToEmpty().Select(root => Files.GetFolder(root)).Where(dir => dir != null).ToArray();
+			var dirs = (roots ?? new Environment.SpecialFolder[0]).Select(root => Files.GetFolder(root)).Where(dir => dir != null).ToArray();
 			return WindowForms.FolderBrowser(dirs.Length == 0 ? null : dirs)
 				.ShowDialogSelectOrDefault(initialDir, null, title: title ?? "Select Folder");
 		}
@@ -501,7 +501,7 @@ namespace PelsaVan.IO
 		/// <returns>The binder and file loaded; both are null when nothing is loaded.</returns>
 		public static KeyValuePair<IOBinder, FileInfo> Load(this IEnumerable<IOBinder> binders, FileSystemInfo initial = null, FileOpenOptions option = FileOpenOptions.Select)
 		{
-			var pair = binders.ToEmpty().Where(binder => binder != null && binder.CanLoad).GetFile(option & ~FileOpenOptions.Save, initial);
+			var pair = (binders ?? Enumerable.Empty<IOBinder>()).Where(binder => binder != null && binder.CanLoad).GetFile(option & ~FileOpenOptions.Save, initial);
 			if (pair.Key == null || pair.Value == null || !pair.Key.LoadAndSet(pair.Value))
 				return default(KeyValuePair<IOBinder, FileInfo>);
 			return pair;
@@ -511,7 +511,7 @@ namespace PelsaVan.IO
 		/// <returns>The binder and file saved; both are null when nothing is saved.</returns>
 		public static KeyValuePair<IOBinder, FileInfo> Save(this IEnumerable<IOBinder> binders, FileOpenOptions option = FileOpenOptions.SaveDefault, FileSystemInfo initial = null)
 		{
-			var pair = binders.ToEmpty().Where(binder => binder != null && binder.CanSave).GetFile(option | FileOpenOptions.Save, initial);
+			var pair = (binders ?? Enumerable.Empty<IOBinder>()).Where(binder => binder != null && binder.CanSave).GetFile(option | FileOpenOptions.Save, initial);
 			if (pair.Key == null || pair.Value == null)
 				return default(KeyValuePair<IOBinder, FileInfo>);
 			pair.Key.SaveData(pair.Value, option | FileOpenOptions.Save);

@@ -46,7 +46,7 @@ namespace PelsaVan.IO
 			// Dateset関係
 			yield return typeof(DataSetIO<DataSet>);
 
-			foreach(var usingType in usingTypes.ToEmpty())
+			foreach(var usingType in usingTypes ?? usingTypes.ToEmpty())
 			{
 				yield return typeof(FileIONamed<string>).ChangeGenerics(usingType);
 				yield return typeof(BinarySerializerIO<string>).ChangeGenerics(usingType);

@@ -215,7 +215,7 @@ namespace PelsaVan.Analysis.Estimation
 			_mirror = new DownhillSimplexVector<T>( _new );
 			// Each vertex gets its own copy, since vertices are later edited and swapped
 			// independently.
-			_simplex_list = Enumerable.Range( 0, function.Parameters.Dim ).Select( _ => new DownhillSimplexVector<T>( _new ) ).ToArray();
+			_simplex_list = Enumerable.Range( 0, function.Parameters.Dim + 1 ).Select( _ => new DownhillSimplexVector<T>( _new ) ).ToArray();
 			_result = new DownhillSimplexResult<T>( this, function );
 			if( initialize )
 			{
@@ -317,23 +317,22 @@ namespace PelsaVan.Analysis.Estimation
 			{
 				_simplex_list.Sort( this );
 				
-				for( var i = 0; i < _simplex_list.Length; i++ )
+				for( var i = 0; i < _new.Parameters.Dim; i++ )
 				{
-					// The centroid is accumulated in _mirror; this loop bound works because the
-					// parameter count equals the vertex count.
+					// The centroid of every vertex but the worst is accumulated in _mirror.
 					_mirror.Parameters[i] = _f.x0;
 				}
-				for( var i = 0; i < _simplex_list.Length; i++ )
+				for( var i = 0; i < l; i++ )
 				{
-					for( var p = 0; p < _simplex_list.Length; p++ )
+					for( var p = 0; p < _new.Parameters.Dim; p++ )
 					{
 						_mirror.Parameters[p] = _f.add( _mirror.Parameters[p], _simplex_list[i].Parameters[p] );
 					}
 				}
-				for( var i = 0; i < _simplex_list.Length; i++ )
+				for( var i = 0; i < _new.Parameters.Dim; i++ )
 				{
 					// Reflection: 2 × (sum / n) - worst, i.e. the worst vertex mirrored through
-					// the mean of all vertices.
+					// the mean of the other n vertices.
 					_mirror.Parameters[i] = _f.sub( _f.mul( _f.div( _mirror.Parameters[i], _x_n ), _f.p2 ), _simplex_list[l].Parameters[i] );
 				}
 				_mirror.UadateValue();
@@ -341,7 +340,7 @@ namespace PelsaVan.Analysis.Estimation
 				// by _lambda_1.
 				if( _f.Compare( _mirror.Cost, _simplex_list[l].Cost ) >= 0 )
 				{
-					for( var i = 0; i < _simplex_list.Length; i++ )
+					for( var i = 0; i < _new.Parameters.Dim; i++ )
 					{
 						_new.Parameters[i] = _f.add( _f.mul( _lambda_1, _mirror.Parameters[i] ), _f.mul( _lambda_1_sub, _simplex_list[l].Parameters[i] ) );
 					}
@@ -349,7 +348,7 @@ namespace PelsaVan.Analysis.Estimation
 				}
 				else
 				{
-					for( var i = 0; i < _simplex_list.Length; i++ )
+					for( var i = 0; i < _new.Parameters.Dim; i++ )
 					{
 						// Otherwise try an expansion; with lambda 2 this is 2 × mirror - worst.
 						_new.Parameters[i] = _f.add( _f.mul( _lambda_2, _mirror.Parameters[i] ), _f.mul( _lambda_2_sub, _simplex_list[l].Parameters[i] ) );
@@ -370,7 +369,7 @@ namespace PelsaVan.Analysis.Estimation
 				{
 					for( var i = 1; i < _simplex_list.Length; i++ )
 					{
-						for( var p = 0; p < _simplex_list.Length; p++ )
+						for( var p = 0; p < _new.Parameters.Dim; p++ )
 						{
 							_simplex_list[i].Parameters[p] = _f.div( _f.add( _simplex_list[i].Parameters[p], _simplex_list[0].Parameters[p] ), _f.p2);
 						}

@@ -264,8 +264,8 @@ namespace PelsaVan.Analysis.Estimation
 
             private T MakeParameter(int index, T sectionInterval)
             {
-                // Sample position: InitialValue + (index + 1) * sectionInterval.
-                return _f.add(InitialValue, _f.mul(_f.cast(index + 1), sectionInterval));
+                // Sample position: InitialValue + index * sectionInterval.
+                return _f.add(InitialValue, _f.mul(_f.cast(index), sectionInterval));
             }
             #endregion
 
@@ -294,6 +294,8 @@ namespace PelsaVan.Analysis.Estimation
                 // Sorted once, after every sample has a cost, so GetNthSectionIndex and
                 // SearchSelections see the screening order.
                 TypeInference.Sort(_indexes, _values_comparison);
+                // The inner searches share the parameter, so the best one found is kept apart.
+                var best = MakeParameter(_indexes[0], section_interval);
 
                 // Passed on to the inner search just before it runs, so changes to MaxCount after
                 // construction take effect.
@@ -309,6 +311,7 @@ namespace PelsaVan.Analysis.Estimation
                             continue;
                         }
                         MinimizeCost = _method.MinimizeCost;
+                        best = _method.ParameterValue;
                         yield return item;
                     }
                     else if (item == CostLoopMinimizationState.ParameterChanged)
@@ -316,17 +319,14 @@ namespace PelsaVan.Analysis.Estimation
                     }
                     else yield return item;
                 }
+                ParameterValue = best;
             }
 
             IEnumerable<CostLoopMinimizationState> UpdatingLoopCoreInitialize(int mid)
             {
-                // The inner bracket is 0.382 of one section, which is a narrowing around the
-                // selected sample.
-                _method.Interval = _f.mul(SectionInterval, GoldenSectionMethod<T>.__gold_ratio_s);
-                // The start is derived from the current ParameterValue, which the previous inner
-                // search may have moved. The order of the selected sections therefore affects the
-                // brackets.
-                _method.InitialValue = _f.sub(ParameterValue, _f.mul(_f.cast(mid - 1), SectionInterval));
+                // The inner bracket starts at the sample before the selected one; its interval,
+                // 1.618 sections (see SectionInterval), puts its third point on the selected sample.
+                _method.InitialValue = _f.add(InitialValue, _f.mul(_f.cast(mid - 1), SectionInterval));
                 foreach (var item in _method.UpdatingLoop())
                 {
                     if (item == CostLoopMinimizationState.ParameterChanged)
@@ -336,12 +336,10 @@ namespace PelsaVan.Analysis.Estimation
                     }
                     else if (item == CostLoopMinimizationState.CostUpdated)
                     {
-                        MinimizeCost = _method.MinimizeCost;
                         yield return item;
                     }
                     else if (item == CostLoopMinimizationState.CostMinimized)
                     {
-                        MinimizeCost = _method.MinimizeCost;
                         yield return item;
                     }
                     else yield return item;
