@@ -360,16 +360,16 @@ namespace PelsaVan.Orca
 				return (byteLength / 1024f)
 					.ToString("F1") + "KB";
 			else if(byteLength<32 * 1024 * 1024)
-				return (byteLength / (64f * 1024))
+				return (byteLength / (1024f * 1024))
 					.ToString("F1") + "MB";
 			else if(byteLength<2L * 1024 * 1024 * 1024)
-				return (byteLength / (64f * 1024 * 1024))
+				return (byteLength / (1024f * 1024 * 1024))
 					.ToString("F1") + "GB";
 			else if(byteLength<2L * 1024 * 1024 * 1024 * 1024)
-				return (byteLength / (4f * 1024 * 1024 * 1024))
+				return (byteLength / (1024f * 1024 * 1024 * 1024))
 					.ToString("F1") + "TB";
 			else
-				return (byteLength / (4f * 1024 * 1024 * 1024 * 1024))
+				return (byteLength / (1024f * 1024 * 1024 * 1024 * 1024))
 					.ToString("F1") + "PB";
 		}
 		#region Mp3

@@ -304,6 +304,7 @@ namespace PelsaVan.Orca
 			// コピーが1以上のグループを取り出して、
 			// かつそのグループ内のファイルは先頭以外、ファイルをコピーする必要がある
 			var force_copy = group_as_copy.Where(c => c.Key < 0).ToQueue();
+			var copied_sources = force_copy.Select(c => c.Value.File).ToArray();
 			group_as_copy = group_as_copy.Where(c => c.Key >= 0).ToQueue();
 
 			while (force_copy.Count > 0)
@@ -327,7 +328,7 @@ namespace PelsaVan.Orca
 
 				// The first entry of a group is copied rather than renamed when its path matches
 				// any forced copy, so the source file stays in place for the extra copies.
-				var result = force_copy.Any(cc => cc.Value.File.PathEquals(cand.Value.File)) ?
+				var result = copied_sources.Any(source => source.PathEquals(cand.Value.File)) ?
 					cand.Value.FileCopy() :
 					cand.Value.FileRename(DeleteEmptyDirectory);
 
