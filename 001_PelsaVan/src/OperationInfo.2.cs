@@ -156,6 +156,15 @@ namespace PelsaVan
 		}
 
 		/// <summary>
+		/// 指定された型に関する無効な値を返します。<see cref="ConstInvalid{T}"/> を type で呼びます。
+		/// </summary>
+		public static Object InvalidObject(Type type)
+		{
+			Checker.ArgumentNotNull(type);
+			return typeof(OperationInfo).GetMethod(nameof(ConstInvalid)).MakeGenericMethod(type).Invoke(null, null);
+		}
+
+		/// <summary>
 		/// 指定された値の床関数の値を返します。
 		/// </summary>
 		public static Int32 Floor<T>(T value)

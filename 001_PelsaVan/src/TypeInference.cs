@@ -315,6 +315,22 @@ namespace PelsaVan
     {
       return new CachedItem<T>(item);
     }
+    /// <summary>型推測により、引数を指定された型として保持する CachedItem を返します。その型でない場合は null を保持します。</summary>
+    public static CachedItem<T> Cache<T>(this object item)
+      where T : class
+    {
+      return new CachedItem<T>(item as T);
+    }
+    /// <summary>値を count 回繰り返す列挙を返します。count が負の場合は無限列挙を返します。</summary>
+    public static IEnumerable<T> Repeat<T>(this T item, int count = -1)
+    {
+      return item.Cache().Repeat(count);
+    }
+    /// <summary>指定されたキーを付けた値を返します。</summary>
+    public static KeyValuePair<TKey, T> WithKey<T, TKey>(this T item, TKey key)
+    {
+      return item.Cache().WithKey(key);
+    }
     ///<summary>型推測により、値を指定された型に変換します。列挙型へは基になる値のまま変換します。</summary>
     public static TResult ConvertAs<TResult>(this object value)
     {

@@ -351,7 +351,7 @@ namespace PelsaVan.Analysis
 			var groups = factory.HashSet(null, cluster_candidate.Where());
 
 			// クラスター同士の距離を測るための、クラスター候補の距離計算準備
-			var combine_cand = TypeInference.CreateSet(factory.OperationInfo().AsComparer(), groups.ZipPairs(combine));
+			var combine_cand = TypeInference.CreateSet(factory.OperationInfo().AsComparer(), groups.SelectMany((g, i) => groups.Skip(i + 1).Select(h => combine(g, h))));
 
 			// 処理用配列
 			var list = factory.List();

@@ -175,9 +175,12 @@ namespace PelsaVan.Analysis {
 				where T : IEquatable<T> {
 			Checking.NotNull(f);
 			IAssignableTensor<T> result;
-			var sizes = IndexesForTensor.GetTensorDimensions(f).Select(dim => 1 << BitLogic.Log2(dim)); ;
-			if(sizes.Select((a, i) => a != f.TensorDim(i)).Any()) {
+			var sizes = IndexesForTensor.GetTensorDimensions(f).Select(dim => 1 << BitLogic.Log2(dim - 1) + 1); ;
+			if(sizes.Select((a, i) => a != f.TensorDim(i)).Any(changed => changed)) {
 				result = AssignableTensor<T>.CreateArray(sizes.Select(i => (long)i).ToArray());
+				// The padding is zero, as in the vector transform.
+				var zero = OperationInfo.Info<T>().ConstInt(0);
+				foreach (var index in IndexesForTensor.IterateIndexes(result)) { result[index] = zero; }
 				foreach (var index in IndexesForTensor.IterateIndexes(f)) {
 					result[index] = f[index];
 				}
@@ -186,7 +189,7 @@ namespace PelsaVan.Analysis {
 			}
 
 			var vecs = new AssignableVectorInTensor<T>(result);
-			for (var dir = 0; dir < vecs.Indexes.Rank; dir++) {
+			for (var dir = 0; dir < result.TensorRank; dir++) {
 				vecs.RankOfVector = dir;
 				foreach (var vec in vecs.IterateIndexes()) {
 					FourierTransformCore<T>.Fft(vecs, inverse);

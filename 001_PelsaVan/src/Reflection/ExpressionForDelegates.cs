@@ -217,6 +217,24 @@ namespace PelsaVan.Reflection
             return item;
         }
 
+        /// <summary>获取属性的动态委托。类和属性的类型由 info 决定。</summary>
+        public static IDynamicProperty ToDynamicDelegate(this PropertyInfo info)
+        {
+            Checker.ArgumentTrue(info.IsDelegateMakable());
+            Checker.ArgumentTrue(!info.IsStatic());
+            var type = typeof(DynamicProperty<,>).MakeGenericType(info.DeclaringType, info.PropertyType);
+            var item = (IDynamicProperty)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.NonPublic, null, new Object[] { info }, null);
+            return item;
+        }
+
+        /// <summary>得到将 TClass 装换为 String 的委托。属性的类型由 property.Info 决定。</summary>
+        public static Func<TClass, String> ToStringDelegate<TClass>(this IDynamicPropertyClass<TClass> property, PelsaVan.Text.NumberFormat format = null)
+        {
+            Checker.NotNull(property);
+            var method = typeof(ExpressionForDelegates).GetMethods().First(m => m.Name == nameof(ToStringDelegate) && m.GetGenericArguments().Length == 2);
+            return (Func<TClass, String>)method.MakeGenericMethod(typeof(TClass), property.Info.PropertyType).Invoke(null, new Object[] { property, format });
+        }
+
         /// <summary>得到将 TClass 装换为 String 的委托。会对取得的数值进行格式化。</summary>
         /// <typeparam name="TClass">类</typeparam>
         /// <typeparam name="T">属性的类型</typeparam>

@@ -51,6 +51,8 @@ namespace PelsaVan.Text
         // 対象
         Files = 1 << 12,
         Folder = 1 << 13,
+        /// <summary> 複数のテキストを対象とする。 </summary>
+        MultiText = 1 << 14,
     }
 
     /// <summary>
@@ -131,6 +133,7 @@ namespace PelsaVan.Text
         public static StringSearchPlaces LinerOption(this StringSearchPlaces place) { return place & (StringSearchPlaces)0xF00; }
         public static bool Files(this StringSearchPlaces place) { return (place & StringSearchPlaces.Files) != 0; }
         public static bool Folder(this StringSearchPlaces place) { return (place & StringSearchPlaces.Folder) != 0; }
+        public static bool MultiText(this StringSearchPlaces place) { return (place & StringSearchPlaces.MultiText) != 0; }
 
         public static bool RemoveEmptyEntries(this StringSplitAdditionalOptions option) { return (option & StringSplitAdditionalOptions.RemoveEmptyEntries) != 0; }
         /// <summary> 区切り文字の扱い方だけを取り出す。 </summary>

@@ -584,7 +584,6 @@ namespace PelsaVan
 				{
 					if (label == this.Name + "-Average")
 					{
-						sender._sum = value;
 						// Deriving the weight from sum and average only happens while the weight
 						// is still NaN. Deriving the sum only happens while the sum is NaN and the
 						// weight is known.

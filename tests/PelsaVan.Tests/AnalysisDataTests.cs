@@ -1,0 +1,334 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PelsaVan.Analysis;
+using PelsaVan.Analysis.Estimation;
+using PelsaVan.Analysis.Graphs;
+using PelsaVan.Numerics;
+using Xunit;
+
+namespace PelsaVan.Tests
+{
+	using Assert = Xunit.Assert;
+
+	// The library's first use of a type's operation set is not safe across threads, so these
+	// tests run on their own, after the parallel ones.
+	[CollectionDefinition(nameof(AnalysisDataTests), DisableParallelization = true)]
+	public class AnalysisDataCollection { }
+
+	// Reference values come from scipy.stats / numpy (R gives the same); the library returns
+	// upper-tail probabilities, as Excel's CHIDIST, FDIST and one-tailed TDIST do.
+	[Collection(nameof(AnalysisDataTests))]
+	public class AnalysisDataTests
+	{
+		static readonly double[] A = { 2, 4, 4, 4, 5, 5, 7, 9 };
+		static readonly double[] B = { 1, 3, 2, 5, 4, 6, 8, 9 };
+
+		// L1 distributions
+
+		[Fact]
+		public void DistributionsGiveTheUpperTailProbabilities()
+		{
+			Assert.Equal(0.0249979, Statistics.NormSDist(1.96), 6);
+			Assert.Equal(0.9750021, Statistics.NormSDist<double>(-1.96), 6);
+			Assert.Equal(1.96, Statistics.NormSInv(0.025), 2);
+			Assert.Equal(0.0500435, Statistics.ChiDist(1, 3.84), 6);
+			Assert.Equal(0.0500096, Statistics.ChiDist(5, 11.07), 6);
+			Assert.Equal(11.0705, Statistics.ChiInv(5, 0.05), 4);
+			Assert.Equal(0.0366940, Statistics.TDist(10, 2.0), 6);
+			Assert.Equal(0.0366940, Statistics.TDist<double>(10, 2.0), 6);
+			Assert.Equal(0.0655576, Statistics.FDist(5, 10, 3.0), 6);
+			Assert.Equal(3.32583, Statistics.FInv(5, 10, 0.05), 4);
+		}
+
+		[Fact]
+		public void TestsOfMeansAndVariancesUseNMinusOneDegreesOfFreedom()
+		{
+			// F test of variances 4 and 1 from 11 samples each: F(10, 10) = 4.
+			Assert.Equal(0.0195814, Statistics.FTest<double>(4.0, 1.0, 11, 11), 6);
+			// Paired differences 1..5: mean 3, variance 2.5, t = 4.243 on 4 degrees of freedom.
+			Assert.Equal(0.0066178, Statistics.PairedTTest<double>(3.0, 2.5, 5), 6);
+			// Student (pooled) and Welch t tests of means 5 and 3, variances 4 and 9, n 10 and 12.
+			Assert.Equal(0.0436564, Statistics.TTest<double>(5.0, 3.0, 4.0, 9.0, 10, 12, true), 6);
+			Assert.Equal(0.0388507, Statistics.TTest<double>(5.0, 3.0, 4.0, 9.0, 10, 12, false), 6);
+			Assert.Equal(0.0195814, Statistics.CorrelationTTest<double>(0.6, 12), 6);
+		}
+
+		// L2 descriptive statistics, weights, aggregation, percentiles, histograms
+
+		[Fact]
+		public void StatisticalArraysGiveMeansVariancesAndCorrelation()
+		{
+			var values = new StatisticalArrays(new IDataVector<double>[] { A.ToDataVector("A"), B.ToDataVector("B") });
+			values.Update();
+			Assert.Equal(5, values.Average(0), 9);
+			Assert.Equal(32.0 / 7, values.Variance(0), 9);
+			Assert.Equal(2, values.StandardDeviation(0, false), 9);
+			Assert.Equal(0.9254290, values.CorrelationCoefficient(0, 1), 6);
+			// One-sample z test of the mean 5 against 4: z = 1/(s/√n) = 1.3229.
+			Assert.Equal(0.0929382, values.TestDifferenceOfAverageValue(0, 4.0), 6);
+		}
+
+		[Fact]
+		public void WeightedStatisticsWeighEveryValue()
+		{
+			var weighted = new StatisticalWaightedArrays(new IDataVector<double>[] { A.ToDataVector("A") }, new double[] { 1, 1, 1, 1, 1, 1, 1, 3 }.ToDataVector("W"));
+			weighted.Update();
+			Assert.Equal(5.8, weighted.Average(0), 9);
+
+			var points = new[] { Tuple.Create(1.0, 2.0, 1.0), Tuple.Create(2.0, 4.1, 1.0), Tuple.Create(3.0, 5.9, 2.0), Tuple.Create(4.0, 8.2, 1.0) };
+			var xy = points.CalculateStatisticalValues(t => t.Item1, t => t.Item2, t => t.Item3);
+			Assert.Equal(2.6, xy.Average(0), 9);
+			Assert.Equal(5.22, xy.Average(1), 9);
+			Assert.Equal(0.9985001, xy.CorrelationCoefficient, 6);
+			Assert.Equal(2.0269231, xy.GetApproximatedLine().CoefficientParameter, 6);
+			Assert.Equal(-0.05, xy.GetApproximatedLine().InterceptParameter, 6);
+		}
+
+		[Fact]
+		public void AggregatorsSummariseEverySelectorInOnePass()
+		{
+			var aggregators = A.AggregateValues(new[]
+			{
+				new KeyValuePair<string, Func<double, double>>("v", x => x),
+				new KeyValuePair<string, Func<double, double>>("sq", x => x * x),
+			}, x => x == 7 ? 0 : 1);
+			var v = aggregators[0];
+			Assert.Equal(33.0 / 7, v.Average, 9);
+			Assert.Equal(33, v.Sum, 9);
+			Assert.Equal(9, v.Max);
+			Assert.Equal(2, v.Min);
+			Assert.Equal(7, v.ValidDataCount);
+			Assert.Equal(8, v.DataCount);
+			Assert.Equal(183, aggregators[1].Sum, 9);
+		}
+
+		[Fact]
+		public void AggregatorIsRestoredFromItsLabels()
+		{
+			var aggregator = A.AggregateValues(new[] { new KeyValuePair<string, Func<double, double>>("v", x => x) }, x => 2,
+				(name, i) => new StatisticalAggregator(name, AggregationMethods.Average | AggregationMethods.TotalWaight))[0];
+			var labels = aggregator.Core.Labels.Zip(aggregator.Values, (label, value) => new KeyValuePair<string, double>(label, value)).ToArray();
+			Assert.Equal(new[] { "v-Average", "v-TotalWaight" }, labels.Select(l => l.Key).ToArray());
+			var restored = aggregator.Core.CreateAggregator(labels);
+			Assert.Equal(5, restored.Average, 9);
+			Assert.Equal(80, restored.Sum, 9);
+		}
+
+		[Fact]
+		public void DistributionAggregatorGivesPercentilesAndClasses()
+		{
+			var data = Enumerable.Range(1, 100).Select(i => (double)i).ToArray();
+			var result = data.AggregateValues(new[] { new KeyValuePair<string, Func<double, double>>("d", x => x) }, null,
+				(name, i) => new StatisticalAggregatorForDistribution(name, AggregationMethods.All, 10, 5, 20, 0.25, 0.5, 0.75));
+			var d = (StatisticalAggregatorForDistribution)result[0];
+			Assert.Equal(50.5, d.Average, 9);
+			Assert.Equal(833.25, d.Variance, 9);
+			// Linear interpolation of the empirical distribution (R quantile type 4).
+			Assert.Equal(25, d.ParcentileValue(0.25), 9);
+			Assert.Equal(50, d.ParcentileValue(0.5), 9);
+			Assert.Equal(Enumerable.Range(0, 11).Select(i => i * 10.0), d.Core.ClassKeys);
+		}
+
+		// L3 clustering
+
+		[Fact]
+		public void KMeansSplitsSeparatedGroups()
+		{
+			var args = new double[0].CreateKMeansClusteringArguments<double, double>(items => items.DefaultIfEmpty(double.NaN).Average(), (x, c) => Math.Abs(x - c));
+			var clusters = new double[] { 1.0, 1.2, 0.8, 10.0, 10.5, 9.5, 20, 21, 19 }.KMeansClustering(3, args);
+			Assert.Equal(new double[] { 1, 10, 20 }, clusters.Select(c => c.Center).OrderBy(c => c).ToArray());
+			// More clusters asked for than there are groups: every starting cluster has items, and
+			// the emptied one is dropped.
+			var four = new double[] { 1, 2, 3, 10, 11, 12, 20, 21, 22 }.KMeansClustering(4, args);
+			Assert.Equal(new[] { "1,2,3", "10,11,12", "20,21,22" }, four.Select(c => string.Join(",", c.Items)).OrderBy(s => s).ToArray());
+		}
+
+		[Fact]
+		public void HierarchicalClusteringMergesClosestFirst()
+		{
+			var points = new[] { new double[] { 0, 0 }, new double[] { 0, 1 }, new double[] { 5, 5 }, new double[] { 5, 6 }, new double[] { 20, 20 } };
+			var ward = points.HierachicalClustering(ClusterAnalysis.AggregationMethods.Ward);
+			var root = ward.Peek();
+			Assert.Equal(5, root.BaseElements.Count());
+			// Ward: the cost is the growth of the within-cluster sum of squares (total 527.2).
+			Assert.Equal(476.2, root.CombiningCost, 9);
+			Assert.Equal(527.2, root.Size, 9);
+			Assert.Equal(new[] { 1, 4 }, root.SubClusters.Select(c => c.BaseElements.Count()).OrderBy(n => n).ToArray());
+			var single = points.HierachicalClustering(ClusterAnalysis.AggregationMethods.CostOfNearestNeighbor);
+			Assert.Equal(new double[] { 421, 41, 1, 1 }, single.Take(4).Select(c => c.CombiningCost).ToArray());
+			// Every pair is a candidate, not only neighbours in input order.
+			var corners = new[] { new double[] { 0, 0 }, new double[] { 0, 100 }, new double[] { 1, 0 }, new double[] { 1, 100 } };
+			var top = corners.HierachicalClustering(ClusterAnalysis.AggregationMethods.CostOfNearestNeighbor).Peek();
+			Assert.Equal(10000, top.CombiningCost);
+			Assert.Equal(new[] { "0,0;1,0", "0,100;1,100" }, top.SubClusters.Select(c => string.Join(";", c.BaseElements.Select(v => string.Join(",", v)))).OrderBy(t => t).ToArray());
+		}
+
+		// L4 Fourier transform
+
+		[Fact]
+		public void FourierTransformMatchesTheDft()
+		{
+			Assert.Equal(new double[] { 10, -2, -2, -2 }, new double[] { 1, 2, 3, 4 }.FourierTransform().Select(v => Math.Round(v, 9)).ToArray());
+			var values = new[] { 1.0, 2, 3, 4, 5 }.Select(v => new Complex<double>(v, 0)).ToArray();
+			var spectrum = values.FourierTransform();
+			Assert.Equal(8, spectrum.Dim);
+			Assert.Equal(-5.4142136, spectrum[1].Real, 6);
+			Assert.Equal(-7.2426407, spectrum[1].Imaginary, 6);
+			var back = spectrum.FourierTransform(true);
+			Assert.Equal(new double[] { 1, 2, 3, 4, 5, 0, 0, 0 }, back.Select(c => Math.Round(c.Real, 9)).ToArray());
+			// A 2 by 3 tensor is padded with zeros to 2 by 4 and transformed along both axes.
+			var tensor = PelsaVan.Numerics.Matrixes.AssignableTensor<Complex<double>>.CreateArray(2, 3);
+			var k = 0;
+			foreach (var index in PelsaVan.Numerics.Matrixes.IndexesForTensor.IterateIndexes(tensor)) tensor[index] = new Complex<double>(++k, 0);
+			var transformed = tensor.FourierTransform();
+			var cells = PelsaVan.Numerics.Matrixes.IndexesForTensor.IterateIndexes(transformed).Select(index => transformed[index]).ToArray();
+			Assert.Equal(new double[] { 21, -3, -8, 0, 7, -1, -8, 0 }, cells.Select(c => Math.Round(c.Real, 9)).ToArray());
+			Assert.Equal(new double[] { 0, 0, -7, 1, 0, 0, 7, -1 }, cells.Select(c => Math.Round(c.Imaginary, 9)).ToArray());
+		}
+
+		// L5 interpolated line
+
+		[Fact]
+		public void InterpolatedLineInterpolatesIntegratesAndListsItsPoints()
+		{
+			var line = new Interpolating2DLine<double>();
+			line[0] = 0;
+			line[2] = 4;
+			line[4] = new LinePointValue<double>(4, 0);
+			Assert.Equal(2, line[1.0].Next, 9);
+			Assert.Equal(-2, line[-1.0].Next, 9);
+			Assert.Equal(0, line[5.0].Next, 9);
+			Assert.Equal(12, line.DefiniteIntegral(0, 4), 9);
+			Assert.Equal(32.0 / 3, line.SquareDefiniteIntegral(0, 2), 9);
+			Assert.Equal(1, line.IntegralInverse(0, 1), 9);
+			Assert.Equal(4, line.Points.Count());
+		}
+
+		// L6 random numbers
+
+		[Fact]
+		public void GeneratorsReproduceTheReferenceSequences()
+		{
+			// The C++ standard fixes the 10000th output of mt19937 and mt19937_64 for seed 5489.
+			var mt = new RandomMersenneTwister19937(5489);
+			var n = 0;
+			for (var i = 0; i < 10000; i++) n = mt.Next();
+			Assert.Equal(4123659995u, (uint)n);
+			var mt64 = new RandomMersenneTwister19937For64Bit(5489L);
+			var l = 0L;
+			for (var i = 0; i < 10000; i++) l = mt64.NextInt64();
+			Assert.Equal(9981545732273789042ul, (ulong)l);
+			// init_by_array reference outputs (mt19937ar.out, mt19937-64.out).
+			Assert.Equal(1067595299u, (uint)new RandomMersenneTwister19937(0x123, 0x234, 0x345, 0x456).Next());
+			Assert.Equal(7266447313870364031ul, (ulong)new RandomMersenneTwister19937For64Bit(new long[] { 0x12345, 0x23456, 0x34567, 0x45678 }).NextInt64());
+
+			var xor = new RandomXOr128();
+			var doubles = Enumerable.Range(0, 20000).Select(_ => xor.NextDouble()).ToArray();
+			Assert.All(doubles, d => Assert.InRange(d, 0, 1 - 1e-17));
+			Assert.InRange(doubles.Average(), 0.49, 0.51);
+			Assert.All(Enumerable.Range(0, 1000).Select(_ => xor.Next(3, 7)), i => Assert.InRange(i, 3, 6));
+		}
+
+		// L7 cost minimisation
+
+		[Fact]
+		public void DownhillSimplexFindsTheMinimum()
+		{
+			var function = new ExpressionFunction<double>((x, y) => (x - 1) * (x - 1) + (y - 2) * (y - 2) + 3);
+			var simplex = new DownhillSimplexMethod<double>(function, true);
+			for (var i = 0; i < 5; i++) simplex.UpdateResult();
+			Assert.Equal(3, simplex.SimplexDim);
+			Assert.Equal(3, simplex.Result.CostMin, 9);
+			Assert.Equal(1, simplex[0][0], 5);
+			Assert.Equal(2, simplex[0][1], 5);
+			// One parameter: a simplex of two points.
+			var single = new DownhillSimplexMethod<double>(new ExpressionFunction<double>(x => (x - 3) * (x - 3) + 1), true);
+			single.UpdateResult();
+			Assert.Equal(3, single[0][0], 5);
+		}
+
+		[Fact]
+		public void GoldenSectionFindsTheMinimum()
+		{
+			var golden = new GoldenSectionMethod<double>(new ExpressionFunction<double>(x => (x - 3) * (x - 3) + 1)) { InitialValue = 0, Interval = 10, MaxCount = 60 };
+			Assert.Equal(1, golden.Update(), 9);
+			Assert.Equal(3, golden.ParameterValue, 5);
+			// Several valleys: the screening keeps the deepest one (sin x + x/10 on 0..20).
+			var multi = new GoldenSectionMethod<double>.MultiSection(new ExpressionFunction<double>(x => Math.Sin(x) + 0.1 * x), 10) { InitialValue = 0, Interval = 20, MaxCount = 60 };
+			Assert.Equal(-0.5337653, multi.Update(), 6);
+			Assert.Equal(4.6122, multi.ParameterValue, 3);
+			var single = new GoldenSectionMethod<double>.MultiSection(new ExpressionFunction<double>(x => (x - 7.3) * (x - 7.3)), 8) { InitialValue = 0, Interval = 16, MaxCount = 60 };
+			single.Update();
+			Assert.Equal(7.3, single.ParameterValue, 5);
+		}
+
+		// L8 regression and logit estimation
+
+		[Fact]
+		public void MultipleRegressionMatchesLeastSquares()
+		{
+			var x1 = new double[] { 1, 2, 3, 4, 5, 6, 7, 8 };
+			var x2 = new double[] { 2, 1, 4, 3, 6, 5, 8, 9 };
+			var y = x1.Zip(x2, (p, q) => 1 + 2 * p + 3 * q).Select((v, i) => v + (i % 2 == 0 ? 0.5 : -0.5)).ToArray();
+			var regression = new StatisticalArrays(new IDataVector<double>[] { x1.ToDataVector("x1"), x2.ToDataVector("x2"), y.ToDataVector("y") }).MultipleRegression();
+			Assert.True(regression.UpdateResult());
+			var result = regression.Result;
+			Assert.Equal(1.4901961, result.ParameterValue(0), 6);
+			Assert.Equal(3.43137255, result.ParameterValue(1), 6);
+			Assert.Equal(1.2450980, result.ParameterValue(2), 6);
+			Assert.Equal(0.1411220, result.StandardError(0), 6);
+			Assert.Equal(0.2583478, result.StandardError(2), 6);
+			Assert.Equal(0.9995453, result.RSquare, 6);
+			Assert.Equal(0.99936346, result.RSquareAdjusted, 6);
+			Assert.Equal(5495.94, result.ModelFValue(), 2);
+			Assert.Equal(6.579307e-5, result.PValue(0), 9);
+		}
+
+		[Fact]
+		public void LogitModelIsEstimatedByMaximumLikelihood()
+		{
+			var choice = "ABABBAAB".Select(c => c.ToString()).ToArray();
+			var candidates = new IDataVector[]
+			{
+				new double[] { 1, 1, 2, 2, 3, 3, 1, 3 }.ToDataVector("costA"),
+				Enumerable.Repeat(2.0, 8).ToArray().ToDataVector("costB"),
+				Enumerable.Repeat(1.0, 8).ToArray().ToDataVector("ascA"),
+				Enumerable.Repeat(true, 8).ToArray().ToDataVector("okA"),
+				Enumerable.Repeat(true, 8).ToArray().ToDataVector("okB"),
+				choice.ToDataVector("result"),
+			};
+			var logit = new LogitModel(candidates);
+			Assert.Equal(new[] { "cost", "asc" }, logit.Parameters.Select(p => p.Name).ToArray());
+			Assert.Equal(8 * Math.Log(2), logit.CalculateCost(), 9);
+			var simplex = new DownhillSimplexMethod<double>(logit, true);
+			for (var i = 0; i < 20; i++) simplex.UpdateResult();
+			Assert.Equal(5.2053794, simplex.Result.CostMin, 6);
+			Assert.Equal(-Math.Log(2), simplex[0][0], 4);
+			Assert.Equal(0, simplex[0][1], 4);
+		}
+
+		// L9 graphs
+
+		[Fact]
+		public void ShortestPathsFollowTheCheapestEdges()
+		{
+			var edges = new[]
+			{
+				Tuple.Create("A", "B", 4.0), Tuple.Create("A", "C", 1.0), Tuple.Create("C", "B", 2.0), Tuple.Create("B", "D", 1.0),
+				Tuple.Create("C", "D", 5.0), Tuple.Create("D", "E", 3.0), Tuple.Create("E", "A", 1.0),
+			};
+			var graph = Graph.FromRecords(new[] { "A", "B", "C", "D", "E" }, edges, e => e.Item1, e => e.Item2, n => n);
+			Assert.Equal(5, graph.CountNode);
+			Assert.Equal(7, graph.CountEdge);
+			var paths = graph.ShortestPaths(e => e.Item3);
+			Func<string, string, Graph<string, Tuple<string, string, double>>.OriginAndDestination> od =
+				(o, d) => new Graph<string, Tuple<string, string, double>>.OriginAndDestination(graph.GetNode(o), graph.GetNode(d));
+			Assert.Equal(3, paths.TryGetShortestPath(od("A", "B")).Cost);
+			Assert.Equal(7, paths.TryGetShortestPath(od("A", "E")).Cost);
+			Assert.Equal(7, paths.TryGetShortestPath(od("C", "A")).Cost);
+			Assert.Equal(4, paths.TryGetShortestPath(od("E", "B")).Cost);
+			Assert.Equal(new[] { "A-C", "C-B", "B-D", "D-E" }, paths.GetPathEdges(od("A", "E")).Select(e => e.Name).ToArray());
+		}
+	}
+}
