@@ -430,8 +430,9 @@ namespace PelsaVan
 
 		/// <summary>
 		/// 指定された型の演算情報による同値比較を返します。
+		/// 演算情報のない型では、<see cref="OperationInfo{T}.Equals(T, T)"/> の既定と同じく object.Equals で比較します。
 		/// </summary>
-		public static EqualityComparison<T> EqualityComparison<T>() => Info<T>().Equals;
+		public static EqualityComparison<T> EqualityComparison<T>() => OperationInfo<T>.Info != null ? OperationInfo<T>.Info.Equals : (EqualityComparison<T>)((x, y) => object.Equals(x, y));
 
 		/// <summary>
 		/// <para>指定された2つのオブジェクトが等しいかどうか返します。</para>

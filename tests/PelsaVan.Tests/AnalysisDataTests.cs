@@ -11,14 +11,8 @@ namespace PelsaVan.Tests
 {
 	using Assert = Xunit.Assert;
 
-	// The library's first use of a type's operation set is not safe across threads, so these
-	// tests run on their own, after the parallel ones.
-	[CollectionDefinition(nameof(AnalysisDataTests), DisableParallelization = true)]
-	public class AnalysisDataCollection { }
-
 	// Reference values come from scipy.stats / numpy (R gives the same); the library returns
 	// upper-tail probabilities, as Excel's CHIDIST, FDIST and one-tailed TDIST do.
-	[Collection(nameof(AnalysisDataTests))]
 	public class AnalysisDataTests
 	{
 		static readonly double[] A = { 2, 4, 4, 4, 5, 5, 7, 9 };
@@ -321,14 +315,18 @@ namespace PelsaVan.Tests
 			var graph = Graph.FromRecords(new[] { "A", "B", "C", "D", "E" }, edges, e => e.Item1, e => e.Item2, n => n);
 			Assert.Equal(5, graph.CountNode);
 			Assert.Equal(7, graph.CountEdge);
-			var paths = graph.ShortestPaths(e => e.Item3);
 			Func<string, string, Graph<string, Tuple<string, string, double>>.OriginAndDestination> od =
 				(o, d) => new Graph<string, Tuple<string, string, double>>.OriginAndDestination(graph.GetNode(o), graph.GetNode(d));
-			Assert.Equal(3, paths.TryGetShortestPath(od("A", "B")).Cost);
-			Assert.Equal(7, paths.TryGetShortestPath(od("A", "E")).Cost);
-			Assert.Equal(7, paths.TryGetShortestPath(od("C", "A")).Cost);
-			Assert.Equal(4, paths.TryGetShortestPath(od("E", "B")).Cost);
-			Assert.Equal(new[] { "A-C", "C-B", "B-D", "D-E" }, paths.GetPathEdges(od("A", "E")).Select(e => e.Name).ToArray());
+			// Type 0 settles all pairs (Warshall-Floyd with Dijkstra order), type 1 searches lazily.
+			foreach (var type in new[] { 0, 1 })
+			{
+				var paths = graph.ShortestPaths(e => e.Item3, type);
+				Assert.Equal(3, paths.TryGetShortestPath(od("A", "B")).Cost);
+				Assert.Equal(7, paths.TryGetShortestPath(od("A", "E")).Cost);
+				Assert.Equal(7, paths.TryGetShortestPath(od("C", "A")).Cost);
+				Assert.Equal(4, paths.TryGetShortestPath(od("E", "B")).Cost);
+				Assert.Equal(new[] { "A-C", "C-B", "B-D", "D-E" }, paths.GetPathEdges(od("A", "E")).Select(e => e.Name).ToArray());
+			}
 		}
 	}
 }

@@ -1,13 +1,20 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Numerics;
 using System.Runtime.Serialization.Formatters.Binary;
 using PelsaVan.ComponentModel;
+using PelsaVan.Drawing;
+using PelsaVan.IO;
 using PelsaVan.Net;
+using PelsaVan.Numerics.Matrixes;
 using PelsaVan.Runtime.Serialization;
 using PelsaVan.Text;
+using PelsaVan.Xml;
 using Xunit;
 
 // The library keeps caches in plain static dictionaries (no locking, e.g. StringExtensions.Regex), so
@@ -18,8 +25,12 @@ namespace PelsaVan.Tests
 {
 	using Assert = Xunit.Assert;
 
-	public class IoTests
+	public class IoTests : IDisposable
 	{
+		readonly DirectoryInfo _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "p5io" + Guid.NewGuid().ToString("N")));
+		public void Dispose() { _dir.Delete(true); }
+		FileInfo Temp(string name) { return new FileInfo(Path.Combine(_dir.FullName, name)); }
+
 		static T RoundTrip<T>(T item)
 		{
 			var formatter = new BinaryFormatter();
@@ -41,6 +52,253 @@ namespace PelsaVan.Tests
 			Assert.Empty(wrong);
 		}
 
+		#region D4 file IO
+
+		[Fact]
+		public void TextValueFilesWriteAndReadBackTheirRows()
+		{
+			var rows = new[] { new[] { "name", "size" }, new[] { "a b", "1.5" }, new[] { "c", "-2" } };
+			foreach (var io in new[] { Files.Csv(), Files.Tsv(), Files.Ssv(), Files.Table(new MatrixFormat(12)), Files.HtmlTable() })
+			{
+				var file = Temp("rows." + io.DefaultExtension());
+				Assert.Equal(file.FullName, io.Save(rows, file).FullName);
+				// A table ends with an empty line, read back as an empty row.
+				var back = io.Load(file).Where(row => row.Any(cell => cell.Length > 0)).Select(row => row.Select(cell => cell.Trim()).ToArray()).ToArray();
+				Assert.Equal(rows, back);
+			}
+		}
+
+		[Fact]
+		public void TextBinaryAndSerialXmlFilesReadBackWhatWasSaved()
+		{
+			var lines = new[] { "first", "", "третий" };
+			Files.Text().Save(new[] { "old" }, Temp("a.txt"));
+			// Saving again keeps the old file as a backup.
+			Files.Text().Save(lines, Temp("a.txt"));
+			Assert.Equal(lines, Files.Text().Load(Temp("a.txt")).ToArray());
+			Assert.Equal(new[] { "old" }, Files.Text().Load(Temp("a.txt.bak")).ToArray());
+			// The kind lists the files of its extension in a folder, as the file dialogs show them.
+			Assert.Equal("Text File (*.txt)", Files.Text(null, "txt").ToString());
+			Assert.Equal(new[] { "a.txt" }, _dir.GetFiles(Files.Text(null, "txt")).Select(file => file.Name).ToArray());
+			Assert.Contains(Files.GetFileKindTypes(typeof(int)), type => type.IsGenericType && type.GetGenericArguments()[0] == typeof(int));
+
+			var bytes = new byte[] { 0, 1, 254, 255 };
+			Files.Binary().Save(bytes, Temp("a.dat"));
+			Assert.Equal(bytes, Files.Binary().Load(Temp("a.dat")));
+
+			var data = new List<string> { "x", "y" };
+			Files.SerialXml<List<string>>().Save(data, Temp("a.xml"));
+			Assert.Equal(data, Files.SerialXml<List<string>>().Load(Temp("a.xml")));
+		}
+
+		[Fact]
+		public void ImagesSaveAndLoadThroughTheirFormats()
+		{
+			using (var bitmap = new Bitmap(4, 3))
+			{
+				bitmap.SetPixel(1, 1, Color.Red);
+				IFileIO<Image> png = Files.Image(ImageFormat.Png);
+				png.Save(bitmap, Temp("a.png"));
+				using (var back = (Bitmap)png.Load(Temp("a.png")))
+					Assert.Equal(Color.Red.ToArgb(), back.GetPixel(1, 1).ToArgb());
+				// The catch-all IO picks the format from the extension.
+				IFileIO<Image> any = Files.ImagesIO().Last();
+				any.Save(bitmap, Temp("b.bmp"));
+				using (var back = Image.FromFile(Temp("b.bmp").FullName))
+					Assert.Equal(ImageFormat.Bmp.Guid, back.RawFormat.Guid);
+			}
+			// Asked for the IOs that can write, only those are given.
+			Assert.All(Files.ImagesIO(null, true, null, false), io => Assert.True(io.CanWrite));
+		}
+
+		[Fact]
+		public void GifDataIsSavedAndLoaded()
+		{
+			using (var bitmap = new Bitmap(4, 3))
+			{
+				IFileIO<Image> gif = Files.GifData();
+				gif.Save(bitmap, Temp("a.gif"));
+				Assert.NotNull(Files.GifData().Load(Temp("a.gif")));
+			}
+		}
+
+		public class Person
+		{
+			public Person(string name, int age) { Name = name; Age = age; }
+			public string Name { get; }
+			public int Age { get; }
+		}
+
+		// Waits for ExpressionForDelegates.GetMemberInstance: its IfNotNull(..., null) takes the Func<TResult> overload
+		// and throws on the null, so ModuleInfo.InvokeInstanceMethod (RecordSelector.Add) fails; passes with (object)null.
+		[Fact(Skip = "waits for the core's ExpressionForDelegates.GetMemberInstance")]
+		public void RecordSetReadsTypedValuesByLabel()
+		{
+			var table = new[] { new[] { "Name", "Age" }, new[] { "ann", "31" }, new[] { "bob", "x" } };
+			var set = new RecordSet(table, 1);
+			Assert.Equal(new[] { 31, -1 }, set.Select(rec => rec.Get("Age", -1)).ToArray());
+			// The selector builds a Person from the columns named after its constructor's parameters.
+			var selector = set.Headers.MakeSelector<Person>();
+			var people = set.Select(rec => selector.ToValue(rec)).ToArray();
+			Assert.Equal("bob", people[1].Name);
+			Assert.Equal(31, people[0].Age);
+			// Checked against the values, a column takes the type that reads them all, the types given first.
+			var typed = new RecordSet(new[] { new[] { "Big" }, new[] { "123456789012345678901234567890" }, new[] { "2" } }, 1, 0.9, new[] { typeof(BigInteger) });
+			Assert.Equal(typeof(BigInteger), typed.Headers.Single().ValueType);
+		}
+
+		[Fact]
+		public void ArrangedRecordsBuilderFillsTheGapsWithEmptyCells()
+		{
+			var grid = new TextRecordsBuilderArranged();
+			grid[new Indexes2(0, 0)] = "a";
+			grid[new Indexes2(1, 1)] = 2;
+			Assert.Equal(new[] { new[] { "a", "" }, new[] { "", "2" } }, grid.CoreText.ToArray());
+		}
+
+		[Fact]
+		public void TextWritersWriteTablesJointlyAndErrors()
+		{
+			var table = new StringWriter();
+			var copy = new StringWriter();
+			var writer = TextWriters.TableWriter(TextWriterOptions.Xsv | TextWriterOptions.JoinedOther, xsvFormat: XsvFormat.CsvExtended, baseWriter: new[] { TextWriters.BaseJointed(table, copy) });
+			writer.WriteTable(new[] { new[] { "a", "b,c" }, new[] { "1", "2" } });
+			writer.Flush();
+			Assert.Equal(new[] { "a,\"b,c\"", "1,2" }, table.ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+			Assert.Equal(table.ToString(), copy.ToString());
+
+			var errors = new StringWriter();
+			TextWriters.ErrorInformer(TextWriterOptions.JoinedOther | TextWriterOptions.ExceptionType | TextWriterOptions.ExceptionMessage, errors).WriteLine(new InvalidOperationException("broken"));
+			Assert.Contains("InvalidOperationException", errors.ToString());
+			Assert.Contains("broken", errors.ToString());
+		}
+
+		[Fact]
+		public void DataFileWriterSavesItsTableAndLoadsItBack()
+		{
+			var data = new DataFileWriter { Directory = _dir };
+			data.Writer.WriteTable(new[] { new[] { "x", "y" }, new[] { "1", "2" } });
+			data.SaveDetail("run");
+			Assert.Equal(new[] { "x", "y" }, data.LoadTextValues(data.GetFileDetail("run")).First());
+		}
+
+		[Fact]
+		public void ByteConvertiblesReadBackInTheOrderSet()
+		{
+			var bytes = Containers.EditableList<byte>();
+			bytes.Set(-7);
+			bytes.Set(2.5);
+			bytes.Set(true);
+			bytes.Set('Z');
+			bytes.Set(new long[] { 1L << 40, -1 });
+			Assert.Equal(-7, bytes.GetInt());
+			Assert.Equal(2.5, bytes.GetDouble());
+			Assert.True(bytes.GetBoolean());
+			Assert.Equal('Z', bytes.GetChar());
+			Assert.Equal(new long[] { 1L << 40, -1 }, bytes.GetArrayLong());
+		}
+
+		#endregion
+		#region D5 web and xml
+
+		[Fact]
+		public void RelativeLinksResolveAgainstThePage()
+		{
+			var page = new Uri("http://host/dir/sub/page.html");
+			Assert.Equal("http://host/x/y.html", page.MakeRelativePath("/x/y.html").AbsoluteUri);
+			Assert.Equal("http://host/dir/z.html", page.MakeRelativePath("../z.html").AbsoluteUri);
+			Assert.Equal("http://host/dir/sub/a/b.html", page.MakeRelativePath("a/b.html").AbsoluteUri);
+			Assert.Equal("https://other/p", page.MakeRelativePath("https://other/p").AbsoluteUri);
+		}
+
+		[Fact]
+		public void HtmlTextGivesTitleTextAndTags()
+		{
+			var html = new HtmlText("<html><head><title> My  Page </title></head><body>one<br>two <a href=\"x.html\">link</a><!-- no --><script>var a;</script></body></html>");
+			Assert.Equal(" My Page ", html.Title);
+			Assert.Equal("x.html", html.GetTag("a").Single().GetLinkPath("href"));
+			Assert.Contains("one\r\ntwo", html.Text);
+			Assert.DoesNotContain("var a", html.Text);
+		}
+
+		/// <summary>Serves the pages at http://localhost:port/ until disposed.</summary>
+		static HttpListener Serve(IDictionary<string, string> pages, out Uri root)
+		{
+			var listener = new HttpListener();
+			var port = new Random().Next(20000, 40000);
+			root = new Uri("http://localhost:" + port + "/");
+			listener.Prefixes.Add(root.AbsoluteUri);
+			listener.Start();
+			System.Threading.Tasks.Task.Run(() =>
+			{
+				try
+				{
+					while (listener.IsListening)
+					{
+						var context = listener.GetContext();
+						string page;
+						context.Response.StatusCode = pages.TryGetValue(context.Request.Url.AbsolutePath, out page) ? 200 : 404;
+						var bytes = System.Text.Encoding.UTF8.GetBytes(page ?? "");
+						context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+						context.Response.Close();
+					}
+				}
+				catch (Exception) { }
+			});
+			return listener;
+		}
+
+		[Fact]
+		public void LinksAndCrawlerFollowServedPages()
+		{
+			var pages = new Dictionary<string, string>
+			{
+				{ "/dir/index.html", "<title>top</title><a href=\"sub/a.html\">a</a> <a href=\"/b.html\">b</a> <img src=\"x.png\">" },
+				{ "/dir/sub/a.html", "<title>a</title><a href=\"../c.html\">c</a>" },
+				{ "/b.html", "<title>b</title>" },
+				{ "/dir/c.html", "<title>c</title><a href=\"index.html\">back</a>" },
+			};
+			Uri root;
+			using (Serve(pages, out root))
+			{
+				var top = new Uri(root, "/dir/index.html").GetHtml();
+				Assert.Equal("top", top.Title);
+				var paths = top.GetLinks(2).Select(uri => uri.AbsolutePath).OrderBy(p => p).ToArray();
+				Assert.Equal(new[] { "/b.html", "/dir/c.html", "/dir/index.html", "/dir/sub/a.html" }, paths);
+
+				var crawler = new WebCrawler(Temp("list.txt"));
+				var titles = new List<string>();
+				crawler.Crawl(top, 2, null, (updated, original) => titles.Add(original.Title), true);
+				Assert.Equal(new[] { "a", "b", "c", "top" }, titles.OrderBy(t => t).ToArray());
+				crawler.SaveList();
+				var loaded = new WebCrawler(Temp("list.txt"));
+				loaded.LoadList();
+				Assert.Equal(4, loaded.CountVisited);
+			}
+		}
+
+		[Fact]
+		public void XmlChainIsSavedAndReadBackNodeByNode()
+		{
+			var doc = XmlChain.NewDocument().AddNode("root", root => root
+				.AddAttribute("id", "7")
+				.AddNode("item", "5")
+				.AddNode("item", "6"));
+			Files.Xml().Save(doc, Temp("c.xml"));
+			var id = 0;
+			var items = "";
+			// The reader gives the nodes as it reads them; a node's children are read while it is the current one.
+			foreach (var node in Files.Xml().Load(Temp("c.xml")).GetChildNodes())
+				if (node.Name == "root")
+				{
+					id = node.ValueAs("id", 0);
+					items = node.ValueAs("item", "");
+				}
+			Assert.Equal(7, id);
+			Assert.Equal("56", items);
+		}
+
+		#endregion
 		#region D7 numbers, converters, serializable functions
 
 		[Fact]
