@@ -52,7 +52,7 @@ namespace PelsaVan
 			{
 			}
 			public abstract string ValueText { get; set; }
-			public virtual bool IsEditable { get { return false; } }
+			public virtual bool IsEditable { get { return !ColumnCore.IsReadOnly; } }
 			public override string Name { get { return this.ColumnCore.Name; } }
 			public override Type ValueType { get { return ColumnCore.ValueType; } }
 			public abstract DataColumnCore ColumnCore { get; }

@@ -4,6 +4,9 @@ using System.Linq;
 using PelsaVan.Analysis;
 using PelsaVan.Analysis.Estimation;
 using PelsaVan.Analysis.Graphs;
+using PelsaVan.Analysis.Interfaces;
+using PelsaVan.Collections.Generic;
+using PelsaVan.Data;
 using PelsaVan.Numerics;
 using Xunit;
 
@@ -257,6 +260,27 @@ namespace PelsaVan.Tests
 			Assert.Equal(7.3, single.ParameterValue, 5);
 		}
 
+		[Fact]
+		public void SimulatedAnnealingSavesItsResultsByCost()
+		{
+			var directory = new System.IO.DirectoryInfo(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pelsavan-sa-" + Guid.NewGuid().ToString("N")));
+			directory.Create();
+			try
+			{
+				var function = new ExpressionFunction<double>((x, y) => (x - 1) * (x - 1) + (y - 2) * (y - 2) + 3);
+				var annealing = new SimulatedAnnealingFileMagager("quad") { SALoopCount = 3, EstimatorLoopCount = 40 };
+				annealing.IO.Directory = directory;
+				function.SimplexSimulatedAnnealing(annealing);
+				Assert.Contains(directory.GetFiles(), f => f.Name.StartsWith("_initial-cost-8"));
+				var best = annealing.GetBastResult();
+				Assert.StartsWith("c3.0", best.Name);
+			}
+			finally
+			{
+				directory.Delete(true);
+			}
+		}
+
 		// L8 regression and logit estimation
 
 		[Fact]
@@ -327,6 +351,31 @@ namespace PelsaVan.Tests
 				Assert.Equal(4, paths.TryGetShortestPath(od("E", "B")).Cost);
 				Assert.Equal(new[] { "A-C", "C-B", "B-D", "D-E" }, paths.GetPathEdges(od("A", "E")).Select(e => e.Name).ToArray());
 			}
+		}
+
+		// D6 data tables
+
+		[Fact]
+		public void DataTableAddsColumnsAndRecordsFromTheSetterRow()
+		{
+			var set = new DataSet();
+			var table = new DataTable("people", set);
+			table.AddColumn<string>("name", "?");
+			var age = table.AddColumn<int>("age", 20);
+			Assert.Same(table, set.GetTable("people"));
+			Assert.Equal(new[] { "name", "age" }, Enumerable.Range(0, table.ColumnCount).Select(i => table.GetColumn(i).Name).ToArray());
+			table.Setter[1].ValueText = "33";
+			table.Setter.AddToTable();
+			table.Setter.AddToTable();
+			table.EnumerateRecord().First()[0].ValueText = "Ann";
+			((DataValueAdapterCore<int>)table.EnumerateRecord().Last()[1]).Value = 41;
+			Assert.Equal(new[] { "Ann|33", "?|41" }, table.EnumerateRecord().Select(r => string.Join("|", r.Select(cell => cell.ValueText))).ToArray());
+			Assert.Equal(new[] { 33, 41 }, age.Items.ToArray());
+			// A cell outside the table has no access; a cell inside can be read and written.
+			var grid = (IGridCollection)table;
+			Assert.Equal(AccessTypes.Editable, grid.Access(1, 1));
+			Assert.Equal(AccessTypes.OutOfRange, grid.Access(0, 2));
+			Assert.Equal(AccessTypes.OutOfRange, grid.Access(2, 0));
 		}
 	}
 }

@@ -298,9 +298,12 @@ namespace PelsaVan.Data
 
          AccessTypes result = AccessTypes.None;
 
-         // Read is granted when either index is in range, not only when both are.
-         if (rowIndex < RecordCount || columnIndex < ColumnCount)
+         // Read is granted only when both indexes are in range; a cell outside the table has no
+         // access.
+         if (rowIndex < RecordCount && columnIndex < ColumnCount)
             result |= AccessTypes.Read;
+         else
+            return result;
 
          var record = GetRecordIterator(rowIndex);
          if (record[columnIndex].IsEditable)

@@ -542,15 +542,15 @@ namespace PelsaVan.Analysis.Estimation
 		private static void Write<T>(this ICostMinimizationResult<T> result, TableWriter tableWriter, NumberFormat format, PropertyInfo info)
 		{
 			object value;
+            // Read through reflection: the property may be declared on the result's own class,
+			// which a delegate typed on the interface cannot take.
             if (info.PropertyType == typeof(T))
 			{
-				var agent = info.ToDelegate<ICostMinimizationResult<T>, T>(result);
-				value = OperationInfoConverter.ToString(agent.Get(), format);
+				value = OperationInfoConverter.ToString((T)info.GetValue(result, null), format);
 			}
 			else
 			{
-				var agent = info.ToDelegate<ICostMinimizationResult<T>, object>(result);
-				value = agent.Get();
+				value = info.GetValue(result, null);
 			}
 			tableWriter.WriteNextTableItems(info.Name, value);
 		}
