@@ -426,13 +426,13 @@ namespace PelsaVan
 		/// <summary>
 		/// 指定された型の演算情報による比較を返します。
 		/// </summary>
-		public static System.Comparison<T> Comparison<T>() => Info<T>().Compare;
+		public static System.Comparison<T> Comparison<T>() => Func<T>.CompareByInfo;
 
 		/// <summary>
 		/// 指定された型の演算情報による同値比較を返します。
 		/// 演算情報のない型では、<see cref="OperationInfo{T}.Equals(T, T)"/> の既定と同じく object.Equals で比較します。
 		/// </summary>
-		public static EqualityComparison<T> EqualityComparison<T>() => OperationInfo<T>.Info != null ? OperationInfo<T>.Info.Equals : (EqualityComparison<T>)((x, y) => object.Equals(x, y));
+		public static EqualityComparison<T> EqualityComparison<T>() => Func<T>.EqualsByInfo;
 
 		/// <summary>
 		/// <para>指定された2つのオブジェクトが等しいかどうか返します。</para>
@@ -544,6 +544,14 @@ namespace PelsaVan
 			}
 
 			#endregion
+
+			/// <summary>
+			/// Public static forms of the info's Compare and Equals, for Comparison&lt;T&gt;() and
+			/// EqualityComparison&lt;T&gt;(): a serializable comparer stores a static method by name.
+			/// A type with no operation set compares by object.Equals, like the info's default.
+			/// </summary>
+			public static int CompareByInfo(T x, T y) => OperationInfo.Info<T>().Compare(x, y);
+			public static bool EqualsByInfo(T x, T y) => OperationInfo<T>.Info != null ? OperationInfo<T>.Info.Equals(x, y) : object.Equals(x, y);
 
 			#region OnePrimary
 

@@ -174,13 +174,24 @@ namespace PelsaVan
                 .TypeSwitch()
                 .Case<IEnumerable<IEnumerable<string>>>( lines =>
                     {
+                        // As for other lines below: the line break goes between lines, and the
+                        // footer ends the table, so no blank line (an empty row) follows it.
+                        var h = true;
                         foreach ( var line in lines )
                         {
+                            if ( h )
+                            {
+                                h = false;
+                            }
+                            else
+                            {
+                                this.WriteLine();
+                            }
+
                             foreach ( var item in line )
                             {
                                 this.Write( item );
                             }
-                            this.WriteLine();
                         }
                     } )
                 .Case<IEnumerable<string>>( line =>

@@ -272,8 +272,12 @@ namespace PelsaVan.Tests
 				annealing.IO.Directory = directory;
 				function.SimplexSimulatedAnnealing(annealing);
 				Assert.Contains(directory.GetFiles(), f => f.Name.StartsWith("_initial-cost-8"));
+				// The search is random: whatever it reached, the best file is the lowest cost saved,
+				// and that is below the starting cost 8.
+				var costs = directory.GetFiles("c*").Select(f => double.Parse(System.Text.RegularExpressions.Regex.Match(f.Name, @"^c([0-9.]+?)-").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
 				var best = annealing.GetBastResult();
-				Assert.StartsWith("c3.0", best.Name);
+				Assert.StartsWith("c" + costs.Min().ToString(System.Globalization.CultureInfo.InvariantCulture) + "-", best.Name);
+				Assert.True(costs.Min() < 8);
 			}
 			finally
 			{

@@ -178,6 +178,25 @@ namespace PelsaVan.Tests
 			Assert.Equal("a,\"b,c\",\"say \"\"hi\"\", x\"\n", WriteTable(w => TableWriters.Xsv(w, XsvFormat.CsvExtended), new object[] { "a", "b,c", "say \"hi\", x" }));
 			var format = MatrixFormat.FromSample(new[] { new[] { "1", "22" }, new[] { "333", "4" } }, TextAlignment.Right, " ");
 			Assert.Equal("  1 22\n333  4\n", WriteTable(w => TableWriters.Matrix(w, format), new object[] { "1", "22" }, new object[] { "333", "4" }));
+			// A whole table of text rows ends with one line break, so it reads back without an empty row.
+			var whole = new StringWriter();
+			TableWriters.Xsv(whole, XsvFormat.Csv).WriteTable(new[] { new[] { "a", "b" }, new[] { "1", "2" } });
+			Assert.Equal("a,b\n1,2\n", whole.ToString().Replace("\r\n", "\n"));
+		}
+
+		// The default converter and comparers, made of the type's operation set, round-trip as serializable.
+		[Fact]
+		public void DefaultConverterAndComparersSurviveSerialization()
+		{
+			var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+			var stream = new MemoryStream();
+			formatter.Serialize(stream, new object[] { ValueConverters.StringConverter<int>(), ValueComparers.Comparer<int>(), ValueComparers.EqualityComparer<int>() });
+			stream.Position = 0;
+			var back = (object[])formatter.Deserialize(stream);
+			Assert.Equal(42, ((IValueConverter<string, int>)back[0]).Convert("42"));
+			Assert.True(((IComparer<int>)back[1]).Compare(2, 10) < 0); // by value, not by text
+			Assert.True(((IEqualityComparer<int>)back[2]).Equals(7, 7));
+			Assert.False(((IEqualityComparer<int>)back[2]).Equals(7, 8));
 		}
 
 		// L18 bit logic

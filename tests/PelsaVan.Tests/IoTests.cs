@@ -129,9 +129,7 @@ namespace PelsaVan.Tests
 			public int Age { get; }
 		}
 
-		// Waits for ExpressionForDelegates.GetMemberInstance: its IfNotNull(..., null) takes the Func<TResult> overload
-		// and throws on the null, so ModuleInfo.InvokeInstanceMethod (RecordSelector.Add) fails; passes with (object)null.
-		[Fact(Skip = "waits for the core's ExpressionForDelegates.GetMemberInstance")]
+		[Fact]
 		public void RecordSetReadsTypedValuesByLabel()
 		{
 			var table = new[] { new[] { "Name", "Age" }, new[] { "ann", "31" }, new[] { "bob", "x" } };

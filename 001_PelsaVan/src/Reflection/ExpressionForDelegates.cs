@@ -453,7 +453,7 @@ namespace PelsaVan.Reflection
                 .Result;
             // The instance expression is evaluated to a value, so a closure field or a constant
             // becomes the actual object; static members have no instance and give null.
-            return item.Cache().IfNotNull(obj => obj.ToValue(), null);
+            return item.Cache().IfNotNull(obj => obj.ToValue(), (object)null);
         }
 
         /// <summary>

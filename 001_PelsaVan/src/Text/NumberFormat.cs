@@ -254,6 +254,7 @@ namespace PelsaVan.Text
 	/// <summary>
 	/// Mutable subclass. Each setter returns this so calls can be chained.
 	/// </summary>
+	[Serializable]
 	public sealed class NumberFormatEditable : NumberFormat
 	{
 		#region Constructors

@@ -34,6 +34,7 @@ namespace PelsaVan.Net
         }
         protected sealed override void WriteTableFooterImpl()
         {
+            WriteLine(); // closes the last row, which the rows written between line breaks leave open
             Core.Write(      "</table>" ); Core.WriteLine();
             Core.Write("</body>"); Core.WriteLine();
             Core.Write("</html>"); Core.WriteLine();
