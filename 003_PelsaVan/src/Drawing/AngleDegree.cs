@@ -135,8 +135,8 @@ namespace PelsaVan.Drawing
                     if (isec == 0)
                     {
                         isec = -1;
-                        if (idegree == 0)
-                            idegree = -1;
+                        if (imin == 0)
+                            imin = -1;
                     }
                     else if (isec == -1)
                     {

@@ -114,7 +114,7 @@ namespace PelsaVan.Drawing
 				case ImageSourceType.Graphics3D:
 					// The first Draw with no target only measures; the scene is then drawn a
 					// second time onto a bitmap of that size, truncated to whole pixels.
-					var size = Graphics3D.Draw();
+					var size = Graphics3D.Draw(Graphics2D.Null);
 					_32bpp = BitmapBuilder.CreateArgb( (int)size.Width, (int)size.Height );
 					_32bpp.GraphicsEdit((Graphics g) => Graphics3D.Draw(Graphics2D.FromGraphics(g)));
 					break;
@@ -143,7 +143,7 @@ namespace PelsaVan.Drawing
 					break;
 				case ImageSourceType.ChartCreator3D:
 				case ImageSourceType.Graphics3D:
-					var size = Graphics3D.Draw();
+					var size = Graphics3D.Draw(Graphics2D.Null);
 					_indexed = BitmapBuilder.CreateIndexed((int)size.Width, (int)size.Height);
 					_indexed.GraphicsEdit( (Graphics g) => Graphics3D.Draw( Graphics2D.FromGraphics(g) ) );
 					break;
@@ -275,7 +275,7 @@ namespace PelsaVan.Drawing
 				case ImageSourceType.ChartCreator3D:
 					return ChartCreator.Draw().Round();
 				case ImageSourceType.Graphics3D:
-					return Graphics3D.Draw( null, true, false ).Round();
+					return Graphics3D.Draw( Graphics2D.Null, true, false ).Round();
 				case ImageSourceType.GifData:
 					return GetGifData().LogicalScreenSize;
 				

@@ -138,7 +138,7 @@ namespace PelsaVan.Drawing
         /// <param name="g">描画対象の <see cref="Graphics2D"/> オブジェクト</param>
         /// <param name="drawFrame">描画領域の枠線を描画するかどうか。</param>
         /// <param name="fastDraw">要素を間引き、線の分割を行わずに高速に描画するかどうか。</param>
-        public SizeF Draw(Graphics2D g = null, bool drawFrame = true, bool fastDraw = false)
+        public SizeF Draw(Graphics2D g, bool drawFrame = true, bool fastDraw = false)
         {
             PointF max = _params.MaxPoint();
             if (g != null)

@@ -82,7 +82,6 @@ namespace PelsaVan.Windows.Forms
 		{
 			Controls.Add(_text);
 			Controls.Add(_lines);
-			_lines.Font = _text.Font;
 			_text.TextChanged += (_, __) => { ResetLines(); PaintColors(); };
 			_text.VScroll += (_, __) => SyncLines();
 			_text.KeyDown += (_, e) =>
@@ -120,18 +119,6 @@ namespace PelsaVan.Windows.Forms
 		public string Rtf
 		{
 			get { return _text.Rtf; }
-		}
-
-		public override Color ForeColor
-		{
-			get { return _text.ForeColor; }
-			set { _text.ForeColor = value; }
-		}
-
-		public override Font Font
-		{
-			get { return _text.Font; }
-			set { _text.Font = value; _lines.Font = value; }
 		}
 
 		/// <summary>Gets or sets the background of the text area.</summary>

@@ -275,7 +275,7 @@ private void ControlIndexValidated(object sender, EventArgs e) {
 				if(!ie.Any())return Rectangle.Empty;
 
 				int x=0							;int width =ValidRowCount	;
-				int y=1							;int height=view.ColumnCount;
+				int y=1							;int height=view.ColumnCount-1;
 
 				if(view.SelectionMode!=DataGridViewSelectionMode.FullColumnSelect){
 					x	=ie.Min(cell=>cell.RowIndex   );

@@ -20,7 +20,7 @@ namespace PelsaVan.Windows.Forms
         public StatusStripItemAttribute(int index, string name)
             : base(index, StripPlace.Status, null, null)
         {
-
+            Text = name;
         }
     }
 }

@@ -489,7 +489,9 @@ namespace PelsaVan.Windows.Forms
             // normally again.
             value.UnbindAll(obj => TypeInference.TypeSwitch(TypeInference.Cache(obj))
                 .Case<Form>(form => form.FormClosing -= FormClosingCanseler)
-                .Case<Window>(window => window.Closing -= WindowClosingCanseler));
+                // Capturing obj keeps this WPF-typed delegate out of the class-wide lambda cache,
+                // which must load where WPF is absent (Mono) for the WinForms paths to run.
+                .Case<Window>(window => ((Window)obj).Closing -= WindowClosingCanseler));
         }
 
         /// <summary> 隠して終了するときの可視性キャンセル動作 </summary>

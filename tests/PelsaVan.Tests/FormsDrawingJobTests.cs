@@ -1,0 +1,308 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using PelsaVan.Drawing;
+using PelsaVan.Windows.Forms;
+using Xunit;
+
+namespace PelsaVan.Tests
+{
+	using Assert = Xunit.Assert;
+
+	public class W1MenuSet : MenuSetCore<TextBox>
+	{
+		public W1MenuSet(PageInfo page) : base(page) { }
+		public int Runs;
+		[MenuStripItem(0, 1, "Job")] public void Run() { Runs++; }
+		[MenuStripItem(1, 1, "Job", ValueExportable = true)] public bool Flag { get; set; }
+		[StatusStripItem(1, "Busy")] public bool State { get; set; }
+	}
+
+	public class FormsDrawingJobTests
+	{
+		static IEnumerable<ToolStripItem> Items(Control control)
+		{
+			var strip = control as ToolStrip;
+			return (strip == null ? Enumerable.Empty<ToolStripItem>() : Flat(strip.Items.Cast<ToolStripItem>()))
+				.Concat(control.Controls.Cast<Control>().SelectMany(Items));
+		}
+
+		static IEnumerable<ToolStripItem> Flat(IEnumerable<ToolStripItem> items)
+		{
+			return items.SelectMany(i => new[] { i }.Concat(i is ToolStripDropDownItem d ? Flat(d.DropDownItems.Cast<ToolStripItem>()) : Enumerable.Empty<ToolStripItem>()));
+		}
+
+		[Fact]
+		public void W1_TabPageItemsRunTheirMembersAndKeepSettings()
+		{
+			W1MenuSet set = null;
+			var form = WindowForms.TabPage(info => set = new W1MenuSet(info), "W1");
+			form.Show();
+			Application.DoEvents();
+			var items = Items(form).ToArray();
+			items.First(i => i.Name == "Run").PerformClick();
+			Assert.Equal(1, set.Runs);
+			Assert.Contains(items, i => i.Owner is StatusStrip && i.Text == "Busy");
+
+			// a setting file of an earlier run may have been imported at load
+			var flag = items.First(i => i.Name == "Flag");
+			var exported = !set.Flag;
+			flag.PerformClick();
+			Assert.Equal(exported, set.Flag);
+			items.First(i => i.Name == "ExportSetting").PerformClick();
+			flag.PerformClick();
+			Assert.NotEqual(exported, set.Flag);
+			items.First(i => i.Name == "ImportSetting").PerformClick();
+			Assert.Equal(exported, set.Flag);
+
+			var tabs = form.Controls.OfType<TabControl>().Single();
+			var count = tabs.TabCount;
+			var start = tabs.TabPages.Cast<TabPage>().Last();
+			foreach (var button in start.Controls[0].Controls.OfType<Button>().Where(b => b.Text.StartsWith("NEW ")).ToArray())
+			{
+				tabs.SelectedTab = start;
+				button.PerformClick();
+			}
+			Assert.Equal(count + 4, tabs.TabCount);
+			form.Close();
+		}
+
+		static BitmapBuilder32bpp Stripes(int width, int height, params Color[] rows)
+		{
+			var bmp = BitmapBuilder.CreateArgb(width, height);
+			for (var y = 0; y < height; y++)
+				for (var x = 0; x < width; x++)
+					bmp[x, y] = rows[y % rows.Length];
+			return bmp;
+		}
+
+		[Fact]
+		public void D3_GifEncodeAndDecodeRoundTrip()
+		{
+			var rows = new[] { Color.Red, Color.Lime, Color.Blue, Color.Yellow };
+			var bytes = GifData.FromIndexed(Stripes(3, 4, rows).ToIndexed()).Data.ToArray();
+			Assert.Equal("GIF89a", new string(bytes.Take(6).Select(b => (char)b).ToArray()));
+			var back = GifData.FromByteStream(bytes).ToIndexedImage();
+			Assert.Equal(rows.Select(c => c.ToArgb()), Enumerable.Range(0, 4).Select(y => back[2, y].ToArgb()));
+		}
+
+		[Fact]
+		public void D3_InterlacedGifRowsComeBackInImageOrder()
+		{
+			// rows stored in the interlaced order 0, 2, 1, 3; the interlace flag then says so
+			var rows = new[] { Color.Red, Color.Lime, Color.Blue, Color.Yellow };
+			var bytes = GifData.FromIndexed(Stripes(3, 4, rows[0], rows[2], rows[1], rows[3]).ToIndexed()).Data.ToArray();
+			var descriptor = Enumerable.Range(0, bytes.Length - 1).First(i => bytes[i] == 0x21 && bytes[i + 1] == 0xF9) + 8;
+			Assert.Equal(0x2C, bytes[descriptor]);
+			bytes[descriptor + 9] |= 0x40;
+			var back = GifData.FromByteStream(bytes).ToIndexedImage();
+			Assert.Equal(rows.Select(c => c.ToArgb()), Enumerable.Range(0, 4).Select(y => back[0, y].ToArgb()));
+		}
+
+		[Fact]
+		public void D3_AnimationSourceRoundTrip()
+		{
+			var frames = new[] { Color.Red, Color.Blue, Color.Lime }.Select(c => (BitmapBuilder)Stripes(4, 4, c, Color.White)).ToArray();
+			var source = GifAnimationSource.Create(frames);
+			var bytes = source.ToGifData(false).Data.ToArray();
+			var anm = (GifData.Animation)GifData.FromByteStream(bytes);
+			Assert.Equal(3, anm.Frames.Count);
+			var back = anm.ToSource();
+			Assert.Equal(Color.Blue.ToArgb(), back[1].Image[0, 0].ToArgb());
+			Assert.Equal(Color.White.ToArgb(), back[2].Image[0, 1].ToArgb());
+		}
+		[Fact]
+		public void D3_CommonTableIsTheSharedOneWhenFrameZeroKeepsItsOwn()
+		{
+			var frames = new[] { Color.Red, Color.Blue, Color.Lime }.Select(c => (BitmapBuilder)Stripes(4, 4, c, Color.White)).ToArray();
+			var source = GifAnimationSource.Create(frames, new ColorTableMergeArguments(), null, 0);
+			Assert.NotSame(source[0].ColorIndexTable, source[1].ColorIndexTable);
+			Assert.Same(source[1].Image.ColorIndexTable, source[2].Image.ColorIndexTable);
+			Assert.Same(source[1].Image.ColorIndexTable, source.GlobalColorTable);
+		}
+		[Fact]
+		public void D2_ColorConversions()
+		{
+			int h = 0, sat, val;
+			Color.Red.ToHsv(ref h, out sat, out val);
+			var back = Colors.FromHsv(h, sat, val);
+			Assert.True(back.R >= 253 && back.G <= 2 && back.B <= 2, back.ToString());
+			var shifted = Color.Red.AddHsv(256 / 3);
+			Assert.True(shifted.G > 200 && shifted.R < 60 && shifted.B < 60, shifted.ToString());
+			var white = Color.White.SRgbToCieXyz50().CieXyz50ToLabs();
+			Assert.InRange(white.X, 99.5, 100.5);
+			// L* 50 lies at sRGB 119, not at the RGB middle 127
+			var grey = Color.Black.Toward(Color.White, 0.5f, ColorBlendMode.Lab);
+			Assert.InRange((int)grey.G, 117, 121);
+			Assert.Equal(grey.R, grey.B);
+			Assert.Equal(127, Color.Black.Toward(Color.White, 0.5f, ColorBlendMode.Rgb).G);
+		}
+
+		[Fact]
+		public void D2_ColorIndexTableMergesSamplesIntoItsSize()
+		{
+			var table = new ColorIndexTable(2);
+			var samples = new[] { Color.Black, Color.FromArgb(10, 10, 10), Color.White, Color.FromArgb(245, 245, 245) };
+			var args = ColorTableMergeArguments.Default | ColorTableMergeArguments.IndexOut;
+			Assert.Equal(0, args.IndexMargin);
+			var toIndex = table.SetFromSampleToIndex(samples.Concat(samples), args);
+			Assert.Equal(2, table.Count);
+			Assert.Equal(toIndex(Color.Black), toIndex(Color.FromArgb(10, 10, 10)));
+			Assert.NotEqual(toIndex(Color.Black), toIndex(Color.White));
+			Assert.True(table[toIndex(Color.White)].R > 200);
+		}
+		static int Inked(BitmapBuilder bmp)
+		{
+			var first = bmp[0, 0].ToArgb();
+			return Enumerable.Range(0, bmp.Size.Width).SelectMany(x => Enumerable.Range(0, bmp.Size.Height).Select(y => bmp[x, y].ToArgb())).Count(c => c != first);
+		}
+
+		// libgdiplus cannot draw the metafile that rotated text goes through, so the axes here keep
+		// their text unrotated (ManualAlignment, no angle).
+		static T Unrotated<T>(T chart) where T : ChartCreator.ImageCreator
+		{
+			foreach (var axis in new[] { chart.Axes.X(), chart.Axes.Y() })
+			{
+				axis.Format.Options |= ChartAxialFormatOptions.ManualAlignment;
+				axis.Format.Scale.Text.Area.RotationAngle = 0;
+			}
+			return chart;
+		}
+
+		[Fact]
+		public void D1_ChartsDrawToABitmapAndAMetafile()
+		{
+			var points = Enumerable.Range(0, 20).Select(i => new PointF(i, i * i)).ToArray();
+			var plot = Unrotated(points.ChartPlot(p => p.X, p => p.Y));
+			var bmp = plot.CreateBitmapImage();
+			Assert.True(bmp.Size.Width > 50 && bmp.Size.Height > 50, bmp.Size.ToString());
+			Assert.True(Inked(bmp) > 100);
+			// libgdiplus records no EMF bytes; the metafile is still made and drawn into
+			Assert.NotNull(plot.CreateMetaImage().Finalize());
+			Assert.InRange(((ImageData)plot).GetImageSize().Width, bmp.Size.Width, bmp.Size.Width + 1);
+		}
+
+		[Fact(Skip = "waits for core: GroupBySeriesOf with no comparer on a type without ==, and Enumerable.Query.cs SequenceEqual calling itself")]
+		public void D1_FilledAnd3DChartsDraw()
+		{
+			Assert.True(Inked(Unrotated(new[] { "a", "b", "a", "c" }.ChartFilled(t => t)).CreateBitmapImage()) > 100);
+			var points = Enumerable.Range(0, 20).Select(i => new PointF(i, i * i)).ToArray();
+			ImageData g3 = points.Chart3DPlot(p => p.X, p => p.Y, p => p.X + p.Y).Create3DVisualizer();
+			Assert.True(g3.GetImageSize().Width > 50);
+			Assert.True(Inked(g3.GetBitmap32bpp()) > 100);
+		}
+		static IEnumerable<Control> Descendants(Control control)
+		{
+			return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+		}
+
+		static bool Eventually(System.Func<bool> condition)
+		{
+			for (var i = 0; i < 50 && !condition(); i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(100);
+			}
+			return condition();
+		}
+
+		[Fact]
+		public void D8_ProgressShowsAFormAndTheConsoleWindowShowsWhatIsWritten()
+		{
+			var progress = PelsaVan.Analysis.Interfaces.ProgressControls.Create();
+			progress.CompleteCloseInterval = 100;
+			progress.Start("job", 3);
+			Assert.True(Eventually(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "ProgressForm")));
+			progress.Step = 3;
+			progress.Complete();
+
+			var console = WindowForms.ConsoleImitation();
+			System.Func<Form> form = () => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "ConsoleForm");
+			Assert.True(Eventually(() => form() != null && form().IsHandleCreated));
+			console.Out.WriteLine("hello");
+			Assert.True(Eventually(() => Descendants(form()).OfType<TextBoxBase>().Any(box => box.Text.Contains("hello"))));
+		}
+		// Shows the dialog modally and presses its OK (or Cansel) button once it is up.
+		static T Pick<T>(ISelectionWindow<T> window, T initial, string button = "OK", System.Action<Form> user = null)
+		{
+			var form = (Form)window;
+			form.Shown += (_, __) => form.BeginInvoke(new System.Action(() =>
+			{
+				user?.Invoke(form);
+				Descendants(form).OfType<Button>().First(b => b.Text == button).PerformClick();
+			}));
+			var guard = new Timer { Interval = 3000 };
+			guard.Tick += (_, __) => { guard.Stop(); form.DialogResult = DialogResult.Abort; };
+			guard.Start();
+			try { return window.ShowDialogSelectOrDefault(initial, default(T)); }
+			finally { guard.Dispose(); }
+		}
+
+		[Fact]
+		public void D9_DialogsGiveBackTheirItem()
+		{
+			Assert.Equal("abc", Pick(WindowForms.TextInput(), "abc"));
+			Assert.Null(Pick(WindowForms.TextInput(), "abc", "Cansel"));
+			Assert.Equal(5m, Pick(WindowForms.ValueInput(0m, 10m), 5m));
+			Assert.Equal("c", Pick(WindowForms.ValueInput("a", "b", "c"), "a", "c"));
+			Assert.Equal(Color.Red.ToArgb(), Pick(WindowForms.ColorBrowser(), Color.Red).ToArgb());
+			Assert.True(Pick(WindowForms.Check("sure?"), true));
+
+			var dir = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p4-d9"));
+			var file = new System.IO.FileInfo(System.IO.Path.Combine(dir.FullName, "a.txt"));
+			System.IO.File.WriteAllText(file.FullName, "a");
+			Assert.Equal(file.FullName, Pick(WindowForms.FileBrowser(new PelsaVan.IO.FileKind("Text", "txt")), file, user: f => Descendants(f).OfType<ListView>().Single().Items.Cast<ListViewItem>().Single(i => i.Text == "a.txt").Selected = true).FullName);
+			Assert.Equal(dir.FullName.TrimEnd('/'), Pick(WindowForms.FolderBrowser(), dir).FullName.TrimEnd('/'));
+		}
+
+		[Fact]
+		public void D9_ImageViewAndSplashWindows()
+		{
+			var view = Stripes(8, 8, Color.Red).ImageView("text", "title");
+			view.Show();
+			Application.DoEvents();
+			Assert.Equal("title", view.Text);
+			view.Close();
+
+			// the splash also hooks assertion failures to a message box: that hook is put back after
+			var hook = typeof(PelsaVan.Assert).GetField("AssertFault", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			var before = hook.GetValue(null);
+			try
+			{
+				WindowForms.ShowSplashWindow();
+				Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.Visible && f.FormBorderStyle == FormBorderStyle.None);
+				WindowForms.DeleteSplashWindow();
+				Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Visible && f.FormBorderStyle == FormBorderStyle.None);
+			}
+			finally { hook.SetValue(null, before); }
+		}
+		[Fact]
+		public void W1_GridRowSelectionSpansTheDataColumns()
+		{
+			var items = new PelsaVan.Collections.Generic.GridCollection<string>(true);
+			for (var r = 0; r < 2; r++)
+				for (var c = 0; c < 3; c++)
+					items[c, r] = "x";
+			var grid = new MatrixGridView { Items = items, Dock = DockStyle.Fill };
+			var form = new Form { ClientSize = new Size(400, 300) };
+			form.Controls.Add(grid);
+			form.Show();
+			Application.DoEvents();
+			var view = Descendants(grid).OfType<DataGridView>().Single();
+			Assert.True(view.RowCount >= 2, view.RowCount.ToString());
+			Assert.Equal(3, grid.IndexRange.Width);
+			view.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+			view.ClearSelection();
+			view.Rows[1].Selected = true;
+			Assert.Equal(new Rectangle(0, 1, 3, 1), grid.SelectionIndexRange);
+			form.Close();
+		}
+		[Fact]
+		public void D2_AngleShortFormDropsTrailingZeroUnits()
+		{
+			Assert.Equal("12˙30'", new AngleDegree(12.5).ToString());
+			Assert.Equal("10˙", new AngleDegree(10).ToString());
+		}
+	}
+}
