@@ -1,3 +1,4 @@
+using PelsaVan.Analysis;
 using PelsaVan.Analysis.Interfaces;
 using PelsaVan.Collections.Generic;
 using PelsaVan.Drawing;
@@ -106,7 +107,7 @@ namespace PelsaVan.MovinGif
 				}, typeof(bool))
 			};
 
-			_data = new GridCollection<GifSegment, object>(gss, columnSelectors, serializable: false, creatable: false, deletable: false);
+			_data = new GridCollection<GifSegment, object>(gss, columnSelectors, expandingRow: false, readonlyRows: false, readonlyColumns: false);
 			Content.Items = _data;
 			Content.RowHeight = 40;
 			// Edits in the Image or File column can change both cells of a row, so the whole grid
@@ -337,7 +338,7 @@ namespace PelsaVan.MovinGif
 			var bottom = range.Bottom;
 			// With no selection the pasted frames go after the last row; 65536 is taken as larger
 			// than any row count.
-			if (bottom < 0) bottom = 65536;
+			if (range.IsEmpty) bottom = 65536;
 
 			var array = _data.Records.ToArrayCast();
 			_data.Records = array.Take(bottom).Concat(gss).Concat(array.Skip(bottom));
@@ -598,13 +599,13 @@ namespace PelsaVan.MovinGif
 						// several, each animation reports through an inner observer sized to its
 						// own frame count.
 						var anim = anm.ToSource(anm.Frames.Count == steps ? pc : pc.InnerProgress(anm.Frames.Count));
-						return anim.Select(frame => new GifSegment
+						return anim.Select((frame, i) => new GifSegment
 						{
 							Image = (ImageData)frame.Image,
 							File = file,
 							DisposalMothod = frame.Optimization,
 							Interval = frame.DelayTimeCentSec * 10,
-							LocalColorTable = anm.GlobalColorTable != null && !ReferenceEquals(anm.GlobalColorTable, frame.Image.ColorIndexTable)
+							LocalColorTable = anm.GlobalColorTable != null && anm.Frames[i].LocalColorTable != null
 						});
 					}
 					return new[] { new GifSegment { Image = img, File = file, DisposalMothod = GifData.DisposalMethod.RestorePrevious, Interval = 100, LocalColorTable = false } };

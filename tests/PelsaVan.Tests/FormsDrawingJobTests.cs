@@ -211,17 +211,21 @@ namespace PelsaVan.Tests
 		public void D8_ProgressShowsAFormAndTheConsoleWindowShowsWhatIsWritten()
 		{
 			var progress = PelsaVan.Analysis.Interfaces.ProgressControls.Create();
-			progress.CompleteCloseInterval = 100;
+			progress.CompleteCloseInterval = 0;
 			progress.Start("job", 3);
 			Assert.True(Eventually(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "ProgressForm")));
 			progress.Step = 3;
 			progress.Complete();
+			Assert.True(Eventually(() => !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "ProgressForm")));
 
 			var console = WindowForms.ConsoleImitation();
 			System.Func<Form> form = () => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "ConsoleForm");
 			Assert.True(Eventually(() => form() != null && form().IsHandleCreated));
 			console.Out.WriteLine("hello");
 			Assert.True(Eventually(() => Descendants(form()).OfType<TextBoxBase>().Any(box => box.Text.Contains("hello"))));
+			// the console runs its own UI thread: it is closed before the next window is made
+			form().Invoke(new System.Action(form().Close));
+			Assert.True(Eventually(() => form() == null));
 		}
 		// Shows the dialog modally and presses its OK (or Cansel) button once it is up.
 		static T Pick<T>(ISelectionWindow<T> window, T initial, string button = "OK", System.Action<Form> user = null)

@@ -52,7 +52,7 @@ namespace PelsaVan.Windows.Forms
         public void TimerClose(int waitTime)
         {
             var timer = new System.Timers.Timer();
-            timer.Interval = waitTime;
+            timer.Interval = Math.Max(1, waitTime);
             // Elapsed runs off the UI thread, so Close is marshalled with Invoke. Close only takes
             // effect after Stop has unhooked the FormClosing handler; until then the close is
             // cancelled and the work aborted.
