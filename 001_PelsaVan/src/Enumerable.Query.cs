@@ -42,7 +42,7 @@ namespace PelsaVan
 				caches[i] = new KeyValuePair<Func<IEnumerable<TSource>, IEnumerable<TSource>>, TSource[]>(selectors[i], first.SafeFunctionInvoke(a => selectors[i](a).ToArray()));
 			// The result depends only on the plain comparison of first and second. The selector
 			// comparisons below do not change it.
-			var result = first.SequenceEqual(second);
+			var result = System.Linq.Enumerable.SequenceEqual(first, second);
 			for (var i = 0; i < caches.Length; ++i)
 				selectors[i](first).SequenceEqual(caches[i].Value.AsEnumerable());
 			return result;

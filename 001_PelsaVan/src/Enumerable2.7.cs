@@ -797,7 +797,7 @@ namespace PelsaVan
             Checker.NotNull(source);
             Checker.ArgumentNotNull(keySelector);
             // With no comparer, the default equality for TKey is used.
-            EqualityComparison<TKey> comparison = comparer == null ? OperationInfo.Func<TKey>.Equal.ToComparison() : comparer.Equals;
+            EqualityComparison<TKey> comparison = comparer == null ? OperationInfo.Func<TKey>.Equal?.ToComparison() ?? OperationInfo.EqualityComparison<TKey>() : comparer.Equals;
             Checker.ArgumentTrue(comparison != null);
 
             var result = source.GroupBySeriesOfCore(keySelector, comparison);
@@ -836,16 +836,19 @@ namespace PelsaVan
             if (source == null) yield break;
 
             TKey key_just_readed = default(TKey);
+            var start = 0;
             using (var enumor = source.GetEnumerator())
             {
-                while (enumor.MoveNext())
+                // The item that ends a run starts the next one, so it is not read past.
+                var has_next = enumor.MoveNext();
+                while (has_next)
                 {
                     var item = enumor.Current;
                     var key = keySelector(item);
 
                     int? index = 1;
 
-                    while (enumor.MoveNext())
+                    while (has_next = enumor.MoveNext())
                     {
                         if (comparison(key, keySelector(enumor.Current)) == false)
                         {
@@ -854,12 +857,11 @@ namespace PelsaVan
                             break;
                         }
 
-                        if (key_just_readed != null) break;
-
                         ++index;
                     }
 
-                    yield return new Grouping<TKey, TSource>(key, source.Skip((int)(index - 1)).Take((int)index));
+                    yield return new Grouping<TKey, TSource>(key, source.Skip(start).Take((int)index));
+                    start += (int)index;
                 }
             }
         }

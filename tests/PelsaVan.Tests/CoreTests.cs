@@ -239,5 +239,30 @@ namespace PelsaVan.Tests
 			Assert.Equal(new[] { "bXc", "bYc" }, found.Select(match => new string(match.Item1)));
 			Assert.Equal("Y", new string(found[1].Item2['*']));
 		}
+
+		sealed class Key
+		{
+			public int Value;
+			public override bool Equals(object obj) => obj is Key key && key.Value == Value;
+			public override int GetHashCode() => Value;
+		}
+
+		[Fact]
+		public void GroupBySeriesOfGroupsAdjacentRunsByDefaultEquality()
+		{
+			// Key has no == operator: with no comparer the runs fall back to object.Equals.
+			var keys = new[] { 1, 1, 2, 2, 2, 1 };
+			Assert.Equal(new[] { 2, 3, 1 }, keys.Select(v => new Key { Value = v }).GroupBySeriesOf(k => k).Select(g => g.Count()));
+			Assert.Equal(new[] { "11", "222", "1" }, keys.GroupBySeriesOf(v => v).Select(g => string.Concat(g)));
+		}
+
+		[Fact]
+		public void GridCollectionFromRowSequencesCountsRowsAndColumns()
+		{
+			IGridCollection grid = new GridCollection<string>(Enumerable.Range(0, 2).Select(r => new[] { "a", "b", "c" }.Select(c => c + r)), true, true);
+			Assert.Equal(new[] { 2, 3 }, new[] { grid.RowCount, grid.ColumnCount });
+			IGridCollection byColumns = new GridCollection<string>(new[] { new[] { "a", "b", "c" }, new[] { "d", "e", "f" } }, false, false);
+			Assert.Equal(new[] { 3, 2 }, new[] { byColumns.RowCount, byColumns.ColumnCount });
+		}
 	}
 }

@@ -81,10 +81,21 @@ namespace PelsaVan.Tests
 		public void D3_GifEncodeAndDecodeRoundTrip()
 		{
 			var rows = new[] { Color.Red, Color.Lime, Color.Blue, Color.Yellow };
-			var bytes = GifData.FromIndexed(Stripes(3, 4, rows).ToIndexed()).Data.ToArray();
-			Assert.Equal("GIF89a", new string(bytes.Take(6).Select(b => (char)b).ToArray()));
-			var back = GifData.FromByteStream(bytes).ToIndexedImage();
-			Assert.Equal(rows.Select(c => c.ToArgb()), Enumerable.Range(0, 4).Select(y => back[2, y].ToArgb()));
+			// 256, 16 and 2 colours give 8, 4 and 1 bpp; a width of 3 leaves padding in packed rows
+			foreach (var colors in new[] { 256, 16, 2 })
+			{
+				var image = Stripes(3, 4, rows.Take(colors).ToArray());
+				var bytes = GifData.FromIndexed(image.ToIndexed(colors, ColorTableMergeArguments.IndexOut)).Data.ToArray();
+				Assert.Equal("GIF89a", new string(bytes.Take(6).Select(b => (char)b).ToArray()));
+				var back = GifData.FromByteStream(bytes).ToIndexedImage();
+				using (var other = new Bitmap(new System.IO.MemoryStream(bytes)))
+					for (var y = 0; y < 4; y++)
+						for (var x = 0; x < 3; x++)
+						{
+							Assert.Equal(image[x, y].ToArgb(), back[x, y].ToArgb());
+							Assert.Equal(image[x, y].ToArgb(), other.GetPixel(x, y).ToArgb());
+						}
+			}
 		}
 
 		[Fact]
@@ -183,7 +194,7 @@ namespace PelsaVan.Tests
 			Assert.InRange(((ImageData)plot).GetImageSize().Width, bmp.Size.Width, bmp.Size.Width + 1);
 		}
 
-		[Fact(Skip = "waits for core: GroupBySeriesOf with no comparer on a type without ==, and Enumerable.Query.cs SequenceEqual calling itself")]
+		[Fact]
 		public void D1_FilledAnd3DChartsDraw()
 		{
 			Assert.True(Inked(Unrotated(new[] { "a", "b", "a", "c" }.ChartFilled(t => t)).CreateBitmapImage()) > 100);

@@ -149,9 +149,10 @@ namespace PelsaVan.Drawing {
 				GifData data;
 				if( useDNetCodec ) {
 					data = GifData.FromImageSaveMethod( source.Image.Bitmap() );
-					// When the .NET encoder is used, the image block is taken to be the second
-					// block of the encoded data, and its local table is replaced.
-					if( data.Blocks[1] is GifData.ImageBlock ) ( (GifData.ImageBlock)data.Blocks[1] ).LocalColorTable = local_table;
+					// When the .NET encoder is used, the image block of the encoded data (the
+					// second block from GDI+, the first from libgdiplus) has its local table replaced.
+					var image_block = data.Blocks.OfType<GifData.ImageBlock>().FirstOrDefault();
+					if( image_block != null ) image_block.LocalColorTable = local_table;
 				} else {
 					data = new GifData( resulusion - 1, 0, source.Image, local_table );
 				}

@@ -393,19 +393,18 @@ namespace PelsaVan.Drawing
 			}
 			internal static GifData.ImageBlock CreateCore( GifData owner, Point position, BitmapBuilderIndexed bitmap )
 			{
-				Byte[ ] bitdata = bitmap.Data;
-				// Row length without stride padding. For example, 4 bpp and width 5 give (20 + 7)
-				// / 8 = 3 bytes. The pixel rows are packed end to end before compression.
-				int line_bytes = ( bitmap.BitParPixel * bitmap.Size.Width + 7 ) / 8;
-				BitVector bits = Enumerable.Range( 0, bitmap.Size.Height )
-							.SelectMany( y => Enumerable.Range( y * bitmap.ByteParLine, line_bytes )
-								.Select( i => bitdata[ i ] ) )
-							.ToArray( ).ToBitVector( )
-							.LzwCompress( bitmap.BitParPixel, GifData.ImageBlock.LzwMaximumCodeSide, true, true );
+				// One symbol of the code size per pixel, rows end to end without stride padding.
+				// GIF allows no code size below 2, so 1 bpp pixels are sent as 2-bit symbols.
+				int code = Math.Max( 2, bitmap.BitParPixel );
+				BitVector.ListOfByte pixels = new BitVector.ListOfByte( );
+				for ( int y = 0 ; y < bitmap.Size.Height ; y++ )
+					for ( int x = 0 ; x < bitmap.Size.Width ; x++ )
+						pixels.Append( bitmap.GetPixelIndex( x, y ), code );
+				BitVector bits = pixels.LzwCompress( code, GifData.ImageBlock.LzwMaximumCodeSide, true, true );
 
 				// A local table is attached only when the owner has no global table. The minimum
 				// code size is the bitmap's bits per pixel.
-				GifData.ImageBlock block = new GifData.ImageBlock( owner, position, bitmap.Size, false, ( owner.GlobalColorTable != null ) ? null : GifData.ColorTable.FromIndexTable( bitmap.ColorIndexTable ), ( byte ) ( bitmap.BitParPixel ), CreateDataFromCompressesd( bits ) );
+				GifData.ImageBlock block = new GifData.ImageBlock( owner, position, bitmap.Size, false, ( owner.GlobalColorTable != null ) ? null : GifData.ColorTable.FromIndexTable( bitmap.ColorIndexTable ), ( byte ) ( code ), CreateDataFromCompressesd( bits ) );
 				return block;
 			}
 
@@ -477,27 +476,24 @@ namespace PelsaVan.Drawing
 				ColorIndexTable color_table = table.ToIndexTable( );
 
 				BitmapBuilderIndexed bitamp = color_table.CreateBitmap( _size.Width, _size.Height );
-				Byte[ ] bitdata = bitamp.Data;
 
 				BitVector decompressed = this.GetDecompressesdData( );
+				int code = this.LzwMinimumCodeSide;
 				int col = 0;
 				int row = 0;
 				int line = 0;
-				int linebyte = bitamp.ByteParLine;
-				// Writes one byte per pixel. At the end of each row the offset jumps to the next
-				// row (in the interlaced order when the image is interlaced) by the bitmap stride,
-				// not by the width. Surplus decompressed data past the buffer end is dropped.
-				foreach ( var wb in decompressed.GetBytes( true, 0, decompressed.Count ) )
+				// Writes one symbol of the code size per pixel. At the end of each row it moves to
+				// the next row (in the interlaced order when the image is interlaced). Surplus
+				// decompressed data past the last row is dropped.
+				for ( int bit = 0 ; bit + code <= decompressed.Count && line < _size.Height ; bit += code )
 				{
-					bitdata[ col + line ] = ( byte ) ( wb );
+					bitamp.SetPixelIndex( col, line, decompressed.GetInt( bit, code ) );
 
 					if ( ++col >= _size.Width )
 					{
 						col = 0;
-						line = this.ImageRow( ++row ) * linebyte;
+						line = this.ImageRow( ++row );
 					}
-					if ( col + line >= bitdata.Length )
-						break;
 				}
 				return bitamp;
 			}

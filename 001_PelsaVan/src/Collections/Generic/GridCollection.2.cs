@@ -135,11 +135,12 @@ namespace PelsaVan.Collections.Generic
       if( !( this._rows ^ ofColumn ) )
       {
         // Take bounds the enumeration, since enumerating the outer list never ends by itself.
-        if( _grid.ValidCount > 0 )
-          count = _grid.Take( _grid.ValidCount ).Select( line => line.ValidCount ).Min();
+        // Count() reads a line given as a lazy sequence to its end; ValidCount holds only what was read.
+        if( _grid.Count() > 0 )
+          count = _grid.Take( _grid.ValidCount ).Select( line => line.Count() ).Min();
       }
       else
-        count = _grid.ValidCount;
+        count = _grid.Count();
       return count;
     }
     /// <summary>
