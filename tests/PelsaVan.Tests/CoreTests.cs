@@ -119,6 +119,10 @@ namespace PelsaVan.Tests
 			Console.SetOut(TextWriter.Null);
 			var error = Console.Error;
 			Console.SetError(TextWriter.Null);
+			// A program start run by another test hooks message boxes onto AssertFault: this test needs none.
+			var fault = typeof(PelsaVan.Assert).GetField("AssertFault", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			var handlers = fault.GetValue(null);
+			fault.SetValue(null, null);
 			try
 			{
 				Assert.ThrowsAny<Exception>(() => PelsaVan.Assert.True(false, "broken"));
@@ -134,6 +138,7 @@ namespace PelsaVan.Tests
 			{
 				Console.SetOut(console);
 				Console.SetError(error);
+				fault.SetValue(null, handlers);
 			}
 		}
 

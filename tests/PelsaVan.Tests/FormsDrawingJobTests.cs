@@ -80,7 +80,8 @@ namespace PelsaVan.Tests
 		[Fact]
 		public void D3_GifEncodeAndDecodeRoundTrip()
 		{
-			var rows = new[] { Color.Red, Color.Lime, Color.Blue, Color.Yellow };
+			// black is also the padding of the GIF colour table
+			var rows = new[] { Color.Black, Color.Lime, Color.Blue, Color.Yellow };
 			// 256, 16 and 2 colours give 8, 4 and 1 bpp; a width of 3 leaves padding in packed rows
 			foreach (var colors in new[] { 256, 16, 2 })
 			{

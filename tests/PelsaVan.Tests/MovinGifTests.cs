@@ -118,7 +118,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(Keys.Control | Keys.O, ((ToolStripMenuItem)Item("LoadImageFiles")).ShortcutKeys);
 		}
 
-		[Fact(Skip = "waits for ExpandingList<T>.CopyTo (PelsaVan.Collections.Generic) to copy only its Count elements: Concat(...).ToArray() on Mono reads past the end")]
+		[Fact]
 		public void M2_DroppedStillAndAnimatedImagesBecomeRows()
 		{
 			var grid = Open();
@@ -143,6 +143,8 @@ namespace PelsaVan.Tests
 
 			Assert.True(Pump(() => grid.Items.RowCount == 3), "rows: " + grid.Items.RowCount + _err);
 			Assert.Equal(new object[] { 200, 500, 100 }, Enumerable.Range(0, 3).Select(r => Cell(grid, 2, r)));
+			// Only the GIF frame with a table of its own asks for a local colour table.
+			Assert.Equal(new object[] { false, true, false }, Enumerable.Range(0, 3).Select(r => Cell(grid, 4, r)));
 		}
 
 		// Frame delays in hundredths of a second, as System.Drawing decodes the file.
@@ -153,7 +155,7 @@ namespace PelsaVan.Tests
 					.Select(f => { img.SelectActiveFrame(FrameDimension.Time, f); return BitConverter.ToInt32(img.GetPropertyItem(0x5100).Value, 0); }).ToArray();
 		}
 
-		[Fact(Skip = "waits for GifAnimationSource.ToGifData to find the image block by type: libgdiplus writes no graphic control block, so Blocks[1] is out of range")]
+		[Fact]
 		public void M3_CtrlSWritesAGifWithTheRowsFramesAndDelays()
 		{
 			var grid = Open();
@@ -261,7 +263,7 @@ namespace PelsaVan.Tests
 			Assert.True(page.Items.RowCount >= 2, "frames: " + page.Items.RowCount);
 			Assert.All(Enumerable.Range(0, page.Items.RowCount), r => Assert.True((int)Cell(page, 2, r) >= 0));
 		}
-		[Fact(Skip = "waits for GifAnimationSource.ToGifData to find the image block by type: libgdiplus writes no graphic control block, so Blocks[1] is out of range")]
+		[Fact]
 		public void M4_LoopPaletteAndTransparencyOptionsShapeTheAnimation()
 		{
 			var grid = Open();

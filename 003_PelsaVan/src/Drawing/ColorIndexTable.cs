@@ -57,8 +57,9 @@ namespace PelsaVan.Drawing
 		internal ColorIndexTable(System.Drawing.Color[] colors, ColorTableMergeArguments args = null)
 			: this(colors.Length, args)
 		{
-			for (int i = 0; i < colors.Length; i++)
-				this._colors[i] = colors[i].Cache().WithKey(1.0 / colors.Length);
+			// Reset keeps a repeated color at its first slot (a GIF table pads with black); setting
+			// slot by slot would move it to the last.
+			this._colors.Reset(colors.Select(c => c.Cache().WithKey(1.0 / colors.Length)));
 		}
 
 		/// <summary> 最大サイズを設定して、固定長 <see cref="ColorIndexTable"/> を初期化します。 </summary>

@@ -437,9 +437,10 @@ namespace PelsaVan.Collections.Generic
         arrI = -arrayIndex;
         arrayIndex = 0;
       }
-      // Fills until the array ends, so it relies on auto expansion or enough elements to avoid
-      // failing past the end.
-      for( int i = 0; i + arrayIndex < array.Length; i++ )
+      // Copies the elements it holds, up to the end of the array.
+      ReadToEnd();
+      int count = ValidCount;
+      for( int i = 0; i + arrayIndex < array.Length && i + arrI < count; i++ )
         array[ i + arrayIndex ] = this[ i + arrI ];
     }
     /// <summary>
