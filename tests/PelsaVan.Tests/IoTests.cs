@@ -20,10 +20,23 @@ using Xunit;
 // The library keeps caches in plain static dictionaries (no locking, e.g. StringExtensions.Regex), so
 // test classes running in parallel can corrupt them: the tests of this assembly run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("PelsaVan.Tests.IoTestsFirst", "PelsaVan.Tests")]
 
 namespace PelsaVan.Tests
 {
 	using Assert = Xunit.Assert;
+
+	/// <summary>
+	/// Runs IoTests first: after the program windows of the Orca and Movin'Gif tests, Mono's web client
+	/// at times never gets an answer from the local server of the crawler test.
+	/// </summary>
+	public class IoTestsFirst : Xunit.ITestCollectionOrderer
+	{
+		public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> collections)
+		{
+			return collections.OrderBy(collection => collection.DisplayName.EndsWith(".IoTests") ? 0 : 1);
+		}
+	}
 
 	public class IoTests : IDisposable
 	{
@@ -236,6 +249,8 @@ namespace PelsaVan.Tests
 						var context = listener.GetContext();
 						string page;
 						context.Response.StatusCode = pages.TryGetValue(context.Request.Url.AbsolutePath, out page) ? 200 : 404;
+						// Each answer closes its connection, so a response the client leaves open holds none.
+						context.Response.KeepAlive = false;
 						var bytes = System.Text.Encoding.UTF8.GetBytes(page ?? "");
 						context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 						context.Response.Close();

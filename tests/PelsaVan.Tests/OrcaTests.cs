@@ -27,6 +27,8 @@ namespace PelsaVan.Tests
 
 		public void Dispose()
 		{
+			// The page's text box hands on each change by a 1 ms timer: let it fire before the box goes.
+			for (var i = 0; i < 10; i++) { System.Threading.Thread.Sleep(10); Application.DoEvents(); }
 			if (_form != null) _form.Dispose();
 			if (Directory.Exists(_root)) Directory.Delete(_root, true);
 		}
@@ -84,12 +86,19 @@ namespace PelsaVan.Tests
 		[Fact]
 		public void StartShowsTheRenamerPageWithTheMenusAndToolButtonsOfItsAttributes()
 		{
+			// The splash hooks message boxes onto assertion faults: later tests must not meet them.
+			var fault = typeof(PelsaVan.Assert).GetField("AssertFault", BindingFlags.NonPublic | BindingFlags.Static);
+			var handlers = fault.GetValue(null);
 			WindowForms.ShowSplashWindow();
-			var menu = OpenPage();
-			WindowForms.DeleteSplashWindow();
+			FileRenamerMenuSet menu;
+			try { menu = OpenPage(); }
+			finally { WindowForms.DeleteSplashWindow(); fault.SetValue(null, handlers); }
 
+			_form.Show();
 			var tabs = Controls(_form).OfType<TabControl>().First();
-			Assert.StartsWith("Orca", tabs.TabPages[0].Text);
+			// The settings keep the values the page starts with, so nothing is marked changed.
+			Assert.Matches(@"^Orca\d+$", tabs.TabPages[0].Text);
+			Assert.True(menu.MenuBar && menu.ShowExtension.Value && menu.DeleteEmptyDirectory);
 			Assert.Equal(new[] { "Drag & drop files to here", "for file renaming mode." }, Lines(menu));
 
 			var items = Items(Controls(_form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>())).ToArray();
@@ -97,6 +106,8 @@ namespace PelsaVan.Tests
 				.Select(item => item.Text).ToArray();
 			foreach (var tool in new[] { "ADD", "RENAME", "CLEAR", "EXT", "DIR" })
 				Assert.Contains(tool, tools);
+			Assert.True(items.First(item => item.Text == "RENAME").Owner.Visible);
+			Assert.Equal(new[] { "File", "Edit" }, new[] { "Save", "FileTags" }.Select(name => items.First(item => item.Name == name).OwnerItem.Name));
 			var names = items.Select(item => item.Name).ToArray();
 			foreach (var name in new[] { "AddFilesForRename", "Rename", "ClearFilesForRename", "KeepLine", "ShowExtension",
 				"DirectoryLevel", "DirectoryLevelBox", "DeleteEmptyDirectory", "FileTags", "InsertFileDate", "InsertFileSize", "Renamer" })

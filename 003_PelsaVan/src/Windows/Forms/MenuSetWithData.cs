@@ -151,13 +151,13 @@ namespace PelsaVan.Windows.Forms
 			return false;
 		}
 
-		[MenuStripItem(2, Shortcut = Keys.O | Keys.Control)]
+		[MenuStripItem(2, indexFile, Shortcut = Keys.O | Keys.Control)]
 		public virtual void Open()
 		{
 			OpenCore();
 		}
 
-		[MenuStripItem(3, Shortcut = Keys.S | Keys.Control)]
+		[MenuStripItem(3, indexFile, Shortcut = Keys.S | Keys.Control)]
 		public virtual void Save()
 		{
 			// Saving to the current pair fails when nothing has been opened or saved yet, which
@@ -166,7 +166,7 @@ namespace PelsaVan.Windows.Forms
 			SaveAs();
 		}
 
-		[MenuStripItem(4)]
+		[MenuStripItem(4, indexFile)]
 		public virtual void SaveAs()
 		{
 			var pair = FileTypes.GetFile(FileOpenOptions.Save | SaveOption, CurrentFile, @"Select Save File " + ToString(), CurrentFileType);

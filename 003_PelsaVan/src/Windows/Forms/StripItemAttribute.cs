@@ -9,7 +9,8 @@ namespace PelsaVan.Windows.Forms
 {
     /// <summary>メソッドまたはプロパティを、ストリップの項目に割り当てる属性の基本クラスです。</summary>
     /// <remarks>
-    /// PlaceItems is the path of the item: the leading indexes, then the base entries, then Place.
+    /// PlaceItems is the path of the item: the leading indexes, then the base entries, then Place
+    /// (a menu item's entries go from the menu bar inwards, the reverse of their given order).
     /// Base entries with a negative index are left out, except the first one of a tool strip item,
     /// which picks the tool strip and carries BaseText as its name.
     /// </remarks>
@@ -43,6 +44,8 @@ namespace PelsaVan.Windows.Forms
             {
                 var keep_first = IsTool;
                 var result = _bases.Where((each, i) => each.Index >= 0 || (i == 0 && keep_first)).ToList();
+                // A menu item names its own submenu first and that submenu's menu after it.
+                if (_place == StripPlace.Menu) result.Reverse();
                 if (BaseText != null)
                 {
                     if (result.Count == 0) result.Add(new StripIndex(-1, BaseText));
@@ -138,13 +141,14 @@ namespace PelsaVan.Windows.Forms
                     {
                         watcher.ValueChanged += () => Call(() => property.SetValue(contains, watcher.Value, null));
                     }
-                    result = NewItem(true);
+                    result = StartChecked(NewItem(true), watcher.Value);
                     watcher.SetSyncChecked(result);
                 }
                 else if (typeof(ValueWatcher<bool>).IsAssignableFrom(type))
                 {
-                    result = NewItem(true);
-                    ((ValueWatcher<bool>)property.GetValue(contains, null)).SetSyncChecked(result);
+                    var watcher = (ValueWatcher<bool>)property.GetValue(contains, null);
+                    result = StartChecked(NewItem(true), watcher.Value);
+                    watcher.SetSyncChecked(result);
                 }
                 else if (typeof(Form).IsAssignableFrom(type))
                 {
@@ -221,6 +225,19 @@ namespace PelsaVan.Windows.Forms
                 if (type == typeof(ToolStripButton)) return new ExportableButton();
             }
             return (ToolStripItem)Activator.CreateInstance(type);
+        }
+
+        /// <summary>
+        /// Gives a checked item the value's state before binding, since SetSyncChecked copies the
+        /// item's state into the value.
+        /// </summary>
+        private static ToolStripItem StartChecked(ToolStripItem item, bool value)
+        {
+            var menu = item as ToolStripMenuItem;
+            if (menu != null) menu.Checked = value;
+            var button = item as ToolStripButton;
+            if (button != null) button.Checked = value;
+            return item;
         }
 
         /// <summary>

@@ -23,6 +23,16 @@ namespace PelsaVan.Windows.Forms
 			if (changedText == null || !KeepLine) return;
 
 			var correct = changedText.Correct(range => LineBreaks(range.TextInOrigin) == LineBreaks(range.TextInResult) ? null : range.TextInOrigin);
+			// A range over several lines is handed on as one range per line (each line of the origin
+			// replaced by its new text), so a check after this one never sees a line break in a range.
+			if (correct.Ranges.Any(range => LineBreaks(range.TextInResult) > 0))
+			{
+				var lines = correct.Text.Split('\n');
+				var edit = StringEditArgs.FromPattern(@"\#0", StringEditOptions.TextTag);
+				edit.TextTagFunction = StringEditArgs.TextTag((_, line) => lines[line].TrimEnd('\r'));
+				correct = StringSource.FromOrigin(changedText.Origin).ReplaceOrigin(
+					StringSearchArgs.FromPattern(@"^[^\r\n]*", StringSearchOptions.UseRegex | StringSearchOptions.MultiLine), edit) ?? correct;
+			}
 			if (ReferenceEquals(correct, changedText)) return;
 
 			CorrectSelection(correct, ref selection);

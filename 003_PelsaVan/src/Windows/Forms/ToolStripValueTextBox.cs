@@ -10,6 +10,7 @@ namespace PelsaVan.Windows.Forms
     public class ToolStripValueTextBox<T> : ToolStripTextBox
     {
         private readonly ValueTextBinder<T> _value;
+        private bool _showing;
 
         public ToolStripValueTextBox(ValueTextBinder<T> valueText)
         {
@@ -17,7 +18,9 @@ namespace PelsaVan.Windows.Forms
 
             _value = valueText;
             // Keeps the box in step when the value is changed from elsewhere, not only by typing.
-            _value.ValueChanged += () => Text = _value.Text;
+            // Mono raises TextChanged once more before the new text is in the box: that stale text
+            // must not go back into the binder.
+            _value.ValueChanged += () => { _showing = true; Text = _value.Text; _showing = false; };
         }
 
         public ValueTextBinder<T> Value
@@ -51,7 +54,7 @@ namespace PelsaVan.Windows.Forms
         protected override void OnTextChanged(EventArgs e)
         {
             // An empty box is left alone so the user can clear it before typing a new value.
-            if (Text.Length != 0)
+            if (Text.Length != 0 && !_showing)
             {
                 _value.Text = Text;
                 // Shows the binder's form of the value, so input it rejects or reformats is
