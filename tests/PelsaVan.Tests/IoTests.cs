@@ -249,8 +249,6 @@ namespace PelsaVan.Tests
 						var context = listener.GetContext();
 						string page;
 						context.Response.StatusCode = pages.TryGetValue(context.Request.Url.AbsolutePath, out page) ? 200 : 404;
-						// Each answer closes its connection, so a response the client leaves open holds none.
-						context.Response.KeepAlive = false;
 						var bytes = System.Text.Encoding.UTF8.GetBytes(page ?? "");
 						context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 						context.Response.Close();
