@@ -102,7 +102,7 @@ namespace PelsaVan {
 		public static void StateTrue(bool objState, string message) { StateTrue(objState, 2, message); }
 
 		/// <summary>指定した条件を満たさない場合例外を送出します。</summary>
-		public static void NotNull<T>(T obj, int skipTrace = 1, string message = null) where T : class {
+		public static void NotNull<T>(this T obj, int skipTrace = 1, string message = null) where T : class {
 			if (obj == null) {
 				throw message == null ? new TraceNullReferenceException(skipTrace + 1) : new TraceNullReferenceException(skipTrace + 1, message);
 			}

@@ -341,10 +341,10 @@ namespace PelsaVan
     }
 
     ///<summary>型推測により、引数が null の場合例外を送出します。</summary>
-    public static void ArgumentNotNull<T>(this T arg)
+    public static void ArgumentNotNull<T>(this T arg, int skipTrace = 1)
       where T : class
     {
-      Checker.ArgumentNotNull(arg, 2);
+      Checker.ArgumentNotNull(arg, skipTrace + 1);
     }
     #endregion
 

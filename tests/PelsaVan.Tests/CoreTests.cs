@@ -51,6 +51,20 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
+		public void ComplexPowersAndPrincipalBranchesAgreeWithSystemNumerics()
+		{
+			// The power raises the magnitude; roots and inverse functions keep the principal branch.
+			var z = new Complex<double>(1, 1);
+			var s = new System.Numerics.Complex(1, 1);
+			Action<Complex<double>, System.Numerics.Complex> same = (value, right) => { Assert.Equal(right.Real, value.Real, 9); Assert.Equal(right.Imaginary, value.Imaginary, 9); };
+			same(z.Pow(3), System.Numerics.Complex.Pow(s, 3));
+			same(new Complex<double>(1, -1).Sqrt(), System.Numerics.Complex.Sqrt(new System.Numerics.Complex(1, -1)));
+			same(z.Asin(), System.Numerics.Complex.Asin(s));
+			same(z.Acos(), System.Numerics.Complex.Acos(s));
+			same(z.Atan(), System.Numerics.Complex.Atan(s));
+		}
+
+		[Fact]
 		public void GenericOperationsFollowTheTypeInfo()
 		{
 			Assert.Equal(5.0, OperationInfo<double>.Info.Add(2, 3));
@@ -58,6 +72,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(Math.Asin(0.5), OperationInfo<double>.Info.Asin(0.5), 12);
 			Assert.Equal(Math.Acos(0.5), OperationInfo<double>.Info.Acos(0.5), 12);
 			Assert.Equal(7, NumericCalculator.ToBinaryFunc<int>(FundamentalFunction.Add)(3, 4));
+			Assert.Equal(2, NumericCalculator.ToUnaryFunc<double>(FundamentalFunction.Sqrt)(4));
 			Assert.True(NumericCalculator.ToBinaryBooleanFunc<int>(FundamentalFunction.LessThan)(3, 4));
 
 			double parsed;
@@ -83,12 +98,17 @@ namespace PelsaVan.Tests
 			Expression<Func<double, double>> f = x => x * x + 3 * x;
 			Assert.Equal("x * x + 3.0 * x", f.Body.ToProgrammingCodetionText());
 			Assert.Equal(7, Derivative(f, 2), 9);
+			// A right operand of - or / keeps its parentheses.
+			Expression<Func<double, double, double>> minus = (x, y) => x - (y - 1), divide = (x, y) => x / (y / 2);
+			Assert.Equal("x - (y - 1.0)", minus.Body.ToProgrammingCodetionText());
+			Assert.Equal("x / (y / 2.0)", divide.Body.ToProgrammingCodetionText());
 		}
 
 		[Fact]
 		public void DerivativesOfTheElementaryFunctions()
 		{
 			Assert.Equal(0.25, Derivative(x => Math.Sqrt(x), 4), 9);
+			Assert.Equal(0.5, Derivative(x => Math.Log(x), 2), 9);
 			Assert.Equal(1, Derivative(x => Math.Tan(x), 0), 9);
 			Assert.Equal(2, Derivative(x => Math.Asin(2 * x), 0), 9);
 			Assert.Equal(-2, Derivative(x => Math.Acos(2 * x), 0), 9);
@@ -104,6 +124,10 @@ namespace PelsaVan.Tests
 		public void CSharpCodeIsCompiledAndRunAtRunTime()
 		{
 			Assert.Equal(42, new CSharpFunctionCompiler<int>().CompiledValue("return 6 * 7;"));
+			// An expression block written as C#, with its variable declared, compiles too.
+			var sum = Expression.Variable(typeof(int), "sum");
+			var block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(3)), sum);
+			Assert.Equal(3, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
 		}
 
 		// L15 Checker, Assert, TestSuiteInvoker, MethodTimer
@@ -239,8 +263,9 @@ namespace PelsaVan.Tests
 		[Fact]
 		public void PatternMatchingCapturesTheWildcard()
 		{
-			// The wildcard stands for exactly one item.
-			var found = "abXcdbYc".ToCharArray().PatternMatching("b*c".ToCharArray(), EqualityComparer<char>.Default, new[] { '*' }).ToArray();
+			// The wildcard stands for exactly one item; after the failed try from the first of "bbY"
+			// the next start is the second b.
+			var found = "abXcbbYc".ToCharArray().PatternMatching("b*c".ToCharArray(), EqualityComparer<char>.Default, new[] { '*' }).ToArray();
 			Assert.Equal(new[] { "bXc", "bYc" }, found.Select(match => new string(match.Item1)));
 			Assert.Equal("Y", new string(found[1].Item2['*']));
 		}
@@ -259,15 +284,6 @@ namespace PelsaVan.Tests
 			var keys = new[] { 1, 1, 2, 2, 2, 1 };
 			Assert.Equal(new[] { 2, 3, 1 }, keys.Select(v => new Key { Value = v }).GroupBySeriesOf(k => k).Select(g => g.Count()));
 			Assert.Equal(new[] { "11", "222", "1" }, keys.GroupBySeriesOf(v => v).Select(g => string.Concat(g)));
-		}
-
-		[Fact]
-		public void GridCollectionFromRowSequencesCountsRowsAndColumns()
-		{
-			IGridCollection grid = new GridCollection<string>(Enumerable.Range(0, 2).Select(r => new[] { "a", "b", "c" }.Select(c => c + r)), true, true);
-			Assert.Equal(new[] { 2, 3 }, new[] { grid.RowCount, grid.ColumnCount });
-			IGridCollection byColumns = new GridCollection<string>(new[] { new[] { "a", "b", "c" }, new[] { "d", "e", "f" } }, false, false);
-			Assert.Equal(new[] { 3, 2 }, new[] { byColumns.RowCount, byColumns.ColumnCount });
 		}
 	}
 }

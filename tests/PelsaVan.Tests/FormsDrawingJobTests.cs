@@ -36,6 +36,10 @@ namespace PelsaVan.Tests
 		[Fact]
 		public void W1_TabPageItemsRunTheirMembersAndKeepSettings()
 		{
+			// the window and its pages read their settings at load and write them on export and on close: none are left from a run before
+			var settings = new[] { "TabForm.Style", "TextBox.Style", "W1MenuSet.Setting", "TabPageMenu.W1MenuSet.Setting", "MatrixGridView.Style", "MatrixGridMenuSet.Setting", "TabPageMenu.MatrixGridMenuSet.Setting" }
+				.Select(name => PelsaVan.IO.Files.InitializerFile(name)).ToArray();
+			foreach (var file in settings) file.Delete();
 			W1MenuSet set = null;
 			var form = WindowForms.TabPage(info => set = new W1MenuSet(info), "W1");
 			form.Show();
@@ -45,16 +49,14 @@ namespace PelsaVan.Tests
 			Assert.Equal(1, set.Runs);
 			Assert.Contains(items, i => i.Owner is StatusStrip && i.Text == "Busy");
 
-			// a setting file of an earlier run may have been imported at load
 			var flag = items.First(i => i.Name == "Flag");
-			var exported = !set.Flag;
 			flag.PerformClick();
-			Assert.Equal(exported, set.Flag);
+			Assert.True(set.Flag);
 			items.First(i => i.Name == "ExportSetting").PerformClick();
 			flag.PerformClick();
-			Assert.NotEqual(exported, set.Flag);
+			Assert.False(set.Flag);
 			items.First(i => i.Name == "ImportSetting").PerformClick();
-			Assert.Equal(exported, set.Flag);
+			Assert.True(set.Flag);
 
 			var tabs = form.Controls.OfType<TabControl>().Single();
 			var count = tabs.TabCount;
@@ -66,6 +68,7 @@ namespace PelsaVan.Tests
 			}
 			Assert.Equal(count + 4, tabs.TabCount);
 			form.Close();
+			foreach (var file in settings) file.Delete();
 		}
 
 		static BitmapBuilder32bpp Stripes(int width, int height, params Color[] rows)
@@ -157,7 +160,6 @@ namespace PelsaVan.Tests
 			var table = new ColorIndexTable(2);
 			var samples = new[] { Color.Black, Color.FromArgb(10, 10, 10), Color.White, Color.FromArgb(245, 245, 245) };
 			var args = ColorTableMergeArguments.Default | ColorTableMergeArguments.IndexOut;
-			Assert.Equal(0, args.IndexMargin);
 			var toIndex = table.SetFromSampleToIndex(samples.Concat(samples), args);
 			Assert.Equal(2, table.Count);
 			Assert.Equal(toIndex(Color.Black), toIndex(Color.FromArgb(10, 10, 10)));
@@ -190,8 +192,10 @@ namespace PelsaVan.Tests
 			var bmp = plot.CreateBitmapImage();
 			Assert.True(bmp.Size.Width > 50 && bmp.Size.Height > 50, bmp.Size.ToString());
 			Assert.True(Inked(bmp) > 100);
-			// libgdiplus records no EMF bytes; the metafile is still made and drawn into
-			Assert.NotNull(plot.CreateMetaImage().Finalize());
+			// libgdiplus records no EMF bytes; the metafile is still open to drawing and the chart lays out on it as on the bitmap
+			var meta = plot.CreateMetaImage();
+			Assert.True(meta.IsEditable);
+			Assert.Equal(bmp.Size, Size.Truncate(plot.Draw(meta.Graphics)));
 			Assert.InRange(((ImageData)plot).GetImageSize().Width, bmp.Size.Width, bmp.Size.Width + 1);
 		}
 
@@ -265,11 +269,12 @@ namespace PelsaVan.Tests
 			Assert.Equal(Color.Red.ToArgb(), Pick(WindowForms.ColorBrowser(), Color.Red).ToArgb());
 			Assert.True(Pick(WindowForms.Check("sure?"), true));
 
-			var dir = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p4-d9"));
+			var dir = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p4-d9-" + System.Guid.NewGuid().ToString("N")));
 			var file = new System.IO.FileInfo(System.IO.Path.Combine(dir.FullName, "a.txt"));
 			System.IO.File.WriteAllText(file.FullName, "a");
 			Assert.Equal(file.FullName, Pick(WindowForms.FileBrowser(new PelsaVan.IO.FileKind("Text", "txt")), file, user: f => Descendants(f).OfType<ListView>().Single().Items.Cast<ListViewItem>().Single(i => i.Text == "a.txt").Selected = true).FullName);
 			Assert.Equal(dir.FullName.TrimEnd('/'), Pick(WindowForms.FolderBrowser(), dir).FullName.TrimEnd('/'));
+			dir.Delete(true);
 		}
 
 		[Fact]

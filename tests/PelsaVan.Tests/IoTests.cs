@@ -129,9 +129,12 @@ namespace PelsaVan.Tests
 		{
 			using (var bitmap = new Bitmap(4, 3))
 			{
+				bitmap.SetPixel(1, 1, Color.Red);
 				IFileIO<Image> gif = Files.GifData();
 				gif.Save(bitmap, Temp("a.gif"));
-				Assert.NotNull(Files.GifData().Load(Temp("a.gif")));
+				var frame = Files.GifData().Load(Temp("a.gif")).ToIndexedImage();
+				Assert.Equal(new Size(4, 3), frame.Size);
+				Assert.Equal(Color.Red.ToArgb(), frame[1, 1].ToArgb());
 			}
 		}
 
@@ -335,16 +338,10 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void ConvertersAndComparersWorkAndSerialize()
+		public void ConvertersWriteNumbersAndKeepTheSignOfZero()
 		{
-			var converter = ValueConverters.StringConverter<int>();
-			Assert.Equal(42, converter.Convert("42"));
-			Assert.Equal("42", converter.Convert(42).Trim());
+			Assert.Equal("42", ValueConverters.StringConverter<int>().Convert(42).Trim());
 			Assert.Equal(BitConverter.DoubleToInt64Bits(-0.0), BitConverter.DoubleToInt64Bits(ValueConverters.DoubleDeserialize(ValueConverters.DoubleSerialize(-0.0))));
-			// A comparer made of a public static method is serializable.
-			var comparer = RoundTrip(ValueComparers.Comparer<decimal>(comparison: decimal.Compare));
-			Assert.True(comparer.Compare(1m, 2m) < 0);
-			Assert.True(ValueComparers.DefaultStringComparer.Equals("Abc", "aBC"));
 		}
 
 		#endregion

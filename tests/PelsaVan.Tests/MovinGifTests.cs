@@ -63,7 +63,7 @@ namespace PelsaVan.Tests
 		}
 
 		ToolStripItem Item(string name) =>
-			_form.StripItems(true).Concat(_form.Controls(true).OfType<MatrixGridView>().First().ContextMenuStrip.Items.Cast<ToolStripItem>()).First(i => i.Name == name);
+			_form.StripItems(true).Concat(_form.Controls(true).OfType<MatrixGridView>().First().ContextMenuStrip.Items.Cast<ToolStripItem>()).FirstOrDefault(i => i.Name == name);
 
 		// Acts on the next dialog of type T once it shows; handlers show their dialogs modally on
 		// this thread, so the timer runs inside the dialog's loop, as a user would.
@@ -255,13 +255,16 @@ namespace PelsaVan.Tests
 		{
 			Open();
 			var pages = _form.Controls(true).OfType<MatrixGridView>().Count();
+			var recording = Stopwatch.StartNew();
 			Item("CameraTakeVideo").PerformClick();
 			Pump(() => false, 600);
 			Item("CameraTakeVideo").PerformClick();
+			recording.Stop();
 			Assert.True(Pump(() => _form.Controls(true).OfType<MatrixGridView>().Count() == pages + 1), _err.ToString());
 			var page = _form.Controls(true).OfType<MatrixGridView>().Last();
 			Assert.True(page.Items.RowCount >= 2, "frames: " + page.Items.RowCount);
-			Assert.All(Enumerable.Range(0, page.Items.RowCount), r => Assert.True((int)Cell(page, 2, r) >= 0));
+			// Each frame lasts until the next one is taken, the last until the recording stops.
+			Assert.InRange(Enumerable.Range(0, page.Items.RowCount).Sum(r => (int)Cell(page, 2, r)), 1, recording.ElapsedMilliseconds);
 		}
 		[Fact]
 		public void M4_LoopPaletteAndTransparencyOptionsShapeTheAnimation()

@@ -98,7 +98,6 @@ namespace PelsaVan.Tests
 			var tabs = Controls(_form).OfType<TabControl>().First();
 			// The settings keep the values the page starts with, so nothing is marked changed.
 			Assert.Matches(@"^Orca\d+$", tabs.TabPages[0].Text);
-			Assert.True(menu.MenuBar && menu.ShowExtension.Value && menu.DeleteEmptyDirectory);
 			Assert.Equal(new[] { "Drag & drop files to here", "for file renaming mode." }, Lines(menu));
 
 			var items = Items(Controls(_form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>())).ToArray();

@@ -194,15 +194,13 @@ namespace PelsaVan.Linq {
           yield break;
         }
 
-        var copy_items_itr = items_itr;
+        var copy_items_itr = items_itr.StartsAtCurrent();
 
-        // Without a copy, the recursive matcher moves the outer iterator itself, so the next start
-        // follows the end of the match.
-        if (use_copy_items) {
-          copy_items_itr = copy_items_itr.StartsAtCurrent();
+        // Without copying back, the next start is the next item. DeepDistinctRange takes the
+        // copy's position after a match, so the next start follows the end of the match.
+        if (PatternMatchingCore(addResult, result, 0, ref copy_items_itr, pattern_itr, single_result) && !use_copy_items) {
+          items_itr = copy_items_itr;
         }
-
-        PatternMatchingCore(addResult, result, 0, ref copy_items_itr, pattern_itr, single_result);
 
         foreach (var r in result_queue) {
           yield return r;

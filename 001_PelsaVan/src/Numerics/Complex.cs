@@ -58,9 +58,9 @@ namespace PelsaVan.Numerics {
                     if(info.Compare(_real, zero) < 0) answer = info.Add(answer, info.ConstPI());
                 }
 
-                // The result is normalized to [0, 2π). For example, 1−1i gives atan(−1) = −π/4,
-                // which becomes 7π/4.
-                if(info.Compare(answer, zero) < 0) answer = info.Add(answer, (info.Multiply(info.ConstPI(), info.ConstInt(2))));
+                // The result is normalized to the principal range (−π, π]. For example, −1−1i gives
+                // atan(1) + π = 5π/4, which becomes −3π/4.
+                if(info.Compare(answer, info.ConstPI()) > 0) answer = info.Subtract(answer, (info.Multiply(info.ConstPI(), info.ConstInt(2))));
 
                 return answer;
             }
@@ -84,7 +84,7 @@ namespace PelsaVan.Numerics {
         public TComplex Pow(T power) {
             var mul = GetBaseInfo().Multiply;
             var result =
-                GetInfo().FromPolarCoordinates(mul(Magnitude, power), mul(Phase, power));
+                GetInfo().FromPolarCoordinates(GetBaseInfo().Power(Magnitude, power), mul(Phase, power));
             return result;
         }
 

@@ -861,7 +861,10 @@ namespace PelsaVan.Numerics
 
 		public static Func<T, T> ToUnaryFunc<T>(FundamentalFunction func)
 		{
-			return ToUnaryFunc(OperationInfo<T>.Info, func);
+			// The info binds its own functions through the form below, so only this form falls
+			// back to the functions the info has (Math.Sqrt for double); not for the complex parts
+			// from Real on, which the info's function set binds through this form.
+			return ToUnaryFunc(OperationInfo<T>.Info, func) ?? (func < FundamentalFunction.Real ? func.ToUnaryDelegate<T>() : null);
 		}
 
 		public static Func<T, T, T> ToBinaryFunc<T>(FundamentalFunction func)

@@ -36,7 +36,7 @@ namespace PelsaVan.Numerics {
         public static ProgrammingLambdaExpression<T, TD> FromLambdaExpression<T, TD>(Expression<TD> ex)
             where TD : class {
 
-            Checker.ArgumentNotNull(ex);
+            ex.ArgumentNotNull();
             Checker.ArgumentTrue(ex.ReturnType == typeof(T));
 
             return new ProgrammingLambdaExpression<T, TD>(ex);
@@ -47,7 +47,7 @@ namespace PelsaVan.Numerics {
         /// check rather than being converted.
         /// </summary>
         public static ProgrammingCode<T> FromExpression<T>(Expression ex) {
-            Checker.ArgumentNotNull(ex);
+            ex.ArgumentNotNull();
             Checker.ArgumentTrue(ex.Type == typeof(T));
 
             // Parameters and lambdas get dedicated wrappers so they keep their identity; any other

@@ -49,10 +49,10 @@ namespace PelsaVan.Reflection
         public override MethodInfo GetSetMethod(bool nonPublic) { return _set; }
         public override ParameterInfo[] GetIndexParameters() { return new ParameterInfo[] { }; }
         /// <summary>
-        /// No storage exists: the value is always null and a set value is discarded.
+        /// A property only written as code has no value to read or set.
         /// </summary>
-        public override object GetValue(object obj, BindingFlags invokeAttr, Binder binder, object[] index, CultureInfo culture) { return null; }
-        public override void SetValue(object obj, object value, BindingFlags invokeAttr, Binder binder, object[] index, CultureInfo culture) { }
+        public override object GetValue(object obj, BindingFlags invokeAttr, Binder binder, object[] index, CultureInfo culture) { throw new NotSupportedException(); }
+        public override void SetValue(object obj, object value, BindingFlags invokeAttr, Binder binder, object[] index, CultureInfo culture) { throw new NotSupportedException(); }
         #endregion
 
         #region Attributes

@@ -42,8 +42,6 @@ namespace PelsaVan.Text
         private readonly IndexRange _limited_range;
         private readonly IndexRange _inner_range;
 
-        /// <summary> 元の文字列の中の、編集できる範囲。 </summary>
-        public IndexRange LimitedRangeInOrigin { get { return _limited_range; } }
         /// <summary> 元の文字列の中の、編集の対象となる範囲。 </summary>
         public IndexRange InnerRangeInOrigin { get { return _inner_range; } }
         /// <summary> 編集できる範囲の中の、編集の対象となる範囲。 </summary>

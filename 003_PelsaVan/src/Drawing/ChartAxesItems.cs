@@ -19,8 +19,8 @@ namespace PelsaVan.Drawing
 			Func<ChartAxisType, T> @default )
 		{
 			// Both checks report argument index 1.
-			Checker.ArgumentNotNull( getter, 1 );
-			Checker.ArgumentNotNull( @default, 1 );
+			getter.ArgumentNotNull( 1 );
+			@default.ArgumentNotNull( 1 );
 
 			return new ImplDelegate( getter, @default );
 		}

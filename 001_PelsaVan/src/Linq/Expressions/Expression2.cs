@@ -429,8 +429,9 @@ namespace PelsaVan.Linq.Expressions
 
 			// A key matches when it appears inside the name and the name is shorter than twice the
 			// key. For the key "Add" (3 letters), "AddChecked" (10 letters) fails, since 10 is not
-			// under 6, while "add" passes.
-			var result = OperationInfo.FundamentalFunctionList.Where(pair => typecheck.Invoke(pair.Value) &&
+			// under 6, while "add" passes. A one-argument "Log" is the natural logarithm and takes
+			// the Log key.
+			var result = OperationInfo.FundamentalFunctionList.Where(pair => (typecheck.Invoke(pair.Value) || check_name == "log" && typecheck.Invoke(FundamentalFunction.Ln)) &&
 				check_name.Length < pair.Key.Length * 2 &&
 				check_name.Contains(pair.Key.ToLower().Replace("_", ""))).MaxBy<KeyValuePair<string, FundamentalFunction>, int>(pair => pair.Key.Length).
 				SelectValue().FirstOrDefault(FundamentalFunction.ReturnAsItIs);

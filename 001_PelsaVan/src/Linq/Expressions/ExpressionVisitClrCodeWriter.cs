@@ -95,9 +95,11 @@ namespace PelsaVan.Linq.Expressions
 			int node_level = Expression2.GetCombineLevel (node.NodeType);
 			int owner_level = Expression2.GetCombineLevel (owner.NodeType);
 			// Parentheses are dropped only in fuzzy mode, when the owner binds looser than the
-			// child, or both share the same non-negative level. In strict tree style every nested
-			// operator stays parenthesized.
-			_skip_parenthesis = (IsFuzzyTree && (owner_level < node_level || owner_level == node_level && node_level >= 0));
+			// child, or both share the same non-negative level and the child is not the right
+			// operand of an owner other than + and *: x - (y - 1) is not x - y - 1. In strict tree
+			// style every nested operator stays parenthesized.
+			_skip_parenthesis = (IsFuzzyTree && (owner_level < node_level || owner_level == node_level && node_level >= 0
+				&& (owner.NodeType == ExpressionType.Add || owner.NodeType == ExpressionType.Multiply || (owner as BinaryExpression)?.Right != node)));
 			node = base.Visit (node);
 		}
 
@@ -336,7 +338,7 @@ namespace PelsaVan.Linq.Expressions
 				_expects_return = false;
 				_code.NextBlock (delegate {
 					foreach (var val in node.Variables) {
-						_code.NextItem (val.Type).NextItem (val.Name);
+						_code.NextItem (val.Type).NextItem (val.Name).EndStatement ();
 					}
 					foreach (var bex in node.Expressions.Indexed ()) {
 						VisitStatement (bex.Element, returns && bex.Index == node.Expressions.Count - 1);

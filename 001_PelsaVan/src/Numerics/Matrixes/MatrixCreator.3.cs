@@ -27,19 +27,19 @@ namespace PelsaVan.Numerics.Matrixes
 		/// </summary>
 		public static DistinctIndexes IndexesForSquareExtraction<T>(this IMatrix<T> matrix)
 		{
-			Checker.NotNull(matrix);
+			matrix.NotNull();
 			var mini = Math.Min(matrix.DimI, matrix.DimJ);
 			var maxi = Math.Max(matrix.DimI, matrix.DimJ);
 			return new DistinctIndexes(mini, maxi);
 		}
 		public static DistinctIndexes IndexesForExtractionI<T>(this IMatrix<T> matrix, int dim)
 		{
-			Checker.NotNull(matrix);
+			matrix.NotNull();
 			return new DistinctIndexes(dim, matrix.DimI);
 		}
 		public static DistinctIndexes IndexesForExtractionJ<T>(this IMatrix<T> matrix, int dim)
 		{
-			Checker.NotNull(matrix);
+			matrix.NotNull();
 			return new DistinctIndexes(dim, matrix.DimJ);
 		}
 		/// <summary>
@@ -70,7 +70,7 @@ namespace PelsaVan.Numerics.Matrixes
         public static TMatrix AssignValues<T, TMatrix>(this TMatrix matrix, Func<int, int, T> itemGetter)
             where TMatrix : IMatrixSetter<T> {
 
-			Checker.ArgumentNotNull(itemGetter);
+			itemGetter.ArgumentNotNull();
 			Checker.ArgumentTrue(matrix != null);
 
 			var xi = matrix.DimI;
@@ -90,7 +90,7 @@ namespace PelsaVan.Numerics.Matrixes
         /// </summary>
         public static TMatrix AssignValues<T, TMatrix>(this TMatrix matrix, params T[] baseMatrixItems) where TMatrix : IMatrixSetter<T> {
 
-			Checker.ArgumentNotNull(baseMatrixItems);
+			baseMatrixItems.ArgumentNotNull();
 			Checker.ArgumentTrue(matrix != null);
 
 			var xi = matrix.DimI;
@@ -111,7 +111,7 @@ namespace PelsaVan.Numerics.Matrixes
         }
 
         public static IAssignableVector<T> ToAssignableVector<T>(this IVector<IEditableValue<T>> vector, EditCounter counter = null) {
-            Checker.ArgumentNotNull(vector);
+            vector.ArgumentNotNull();
 
             // When the vector is backed by a plain array, that array is wrapped directly instead
             // of going through per-item accessors.
@@ -173,7 +173,7 @@ namespace PelsaVan.Numerics.Matrixes
         }
 
         public static T[] ToRank1Array<T>(this IKeyValueCollection<int, T> vector) {
-			Checker.ArgumentNotNull(vector);
+			vector.ArgumentNotNull();
 
 			// An empty collection gives an empty array and an empty vector.
 			T[] array = new T[vector.Dim];
@@ -183,7 +183,7 @@ namespace PelsaVan.Numerics.Matrixes
             return array;
         }
         public static T[,] ToRank2Array<T>(this IMatrix<T> matrix) {
-			Checker.ArgumentNotNull(matrix);
+			matrix.ArgumentNotNull();
 
 			int xi = matrix.DimI;
             int xj = matrix.DimJ;
@@ -276,7 +276,7 @@ namespace PelsaVan.Numerics.Matrixes
         /// otherwise every element is copied into a new array-backed tensor.
         /// </summary>
         public static AssignableTensor<T> ToTensor<T>(this ITensor<T> tensor, bool allowCast = false) {
-            Checker.NotNull(tensor);
+            tensor.NotNull();
             if(allowCast) {
                 var cast = tensor as AssignableTensor<T>;
                 if(null != cast) {

@@ -920,7 +920,7 @@ namespace PelsaVan.Windows.Forms
             public MacroTextMenuSet(PageInfo page, ColoringTextMenuSet owner)
                 : base(page)
             {
-                Checker.ArgumentNotNull(owner, 1);
+                owner.ArgumentNotNull(1);
                 _owner = owner;
             }
 
