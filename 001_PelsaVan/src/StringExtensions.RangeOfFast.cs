@@ -106,6 +106,8 @@ namespace PelsaVan
                             openCatcher = null;
                             return new IndexRange(searching.Length, catcher.Length);
                         }
+                        // A doubled catcher is one catcher inside the value, not its end.
+                        if (string.CompareOrdinal(searching, after, catcher, 0, catcher.Length) == 0) { close = after; continue; }
                         var separator = RangeOfFast(searching, valuesSeparators, IndexRange.FromStartNext(after, searching.Length), out searchIndex);
                         if (separator.IsValid && separator.Start == after)
                         {

@@ -1252,11 +1252,14 @@ namespace PelsaVan
         {
             // With an invalid format each line becomes a single-value row.
             if (!xsvFormat.IsValid) { return lines.Select(item => TypeInference.Array(item)); }
-            return xsvFormat.SupportsMultiLine
+            var rows = xsvFormat.SupportsMultiLine
                 ? lines.ToSeparatedValuesCore(xsvFormat.Separators.ToSearchNextMethod(xsvFormat.Catchers), xsvFormat.LineSeparator)
                 : xsvFormat.IsCatchable
                 ? lines.ToSeparatedValuesCore(xsvFormat.Separators.ToSearchNextMethod(xsvFormat.Catchers))
                 : lines.ToSeparatedValues(xsvFormat.Separators);
+            // The writer doubles the catcher inside a value; it reads back single.
+            var catcher = xsvFormat.Catcher;
+            return catcher == null ? rows : rows.Select(values => values.Select(value => value.Replace(catcher + catcher, catcher)).ToArray());
         }
 
         #endregion

@@ -63,10 +63,9 @@ namespace PelsaVan {
                     is_enclosing |= text.Contains("\n");
                     is_enclosing |= text.Contains("\r");
                 }
-                // A cell containing the separator, or starting with the catcher, is enclosed in
-                // catchers.
+                // A cell containing the separator or the catcher is enclosed in catchers.
                 is_enclosing |= text.IndexOf(_format.Separator) >= 0;
-                is_enclosing |= text.StartsWith(_format.Catcher);
+                is_enclosing |= text.Contains(_format.Catcher);
 
                 // Catchers inside an enclosed cell are doubled, so the cell reads back whole.
                 if(is_enclosing) text = _format.Catcher + text.Replace(_format.Catcher, _format.Catcher + _format.Catcher) + _format.Catcher;

@@ -282,8 +282,10 @@ namespace PelsaVan.Orca
 
 				_info.MoveTo(moveTo.FullName);
 
-				// Replaced so later edits start from the new location.
+				// Replaced so later edits start from the new location, and the text then names the
+				// file where it now is.
 				_info = new FileInfo(moveTo.FullName);
+				_text = Original;
 
 				if( deleteEmptyDirectorie &&
 					preDir.GetFiles().Length + preDir.GetDirectories().Length == 0
@@ -324,6 +326,7 @@ namespace PelsaVan.Orca
 				_info.CopyTo(copyTarget.FullName);
 
 				_info = new FileInfo(copyTarget.FullName);
+				_text = Original;
 			} catch(Exception e)
 			{
 				Console.WriteLine(e.Message);
@@ -353,19 +356,20 @@ namespace PelsaVan.Orca
 		{
 			long byteLength = _info.Length;
 
-			// Sizes under 512 bytes print as a plain count.
+			// Sizes under 512 bytes print as a plain count; each unit above starts at 0.5 of
+			// itself (512 of the unit below), so no size prints as 0.0.
 			if(byteLength<512)
 				return byteLength.ToString() + "byte";
-			else if(byteLength<32 * 1024)
+			else if(byteLength<512 * 1024)
 				return (byteLength / 1024f)
 					.ToString("F1") + "KB";
-			else if(byteLength<32 * 1024 * 1024)
+			else if(byteLength<512 * 1024 * 1024)
 				return (byteLength / (1024f * 1024))
 					.ToString("F1") + "MB";
-			else if(byteLength<2L * 1024 * 1024 * 1024)
+			else if(byteLength<512L * 1024 * 1024 * 1024)
 				return (byteLength / (1024f * 1024 * 1024))
 					.ToString("F1") + "GB";
-			else if(byteLength<2L * 1024 * 1024 * 1024 * 1024)
+			else if(byteLength<512L * 1024 * 1024 * 1024 * 1024)
 				return (byteLength / (1024f * 1024 * 1024 * 1024))
 					.ToString("F1") + "TB";
 			else

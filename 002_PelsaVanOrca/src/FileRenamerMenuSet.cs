@@ -342,7 +342,9 @@ namespace PelsaVan.Orca
 
 			Content.ResetList();
 
-			UpdateFileState();
+			// The entries now name their files where they are, so the lines are made from them
+			// rather than read back.
+			UpdateFileState(null);
 		}
 
 		const string Clear = "CLEAR";

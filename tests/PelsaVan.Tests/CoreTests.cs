@@ -179,6 +179,11 @@ namespace PelsaVan.Tests
 			Assert.Equal(new[] { "a", "b", "c" }, "a1b22c".SplitByRegex(@"\d+"));
 			Assert.True(StringCompareOptions.IgnoreCase.StringEquals("Abc", "aBC"));
 			Assert.False(StringCompareOptions.Ordinal.StringEquals("Abc", "aBC"));
+			// the default string comparer sorts, ignoring case
+			var words = new List<string> { "beta", "Alpha", "gamma", "ALPHA2" };
+			words.Sort(ValueComparers.DefaultStringComparer);
+			Assert.Equal(new[] { "Alpha", "ALPHA2", "beta", "gamma" }, words);
+			Assert.Equal(0, ValueComparers.DefaultStringComparer.Compare("Abc", "aBC"));
 		}
 
 		[Fact]
@@ -211,6 +216,23 @@ namespace PelsaVan.Tests
 			var whole = new StringWriter();
 			TableWriters.Xsv(whole, XsvFormat.Csv).WriteTable(new[] { new[] { "a", "b" }, new[] { "1", "2" } });
 			Assert.Equal("a,b\n1,2\n", whole.ToString().Replace("\r\n", "\n"));
+		}
+
+		// A catcher inside a cell is doubled when written and read back single.
+		[Fact]
+		public void QuotedCellsReadBackAsWritten()
+		{
+			var cells = new[] { "a, \"b\"", "say \"hi\"", "x\",y" };
+			foreach (var format in new[] { XsvFormat.CsvExtended, XsvFormat.SsvMultiLine })
+				Assert.Equal(cells, WriteTable(w => TableWriters.Xsv(w, format), cells).Split('\n').Take(1).ToSeparatedValues(format).Single());
+		}
+
+		// Each compilation gets its own assembly, so functions of two delegate types both compile.
+		[Fact]
+		public void FunctionsOfTwoDelegateTypesCompile()
+		{
+			Assert.Equal(5, PelsaVan.Runtime.Serialization.SerializableFunction.FromCode<Func<int, int>>("return x => x + 1;").Invoke(4));
+			Assert.Equal(4, PelsaVan.Runtime.Serialization.SerializableFunction.FromCode<Func<string, int>>("return s => s.Length;").Invoke("abcd"));
 		}
 
 		// The default converter and comparers, made of the type's operation set, round-trip as serializable.

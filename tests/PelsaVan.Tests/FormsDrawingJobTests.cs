@@ -89,6 +89,8 @@ namespace PelsaVan.Tests
 			foreach (var colors in new[] { 256, 16, 2 })
 			{
 				var image = Stripes(3, 4, rows.Take(colors).ToArray());
+				// the last two pixels differ, so the compressed stream ends on a new pair
+				image[2, 3] = rows[0];
 				var bytes = GifData.FromIndexed(image.ToIndexed(colors, ColorTableMergeArguments.IndexOut)).Data.ToArray();
 				Assert.Equal("GIF89a", new string(bytes.Take(6).Select(b => (char)b).ToArray()));
 				var back = GifData.FromByteStream(bytes).ToIndexedImage();
@@ -202,7 +204,11 @@ namespace PelsaVan.Tests
 		[Fact]
 		public void D1_FilledAnd3DChartsDraw()
 		{
-			Assert.True(Inked(Unrotated(new[] { "a", "b", "a", "c" }.ChartFilled(t => t)).CreateBitmapImage()) > 100);
+			// each bar stands on 0 in the middle of its label's slot
+			var filled = Unrotated(new[] { "a", "b", "a", "c" }.ChartFilled(t => t));
+			var bars = filled.CreateBitmapImage();
+			foreach (var slot in filled.Format.DivideArea(3, true))
+				Assert.NotEqual(bars[0, 0].ToArgb(), bars[(int)(slot.X + slot.Width / 2), (int)slot.Bottom - 4].ToArgb());
 			var points = Enumerable.Range(0, 20).Select(i => new PointF(i, i * i)).ToArray();
 			ImageData g3 = points.Chart3DPlot(p => p.X, p => p.Y, p => p.X + p.Y).Create3DVisualizer();
 			Assert.True(g3.GetImageSize().Width > 50);

@@ -156,10 +156,13 @@ namespace PelsaVan.Tests
 			Assert.Equal("old d", Read("src/d.txt"));
 			Assert.Equal("c.txt", Read("src/moved/c.txt"));
 			Assert.False(Directory.Exists(Path.Combine(_root, "src/sub")));
-			// The lines keep what was typed; the list beside them shows where each file is now.
-			Assert.Equal(new[] { "new/a.txt", "src/d.txt", "moved/c.txt" }, Lines(menu));
+			// The lines, like the list beside them, name each file where it is now, so a second
+			// Save with nothing edited moves nothing.
 			var list = Controls(_form).OfType<ListBox>().First().Items.Cast<object>().Select(o => o.ToString());
 			Assert.Equal(new[] { "new/a.txt", "src/d2.txt", "moved/c.txt" }, list);
+			Assert.Equal(list, Lines(menu));
+			menu.Save();
+			Assert.Equal(new[] { "a.txt", "b.txt", "c.txt" }, new[] { "new/a.txt", "src/d2.txt", "src/moved/c.txt" }.Select(Read));
 		}
 
 		[Fact]
@@ -191,6 +194,13 @@ namespace PelsaVan.Tests
 
 			EditLine(menu, 0, "x?y<z.txt");
 			EditLine(menu, 1, "sub/p\nq.txt");
+			Assert.Equal(new[] { "x_y_z.txt", "b.txt" }, Lines(menu));
+			// Backspace at the start of line 2 is refused as a typed line break is.
+			var box = Controls(_form).OfType<RichTextBox>().First();
+			box.Select(box.Text.IndexOf("b.txt"), 0);
+			typeof(TextBoxBase).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(box, new object[] { Message.Create(box.Handle, 0x102 /* WM_CHAR */, (IntPtr)'\b', IntPtr.Zero) });
+			for (var i = 0; i < 10; i++) { System.Threading.Thread.Sleep(10); Application.DoEvents(); }
 			Assert.Equal(new[] { "x_y_z.txt", "b.txt" }, Lines(menu));
 
 			menu.DirectoryLevelBox.Value = 1;
@@ -243,7 +253,9 @@ namespace PelsaVan.Tests
 			};
 			Assert.Equal("100byte", size(100));
 			Assert.Equal("2.0KB", size(2048));
+			Assert.Equal("39.1KB", size(40000));
 			Assert.Equal("1.0MB", size(1L << 20));
+			Assert.Equal("40.0MB", size(40L << 20));
 			Assert.Equal("1.0GB", size(1L << 30));
 			Assert.Equal("1.5TB", size(3L << 39));
 		}
@@ -268,6 +280,23 @@ namespace PelsaVan.Tests
 			var saved = Make("saved.txt", "");
 			Assert.True(menu.Save(saved));
 			Assert.Equal(new[] { "one", "three", "four" }, File.ReadAllText(saved.FullName).Split('\n').Select(l => l.TrimEnd('\r')));
+		}
+
+		[Fact]
+		public void LineCommandsCutPasteAndNumberEachLine()
+		{
+			var menu = OpenPage();
+			menu.Editor.SetTextAndSelection("abc\ndef\nghi", IndexRange.Invalid);
+			Clipboard.Clear();
+
+			menu.CutHead();
+			Assert.Equal(new[] { "bc", "ef", "hi" }, Lines(menu));
+			Assert.Equal(new[] { "a", "d", "g" }, Clipboard.GetText().Split('\n').Select(l => l.TrimEnd('\r')));
+			menu.PasteTail();
+			Assert.Equal(new[] { "bca", "efd", "hig" }, Lines(menu));
+			menu.Integer.Value = 1;
+			menu.InsertNumberToTail();
+			Assert.Equal(new[] { "bca001", "efd002", "hig003" }, Lines(menu));
 		}
 	}
 }

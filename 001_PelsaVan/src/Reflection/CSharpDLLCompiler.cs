@@ -18,7 +18,7 @@ namespace PelsaVan.Reflection
         private readonly string _assembly_name;
         private readonly CompilerParameters _options;
         private readonly CSharpCodeProvider _provider;
-        private int _version_number;
+        private static int _version_number;
 
         static CSharpDLLCompiler()
         {

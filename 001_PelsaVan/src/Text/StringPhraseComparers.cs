@@ -91,7 +91,9 @@ namespace PelsaVan.Text{
 			if ( y == null ) {
 				return 1073741824;
 			}
-			var res = Compare( x, y, option ).ToInt( ~option );
+			// Strings that match under the option compare equal, as StringEquals says; others in
+			// ordinal order, so the comparer sorts.
+			var res = Compare( x, y, option ).IsAbsolutelyDifferent ? string.Compare( x, y, option.IgnoreCase() ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal ) : 0;
 			return res;
 		}
 		#endregion

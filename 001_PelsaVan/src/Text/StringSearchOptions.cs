@@ -16,8 +16,10 @@ namespace PelsaVan.Text
         MultiLine = RegexOptions.Multiline,
         /// <summary> 後ろから検索する (<see cref="RegexOptions.RightToLeft"/>)。 </summary>
         Backward = RegexOptions.RightToLeft,
-        /// <summary> 正規表現として検索する。 </summary>
-        UseRegex = 1 << 16,
+        /// <summary> 正規表現として検索する。パターンは <see cref="Literal"/> が無ければ正規表現として扱う。 </summary>
+        UseRegex = 0,
+        /// <summary> 正規表現でなく、パターンの文字列そのものを検索する。 </summary>
+        Literal = 1 << 16,
         /// <summary> 行ごとに検索する。 </summary>
         EachLine = 1 << 17,
         /// <summary> 単語として検索する。 </summary>
@@ -78,8 +80,10 @@ namespace PelsaVan.Text
         None = 0,
         /// <summary> "\t", "\n" などのエスケープ。 </summary>
         RegexTag = 1,
-        /// <summary> "\0", "\1" など検索結果のタグ。 </summary>
-        SearchTag = 2,
+        /// <summary> "\0", "\1" など検索結果のタグ。<see cref="NoSearchTag"/> が無ければ使う。 </summary>
+        SearchTag = 0,
+        /// <summary> 検索結果のタグを使わない。 </summary>
+        NoSearchTag = 2,
         /// <summary> "\U", "\L" など大文字・小文字のタグ。 </summary>
         UpperLowerTag = 4,
         /// <summary> "\#" テキストのタグ。 </summary>
@@ -114,7 +118,7 @@ namespace PelsaVan.Text
     {
         const StringSearchOptions __regex = (StringSearchOptions)0xFFFF;
 
-        public static bool UseRegex(this StringSearchOptions option) { return (option & StringSearchOptions.UseRegex) != 0; }
+        public static bool UseRegex(this StringSearchOptions option) { return (option & StringSearchOptions.Literal) == 0; }
         public static bool EachLine(this StringSearchOptions option) { return (option & StringSearchOptions.EachLine) != 0; }
         public static bool AsWord(this StringSearchOptions option) { return (option & StringSearchOptions.AsWord) != 0; }
         /// <summary> 前から検索するかどうか。 </summary>
@@ -142,7 +146,7 @@ namespace PelsaVan.Text
         public static bool BetweenPatterns(this StringSearchCatcherOptions option) { return (option & StringSearchCatcherOptions.BetweenPatterns) != 0; }
 
         public static bool UseTagRegex(this StringEditOptions option) { return (option & StringEditOptions.RegexTag) != 0; }
-        public static bool UseTagSearch(this StringEditOptions option) { return (option & StringEditOptions.SearchTag) != 0; }
+        public static bool UseTagSearch(this StringEditOptions option) { return (option & StringEditOptions.NoSearchTag) == 0; }
         public static bool UseTagUpperLower(this StringEditOptions option) { return (option & StringEditOptions.UpperLowerTag) != 0; }
         public static bool UseTagText(this StringEditOptions option) { return (option & StringEditOptions.TextTag) != 0; }
         public static bool UseTagNumber(this StringEditOptions option) { return (option & StringEditOptions.NumberTag) != 0; }

@@ -297,10 +297,15 @@ namespace PelsaVan.Text // Argument
         }
         private static string EditCoreElement(RegexResult original, RegexResult editTag, RegexLine editTagIndex)
         {
-            var indexTemp = editTagIndex.Value.To(-1);
-            if (indexTemp > 0 && indexTemp < original.Groups.Count)
+            // Digits past the last group stay as text, as a number or text tag before the search
+            // tags leaves them: with 2 groups, "\1" then "007" (from "\1\@@@") is group 1 and "007".
+            for (var length = editTagIndex.Length; length > 0; length--)
             {
-                return original.Groups[indexTemp].Value;
+                var indexTemp = editTagIndex.Value.Substring(0, length).To(-1);
+                if (indexTemp > 0 && indexTemp < original.Groups.Count)
+                {
+                    return original.Groups[indexTemp].Value + editTagIndex.Value.Substring(length);
+                }
             }
             return editTag.Value;
         }

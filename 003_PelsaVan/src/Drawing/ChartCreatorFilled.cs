@@ -262,6 +262,7 @@ namespace PelsaVan.Drawing
 
                         figure_style.ResetFields();
                         figure_style.Mode = DrawMode.FillWinding;
+                        figure_style.Area.Alignment = PelsaVan.Text.TextAlignment.TopLeft;
                         figure_style.Brush.OverwritedBy(v.Brush);
                         figure_style.Area.Size = area.Size;
                         g.DrawRectangleArea(area.X, area.Y, figure_style);

@@ -403,7 +403,7 @@ namespace PelsaVan.Drawing
 				BitVector bits = pixels.LzwCompress( code, GifData.ImageBlock.LzwMaximumCodeSide, true, true );
 
 				// A local table is attached only when the owner has no global table. The minimum
-				// code size is the bitmap's bits per pixel.
+				// code size is the bitmap's bits per pixel, at least 2.
 				GifData.ImageBlock block = new GifData.ImageBlock( owner, position, bitmap.Size, false, ( owner.GlobalColorTable != null ) ? null : GifData.ColorTable.FromIndexTable( bitmap.ColorIndexTable ), ( byte ) ( code ), CreateDataFromCompressesd( bits ) );
 				return block;
 			}
@@ -1150,13 +1150,9 @@ namespace PelsaVan.Drawing
 				progress = progress.ToValid( );
 				progress.Start( "convert to source", this.Frames.Count );
 
-				// The canvas has the logical screen size with 256 colors, and later frames are
-				// drawn over earlier ones.
-				BitmapBuilderIndexed image = BitmapBuilder.CreateIndexed( this.LogicalScreenSize.Width, this.LogicalScreenSize.Height, 256 );
-				if ( this.GlobalColorTable != null )
-				{
-					image.ColorIndexTable = this.GlobalColorTable.ToIndexTable( );
-				}
+				// The canvas has the logical screen size in full color, so a frame with its own
+				// table keeps its colors; later frames are drawn over earlier ones.
+				BitmapBuilder image = BitmapBuilder.CreateArgb( this.LogicalScreenSize.Width, this.LogicalScreenSize.Height );
 
 				AnimationFrame last_frame = null;
 				SolidBrush br = new SolidBrush( Color.FromArgb( 0 ) );
@@ -1189,7 +1185,7 @@ namespace PelsaVan.Drawing
 
 					ColorIndexTable table =
 						( cur_frame.LocalColorTable == null )
-						? image.ColorIndexTable
+						? this.GlobalColorTable.ToIndexTable( )
 						: cur_frame.LocalColorTable.ToIndexTable( );
 
 					// The composited canvas is mapped back to this frame's colors, its local table

@@ -78,6 +78,9 @@ namespace PelsaVan.Net
         }
         private void Crawl(HtmlLocated html, Int32 level, Boolean isTop, Func<Uri, Boolean> check, Action<HtmlLocated, HtmlLocated> updatedAndOriginal, Boolean staticMode, Func<HtmlLocated, HtmlTag, HtmlLocated, Uri, Double> ranking)
         {
+            // A linked page that can't be had is passed over.
+            if (html == null)
+                return;
             var html_path = PathText(html.Path);
             // A page already visited is skipped only at level 0. At higher levels it is entered
             // again so that its links can be followed deeper, but the callback runs only on the

@@ -104,7 +104,8 @@ namespace PelsaVan.Net
         {
             System.Text.Encoding encode;
             var s = HtmlLocated.GetHtmlText(uri.AbsoluteUri, out encode, cacheFile);
-            return new HtmlLocated(s, uri, encode);
+            // A page that can't be had gives null, as GetHtmlText does.
+            return s == null ? null : new HtmlLocated(s, uri, encode);
         }
         /// <summary>
         /// Tries tryCount times, reporting each WebException; null after every attempt fails, or at

@@ -753,7 +753,7 @@ namespace PelsaVan.Collections.Generic
 					}
 				}
 
-				if (position.ByteEnd != position.ByteCountMax)
+				if (position.ByteEnd != position.ByteCountMax || (position.ByteCount > readByte && !table.ContainsKey(position)))
 				{
 					// The clone keeps the longer, new string as the table key. The window then
 					// shrinks back to the longest string already known.
@@ -800,7 +800,7 @@ namespace PelsaVan.Collections.Generic
 				}
 				else if (position.ByteCount == readByte)
 				{
-					result.Append(position.GetInt(0, side), side);
+					result.Append(position.GetByteInt(), side);
 				}
 				else
 				{

@@ -65,8 +65,8 @@ namespace PelsaVan.Windows.Forms {
 		}
 
 		private StringSearchOptions Option(ColoringTextBox.ColoringArgs arg) {
-			var option = arg.Args == null ? StringSearchOptions.None : arg.Args.Option & ~StringSearchOptions.UseRegex;
-			return _regex.Checked ? option | StringSearchOptions.UseRegex : option;
+			var option = arg.Args == null ? StringSearchOptions.None : arg.Args.Option & ~StringSearchOptions.Literal;
+			return _regex.Checked ? option : option | StringSearchOptions.Literal;
 		}
 
 		private void ShowItems(int selected) {
@@ -83,7 +83,7 @@ namespace PelsaVan.Windows.Forms {
 			var arg = _items[index];
 			_showing = true;
 			_pattern.Text = arg.Args == null ? "" : arg.Args.Pattern;
-			_regex.Checked = arg.Args != null && (arg.Args.Option & StringSearchOptions.UseRegex) != 0;
+			_regex.Checked = arg.Args != null && arg.Args.Option.UseRegex();
 			_forText.Checked = arg.ForText;
 			_color.BackColor = arg.Color;
 			_showing = false;

@@ -52,7 +52,7 @@ namespace PelsaVan.Windows.Forms
 			{
 				if (Args == null || string.IsNullOrEmpty(Args.Pattern) || text == null) yield break;
 				var option = Args.Option;
-				var pattern = (option & StringSearchOptions.UseRegex) != 0 ? Args.Pattern : Regex.Escape(Args.Pattern);
+				var pattern = option.UseRegex() ? Args.Pattern : Regex.Escape(Args.Pattern);
 				if ((option & StringSearchOptions.AsWord) != 0) pattern = @"\b" + pattern + @"\b";
 				Regex regex;
 				try { regex = new Regex(pattern, (RegexOptions)((int)option & 0xFFFF) & ~RegexOptions.RightToLeft); }
@@ -190,7 +190,9 @@ namespace PelsaVan.Windows.Forms
 			if (other < 0 || lines.Length <= other) return;
 			if (LineSwap != null && !LineSwap(line, other)) return;
 			var first = Math.Min(line, other);
-			_text.Select(_text.GetFirstCharIndexFromLine(first), lines[first].Length + 1 + lines[first + 1].Length);
+			// From the start of the first line to the end of the second, whatever the line break.
+			var start = _text.GetFirstCharIndexFromLine(first);
+			_text.Select(start, _text.GetFirstCharIndexFromLine(first + 1) + lines[first + 1].Length - start);
 			_text.SelectedText = lines[first + 1] + "\n" + lines[first];
 			_text.Select(_text.GetFirstCharIndexFromLine(other), 0);
 			ResetList();

@@ -43,7 +43,7 @@ namespace PelsaVan.Windows.Forms
 			{
 				if (args == null) return;
 				_pattern.Text = args.Pattern ?? "";
-				_regex.Checked = (args.Option & StringSearchOptions.UseRegex) != 0;
+				_regex.Checked = args.Option.UseRegex();
 				_case.Checked = (args.Option & StringSearchOptions.IgnoreCase) == 0;
 				_multi.Checked = (args.Option & StringSearchOptions.MultiLine) != 0;
 				_word.Checked = (args.Option & StringSearchOptions.AsWord) != 0;
@@ -53,7 +53,7 @@ namespace PelsaVan.Windows.Forms
 			public StringSearchArgs GetArguments()
 			{
 				var option = FixedOptions;
-				if (_regex.Checked) option |= StringSearchOptions.UseRegex;
+				if (!_regex.Checked) option |= StringSearchOptions.Literal;
 				if (!_case.Checked) option |= StringSearchOptions.IgnoreCase;
 				if (_multi.Checked) option |= StringSearchOptions.MultiLine;
 				if (_word.Checked) option |= StringSearchOptions.AsWord;

@@ -56,7 +56,7 @@ namespace PelsaVan.Windows.Forms
 			// the original text with the new text.
 			foreach (var old in changedText.Ranges)
 				str.Append(ValiableOfText).Append(" = ").Append(ValiableOfText)
-					.Append(".Replace(new StringRange(")
+					.Append(".Replace(new IndexRange(")
 					.Append(_literalizer.Literalize(old.InOrigin.Start))
 					.Append(", ")
 					.Append(_literalizer.Literalize(old.InOrigin.Length)).Append("), ")
@@ -147,10 +147,10 @@ namespace PelsaVan.Windows.Forms
 			// closed on its own line.
 			if (range != default(IndexRange)) builder.Append(",").AppendLine()
 					.Append(Indent)
-					.Append("new StringRange(")
+					.Append("new IndexRange(")
 					.Append(_literalizer.Literalize(range.Start))
 					.Append(", ")
-					.Append(_literalizer.Literalize(range.Length));
+					.Append(_literalizer.Literalize(range.Length)).Append(")");
 			else builder.AppendLine();
 			builder.Append(");").AppendLine();
 		}
