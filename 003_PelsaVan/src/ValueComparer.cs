@@ -325,13 +325,13 @@ namespace PelsaVan
 				}
 
 				// With no parse function given and a known OperationInfo, the type's own output
-				// format drives both directions.
+				// format drives both directions, round-trip so that a written value reads back equal.
 				if (expressionFromText == null && fromText == null && codeFromText == null)
 				{
 					var info = OperationInfo<T>.Info;
 					if (info != null)
 					{
-						var result = StringConverter<T>(new NumberFormatEditable(info.OutputFormat));
+						var result = StringConverter<T>(new NumberFormatEditable(info.OutputFormat).SetStyle(style => style | ExtendedNumberStyles.RoundTrip));
 						return result;
 					}
 				}

@@ -82,6 +82,21 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
+		public void DataTableSavedToCsvReadsBackItsValues()
+		{
+			var table = new Data.DataTable("m", new Data.DataSet());
+			table.AddColumn<string>("name", "Ann");
+			table.AddColumn<int>("n", 42);
+			var x = table.AddColumn<double>("x", 12.375);
+			table.Setter.AddToTable();
+			// What table.Save writes, written here without its background task.
+			Files.Csv().Save(table.ExportSaveValues(ColumnHeaderFormat.ValueOnly), Temp("t.csv"));
+			var row = Files.Csv().Load(Temp("t.csv")).First();
+			Assert.Equal(new[] { "Ann", "42", "12.375" }, row);
+			Assert.Equal(12.375, x.Converter.Convert(row[2]));
+		}
+
+		[Fact]
 		public void TextBinaryAndSerialXmlFilesReadBackWhatWasSaved()
 		{
 			var lines = new[] { "first", "", "третий" };
