@@ -381,5 +381,58 @@ namespace PelsaVan.Tests
 			Assert.Equal(AccessTypes.OutOfRange, grid.Access(0, 2));
 			Assert.Equal(AccessTypes.OutOfRange, grid.Access(2, 0));
 		}
+
+		// Numbers found wrong by use
+
+		[Fact]
+		public void DifferenceOfAveragesIsPairedWithinATableAndWelchForUnequalVariances()
+		{
+			var paired = new StatisticalArrays(new IDataVector<double>[] { A.ToDataVector("A"), B.ToDataVector("B") });
+			paired.Update();
+			// Differences A − B: mean 0.25, variance 1.0714 on n − 1 = 7 (scipy ttest_rel, one tail).
+			Assert.Equal(0.2815139, paired.TestDifferenceOfAverage(0, 1), 6);
+			// The variances differ (F test 3.2e-6), so Welch's test is used, not the pooled one (0.1529953).
+			var wide = new StatisticalArrays(new IDataVector<double>[] { new double[] { -20, 0, 20, 35, -10, 5, 15, 40, 30, 25, -5, 10 }.ToDataVector("W") });
+			wide.Update();
+			var narrow = new StatisticalArrays(new IDataVector<double>[] { A.ToDataVector("A") });
+			narrow.Update();
+			Assert.Equal(0.1108969, wide.TestDifferenceOfAverage(0, 0, narrow), 6);
+		}
+
+		[Fact]
+		public void HierarchicalClusteringDividesEachVariableByItsSpread()
+		{
+			// y spreads ten times as far as x: unscaled, the pairs close in x merge first; divided by
+			// each variable's SD over all points, the pairs close in y do (Ward cost 1.442895, scipy).
+			var points = new[] { new double[] { 0, 0 }, new double[] { 0.1, 50 }, new double[] { 5, 10 }, new double[] { 5.2, 60 } };
+			var first = points.HierachicalClustering(ClusterAnalysis.AggregationMethods.Ward, divideByStd: true).Reverse().First(c => c.BaseElements.Count() > 1);
+			Assert.Equal(new[] { points[0], points[1] }, first.BaseElements.ToArray());
+			Assert.Equal(1.442895, first.CombiningCost, 6);
+		}
+
+		[Fact]
+		public void FourierTransformOfRealDataPadsWithZeros()
+		{
+			var spectrum = new[] { 2, -1, 0.5, 4, 3, -2.5 }.FourierTransform();
+			Assert.Equal(new[] { 6, -2.767767, 4.5, 0.767767, 5, 0.767767, 4.5, -2.767767 }, spectrum.Select(v => Math.Round(v, 6)).ToArray());
+		}
+
+		[Fact]
+		public void SimulatedAnnealingBestResultReadsEveryDigitOfTheCost()
+		{
+			var annealing = new SimulatedAnnealingFileMagager("best");
+			annealing.IO.Directory = new System.IO.DirectoryInfo(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pelsavan-best-" + Guid.NewGuid().ToString("N")));
+			annealing.IO.Directory.Create();
+			try
+			{
+				foreach (var cost in new[] { "10", "3.5", "12.25", "7" })
+					System.IO.File.WriteAllText(System.IO.Path.Combine(annealing.IO.Directory.FullName, "c" + cost + "-fast" + annealing.IO.FooterForAbstract), "");
+				Assert.Equal("c3.5-fast" + annealing.IO.FooterForAbstract, annealing.GetBastResult().Name);
+			}
+			finally
+			{
+				annealing.IO.Directory.Delete(true);
+			}
+		}
 	}
 }

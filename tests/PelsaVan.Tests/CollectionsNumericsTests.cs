@@ -62,6 +62,18 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
+		public void SingularMatrixHasNoInverseByElimination()
+		{
+			Matrix<double>.Generl singular = new double[,] { { 1, 2 }, { 2, 4 } };
+			foreach (var method in new[] { MatrixInverseMethod.GaussJordan, MatrixInverseMethod.GaussElimination, MatrixInverseMethod.LUDecomposition })
+				Assert.True(double.IsNaN(singular.Inverse(method)[0, 0]), method.ToString());
+			// float takes the generic calculator; the general inverse still gives the pseudo-inverse.
+			Matrix<float>.Generl singularF = new float[,] { { 1, 2 }, { 2, 4 } };
+			Assert.True(float.IsNaN(singularF.Inverse(MatrixInverseMethod.GaussJordan)[1, 1]));
+			Near(0.04, singular.Inverse()[0, 0]);
+		}
+
+		[Fact]
 		public void SingularValueDecompositionRebuildsTheSource()
 		{
 			var m = M();
@@ -163,6 +175,17 @@ namespace PelsaVan.Tests
 
 		// L5 interpolation
 		[Fact]
+		public void SplineTakesTheGivenEndSecondDerivatives()
+		{
+			var tree = new SearchTree<double, double>();
+			foreach (var x in new[] { 0.0, 1, 2, 3, 4 }) tree.Add(x, x % 2);
+			// scipy CubicSpline(bc_type=((2, 1), (2, -2))).
+			var spline = tree.SplineInterpolate(1.0, -2.0);
+			Near(0.7989676339285714, spline[1.25]);
+			Near(0.8604910714285714, spline[3.5]);
+		}
+
+		[Fact]
 		public void SearchTreesInterpolateLinearlyAndByLagrange()
 		{
 			var linear = new SearchTreeLinerInterpolated<double, double>();
@@ -204,6 +227,29 @@ namespace PelsaVan.Tests
 			Assert.Equal(5, delaunay.Edges.Count());
 			Assert.Contains(delaunay.Edges, e => new[] { e.A.Item, e.B.Item }.Contains(points[1]) && new[] { e.A.Item, e.B.Item }.Contains(points[2]));
 			Assert.Same(points[0], delaunay.GetNearNode(0.9, 0.8).Item);
+		}
+
+		[Fact]
+		public void DelaunayRemovalEqualsAFreshTriangulation()
+		{
+			// A centre with six neighbours inside six hull points.
+			var xy = new[] { 0, 0, 2, 0, 0.82, 1.82, -1, 1.73, -1.99, -0.2, -1, -1.73, 1.17, -1.62, 4.39, 2.4, -0.13, 5, -4.51, 2.16, -3.98, -3.03, 0.88, -4.92, 4.78, -1.46 };
+			var points = Enumerable.Range(0, xy.Length / 2).Select(i => Tuple.Create(xy[2 * i], xy[2 * i + 1])).ToArray();
+			Func<IEnumerable<Tuple<double, double>>, DelaunayCollection<Tuple<double, double>>> build = items =>
+			{
+				var d = new DelaunayCollection<Tuple<double, double>>(p => p.Item1, p => p.Item2);
+				foreach (var p in items) d.Add(p);
+				return d;
+			};
+			Func<DelaunayCollection<Tuple<double, double>>, string[]> edges = d =>
+				d.Edges.Select(e => string.Join(" ", new[] { e.A.Item, e.B.Item }.Select(p => p.ToString()).OrderBy(t => t))).OrderBy(t => t).ToArray();
+			// The centre's ring of six needs three new edges; then two hull points, one after the other.
+			foreach (var removed in new[] { new[] { 0 }, new[] { 8, 7 } })
+			{
+				var delaunay = build(points);
+				foreach (var i in removed) Assert.True(delaunay.Remove(points[i]));
+				Assert.Equal(edges(build(points.Where((p, i) => !removed.Contains(i)))), edges(delaunay));
+			}
 		}
 	}
 }

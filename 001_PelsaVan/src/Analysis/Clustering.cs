@@ -254,7 +254,7 @@ namespace PelsaVan.Analysis
 		public static Stack<Cluster<T>> HierachicalClustering<T>(this IEnumerable<T> items, AggregationMethods type = AggregationMethods.CostOfSizeIncreation, IEnumerable<double> weight = null, bool divideByStd = false, Func<Cluster<T>[], T> makeElement = null)
 			where T : class, IEnumerable<double>
 		{
-			var func = EuclideanDistanceMaker<T>(item => item, type, weight);
+			var func = EuclideanDistanceMaker<T>(items, item => item, divideByStd ? type | AggregationMethods.ValueDivideByStd : type, weight);
 
 			var result = HierachicalClustering(items, func.Item1, func.Item2, makeElement);
 			return result;
@@ -419,7 +419,7 @@ namespace PelsaVan.Analysis
 		/// <param name="vectorSelector"></param>
 		/// <param name="type"></param>
 		/// <returns></returns>
-		private static Tuple<Func<Cluster<T>, Cluster<T>, double, double>, Func<Cluster<T>, Cluster<T>, double>> EuclideanDistanceMaker<T>(Func<T, IEnumerable<double>> vectorSelector, AggregationMethods type, IEnumerable<double> weight = null)
+		private static Tuple<Func<Cluster<T>, Cluster<T>, double, double>, Func<Cluster<T>, Cluster<T>, double>> EuclideanDistanceMaker<T>(IEnumerable<T> source, Func<T, IEnumerable<double>> vectorSelector, AggregationMethods type, IEnumerable<double> weight = null)
 		{
 			Checker.ArgumentNotNull(vectorSelector);
 
@@ -443,9 +443,9 @@ namespace PelsaVan.Analysis
 				var original_vectors = vectors;
 
 				// 各次元の補正値（標準偏差の逆数）を求める
-				var std_maker = OperationInfoConverter.CacheFirst<Cluster<T>, double[]>(factory.Func<double[]>(cluster =>
+				var std_maker = OperationInfoConverter.CacheFirst<IEnumerable<T>, double[]>(TypeInference<IEnumerable<T>>.Func<double[]>(all =>
 					{
-						var clu = original_vectors(cluster).Select(item => item.ToArray()).ToArray();
+						var clu = all.Select(item => vectorSelector(item).Zip(weight, mul).ToArray()).ToArray();
 
 						// 平均
 						var average = clu.Zip(items => items.Average()).ToArray();
@@ -457,7 +457,7 @@ namespace PelsaVan.Analysis
 							.ToArray();
 
 						// The count uses n - 1 for the sample variance, with a floor of 1, so a
-						// single-item cluster does not divide by zero.
+						// single item does not divide by zero.
 						var count = Math.Max(clu.Length - 1, 1);
 
 						// 分散の平方根の逆数を補正値とする
@@ -466,7 +466,7 @@ namespace PelsaVan.Analysis
 
 				vectors = factory.Func<IEnumerable<IEnumerable<double>>>(cluster =>
 					 original_vectors(cluster)
-						.Select(item => item.Zip(std_maker(cluster), mul)));
+						.Select(item => item.Zip(std_maker(source), mul)));
 			}
 
 			// 各ベクトルからその平均を引いたもの同士で比較する

@@ -89,7 +89,7 @@ namespace PelsaVan.Analysis
 		/// <param name="indexJ">列2インデックス</param>
 		/// <returns>列1インデックスと列2インデックスの母集団の差変動。</returns>
 		public virtual T DifferenceFluctuation( int indexI, int indexJ )
-			=> (indexI != indexJ) ? f.nul : f.x0;
+			=> f.sub( f.@add( Fluctuation( indexI ), Fluctuation( indexJ ) ), f.mul( tFromInteger( 2 ), Covariance( indexI, indexJ ) ) );
 		#endregion
 		#region Basis
 
@@ -205,7 +205,7 @@ namespace PelsaVan.Analysis
 		/// <returns>母分散の差。</returns>
 		public T DifferenceVariance( int indexI, int indexJ )
 		{
-			T ret = f.div( DifferenceFluctuation( indexI, indexJ ), TotalWaight );
+			T ret = f.div( DifferenceFluctuation( indexI, indexJ ), f.@add( TotalWaight, tFromInteger( -1 ) ) );
 			return ret;
 		}
 		#endregion
@@ -245,8 +245,8 @@ namespace PelsaVan.Analysis
 			{
 				T size = TestDifferenceOfVariance( indexA, indexB, dataB );
 				var funcs = OperationInfo.Info<T>();
-				// A variance test result below 0.05 sets the last argument passed to TTest.
-				bool endVariance = funcs.Compare( size, funcs.ConstReal( 0.05 ) ) < 0;
+				// A variance test result of 0.05 or more takes the variances as equal (pooled t test).
+				bool endVariance = funcs.Compare( size, funcs.ConstReal( 0.05 ) ) >= 0;
 				var re = Statistics.TTest( Average( indexA ), dataB.Average( indexB ), Variance( indexA, true ), dataB.Variance( indexB, true ), DataCount, dataB.DataCount, endVariance );
 				return re;
 			}

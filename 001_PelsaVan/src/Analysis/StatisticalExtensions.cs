@@ -150,6 +150,9 @@ namespace PelsaVan.Analysis {
 				var complex_info = OperationInfoComplex<Complex<T>, T>.Info; Checking.StateTrue(complex_info != null);
 				var complex_vec = f.Select(r => complex_info.FromParts(info.IsValid(r) ? r : zero, zero))
 					.ToBinLenVec(allowCast);
+				for(var i = 0; i < complex_vec.Dim; i++) {
+					if(complex_vec[i] == null) { complex_vec[i] = complex_info.FromParts(zero, zero); }
+				}
 				FourierTransformCore<Complex<T>>.Fft(complex_vec, inverse);
 				// The result shows the real parts, and writing to it keeps each element's
 				// imaginary part.

@@ -249,12 +249,25 @@ namespace PelsaVan.Collections.Generic
                 edge.__Removed();
             }
 
-            // Closes the hole by joining every second neighbour in angular order around the
-            // removed node, then queues both sides of each new edge for flipping. With fewer than
-            // three neighbours no edge is added.
-            for (int i = 2; i < surrounding_edges.Length; i += 2)
+            // Closes the hole by joining two neighbours in angular order around the removed node
+            // that cut off the one between them. A neighbour is cut off only where the ring bends
+            // outwards at it and the removed node is not beyond the new edge, so the edge stays
+            // inside the hole; edges between finite nodes are tried before edges to the infinite
+            // ones. The ring that is left is closed the same way until a triangle remains (k
+            // neighbours get k - 3 new edges); then both sides of each new edge are queued for
+            // flipping, once the triangles on both sides exist.
+            List<Node> ring = surrounding_edges.Select(edge => edge.B).ToList();
+            List<Edge> new_edges = new List<Edge>();
+            for (int i = 0, skipped = 0; ring.Count > 3 && skipped < 2 * ring.Count; i = (i + 1) % ring.Count)
             {
-                Edge new_edge = surrounding_edges[i - 2].B.__CreateEdge(surrounding_edges[i].B);
+                Node a = ring[i], cut = ring[(i + 1) % ring.Count], b = ring[(i + 2) % ring.Count];
+                if ((skipped < ring.Count && (a.IsInfinity || b.IsInfinity)) || Side(a, b, cut) >= 0 || Side(a, b, node) < 0) { skipped++; continue; }
+                skipped = 0;
+                new_edges.Add(a.__CreateEdge(b));
+                ring.Remove(cut);
+            }
+            foreach (var new_edge in new_edges)
+            {
                 _edges.Add(new_edge);
                 EdgeForeward triangle = new_edge.GetTriangle();
                 __AddStack(triangle);
@@ -263,6 +276,14 @@ namespace PelsaVan.Collections.Generic
             __StackRemove();
             return true;
         }
+
+        /// <summary>
+        /// The side of a-to-b that node lies on, as CrossCheckPlace gives it; the line is taken
+        /// from its finite end, so that an infinite a does not make every finite point lie on it.
+        /// </summary>
+        private int Side(Node a, Node b, Node node)
+            => a.IsInfinity ? -SpatialVector.CrossCheckPlace(b.X, b.Y, a.X, a.Y, node.X, node.Y, _treashould)
+                : SpatialVector.CrossCheckPlace(a.X, a.Y, b.X, b.Y, node.X, node.Y, _treashould);
 
         /// <summary>
         /// Only edges with a triangle on both sides can be flipped, so edges on the hull, or a null
@@ -285,6 +306,13 @@ namespace PelsaVan.Collections.Generic
                 // An edge taken off the queue may already have been flipped away by an earlier
                 // step; such stale entries are skipped.
                 if(!_edges.Contains(node.Edge))continue;
+                // A triangle that an earlier flip has changed is taken afresh from the edge.
+                if (node.Edge.A.GetCommonEdge(node.Fore) == null || node.Edge.B.GetCommonEdge(node.Fore) == null
+                    || node.Edge.A.GetCommonEdge(node.Back) == null || node.Edge.B.GetCommonEdge(node.Back) == null)
+                {
+                    node = node.Edge.GetTriangle();
+                    if (node == null || node.Back == null) continue;
+                }
 
                 bool isValid;
                 // When one end is infinite, no circumcircle can be computed. The flip is decided
@@ -330,7 +358,8 @@ namespace PelsaVan.Collections.Generic
                 if (isValid)
                 {
                     // Flip: edge A-B is replaced by Fore-Back. The two outer sides on Back's side
-                    // are then queued, since the new triangles may break the rule there.
+                    // are then queued, since the new triangles may break the rule there, and so
+                    // are the two on Fore's side, which a removal leaves unchecked.
                     _edges.Remove(node.Edge);
                     node.Edge.__Removed();
                     Edge edge = node.Fore.__CreateEdge(node.Back);
@@ -342,6 +371,8 @@ namespace PelsaVan.Collections.Generic
                     __AddStack(next_1);
 
                     __AddStack(next_2);
+                    __AddStack(node.Fore.GetCommonEdge(node.Edge.A).GetTriangle());
+                    __AddStack(node.Fore.GetCommonEdge(node.Edge.B).GetTriangle());
                 }
             }
         }

@@ -92,6 +92,15 @@ namespace PelsaVan.Collections.Generic
                     _mul_key(_f.sub(data_array[j].Value, data_array[j - 1].Value), _fk.inv(vec_h[j - 1]))))
                 ).ToArray();
 
+            #region 端点の微分の修正
+
+            // The boundary terms h·u0 and h·uN of the first and last equations move to the
+            // right-hand side s before solving.
+            vector_s[0] = _f.sub(vector_s[0], _mul_key(u0, vec_h[0]));
+            vector_s[m - 1] = _f.sub(vector_s[m - 1], _mul_key(uN, vec_h[n - 1]));
+
+            #endregion
+
             // End points store the given end values u0 and uN directly; only inner points take
             // them from the solved system.
             _x_yu[data_array[0].Key] = new yu(data_array[0].Value, u0);
@@ -109,18 +118,6 @@ namespace PelsaVan.Collections.Generic
                 }
                 _x_yu[data_array[i].Key] = new yu(data_array[i].Value, sum);
             }
-
-            #endregion
-
-            #region 端点の微分の修正
-
-            // The boundary terms h·u0 and h·uN are subtracted from the two points next to the ends
-            // after solving, not folded into s beforehand.
-            var y0_yu = _x_yu[data_array[1].Key];
-            var yN_yu = _x_yu[data_array[n - 1].Key];
-
-            _x_yu[data_array[1].Key] = new yu(y0_yu.y, _f.sub(y0_yu.u, _mul_key(u0, vec_h[0])));
-            _x_yu[data_array[n - 1].Key] = new yu(yN_yu.y, _f.sub(yN_yu.u, _mul_key(uN, vec_h[n - 1])));
 
             #endregion
         }

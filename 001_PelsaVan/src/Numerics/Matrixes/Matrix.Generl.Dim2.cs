@@ -147,7 +147,7 @@ namespace PelsaVan.Numerics.Matrixes
 					var info = Info.Creator;
 					info.Type = ValueReferenceType.Cache;
 					info.EditCounter = GetEditCounterImpl();
-					info.AssignFunction = ans => Info.Calculator.InverseFunction(ans, this, method, epshilon);
+					info.AssignFunction = ans => Info.Calculator.InverseOrInvalidFunction(ans, this, method, epshilon);
 					return info.Create(DimObjectJ, DimObjectI); ;
 				}
 

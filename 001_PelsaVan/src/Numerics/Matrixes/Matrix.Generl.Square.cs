@@ -126,7 +126,7 @@ namespace PelsaVan.Numerics.Matrixes
                     // again on each element read.
                     c.Type = ValueReferenceType.Cache;
                     c.EditCounter = GetEditCounterImpl();
-                    c.AssignFunction = ans => Info.Calculator.InverseFunction(ans, this, method, epshilon);
+                    c.AssignFunction = ans => Info.Calculator.InverseOrInvalidFunction(ans, this, method, epshilon);
                     return c.CreateSquare(DimObjectI, DimObjectI);
                 }
                 /// <summary>

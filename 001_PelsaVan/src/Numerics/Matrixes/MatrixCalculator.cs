@@ -145,6 +145,23 @@ namespace PelsaVan.Numerics.Matrixes
 			return InverseFunctionImpl(answer, matrix, out decomposer, out rowIndex, out columnIndex, method ?? DefaultInverseMethod, epshilon);
 		}
 
+		/// <summary>
+		/// <see cref="InverseFunction"/> の関数を包みます。消去法 (LU 分解を含む) が正方行列を逆行列の無いもの
+		/// として階数 0 を返した時は、<paramref name="answer"/> を無効な値 (NaN) で満たします。
+		/// </summary>
+		public Func<int> InverseOrInvalidFunction(IEditableMatrix<T> answer, IMatrix<T> matrix, MatrixInverseMethod? method, T epshilon)
+		{
+			var inverse = InverseFunction(answer, matrix, method, epshilon);
+			var eliminating = matrix.DimI == matrix.DimJ && ((method ?? DefaultInverseMethod) & MatrixInverseMethod.LUDecomposition) != 0;
+			return () =>
+			{
+				var rank = inverse();
+				if (rank == 0 && eliminating)
+					MatrixCreator.AssignValues(answer, (_, __) => OperationInfo.ConstInvalid<T>());
+				return rank;
+			};
+		}
+
 		protected Func<int> InverseFunctionImpl(IEditableMatrix<T> answer, IMatrix<T> matrix, out MatrixDecomposer<IEditableMatrix<T>, T> decomposer, out IEditableVector<int> rowIndex, out IEditableVector<int> columnIndex, MatrixInverseMethod method, T epshilon)
 		{
 			MatrixDecomposer<T> transformer;

@@ -137,10 +137,10 @@ namespace PelsaVan.Analysis.Interfaces
         {
             if (!this.IO.Directory.Exists) { return null; }
 
-            // The pattern reads one digit, optionally followed by a dot and more digits, after
-            // "c". So "c1.25-fast" gives 1.25, while a name like "c12" matches only "1".
+            // The pattern reads the digits, optionally followed by a dot and more digits, after
+            // "c". So "c1.25-fast" gives 1.25 and "c12-fast" gives 12.
             var values = this.IO.Directory.GetFiles("*" + this.IO.FooterForAbstract)
-                .ZipKey(file => file.Name.MatchOf(@"c([0-9](\.[0-9]*|))"))
+                .ZipKey(file => file.Name.MatchOf(@"c([0-9]+(\.[0-9]*|))"))
                 .Where(pair => pair.Key.Success)
                 .OrderBy(pair => OperationInfoConverter.To(pair.Key.Groups[1].Value, double.PositiveInfinity))
                 .ToArray();
