@@ -206,7 +206,8 @@ namespace PelsaVan.MovinGif
 			var file = images.GetFiles();
 			// A null loader means the dialog was cancelled.
 			if (file.Key == null) return;
-			FromGifImage(file.Value.ZipValue(f => file.Key.Load(f, FileOpenOptions.Nothing)), gss => {
+			// A file that loads as no image is skipped, as a dropped one is.
+			FromGifImage(file.Value.ZipValue(f => file.Key.Load(f, FileOpenOptions.Nothing)).Where(pair => pair.Value != null), gss => {
 				_data.Records = gss;
 				Content.RefleshAllCell();
 			});

@@ -23,6 +23,8 @@ namespace PelsaVan.Tests
 	{
 		// 4x4, two frames: 20 cs on the global table (red/blue), 50 cs with a local table (green/white).
 		const string TwoFrameGif = "47494638396104000400800000ff00000000ff21ff0b4e45545343415045322e30030100000021f90404140000002c000000000400040000020d044330044330044330044330050021f90404320000002c00000000040004008000ff00ffffff020d0cc1100cc1100cc1100cc11005003b";
+		// The same in ImageMagick's order: the first frame's control extension before the NETSCAPE one.
+		const string ImageMagickGif = "47494638396104000400800000ff00000000ff21f904041400000021ff0b4e45545343415045322e3003010000002c000000000400040000020d044330044330044330044330050021f90404320000002c00000000040004008000ff00ffffff020d0cc1100cc1100cc1100cc11005003b";
 
 		readonly DirectoryInfo _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "movingif-" + Guid.NewGuid().ToString("N")));
 		// What the program reports on the console (Checker.Inform) shows in the failure messages.
@@ -37,7 +39,6 @@ namespace PelsaVan.Tests
 			foreach (var f in Application.OpenForms.Cast<Form>().ToArray())
 				if (f.InvokeRequired) f.Invoke((Action)f.Close); else f.Dispose();
 			Console.SetError(_console);
-			ProgressObservers.ValidObserverCreator = null;
 			try { _dir.Delete(true); } catch (IOException) { }
 		}
 
@@ -45,9 +46,6 @@ namespace PelsaVan.Tests
 		MatrixGridView Open()
 		{
 			Console.SetError(_err);
-			// Heavy work reports to no window: the library's ProgressForm may Invoke before its
-			// handle exists (a race of its own), which is not what these tests are about.
-			ProgressObservers.ValidObserverCreator = () => ProgressObservers.Null;
 			_form = WindowForms.TabPage(page => _menu = new MovinGifMenuSet(page), "Movin'Gif Creator", false);
 			_form.Show();
 			Pump(() => _menu != null && _form.Visible);
@@ -100,8 +98,8 @@ namespace PelsaVan.Tests
 			}
 		}
 
-		FileInfo AnimatedGif(string name) =>
-			Write(name, Enumerable.Range(0, TwoFrameGif.Length / 2).Select(i => Convert.ToByte(TwoFrameGif.Substring(i * 2, 2), 16)).ToArray());
+		FileInfo AnimatedGif(string name, string hex = TwoFrameGif) =>
+			Write(name, Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).ToArray());
 
 		static object Cell(MatrixGridView grid, int c, int r) => grid.Items.GetItem(c, r);
 
@@ -137,14 +135,15 @@ namespace PelsaVan.Tests
 		public void M2_CtrlOLoadsTheChosenFilesInPlaceOfTheRows()
 		{
 			var grid = Open();
-			var files = new[] { AnimatedGif("b.gif"), StillPng("a.png", Color.Blue) };
+			// A text file named as an image is skipped; ImageMagick's block order still gives frames.
+			var files = new[] { AnimatedGif("b.gif"), Write("bad.png", new byte[] { 0x61 }), StillPng("a.png", Color.Blue), AnimatedGif("im.gif", ImageMagickGif) };
 			Answer(new KeyValuePair<IFileKind, IEnumerable<FileInfo>>(Files.ImagesIO().Last(), files));
 			Item("LoadImageFiles").PerformClick();
 
-			Assert.True(Pump(() => grid.Items.RowCount == 3), "rows: " + grid.Items.RowCount + _err);
-			Assert.Equal(new object[] { 200, 500, 100 }, Enumerable.Range(0, 3).Select(r => Cell(grid, 2, r)));
+			Assert.True(Pump(() => grid.Items.RowCount == 5), "rows: " + grid.Items.RowCount + _err);
+			Assert.Equal(new object[] { 200, 500, 100, 200, 500 }, Enumerable.Range(0, 5).Select(r => Cell(grid, 2, r)));
 			// Only the GIF frame with a table of its own asks for a local colour table.
-			Assert.Equal(new object[] { false, true, false }, Enumerable.Range(0, 3).Select(r => Cell(grid, 4, r)));
+			Assert.Equal(new object[] { false, true, false, false, true }, Enumerable.Range(0, 5).Select(r => Cell(grid, 4, r)));
 		}
 
 		// Frame delays in hundredths of a second, as System.Drawing decodes the file.
@@ -163,11 +162,16 @@ namespace PelsaVan.Tests
 			Item("LoadImageFiles").PerformClick();
 			Assert.True(Pump(() => grid.Items.RowCount == 3), "rows: " + grid.Items.RowCount + _err);
 
-			var output = new FileInfo(Path.Combine(_dir.FullName, "out.gif"));
-			Answer(output);
-			Item("SaveGifFile").PerformClick();
-			Assert.True(Pump(() => { try { return Delays(output).Length == 3; } catch (Exception) { return false; } }), "no gif" + _err);
-			Assert.Equal(new[] { 10, 20, 50 }, Delays(output));
+			// With its progress window on, a save repeated in a row writes its file each time.
+			FileInfo output = null;
+			for (var i = 0; i < 3; i++)
+			{
+				output = new FileInfo(Path.Combine(_dir.FullName, "out" + i + ".gif"));
+				Answer(output);
+				Item("SaveGifFile").PerformClick();
+				Assert.True(Pump(() => { try { return Delays(output).Length == 3; } catch (Exception) { return false; } }), "no gif " + i + _err);
+				Assert.Equal(new[] { 10, 20, 50 }, Delays(output));
+			}
 
 			string title = null;
 			WhenShown<ImageViewForm>(f => { if (!f.Text.EndsWith(" byte")) return false; title = f.Text; f.Close(); return true; });
@@ -275,6 +279,9 @@ namespace PelsaVan.Tests
 			Func<int, Color?, bool, bool, GifData.Animation> create = (loop, back, trans, common) => MovinGifMenuSet.Create(data, loop, back, trans, common, false, null, null);
 
 			Assert.Equal(3, create(3, null, false, false).LoopCount);
+			var box = (ToolStripTextBox)Item("LoopCount");
+			box.Text = "-4";
+			Assert.Equal(new object[] { 0, "0" }, new object[] { _menu.LoopCount.Value, box.Text });
 			var own = create(0, null, false, false);
 			Assert.Null(own.GlobalColorTable);
 			Assert.All(own.Frames, f => Assert.NotNull(f.LocalColorTable));

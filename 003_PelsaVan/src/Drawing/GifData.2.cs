@@ -23,6 +23,11 @@ namespace PelsaVan.Drawing
 				}.ToReadOnlyVector( ) )
 			{
 			}
+
+			/// <summary>
+			/// Whether this is the NETSCAPE2.0 looping extension, which makes a GIF an animation.
+			/// </summary>
+			internal bool IsNetscapeLoop => Encoding.ASCII.GetString( DataCore[ 0 ] ) == "\u000BNETSCAPE2.0";
 		}
 	}
 }

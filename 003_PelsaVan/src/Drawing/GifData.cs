@@ -1048,9 +1048,9 @@ namespace PelsaVan.Drawing
 				if ( anm != null )
 					return anm;
 
-				// A stream counts as an animation only when its first block is an application
-				// extension. Otherwise this returns null and the plain GifData is kept.
-				if ( gif.Blocks[ 0 ] is ApplicationExtension )
+				// A stream counts as an animation only when it holds the NETSCAPE looping extension,
+				// first or after other blocks. Otherwise this returns null and the plain GifData is kept.
+				if ( gif.Blocks.OfType<ApplicationExtension>( ).Any( a => a.IsNetscapeLoop ) )
 				{
 					Animation converted = Animation.Convert( new GifData[ ] { gif } );
 					converted.BackgroundColorIndex = gif.BackgroundColorIndex;
@@ -1067,24 +1067,24 @@ namespace PelsaVan.Drawing
 
 				gifs = gifs.Where( );
 
-				// Resolution and aspect ratio come from the first GIF only. The first application
+				// Resolution and aspect ratio come from the first GIF only. The first looping
 				// extension found in any input is reused.
 				GifData first = gifs.First( );
-				var anm = gifs.SelectMany( gif => gif.Blocks ).OfType<ApplicationExtension>( ).FirstOrDefault( );
+				var anm = gifs.SelectMany( gif => gif.Blocks ).OfType<ApplicationExtension>( ).FirstOrDefault( a => a.IsNetscapeLoop );
 
 				int loop = 0;
 
 				return new Animation( first.ColorResolution, first.PixelAspectRatio,
 					gifs.SelectMany( gif =>
 					{
-						// A leading application extension is dropped here, because the constructor
-						// puts one at the front. Its loop count is kept in loop and applied once
-						// construction ends.
-						ApplicationExtension current = gif.Blocks[ 0 ] as ApplicationExtension;
+						// The looping extension is dropped here, wherever it stands, because the
+						// constructor puts one at the front. Its loop count is kept in loop and
+						// applied once construction ends.
+						ApplicationExtension current = gif.Blocks.OfType<ApplicationExtension>( ).FirstOrDefault( a => a.IsNetscapeLoop );
 						if ( current != null )
 						{
 							loop = current.LoopCount;
-							return gif.Blocks.Skip( 1 );
+							return gif.Blocks.Where( b => b != current );
 						}
 
 						var gc = gif.Blocks.Indexed( ).FirstOrDefault( i => i.Element is GraphicControlExtension );

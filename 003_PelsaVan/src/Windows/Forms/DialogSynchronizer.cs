@@ -6,7 +6,7 @@ namespace PelsaVan.Windows.Forms
 {
 	internal class DialogSynchronizer : NonElement, IDialogSynchronizer
 	{
-		private IAsyncResult _result;
+		protected IAsyncResult _result;
 		private DialogResult _answer;
 		private Func<DialogResult> _func;
 

@@ -13,6 +13,13 @@ namespace PelsaVan.Windows.Forms
 			: base(form, () => form.ShowDialogLocated(owner, random, bounds), callBack)
 		{
 			this._form = form;
+			// ShowDialog makes the form visible before its handle, and Invoke throws in between (or
+			// runs on the caller's thread, ahead of Load): the caller goes on once the dialog's
+			// thread owns the handle, or the dialog has ended. A dialog that is to run on the
+			// caller's own thread, through its owner, cannot be waited for.
+			var result = this._result;
+			if ((owner as Control)?.InvokeRequired != false)
+				SpinWait.SpinUntil(() => form.InvokeRequired || result == null || result.IsCompleted);
 		}
 
 		public void Invoke(Action invokeMethod)

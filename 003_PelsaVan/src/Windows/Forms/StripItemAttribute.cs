@@ -251,7 +251,11 @@ namespace PelsaVan.Windows.Forms
             box.TextChanged += (_, __) =>
             {
                 try { watcher.Value = (T)converter.ConvertFromString(box.Text); }
-                catch (Exception) { }
+                catch (Exception) { return; }
+                // The box shows the value kept, also when the watcher turns the text into the
+                // value it already holds (-4 into 0).
+                var text = Convert.ToString(watcher.Value);
+                if (box.Text != text) box.Text = text;
             };
             watcher.ValueChanged += () =>
             {
