@@ -138,7 +138,7 @@ namespace PelsaVan.Analysis {
 			// Complex element types are transformed in place. Real types are lifted to complex
 			// with a zero imaginary part, and invalid values are treated as zero.
 			if(info is IComplexConverter<T>) {
-				var vec = f.ToBinLenVec(allowCast);
+				var vec = f.ToBinLenVec(allowCast, zero);
 				if(typeof(T).IsClass) {
 					for(var i = 0; i < vec.Dim; i++) {
 						if(vec[i] == null) { vec[i] = zero; }
@@ -149,17 +149,14 @@ namespace PelsaVan.Analysis {
 			} else {
 				var complex_info = OperationInfoComplex<Complex<T>, T>.Info; Checking.StateTrue(complex_info != null);
 				var complex_vec = f.Select(r => complex_info.FromParts(info.IsValid(r) ? r : zero, zero))
-					.ToBinLenVec(allowCast);
-				for(var i = 0; i < complex_vec.Dim; i++) {
-					if(complex_vec[i] == null) { complex_vec[i] = complex_info.FromParts(zero, zero); }
-				}
+					.ToBinLenVec(allowCast, complex_info.FromParts(zero, zero));
 				FourierTransformCore<Complex<T>>.Fft(complex_vec, inverse);
 				// The result shows the real parts, and writing to it keeps each element's
 				// imaginary part.
 				return complex_vec.SelectAsVector((c, _) => c.Real, (r, i) => new Complex<T>(r, complex_vec[i].Imaginary));
 			}
 		}
-		static IEditableVector<T> ToBinLenVec<T>(this IEnumerable<T> data, bool allowCast) {
+		static IEditableVector<T> ToBinLenVec<T>(this IEnumerable<T> data, bool allowCast, T zero) {
 			// With allowCast, an editable vector passed in may be transformed in place rather than
 			// copied.
 			var vec = (allowCast ? data as IEditableVector<T> : null) ?? data.ToVectorCache();
@@ -167,9 +164,8 @@ namespace PelsaVan.Analysis {
 			// gives 8, and a length of 8 stays 8.
 			var size = 1 << BitLogic.Log2(vec.Dim - 1) + 1;
 			if(vec.Dim == size) { return vec; }
-			// The padding is default(T). Reference types are later replaced with zero in
-			// FourierTransform.
-			var data_sfx = (new T[size - vec.Dim]).ToVectorWrap();
+			// The padding is zero.
+			var data_sfx = Enumerable.Repeat(zero, size - vec.Dim).ToArray().ToVectorWrap();
 			vec = vec.ConcatAsVector(data_sfx) as IEditableVector<T>;
 			return vec;
 		}
