@@ -268,7 +268,9 @@ namespace PelsaVan.Tests
 			try
 			{
 				var function = new ExpressionFunction<double>((x, y) => (x - 1) * (x - 1) + (y - 2) * (y - 2) + 3);
-				var annealing = new SimulatedAnnealingFileMagager("quad") { SALoopCount = 3, EstimatorLoopCount = 40 };
+				// Every parameter of every vertex is moved at each start, so the simplex spans the plane:
+				// with the default of one parameter on average, it can start flat and stay at cost 8.
+				var annealing = new SimulatedAnnealingFileMagager("quad") { SALoopCount = 3, EstimatorLoopCount = 40, UpdateParametersCount = 3 };
 				annealing.IO.Directory = directory;
 				function.SimplexSimulatedAnnealing(annealing);
 				Assert.Contains(directory.GetFiles(), f => f.Name.StartsWith("_initial-cost-8"));
