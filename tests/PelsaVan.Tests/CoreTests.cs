@@ -71,6 +71,8 @@ namespace PelsaVan.Tests
 			Assert.Equal(81, OperationInfo<int>.Info.Pow(3, 4));
 			Assert.Equal(Math.Asin(0.5), OperationInfo<double>.Info.Asin(0.5), 12);
 			Assert.Equal(Math.Acos(0.5), OperationInfo<double>.Info.Acos(0.5), 12);
+			Assert.Equal((decimal)Math.Asin(0.5), OperationInfo<decimal>.Info.Asin(0.5m));
+			Assert.Equal(1, OperationInfo<int>.Info.Asin(1));
 			Assert.Equal(7, NumericCalculator.ToBinaryFunc<int>(FundamentalFunction.Add)(3, 4));
 			Assert.Equal(2, NumericCalculator.ToUnaryFunc<double>(FundamentalFunction.Sqrt)(4));
 			Assert.True(NumericCalculator.ToBinaryBooleanFunc<int>(FundamentalFunction.LessThan)(3, 4));
@@ -197,7 +199,7 @@ namespace PelsaVan.Tests
 
 		private static string WriteTable(Func<TextWriter, TableWriter> create, params object[][] rows)
 		{
-			var text = new StringWriter();
+			var text = new StringWriter(System.Globalization.CultureInfo.InvariantCulture);
 			var writer = create(text);
 			foreach (var row in rows)
 				writer.WriteNextTableItems(row).WriteNextLine();

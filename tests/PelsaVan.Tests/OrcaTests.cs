@@ -166,6 +166,22 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
+		public void AfterATailCommandASecondRenameMovesNothing()
+		{
+			var menu = OpenPage();
+			menu.ShowExtension.Value = true;
+			Drop(Make("a.txt"), Make("b.txt"));
+			Clipboard.SetText("X\nY");
+			menu.PasteTail();
+			menu.Rename();
+			Func<string[]> names = () => Directory.GetFiles(_root).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+			var renamed = names();
+			Assert.Equal(renamed, Lines(menu).OrderBy(n => n));
+			menu.Rename();
+			Assert.Equal(renamed, names());
+		}
+
+		[Fact]
 		public void AFileOnTwoLinesIsCopiedToBothNamesAndStaysInPlace()
 		{
 			var menu = OpenPage();
@@ -195,12 +211,15 @@ namespace PelsaVan.Tests
 			EditLine(menu, 0, "x?y<z.txt");
 			EditLine(menu, 1, "sub/p\nq.txt");
 			Assert.Equal(new[] { "x_y_z.txt", "b.txt" }, Lines(menu));
-			// Backspace at the start of line 2 is refused as a typed line break is.
+			// Backspace at the start of line 2 is refused as a typed line break is, each time.
 			var box = Controls(_form).OfType<RichTextBox>().First();
-			box.Select(box.Text.IndexOf("b.txt"), 0);
-			typeof(TextBoxBase).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(box, new object[] { Message.Create(box.Handle, 0x102 /* WM_CHAR */, (IntPtr)'\b', IntPtr.Zero) });
-			for (var i = 0; i < 10; i++) { System.Threading.Thread.Sleep(10); Application.DoEvents(); }
+			for (var press = 0; press < 2; press++)
+			{
+				box.Select(box.Text.IndexOf("b.txt"), 0);
+				typeof(TextBoxBase).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic)
+					.Invoke(box, new object[] { Message.Create(box.Handle, 0x102 /* WM_CHAR */, (IntPtr)'\b', IntPtr.Zero) });
+				for (var i = 0; i < 10; i++) { System.Threading.Thread.Sleep(10); Application.DoEvents(); }
+			}
 			Assert.Equal(new[] { "x_y_z.txt", "b.txt" }, Lines(menu));
 
 			menu.DirectoryLevelBox.Value = 1;

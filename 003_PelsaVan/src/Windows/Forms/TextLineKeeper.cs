@@ -23,18 +23,17 @@ namespace PelsaVan.Windows.Forms
 			if (changedText == null || !KeepLine) return;
 
 			var correct = changedText.Correct(range => LineBreaks(range.TextInOrigin) == LineBreaks(range.TextInResult) ? null : range.TextInOrigin);
-			// A range over several lines is handed on as one range per line (each line of the origin
-			// replaced by its new text), so a check after this one never sees a line break in a range.
-			// When no line is left changed (a deleted line break put back), the change is refused as
-			// an empty one at its place, as a typed line break is.
-			if (correct.Ranges.Any(range => LineBreaks(range.TextInResult) > 0))
+			// A change with a range put back, or with a range holding a line break or its "\r", is
+			// handed on as one range per line (each line of the origin replaced by its new text), so a
+			// check after this one never sees a line break in a range; a typed or deleted line break
+			// put back then leaves no range at all, the empty change the history expects.
+			if (!ReferenceEquals(correct, changedText) || correct.Ranges.Any(range => LineBreaks(range.TextInResult) > 0 || range.TextInResult.Contains('\r')))
 			{
 				var lines = correct.Text.Split('\n');
 				var edit = StringEditArgs.FromPattern(@"\#0", StringEditOptions.TextTag | StringEditOptions.NoSearchTag);
 				edit.TextTagFunction = StringEditArgs.TextTag((_, line) => lines[line].TrimEnd('\r'));
-				correct = StringSource.FromOrigin(changedText.Origin).ReplaceOrigin(
-					StringSearchArgs.FromPattern(@"^[^\r\n]*", StringSearchOptions.UseRegex | StringSearchOptions.MultiLine), edit) ??
-					StringSource.FromOrigin(changedText.Origin).ReplaceOrigin(IndexRange.FromStartEmpty(correct.Ranges[0].InOrigin.Start), "");
+				correct = new StringChangedRanges(StringSource.FromOrigin(changedText.Origin),
+					StringSearchArgs.FromPattern(@"^[^\r\n]*", StringSearchOptions.UseRegex | StringSearchOptions.MultiLine), edit, default(IndexRange));
 			}
 			if (ReferenceEquals(correct, changedText)) return;
 
