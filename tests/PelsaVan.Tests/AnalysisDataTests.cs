@@ -270,7 +270,9 @@ namespace PelsaVan.Tests
 				var function = new ExpressionFunction<double>((x, y) => (x - 1) * (x - 1) + (y - 2) * (y - 2) + 3);
 				// Every parameter of every vertex is moved at each start, so the simplex spans the plane:
 				// with the default of one parameter on average, it can start flat and stay at cost 8.
-				var annealing = new SimulatedAnnealingFileMagager("quad") { SALoopCount = 3, EstimatorLoopCount = 40, UpdateParametersCount = 3 };
+				// A cost limit of 0 takes a new start only where it costs less: with the default 0.5 a
+				// start may cost up to 1.5 times as much, and both saved results can lie above 8.
+				var annealing = new SimulatedAnnealingFileMagager("quad") { SALoopCount = 3, EstimatorLoopCount = 40, UpdateParametersCount = 3, TempretureCostLimit = 0 };
 				annealing.IO.Directory = directory;
 				function.SimplexSimulatedAnnealing(annealing);
 				Assert.Contains(directory.GetFiles(), f => f.Name.StartsWith("_initial-cost-8"));
