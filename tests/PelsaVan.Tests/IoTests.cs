@@ -254,7 +254,11 @@ namespace PelsaVan.Tests
 		static HttpListener Serve(IDictionary<string, string> pages, out Uri root)
 		{
 			var listener = new HttpListener();
-			var port = new Random().Next(20000, 40000);
+			// A port the system hands out as free, not one drawn at random that may be in use.
+			var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
 			root = new Uri("http://localhost:" + port + "/");
 			listener.Prefixes.Add(root.AbsoluteUri);
 			listener.Start();
