@@ -194,10 +194,13 @@ namespace PelsaVan.Tests
 			var bmp = plot.CreateBitmapImage();
 			Assert.True(bmp.Size.Width > 50 && bmp.Size.Height > 50, bmp.Size.ToString());
 			Assert.True(Inked(bmp) > 100);
-			// libgdiplus records no EMF bytes; the metafile is still open to drawing and the chart lays out on it as on the bitmap
-			var meta = plot.CreateMetaImage();
-			Assert.True(meta.IsEditable);
-			Assert.Equal(bmp.Size, Size.Truncate(plot.Draw(meta.Graphics)));
+			// libgdiplus records no EMF bytes; the metafile is still open to drawing and the chart lays out on it as on the bitmap.
+			// Disposed here: left to the finalizer, its Graphics may be deleted after its Metafile and crash libgdiplus.
+			using (var meta = plot.CreateMetaImage())
+			{
+				Assert.True(meta.IsEditable);
+				Assert.Equal(bmp.Size, Size.Truncate(plot.Draw(meta.Graphics)));
+			}
 			Assert.InRange(((ImageData)plot).GetImageSize().Width, bmp.Size.Width, bmp.Size.Width + 1);
 		}
 
