@@ -176,6 +176,7 @@ namespace PelsaVan.Tests
 			menu.Rename();
 			Func<string[]> names = () => Directory.GetFiles(_root).Select(Path.GetFileName).OrderBy(n => n).ToArray();
 			var renamed = names();
+			Assert.Equal(new[] { "a.txtX", "b.txtY" }, renamed);
 			Assert.Equal(renamed, Lines(menu).OrderBy(n => n));
 			menu.Rename();
 			Assert.Equal(renamed, names());

@@ -17,7 +17,7 @@ namespace PelsaVan.Windows.Forms
 			_base.InvokeFreezing(() =>
 			{
 				if (changedText != null)
-					_base.Text = changedText.Text;
+					_base.Text = _new_line == "\n" ? changedText.Text.Replace("\r\n", "\n") : changedText.Text;
 				if (selection.IsValid)
 					if (IndexRange.FromLength((changedText != null ? changedText.Text : _base.Text).Length).Contains(selection))
 						_base.Select(selection.Start, selection.Length);
