@@ -22,7 +22,7 @@ namespace PelsaVan.Analysis
 				clusters_1[i * clusters_1.Length / data.Count].Enqueue(i);
 			var centers = clusters_1.Select(indexes => center(indexes.Select(i => data[i]))).ToArray();
 
-			Func<IEnumerable<Cluster<T, TCenter>>> act = () => clusters_1.Zip(centers, (indexes, c) => new Cluster<T, TCenter>(c, indexes.Select(i => data[i]), distance));
+			Func<IEnumerable<Cluster<T, TCenter>>> act = () => clusters_1.Zip(centers, (indexes, c) => new Cluster<T, TCenter>(c, indexes.Select(i => data[i]).ToArray(), distance)).ToArray();
 			yield return act();
 
 			while (true)
