@@ -88,7 +88,7 @@ namespace PelsaVan.Analysis
             _distance = distance ?? DefaultDistance();
             _aggregator = aggregator ?? DefaultAggregator();
 
-            Checker.ArgumentTrue(_aggregator != null);
+            Checker.ArgumentTrue(_distance != null);
             Checker.ArgumentTrue(_aggregator != null);
         }
 
