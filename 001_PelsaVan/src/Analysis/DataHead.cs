@@ -86,11 +86,11 @@ namespace PelsaVan.Analysis
                 case "data":
                     return typeof(byte);
                 case "char":
-                // "short" maps to char, not Int16, which matches the two-byte size rather than the
-                // signed meaning.
-                case "short":
                 case "character":
                     return typeof(char);
+                // "short" maps to Int16, the signed 16-bit integer.
+                case "short":
+                    return typeof(short);
                 case "int":
                 case "int32":
                 case "integer":
