@@ -121,6 +121,7 @@ namespace PelsaVan.Analysis.Estimation
             // _decented is built once in the constructor as Previous plus Decent, so assigning it
             // takes the step from the stored previous point.
             _current.Assign(_decented);
+            ParametersAssignCurrent();
             _result.CompositeBase.MakeGradientVector(_grad, _epsilon_mul, _epsilon_add);
             _decent_prev.Assign(_decent);
 
@@ -130,6 +131,7 @@ namespace PelsaVan.Analysis.Estimation
             {
                 UpdateDecentVector();
                 _current.Assign(_decented);
+                ParametersAssignCurrent();
                 _result.CompositeBase.MakeGradientVector(_grad, _epsilon_mul, _epsilon_add);
                 _prev.Assign(_current);
                 _decent_prev.Assign(_decent);
@@ -157,7 +159,7 @@ namespace PelsaVan.Analysis.Estimation
             var len = _f.x0;
             for (int i = 0; i < _decent.Dim; ++i)
                 len = _f.add(len, _f.mul(_decent[i], _decent[i]));
-            return _f.Compare(len, _threshold) < 0;
+            return _f.Compare(len, _threshold) >= 0;
         }
     }
 }
