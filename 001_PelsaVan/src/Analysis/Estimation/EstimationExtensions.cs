@@ -1023,7 +1023,7 @@ namespace PelsaVan.Analysis.Estimation
 			Checker.NotNull(function, 1);
 			T value = OperationInfo.Zero<T>();
 			ICostMinimizingFunctionWithInnerEstimator<T> within = function as ICostMinimizingFunctionWithInnerEstimator<T>;
-			var saves = saveParameterValues ? function.Parameters.ToArray() : null;
+			var saves = saveParameterValues ? function.Parameters.Select(p => p.Value).ToArray() : null;
 			try
 			{
 				for (int i = 0; i < function.Parameters.Dim; i++)
@@ -1040,7 +1040,7 @@ namespace PelsaVan.Analysis.Estimation
 				{
 					for (int i = 0; i < saves.Length; i++)
 					{
-						function.Parameters[i].Value = saves[i].Value;
+						function.Parameters[i].Value = saves[i];
 					}
 				}
 			}
