@@ -11,8 +11,8 @@ namespace PelsaVan.Analysis.Estimation
     {
         /// <summary>
         /// Places the four golden-section points a &lt; b &lt; c &lt; d across [InitialValue,
-        /// InitialValue + Interval]; it yields nothing, so the caller must drive the update loop
-        /// after reading these.
+        /// InitialValue + Interval], then evaluates the ends and both interior points, so the
+        /// update loop starts from known costs.
         /// </summary>
         protected override IEnumerable<CostLoopMinimizationState> MinimizationCore
         {
@@ -22,7 +22,12 @@ namespace PelsaVan.Analysis.Estimation
                 _b = _f.add(InitialValue, _f.mul(__gold_ratio_s, Interval));
                 _c = _f.add(InitialValue, _f.mul(__gold_ratio, Interval));
                 _d = _f.add(InitialValue, Interval);
-                yield break;
+                foreach (var state in UpdatingLoopCoreInitialize())
+                    yield return state;
+                foreach (var state in UpdateParameterAndCost(true))
+                    yield return state;
+                foreach (var state in UpdateParameterAndCost(false))
+                    yield return state;
             }
         }
 
@@ -231,6 +236,7 @@ namespace PelsaVan.Analysis.Estimation
                 // the refinement is skipped.
                 if (_grater_than(_values[mid], value_of_cur))
                 {
+                    _method.MinimizeCost = value_of_cur;
                     yield return CostLoopMinimizationState.CostUpdated;
                     yield break;
                 }
