@@ -86,9 +86,9 @@ namespace PelsaVan.Analysis.Estimation
 		/// </summary>
 		NewtonsMethod = DecentMethod | HessianDiverse,
 		/// <summary>
-		/// Same value as NewtonsMethod; HessianLevenbergMarquardt is not set here.
+		/// NewtonsMethod with HessianLevenbergMarquardt set.
 		/// </summary>
-		NewtonsMethodLevenbergMarquardt = NewtonsMethod,
+		NewtonsMethodLevenbergMarquardt = NewtonsMethod | HessianLevenbergMarquardt,
 		/// <summary>
 		/// 準ニュートン法。
 		/// </summary>
