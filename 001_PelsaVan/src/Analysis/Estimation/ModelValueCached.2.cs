@@ -137,15 +137,15 @@ namespace PelsaVan.Analysis.Estimation
             {
                 var delay = Math.Abs(_delay.Value);
                 var i0 = index - groupStart - (int)Math.Floor(delay);
-                // Clamps i0 so that i0+1 stays within the group; for example, groupCount 10 keeps
-                // i0 at most 8.
-                i0 = Math.Min(groupCount - 2, i0.LimitMin(0));
+                // Clamps i0 so that i0-1 and i0 stay within the group; for example, groupCount 10
+                // keeps i0 between 1 and 9.
+                i0 = Math.Min(groupCount - 1, i0.LimitMin(1));
                 i0 += groupStart;
-                // What remains of delay is the interpolation weight between Data[i0] and
-                // Data[i0+1]; for example, index 5 with delay 2.3 gives i0 3 and weight 0.3.
+                // What remains of delay is the interpolation weight between Data[i0-1] and
+                // Data[i0]; for example, index 5 with delay 2.3 gives i0 3 and weight 0.3.
                 delay -= index - i0;
 
-                SetValue(delay * Data[i0] + (1.0 - delay) * Data[i0 + 1]);
+                SetValue(delay * Data[i0 - 1] + (1.0 - delay) * Data[i0]);
             }
         }
 
