@@ -66,7 +66,7 @@ namespace PelsaVan.Analysis.Graphs
 
 			return Graph<T, T>.BuildGraph(
 				nodeRecords: node_names.Select((name, i) => new Graph<T, T>.Node.Scheme(name, matrix[i, i])),
-				edgeRecords: node_names.SelectMany((name_i, i) => Enumerable.Range(0, tensor_dimention).Where(j => validValue(matrix[i, j])).Select(j => new Graph<T, T>.Edge.Scheme(name_i + "->" + node_names[j], matrix[i, j], name_i, node_names[j])))
+				edgeRecords: node_names.SelectMany((name_i, i) => Enumerable.Range(0, tensor_dimention).Where(j => j != i && validValue(matrix[i, j])).Select(j => new Graph<T, T>.Edge.Scheme(name_i + "->" + node_names[j], matrix[i, j], name_i, node_names[j])))
 			);
 		}
 	}
