@@ -382,14 +382,22 @@ namespace PelsaVan.Analysis
         {
             var deltaL = this._f.sub(edge.Destination.X, edge.Origin.X); // width
             var deltaY = this._f.sub(edge.Destination.Y, edge.Origin.Y); // height
+            if (this._f.Compare(deltaY, this._f.x0) == 0)
+            {
+                return this._f.@add(edge.Origin.X, this._f.div(remain, edge.Origin.Y));
+            }
             var k = this._f.div(deltaY, deltaL);
             var _2y1 = this._f.mul(this._f.p2, edge.Origin.Y);
             var _8s = this._f.mul(this._f.Info.ConstInt(-8), remain);
             // This solves k/2·x² + y1·x = remain. The square root is sqrt(4y1² + 8k·remain) =
             // 2·sqrt(y1² + 2k·remain).
             var target = this._f.sqrt(this._f.sub(this._f.mul2(_2y1), this._f.mul(k, _8s)));
+            if (this._f.Compare(this._f.@add(edge.Origin.Y, edge.Destination.Y), this._f.x0) < 0)
+            {
+                target = this._f.n(target);
+            }
 
-            // x equals (−2y1 + root)/(2k). For example, y1=1, k=2 and remain=2 give (−2+6)/4 = 1.
+            // x equals (−2y1 ± root)/(2k), the root taking the sign of the edge's values. For example, y1=1, k=2 and remain=2 give (−2+6)/4 = 1.
             var x = this._f.div(this._f.@add(this._f.n(_2y1), target), this._f.mul(this._f.p2, k));
 
             return this._f.@add(edge.Origin.X, x);
@@ -406,6 +414,11 @@ namespace PelsaVan.Analysis
             }
 
             if (this.Count == 0)
+            {
+                return;
+            }
+
+            if (this._f.Info.IsSameValue(value, 0))
             {
                 return;
             }
