@@ -118,7 +118,7 @@ namespace PelsaVan.Analysis
                     // StepLength is at least 1 here, so a length of 0 is reached only through
                     // Abort.
                     _step_length = value.LimitMin(1);
-                    _step = value.Limit(_step, _step_length - 1);
+                    _step = _step.Limit(0, _step_length - 1);
                     _remaining_period = _estimate_remaining_period.Invoke(CurrentStep, TotalStep, StartTime);
                     UpdatedCore(UpdatedState.StepLengthChanged);
                 }
