@@ -24,7 +24,7 @@ namespace PelsaVan.Analysis
 
 		public override int Next()
 		{
-			return (int)NextInt64();
+			return (int)(NextInt64() & int.MaxValue);
 		}
 
 		public sealed override int Next(int maxValue)
@@ -207,6 +207,11 @@ namespace PelsaVan.Analysis
 		/// <returns></returns>
 		public sealed override int Next()
 		{
+			return (int)(NextUInt32() & __lower_mask);
+		}
+
+		private uint NextUInt32()
+		{
 			if (_mti >= __n)
 			{
 				int k;
@@ -221,7 +226,7 @@ namespace PelsaVan.Analysis
 			y ^= (y <<  7) & 2636928640u; // 0x9d2c5680
 			y ^= (y << 15) & 4022730752u; // 0xefc60000
 			y ^= (y >> 18);
-			return (int)y;
+			return y;
 		}
 
 		/// <summary>
@@ -233,8 +238,8 @@ namespace PelsaVan.Analysis
 			// Two 32-bit outputs are joined, first as the high half and second as the low half;
 			// the masks stop sign extension of the low half.
 			return
-				((long)this.Next() << __bits & unchecked((long)0xFFFFFFFF00000000)) |
-				(this.Next() & (long)0xFFFFFFFF);
+				((long)this.NextUInt32() << __bits & unchecked((long)0xFFFFFFFF00000000)) |
+				(this.NextUInt32() & (long)0xFFFFFFFF);
 		}
 	}
 }
