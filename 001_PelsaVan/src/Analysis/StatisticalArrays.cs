@@ -477,6 +477,7 @@ namespace PelsaVan.Analysis
 			_x = copy._x;
 			_y = copy._y;
 			_data_count = copy._data_count;
+			_valid_data_count = copy._valid_data_count;
 		}
 		#endregion
 		#region Inherites
@@ -536,13 +537,13 @@ namespace PelsaVan.Analysis
 							.Select( ( pair ) =>
 							{
 								// A weight of zero or less marks a row as invalid. Its weight
-								// becomes zero, so it adds nothing to the weighted sums, and it is
+								// and values become zero, so it adds nothing to the sums, and it is
 								// not counted in ValidDataCount.
 								bool isValid = f.Compare( pair.Item3, f.x0 ) > 0;
 								return new
 								{
-									x = pair.Item1,
-									y = pair.Item2,
+									x = ( isValid ) ? pair.Item1 : f.x0,
+									y = ( isValid ) ? pair.Item2 : f.x0,
 									xy = ( isValid ) ? pair.Item3 : f.x0,
 									_count = ( isValid ) ? 1 : 0
 								};
@@ -806,7 +807,8 @@ namespace PelsaVan.Analysis
 			/// <summary>
 			/// Scaling X by a and Y by b, with weight factor w, gives these results. Averages
 			/// become a·mean. Fluctuations become w·a²·S, for example a=2, w=3, S=5 gives 60. The
-			/// correlation is copied unchanged, because the scale factors cancel in Sxy/√(Sxx·Syy).
+			/// correlation keeps its magnitude, because the scale factors cancel in Sxy/√(Sxx·Syy),
+			/// and changes sign when a·b is negative.
 			/// </summary>
 			protected sealed override bool Update( T[] average, T[] fluctuation, T[,] correlation, ref T totalWaight )
 			{
@@ -817,9 +819,10 @@ namespace PelsaVan.Analysis
 				average[1] = f.mul( _mul_y, ave[1] );
 				fluctuation[0] = f.mul( _mul_w, f.mul( f.mul2( _mul_x ), fol[0] ) );
 				fluctuation[1] = f.mul( _mul_w, f.mul( f.mul2( _mul_y ), fol[1] ) );
+				T sign = ( f.Compare( f.mul( _mul_x, _mul_y ), f.x0 ) < 0 ) ? f.n1 : f.p1;
 				correlation[0,0] = cor[0,0];
-				correlation[0,1] = cor[0,1];
-				correlation[1,0] = cor[1,0];
+				correlation[0,1] = f.mul( sign, cor[0,1] );
+				correlation[1,0] = f.mul( sign, cor[1,0] );
 				correlation[1,1] = cor[1,1];
 				totalWaight = f.mul( _mul_w, _base.TotalWaight );
 				return true;
@@ -839,7 +842,7 @@ namespace PelsaVan.Analysis
 			}
 			public sealed override StatisticalValuesCore<T> Clone()
 			{
-				var ret = new MementoSelected( this, _mul_x, _mul_y, _mul_w );
+				var ret = new MementoSelected( _base, _mul_x, _mul_y, _mul_w );
 				return ret;
 			}
 			#endregion
@@ -938,7 +941,8 @@ namespace PelsaVan.Analysis
 			// source.
 			_columns = copy._columns.Select( col => col.ToDataVector() ).ToArray();
 			_arrays = _columns.Select( col => col.ToArrayCast<double>() ).ToArray();
-			_data_count = _columns[0].Dim;
+			_data_count = copy._data_count;
+			_data_count_max = copy._data_count_max;
 
 		}
 
