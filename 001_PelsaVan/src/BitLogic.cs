@@ -1086,7 +1086,7 @@ namespace PelsaVan
         {
           int lans = rans;
           int gans = bits;
-          yield return ((long)gans << 32) | lans;
+          yield return ((long)gans << 32) | (lans & LoMask32);
           bit = 0;
           continue;
         }
