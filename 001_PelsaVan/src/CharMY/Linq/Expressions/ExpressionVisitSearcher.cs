@@ -283,9 +283,9 @@ namespace PelsaVan.Linq.Expressions
         {
             if (node == null)
                 return base.VisitMember(node);
-            if (node.Type.IsInterface || node.Type.IsClass)
+            if ((node.Type.IsInterface || node.Type.IsClass) && !node.ContainsFreeParameter())
             {
-                // A reference-typed member is evaluated here. If its value is null it is replaced
+                // A reference-typed member without free parameters is evaluated here. If its value is null it is replaced
                 // by a null constant of the same type, so the tree keeps its static type.
                 if (node.ToValue() == null)
                 {
@@ -426,6 +426,8 @@ namespace PelsaVan.Linq.Expressions
             // An unchanged result means this tail position held no self call, so it returns its
             // value. A changed result is an assignment sequence, and it must not return so that
             // the loop repeats.
+            if (node == null)
+                return System.Linq.Expressions.Expression.Return(this._return_label);
             if (ReferenceEquals(result, node))
                 result = System.Linq.Expressions.Expression.Return(this._return_label, result, node.Type);
             return result;
@@ -440,14 +442,15 @@ namespace PelsaVan.Linq.Expressions
             // An argument that is the very same parameter needs no assignment, so it yields null
             // and Where() drops it. The remaining assignments rebind the parameters, and the loop
             // built in VisitStart then runs the body again in place of the recursive call.
-            var exprs = node.Arguments.Select((arg, i) => ReferenceEquals(arg, this._parameters[i]) ? null : System.Linq.Expressions.Expression.Assign(this._parameters[i], arg)).Where().ToArray();
+            var temps = node.Arguments.Select((arg, i) => ReferenceEquals(arg, this._parameters[i]) ? null : System.Linq.Expressions.Expression.Variable(this._parameters[i].Type)).ToArray();
+            var exprs = node.Arguments.Select((arg, i) => temps[i] == null ? null : System.Linq.Expressions.Expression.Assign(temps[i]!, arg)).Concat(temps.Select((temp, i) => temp == null ? null : System.Linq.Expressions.Expression.Assign(this._parameters[i], temp))).Where().ToArray();
             this._convert_invokation = true;
             switch (exprs.Length)
             {
             case 0: return System.Linq.Expressions.Expression.Empty();
             case 1: return exprs[0];
             default:
-                var exWrap = System.Linq.Expressions.Expression.Block(exprs);
+                var exWrap = System.Linq.Expressions.Expression.Block(temps.Where(temp => temp != null)!, exprs);
                 return exWrap;
             }
         }
@@ -501,8 +504,8 @@ namespace PelsaVan.Linq.Expressions
 
         protected override Expression VisitTry(TryExpression node)
         {
-            // Body, handler bodies, finally and fault are each rewritten as tail positions.
-            var result = node.Update(this.VisitToReturn(node.Body), node.Handlers.Select((@catch) => @catch.Update(@catch.Variable, @catch.Filter, this.VisitToReturn(@catch.Body))), this.VisitToReturn(node.Finally), this.VisitToReturn(node.Fault));
+            // Body and handler bodies are each rewritten as tail positions; finally and fault are kept as they are.
+            var result = node.Update(this.VisitToReturn(node.Body), node.Handlers.Select((@catch) => @catch.Update(@catch.Variable, @catch.Filter, this.VisitToReturn(@catch.Body))), node.Finally, node.Fault);
             return result;
         }
 
