@@ -410,7 +410,7 @@ namespace PelsaVan.Collections.Generic
         /// </summary>
         public static IEnumerable GetValues(this System.Array array)
         {
-            var dimensions = array.GetDimensions().ToArray();
+            var dimensions = array.GetDimensions().Reverse().ToArray();
             return dimensions.Length == 0 ? Enumerable.Empty<object>() : GetValuesCheck(array.GetEnumerator(), dimensions, dimensions.Length - 1);
         }
 
