@@ -80,16 +80,23 @@ namespace PelsaVan.Collections.Generic
 		#region GetValuesCheck
 		public static IEnumerable<object> GetValuesCheck(this IEnumerator enumor, int[] dim)
 		{
-			// Starts from the last dimension, so for dim {2,3} the outer level has 3 groups of 2.
+			// Starts from the last entry of dim, so dim lists the innermost dimension first; for dim
+			// {2,3} the outer level has 3 groups of 2.
 			return enumor.GetValuesCheck(dim, dim.Length - 1);
 		}
 
 		public static IEnumerable<object> GetValuesCheck(this IEnumerator enumor, int[] dim, int rank)
 		{
-			// Each level yields a nested sequence rather than values, and no level stops at rank
-			// below zero; indexing dim[-1] throws once that level is enumerated.
+			// Each level above rank 0 yields a nested sequence; rank 0 yields the values read
+			// from the enumerator.
 			for (int i = 0; i < dim[rank]; i++)
-				yield return enumor.GetValuesCheck(dim, rank - 1);
+				if (rank == 0)
+				{
+					if (enumor.MoveNext())
+						yield return enumor.Current;
+				}
+				else
+					yield return enumor.GetValuesCheck(dim, rank - 1);
 		}
 		#endregion
 
@@ -106,7 +113,7 @@ namespace PelsaVan.Collections.Generic
 		public static IEnumerable<object> GetValuesWeak(this IEnumerable array)
 		{
 			// The cast to Array throws for any IEnumerable that is not an array.
-			return array.GetEnumerator().GetValuesCheck(((Array)array).GetDimensionEnum().ToArray());
+			return array.GetEnumerator().GetValuesCheck(((Array)array).GetDimensionEnum().Reverse().ToArray());
 		}
 		#endregion
 
