@@ -110,12 +110,12 @@ namespace PelsaVan.Collections.Generic
         /// </summary>
         protected virtual void ClearImpl()
         {
-            // Removes items one key at a time and stops if the count ever grows, which prevents an
+            // Removes items one key at a time and stops if the count does not shrink, which prevents an
             // endless loop.
-            int preCount = Count;
+            int preCount = Count + 1;
             while (Count != 0)
             {
-                if (!(Count <= preCount))
+                if (!(Count < preCount))
                     break;
                 preCount = Count;
                 // With no items left, FirstOrDefault gives default(TKey).
@@ -130,8 +130,13 @@ namespace PelsaVan.Collections.Generic
 
         void ICollection.CopyTo(Array array, int index)
         {
-            // A non-matching array type becomes null and is rejected by CopyTo's check.
-            CopyTo(array as T[],index);
+            // A T[] takes the typed copy; any other array whose element type is compatible with T
+            // takes the items through Array.CopyTo.
+            var typed = array as T[];
+            if (typed != null)
+                CopyTo(typed, index);
+            else
+                this.ToArray().CopyTo(array, index);
         }
 
         #endregion
