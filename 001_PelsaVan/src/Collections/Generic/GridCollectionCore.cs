@@ -497,7 +497,7 @@ namespace PelsaVan.Collections.Generic
             // The inserted line is converted lazily with Select. Each element is converted only
             // when the core enumerates it, and a converter error surfaces at that point.
             _core.ReturnAs<IGridCollectionColumns<IEnumerable<TCore>>>()
-                .InsertColumn(index, newLine.Select<T, TCore>(_converter.Convert));
+                .InsertColumn(index, newLine == null ? null : newLine.Select<T, TCore>(_converter.Convert));
         }
 
         protected override void ColumnRemoveImpl(int index)
@@ -508,7 +508,7 @@ namespace PelsaVan.Collections.Generic
         protected override void RowInsertImpl(int index, IEnumerable<T> newLine)
         {
             _core.ReturnAs<IGridCollectionRows<IEnumerable<TCore>>>()
-                .InsertRow(index, newLine.Select<T, TCore>(_converter.Convert));
+                .InsertRow(index, newLine == null ? null : newLine.Select<T, TCore>(_converter.Convert));
         }
 
         protected override void RowRemoveImpl(int index)
