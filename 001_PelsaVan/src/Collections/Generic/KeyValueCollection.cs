@@ -439,9 +439,9 @@ namespace PelsaVan.Collections.Generic
                 }
                 else
                 {
-                    // When the owner cannot be written to, the key is removed instead of being
+                    // When the owner cannot be written to, the base implementation handles the
                     // set.
-                    base.RemoveImpl(key);
+                    base.SetImpl(key, value);
                 }
             }
             #endregion
