@@ -610,7 +610,7 @@ namespace PelsaVan.Collections.Generic
                 ReadOnlySearchTree<T> readOnlySearchTree = this.SearchAndRemove0(self.Upper, new Func<ReadOnlySearchTree<T>, int>(ReadOnlySearchTree<T>.IsMin), out lackOfBlack);
                 // The old Upper is not changed by the removal, so its MinNode still gives the item
                 // just taken out of the rebuilt copy.
-                ReadOnlySearchTree<T> readOnlySearchTree2 = this.BalanceBlackAndCreateParent0(self.Upper.MinNode.Item, self.Red, self.Lower, readOnlySearchTree, false, ref lackOfBlack);
+                ReadOnlySearchTree<T> readOnlySearchTree2 = this.BalanceBlackAndCreateParent0(self.Upper.MinNode.Item, self.Red, readOnlySearchTree, self.Lower, false, ref lackOfBlack);
                 return readOnlySearchTree2;
             }
             else
@@ -874,7 +874,7 @@ namespace PelsaVan.Collections.Generic
 		{
 			get
 			{
-				return (this.Lower == null ? 0 : this.Lower.Count) + (this.Upper == null ? 0 : this.Upper.Count);
+				return 1 + (this.Lower == null ? 0 : this.Lower.Count) + (this.Upper == null ? 0 : this.Upper.Count);
 			}
 		}
 
