@@ -320,6 +320,9 @@ namespace PelsaVan.Collections.Generic
             node.Remove();
             _count--;
 
+            if (_distinct_checker != null)
+                _distinct_checker.Remove(node.Value);
+
             if (_tree[key].Count == 0)
                 _tree.Remove(key);
 
@@ -333,6 +336,9 @@ namespace PelsaVan.Collections.Generic
             var node = _tree[key].Last;
             node.Remove();
             _count--;
+
+            if (_distinct_checker != null)
+                _distinct_checker.Remove(node.Value);
 
             if (_tree[key].Count == 0)
                 _tree.Remove(key);
