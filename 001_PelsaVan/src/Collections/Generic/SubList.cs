@@ -217,21 +217,23 @@ namespace PelsaVan.Collections.Generic {
             throw Checker.NotSupported(2);
         }
         /// <summary>
-        /// Removes the first key one at a time. The loop stops once Count rises or reaches zero,
-        /// and the final check throws if any entries are still there.
+        /// Removes the first key one at a time. The loop stops once Count rises, reaches zero or a removal
+        /// fails, and the final check throws if any entries are still there.
         /// </summary>
         protected virtual void ClearImpl() {
             var pre = this.Count;
             while (0 < this.Count && this.Count <= pre) {
                 pre = this.Count;
                 var candicate = this.Select(this.KeySelector).FirstOrDefault();
-                this.RemoveImpl(candicate);
+                if (!this.RemoveImpl(candicate)) { break; }
             }
             Checker.StateTrue(this.Count == 0);
         }
         void System.Collections.ICollection.CopyTo(Array array, int index) {
-            // A non-T[] array becomes null here.
-            this.CopyTo(array as T[], index);
+            // A T[] takes the typed copy; any other array whose element type is compatible with T
+            // takes the items through Array.CopyTo.
+            var typed = array as T[];
+            if (typed != null) { this.CopyTo(typed, index); } else { this.ToArray().CopyTo(array, index); }
         }
         public bool IsSynchronized {
             get {
