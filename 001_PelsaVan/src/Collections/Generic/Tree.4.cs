@@ -19,9 +19,9 @@ namespace PelsaVan.Collections.Generic
 
 			factory = (id) =>
 			{
-				// A sub-ID missing from the input throws here, since dict_tree holds only input
-				// IDs; the else branch below is reached only for such IDs.
-				if (dict_tree[id] != null)
+				// A sub-ID missing from the input has no entry in dict_tree until built, since it
+				// holds only input IDs; the else branch below is reached only for such IDs.
+				if (dict_tree.ContainsKey(id) && dict_tree[id] != null)
 					return dict_tree[id];
 
 				Tree<TItem>[] branches_ary = null;
