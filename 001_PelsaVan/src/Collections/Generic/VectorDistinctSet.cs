@@ -124,7 +124,7 @@ namespace PelsaVan.Collections.Generic
         /// <param name="index">探す索引です。</param>
         public bool ContainsIndex(int index)
         {
-            if (index < 0 || _array.Length <= index)
+            if (index < 0 || _array.Length <= index || _array[index] == null)
                 return false;
             int i;
             // A slot holds a value only if the reverse index maps its content back to this same
@@ -260,7 +260,7 @@ namespace PelsaVan.Collections.Generic
         {
             if (i < 0 || _array.Length <= i || j < 0 || _array.Length <= j || i == j)
                 return false;
-            if(!_indexes.ContainsKey(_array[i]) || (!_indexes.ContainsKey(_array[j])))
+            if(!ContainsIndex(i) || (!ContainsIndex(j)))
             {
                 return false;
             }
@@ -290,7 +290,7 @@ namespace PelsaVan.Collections.Generic
             int j;
             // Assigning a value already stored elsewhere clears its old slot, keeping each value
             // in one slot only.
-            if (_indexes.TryGetValue(value, out j))
+            if (value != null && _indexes.TryGetValue(value, out j))
             {
                 _array[j] = _default;
             }
@@ -298,7 +298,8 @@ namespace PelsaVan.Collections.Generic
             {
                 _indexes.Remove(_array[index]);
             }
-            _indexes[value] = index;
+            if (value != null)
+                _indexes[value] = index;
             _array[index] = value;
             OnUpdated();
         }
