@@ -138,8 +138,8 @@ namespace PelsaVan.ComponentModel
 			sin = Function.Sin;
 			cos = Function.Cos;
 			tan = Function.Tan;
-			asin = Function.Acos;
-			acos = Function.Asin;
+			asin = Function.Asin;
+			acos = Function.Acos;
 			atan = Function.Atan;
 			sinh = Function.Sinh;
 			cosh = Function.Cosh;
