@@ -33,12 +33,12 @@ namespace PelsaVan.ComponentModel
 		{
 			format = format ?? InputFormat;
 			var style = format.Style.Original();
-			return TryParseBase(s, style, null, out result);
+			return TryParseBase(s, style, format.Format, out result);
 		}
 
 		public override string ToString(T value, NumberFormat format)
 		{
-			var _value = NumberFormatOptions.FormatText(format, IsInteger, false, false);
+			var _value = NumberFormatOptions.FormatText(format ?? InputFormat, IsInteger, false, false);
 
 			return ToStringBase(value, _value, (format ?? InputFormat).Format);
 		}
@@ -205,7 +205,7 @@ namespace PelsaVan.ComponentModel
 				}
 				// This sign uses the negative flag taken before Abs was applied, so FormatAbs
 				// together with SignStricted still shows the sign of the original value.
-				if (format.Style.SignStricted())
+				if (format.Style.SignStricted() && !result.StartsWith(format.Format.NegativeSign))
 					// 符号をいつもつける
 					result = (negative ? "-" : "+") + result;
 			}
