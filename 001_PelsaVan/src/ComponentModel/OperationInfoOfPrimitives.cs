@@ -273,10 +273,10 @@ namespace PelsaVan.ComponentModel
 
 			var zero = BaseOperation.ConstInt(0);
 
-			// y * x is negative when the signs differ. Adding π moves the angle into the second or
-			// fourth quadrant. For example, (-1, 1) gives atan(-1) = -π/4, which becomes 3π/4.
-			if (BaseOperation.Compare(sign, zero) < 0)
-				// y と x の符号が異なるので 第2象限 or 第4象限
+			// x is negative in the second and third quadrants. Adding π moves the angle into the
+			// second or third quadrant. For example, (-1, 1) gives atan(-1) = -π/4, which becomes 3π/4.
+			if (BaseOperation.Compare(x, zero) < 0)
+				// x が負なので 第2象限 or 第3象限
 				result = BaseOperation.Add(result, BaseOperation.ConstPI());
 
 			// The final range is [0, 2π) rather than (-π, π]. For example, (1, -1) gives -π/4,
@@ -320,9 +320,8 @@ namespace PelsaVan.ComponentModel
 		protected TComplex ComplexFromParts(TComplex real, TComplex imaginary)
 		{
 			// The complex imaginary argument is multiplied by i. If it is a + bi, the result is -b
-			// + ai, and that is added to the real argument. Here it is built as (Imaginary, Real),
-			// so the sign of the new real part depends on those two accessors only.
-			return Add(real, FromParts(Imaginary(imaginary), Real(imaginary)));
+			// + ai, and that is added to the real argument. Here it is built as (-Imaginary, Real).
+			return Add(real, FromParts(BaseOperation.Multiply(BaseOperation.ConstInt(-1), Imaginary(imaginary)), Real(imaginary)));
 		}
 
 		protected TComplex ComplexFromPolarCoordinates(TComplex magnitude, TComplex phase)
@@ -402,9 +401,9 @@ namespace PelsaVan.ComponentModel
 
 			var result = TryParseCore(r, format, info, out real);
 
-			// The two results are or-ed, so the parse succeeds if either part parses. A part that
+			// The two results are and-ed, so the parse succeeds only if both parts parse. A part that
 			// fails still leaves its out value as set by the base TryParse.
-			result |= TryParseCore(i, format, info, out imaginary);
+			result &= TryParseCore(i, format, info, out imaginary);
 
 			return result;
 		}
