@@ -283,15 +283,13 @@ namespace PelsaVan.ComponentModel
 			int ret;
 			var info = OperationInfo<TKey>.Info;
 			if (info == null)
-				ret = Object.Equals(xKey, yKey) ? 1 : 0;
+				ret = Object.Equals(xKey, yKey) ? 0 : 1;
 			else
-			{
 				ret = info.Compare(xKey, yKey);
-				if (ret != 0) return ret;
-			}
+			if (ret != 0) return ret;
 			var info2 = OperationInfo<TValue>.Info;
 			if (info2 == null)
-				ret |= Object.Equals(xValue, yValue) ? 1 : 0;
+				ret |= Object.Equals(xValue, yValue) ? 0 : 1;
 			else
 				ret |= info2.Compare(xValue, yValue);
 			return ret;
