@@ -36,10 +36,16 @@ namespace PelsaVan.ComponentModel
                     {
                         if (__try_new)
                         {
-                            // The flag is cleared before creation. If CreateInstance throws,
+                            // The flag is cleared after creation. If CreateInstance throws,
                             // creation is never retried and the item stays null.
-                            __try_new = false;
-                            __item = (T)typeof(T).CreateInstance();
+                            try
+                            {
+                                __item = (T)typeof(T).CreateInstance();
+                            }
+                            finally
+                            {
+                                __try_new = false;
+                            }
                         }
                     }
                 }
