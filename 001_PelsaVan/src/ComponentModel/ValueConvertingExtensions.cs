@@ -93,7 +93,7 @@ namespace PelsaVan.ComponentModel
 
 		/// <summary>
 		/// Gives an ordering-shaped result from an equality test. Equal values give 0, and null
-		/// sorts after non-null. Otherwise the hash difference is returned, or 1 if the hashes are
+		/// sorts after non-null. Otherwise the hash comparison is returned, or 1 if the hashes are
 		/// equal, so unequal values never return 0.
 		/// </summary>
 		public static Int32 Compare<T>(this EqualityComparison<T> comparison, T x, T y)
@@ -103,8 +103,8 @@ namespace PelsaVan.ComponentModel
 			else if (y == null) return -1;
 			else
 			{
-				// Hash subtraction can overflow, and only its sign is meaningful.
-				var result = x.GetHashCode() - y.GetHashCode();
+				// Only the sign of the hash comparison is meaningful.
+				var result = x.GetHashCode().CompareTo(y.GetHashCode());
 				if (result != 0) return result;
 				return 1;
 			}
