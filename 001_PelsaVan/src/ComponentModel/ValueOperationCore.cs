@@ -48,7 +48,7 @@ namespace PelsaVan.ComponentModel
         /// <summary>
         /// The dimension hash is XORed with the item hashes, each shifted by its position. Items
         /// pass through Skipping(2, 1) and are capped at 32 so the shift never wraps around.
-        /// Aggregate without a seed throws on an empty sequence.
+        /// Aggregate starts from 0, so an empty sequence leaves the dimension hash alone.
         /// </summary>
         public sealed override int GetHashCode(TItems obj)
         {
@@ -59,7 +59,7 @@ namespace PelsaVan.ComponentModel
                     .Select((v, i) => BitLogic.BitHiShift(v, v, i))
                     .Skipping(2, 1)
                     .Take(32) // 巻戻し防止
-                    .Aggregate(OperationInfo<int>.Info.ExclusiveOr);
+                    .Aggregate(0, OperationInfo<int>.Info.ExclusiveOr);
             return a;
         }
         /// <summary>
