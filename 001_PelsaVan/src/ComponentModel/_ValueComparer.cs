@@ -67,12 +67,13 @@ namespace PelsaVan.ComponentModel
         }
 
         /// <summary>
-        /// Unlike the equality comparer below, a null obj is not guarded here, so a null
-        /// reference-type value throws.
+        /// Equality comes from the ordering, which may call values equal that the type's own hash
+        /// tells apart, so one shared hash is returned; overrides must keep it consistent with
+        /// Equals(T,T).
         /// </summary>
         public virtual int GetHashCode(T obj)
         {
-            return obj.GetHashCode();
+            return 0;
         }
 
         /// <summary>
