@@ -182,7 +182,7 @@ namespace PelsaVan
             (this IEnumerable<TSource> source, Func<TSource, TOuterKey> outerKeySelector, Func<TSource, TInnerKey> innerKeySelector,
             TSource seed, Func<TSource, TSource, TSource> func, Func<TSource, TOuterKey, TInnerKey, TKey> keySelector, CrossComparer2<TOuterKey, TInnerKey> comparer)
         {
-            return source.GroupJoin2(source, outerKeySelector, innerKeySelector, null, seed, func, null)
+            return source.GroupJoin2(source, outerKeySelector, innerKeySelector, null, seed, func, comparer)
                 .AggregateByKey(a => keySelector(a.First(), a.Key.Outer, a.Key.Inner), seed, (s, i, innerKey) => func(s, i));
         }
         public static IDictionary<CrossKey<TOuterKey, TInnerKey>, TSource> AggregateByKey<TSource, TOuterKey, TInnerKey>
