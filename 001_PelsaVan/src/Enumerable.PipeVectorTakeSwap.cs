@@ -44,9 +44,8 @@ namespace PelsaVan
             /// </summary>
             protected sealed override int CountImpl()
             {
-                // Returns takeIndex without checking it against the source length, so the count
-                // can be larger than the number of source elements.
-                return _take_index;
+                // Returns takeIndex limited to the source length.
+                return System.Math.Min(_take_index, _vector.Dim);
             }
         }
     }
