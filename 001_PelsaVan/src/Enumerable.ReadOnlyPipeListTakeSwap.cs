@@ -38,8 +38,8 @@ namespace PelsaVan
             /// </summary>
             protected sealed override int CountImpl()
             {
-                // Returns the take amount as given, without comparing it to list.Count.
-                return _take_index;
+                // Returns the take amount, limited to list.Count.
+                return System.Math.Min(_take_index, _list.Count);
             }
         }
     }
