@@ -37,8 +37,8 @@ namespace PelsaVan
             /// </summary>
             protected sealed override int CountImpl()
             {
-                // The length is the take amount as given, with no comparison to the source length.
-                return _take_index;
+                // The length is the take amount, capped at the source length.
+                return System.Math.Min(_take_index, _vector.Dim);
             }
         }
     }
