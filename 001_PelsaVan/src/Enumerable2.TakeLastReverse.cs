@@ -16,7 +16,7 @@ namespace PelsaVan
         private class TakeLastReverse<TSource> : TakeLastCore<TSource>
         {
             private int _count;
-            private Stack<TSource> _items;
+            private IEnumerable<TSource> _items;
 
             /// <summary>
             /// 初期化メソッド。
@@ -26,6 +26,8 @@ namespace PelsaVan
             public TakeLastReverse(IEnumerable<TSource> items, int count)
                 : base(items, count)
             {
+                _items = items;
+                _count = count;
             }
             /// <summary>
             /// <see cref="GetEnumerator"/>メソッドの実装。
@@ -34,27 +36,27 @@ namespace PelsaVan
             {
                 if (_count >= 0)
                 {
-                    // The stack holds at most _count + 1 items before it is trimmed back. Because
-                    // a stack pops the newest item, this keeps the first _count items, not the
-                    // last ones, and returns them in reverse order.
-                    var items = new Stack<TSource>(_count + 1);
+                    // The queue holds at most _count + 1 items before it is trimmed back. Because
+                    // a queue drops the oldest item, this keeps the last _count items, which are
+                    // then returned in reverse order.
+                    var items = new Queue<TSource>(_count + 1);
                     using (var @enum = _items.GetEnumerator())
                     {
                         while (@enum.MoveNext())
                         {
-                            items.Push(@enum.Current);
+                            items.Enqueue(@enum.Current);
                             // With a count of 0 every push is popped again, which leaves the
                             // result empty.
                             if (items.Count > _count)
                             {
-                                items.Pop();
+                                items.Dequeue();
                             }
                         }
                     }
                     items.TrimExcess();
                     // The result is cached, and _count = -1 marks it as done, so the source is
                     // enumerated only once.
-                    _items = items;
+                    _items = new Stack<TSource>(items);
                     _count = -1;
                 }
                 return _items.GetEnumerator();
