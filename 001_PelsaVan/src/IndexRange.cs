@@ -210,11 +210,11 @@ namespace PelsaVan
         /// <summary> strictly In(parent) </summary>
         public IndexRange After(IndexRange outer)
         {
-            // The rest of outer is measured as outer.Length - Next, so the result runs from Next
-            // up to outer.Length.
-            if (!IsValid || !outer.IsValid || outer.Length - this.Next < 0)
+            // The rest of outer is measured as outer.Next - Next, so the result runs from Next
+            // up to outer.Next.
+            if (!IsValid || !outer.IsValid || outer.Next - this.Next < 0)
                 return Invalid;
-            return new IndexRange(Next, outer.Length - Next);
+            return new IndexRange(Next, outer.Next - Next);
         }
         
         public IndexRange Last(int length)
@@ -273,11 +273,11 @@ namespace PelsaVan
             if (Start <= removing.Start)
             {
                 start = Start;
-                end = Math.Min(End, removing.Start);
+                end = Math.Min(End, removing.Start - 1);
             }
             else if (removing.End <= End)
             {
-                start = Math.Max(Start, removing.End);
+                start = Math.Max(Start, removing.End + 1);
                 end = End;
             }
             else
