@@ -133,16 +133,16 @@ namespace PelsaVan.Linq.Expressions
 			else if (to == typeof(string))
 			{
 				object info = OperationInfo.Info(from);
-				System.Type infoType = OperationInfo.InfoType(to);
+				System.Type infoType = OperationInfo.InfoType(from);
 
 				if (info != null && infoType != null)
 				{
 					// 要求: new OperationInfo.ToString(object, null) を OperationInfo<T>.Info(of type set of InfoType).ToString<T>(T,NumberFormat) に変換　
 					var oneMethod = ModuleInfo.GetMethod(() => OperationInfo<object>.Info.ToString(null, null));
-					var specificMethod = oneMethod.ChangeDeclaringGenerics(to);
+					var specificMethod = oneMethod.ChangeDeclaringGenerics(from);
 
-					// invoke
-					conversion = Expression.Call(Expression.Constant(info, infoType), specificMethod, param, Expression.Constant(null, typeof(NumberFormat)));
+					// invoke with the info's OutputFormat, because ToString rejects a null format
+					conversion = Expression.Call(Expression.Constant(info, infoType), specificMethod, param, Expression.Property(Expression.Constant(info, infoType), "OutputFormat"));
 				}
 			}
 
@@ -1148,9 +1148,9 @@ namespace PelsaVan.Linq.Expressions
 				{
 					var y_const = (ConstantExpression)y;
 
-					// Value.Equals is called on the left value, so a null constant on the left
-					// throws here.
-					if (x_const.Value.Equals(y_const.Value))
+					// Values are compared with object.Equals, so a null constant on either side
+					// is handled.
+					if (object.Equals(x_const.Value, y_const.Value))
 						return 0;
 
 					int diff = 0;
@@ -1428,14 +1428,16 @@ namespace PelsaVan.Linq.Expressions
 
 			foreach (var regexp in regexes)
 			{
+				int offset = 0;
 				foreach (Match match in regexp.Matches(expression))
 				{
 					// The literal is swapped for a placeholder such as _A_, and the generated code
 					// declares that placeholder set to the literal's original text.
 					var val = "_" + NumberFormatOptions.ToExcelColumnLabel(underbarCount++) + "_";
-					// string.Replace changes every copy of the matched text, including copies that
-					// were not matched, such as digits inside a name that a number pattern missed.
-					expression = expression.Replace(match.Value, val);
+					// Only the matched span is replaced; the offset tracks the length change from
+					// earlier replacements.
+					expression = expression.Substring(0, match.Index + offset) + val + expression.Substring(match.Index + offset + match.Length);
+					offset += val.Length - match.Length;
 					code.NextVariableDefinition(null, val).NextAssignment().NextItem(match.Value).EndStatement();
 				}
 			}
