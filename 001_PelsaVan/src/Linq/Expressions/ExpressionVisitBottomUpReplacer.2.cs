@@ -128,9 +128,8 @@ namespace PelsaVan.Linq.Expressions
             // changed type.
             if (Equals(target, node.Target)) return node;
             var value = node.Value;
-            // This dereferences Value, so it assumes the goto carries a value whenever its label
-            // was remapped.
-            if (value.Type != target.Type) value = GetTypeConverter(target.Type).Visit(value);
+            // A goto without a value is rebuilt with the remapped label alone.
+            if (value != null && value.Type != target.Type) value = GetTypeConverter(target.Type).Visit(value);
             if (FaultToConvert) return node;
             var restructed = node.Update(target, value);
             return restructed;
@@ -169,8 +168,8 @@ namespace PelsaVan.Linq.Expressions
                 if (FaultToConvert || (co != null && co.Type != typeof(void))) { _missing = true; return node; }
                 // A change in body type retypes the break label. A remapped break label instead
                 // forces the body to its type.
-                if (!TypeEquals(bo, bo_visit)) br = GetTypeConverter(bo.Type).VisitLabelTargetConvert(br);
-                else if (br != null && (object)br != label_before) bo = GetTypeConverter(br.Type).Visit(bo);
+                if (!TypeEquals(bo, bo_visit)) { bo_visit = bo; br = GetTypeConverter(bo.Type).VisitLabelTargetConvert(br); label_before = br; }
+                else if (br != null && (object)br != label_before) { label_before = br; bo = GetTypeConverter(br.Type).Visit(bo); bo_visit = bo; }
                 else break;
             }
             // Expression.Loop is rebuilt whenever the body type differs from the original.
@@ -366,7 +365,7 @@ namespace PelsaVan.Linq.Expressions
         protected override Expression VisitNew(NewExpression node)
         {
             // A constructor with member mappings is not supported and is marked failed.
-            if (node.Members.Count > 0) { _missing = true; return node; }
+            if (node.Members != null && node.Members.Count > 0) { _missing = true; return node; }
             var converted = VisitMemberTemplate(node.Constructor, null, node.Arguments
                 , (ctor, instance, args) => Expression.New(ctor, args)
                 , (instance, args) => node.Update(args)) ?? node;
@@ -378,7 +377,7 @@ namespace PelsaVan.Linq.Expressions
             var converted = VisitMemberTemplate(node.Indexer, node.Object, node.Arguments
                 , (property, instance, args) => Expression.MakeIndex(instance, property, args)
                 , (instance, args) => node.Update(instance, args)
-                , (instance, args) => node.NodeType != ExpressionType.ArrayIndex ? null : Expression.ArrayIndex(instance, args).ReturnAs<Expression>()) ?? node;
+                , (instance, args) => node.Indexer != null ? null : Expression.ArrayAccess(instance, args).ReturnAs<Expression>()) ?? node;
             return converted;
         }
         #endregion // For method calling
@@ -489,12 +488,12 @@ namespace PelsaVan.Linq.Expressions
                 // NewArrayBounds is not rebuilt and is marked failed.
                 if (node.NodeType == ExpressionType.NewArrayInit && node.Type.IsArray)
                 {
-                    // All elements are converted to their common base type, and the array keeps
-                    // its original rank.
+                    // All elements are converted to their common base type, which becomes the
+                    // element type of the array.
                     var type = expressions.Select(item => item.Type).GetCommonBaseType();
                     expressions = expressions.Select(GetTypeConverter(type).Visit).ToArray();
                     if (FaultToConvert) return node;
-                    var converted = Expression.NewArrayInit(type.ToArray(node.Type.GetArrayRank()), expressions);
+                    var converted = Expression.NewArrayInit(type, expressions);
                     return converted;
                 }
                 _missing = true; return node;
@@ -529,15 +528,17 @@ namespace PelsaVan.Linq.Expressions
             {
                 // The case bodies and the default body are brought to one common type. The default
                 // body is appended after the cases.
-                var new_type = cases.Select(@case => @case.Body).ConcatItem(default_body).Select(ex => ex.Type).GetCommonBaseType();
+                var new_type = cases.Select(@case => @case.Body).ConcatItem(default_body).Where().Select(ex => ex.Type).GetCommonBaseType();
                 default_body = GetTypeConverter(new_type).Visit(default_body);
                 cases = cases.Select(@case => Expression.SwitchCase(GetTypeConverter(new_type).Visit(@case.Body), @case.TestValues)).ToArray();
             }
             if (FaultToConvert) return node;
-            // Switch is rebuilt only when the value type changed, because Update keeps the
-            // original switch type.
+            // Switch is rebuilt when the value type or a non-void body type changed, because
+            // Update keeps the original switch type.
             if (!TypeEquals(value, node.SwitchValue))
                 return Expression.Switch(value, default_body, cases);
+            if (node.Type != typeof(void) && (!TypeEquals(default_body, node.DefaultBody) || !TypeEquals(cases.Select(@case => @case.Body), node.Cases.Select(@case => @case.Body))))
+                return Expression.Switch(value, default_body, node.Comparison, cases);
             return node.Update(value, cases, default_body);
         }
         #endregion // Branch
@@ -565,7 +566,7 @@ namespace PelsaVan.Linq.Expressions
                 catchs = catchs.Select(c => Expression.Catch(c.Variable, converter.Visit(c.Body))).ToArray();
             }
             if (FaultToConvert) return node;
-            var converted = node.Update(body, catchs, fin, fault);
+            var converted = node.Type == typeof(void) || TypeEquals(body, node.Body) ? node.Update(body, catchs, fin, fault) : Expression.MakeTry(body.Type, body, fin, fault, catchs);
             return converted;
         }
         #endregion // Try
