@@ -53,9 +53,9 @@ namespace PelsaVan.Linq.Expressions
             /// </summary>
             public sealed override Expression Visit(Expression node)
             {
-                if (CheckConverted(node)) return node;
+                if (node == null || CheckConverted(node)) return node;
                 var converted = base.Visit(node);
-                if (!CheckConverted(converted)) converted = ExpressionValueConvert(node);
+                if (!CheckConverted(converted)) converted = ExpressionValueConvert(converted);
                 // The owner's flag is checked as well, because a nested visit may have failed even
                 // though this node came out with the right type.
                 if (_owner.FaultToConvert || !CheckConverted(converted))
