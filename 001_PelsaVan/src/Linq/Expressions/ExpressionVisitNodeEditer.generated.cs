@@ -18,9 +18,9 @@ namespace PelsaVan.Linq.Expressions
             // or bitwise Not, pass through unchanged.
             if (node.NodeType == ExpressionType.Not && node.Method != null && node.Method.Name.Contains(ExpressionType.OnesComplement.ToString()))
             {
-                // The operand is not visited before rebuilding, so rewrites inside this subtree
-                // are skipped.
-                return Expression.OnesComplement(node.Operand, node.Method);
+                // The operand is visited before rebuilding, so rewrites inside this subtree
+                // are applied too.
+                return Expression.OnesComplement(Visit(node.Operand), node.Method);
             }
 
             return base.VisitUnary(node);
