@@ -243,15 +243,13 @@ namespace PelsaVan.Linq {
             return true;
           }
 
-          if (!next_item.MoveNext()) {
-            return false;
-          }
+          var has_next_item = next_item.MoveNext();
 
           var patternInnerTemp = go_or_match ? 0 : patternInner + 1;
 
           // In single-result mode the first success ends the search, and the caller's cursor takes
           // this branch's position.
-          if (PatternMatchingCore(addResult, result, patternInnerTemp, ref next_item, next_pattern, singleResult)) {
+          if (has_next_item && PatternMatchingCore(addResult, result, patternInnerTemp, ref next_item, next_pattern, singleResult)) {
             if (singleResult) {
               item = next_item;
 
