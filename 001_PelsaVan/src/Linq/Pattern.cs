@@ -91,7 +91,7 @@ namespace PelsaVan.Linq {
         return base.CheckCore(patternInnerIndex, patternIndex, itemIndex, item);
       }
 
-      if (!_data.ContainsKey(_key) || _data[_key] == null || _data[_key].Count <= patternIndex) {
+      if (!_data.ContainsKey(_key) || _data[_key] == null || _data[_key].Count <= patternInnerIndex) {
         return false;
       }
 
@@ -141,7 +141,7 @@ namespace PelsaVan.Linq {
 
       var result = _data[_key];
 
-      return result;
+      return result ?? Enumerable.Empty<T>();
     }
   }
 }
