@@ -204,11 +204,13 @@ namespace PelsaVan
             get
             {
                 // Assembly.GetEntryAssembly() returns null when called from unmanaged code or some
-                // hosts. In that case the next line fails.
-                Assembly.GetEntryAssembly();
+                // hosts. In that case the property returns false.
+                var entry = Assembly.GetEntryAssembly();
+                if (entry == null)
+                    return false;
                 // This is true only when the entry point itself has STAThreadAttribute. Attributes
                 // set elsewhere are not checked.
-                var res = Assembly.GetEntryAssembly().EntryPoint.Cache().IfNotNull(ep =>
+                var res = entry.EntryPoint.Cache().IfNotNull(ep =>
                             ep.GetCustomAttributes(false).Select(obj => obj.GetType()).Contains(typeof(STAThreadAttribute)), false);
                 return res;
             }
