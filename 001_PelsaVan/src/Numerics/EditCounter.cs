@@ -215,6 +215,9 @@ namespace PelsaVan.Numerics
 				if (me.EditCount > they.EditCount)
 					TypeInference.Swap(ref me, ref they);
 
+				if (they.Contains(me))
+					return they;
+
 				//saw the other part of Merged
 				var newA = they._a.IndependentMerge(me);
 				if (newA != null)
