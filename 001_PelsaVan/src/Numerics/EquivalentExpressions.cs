@@ -65,7 +65,7 @@ namespace PelsaVan.Numerics
 			{
 				result = Expression.Convert( ex, type );
 			}
-			catch ( InvalidCastException )
+			catch ( InvalidOperationException )
 			{
 			}
 			if ( result == null )
@@ -1130,10 +1130,9 @@ namespace PelsaVan.Numerics
 						var result = self.CreateConst( ex1.Add( ex2 ), option );
 						return result;
 					}
-				// A non-constant self can only be equal to a constant other if Expression2.Equals
-				// treats them as equal; when it holds, x + x becomes (1+1)*x.
+				// Two equal non-constant leaves are combined; x + x becomes (1+1)*x.
 				if ( ( option & EquateOptions.CompoundSumToMultiply ) != 0 )
-					if ( ex1.NodeType != ExpressionType.Constant && ex2.NodeType == ExpressionType.Constant && Expression2.Equals( ex1, ex2 ) )
+					if ( ex1.NodeType != ExpressionType.Constant && ex2.NodeType != ExpressionType.Constant && Expression2.Equals( ex1, ex2 ) )
 					{
 						var result = self.Create2Compound( option ).MulOrCompound( self, option );
 						return result;
@@ -1161,10 +1160,10 @@ namespace PelsaVan.Numerics
 					if ( other.ProductList.Select( ( ee, i ) => i == index || ee.MakeExpression().NodeType == ExpressionType.Constant ).All()
 						|| ( option & EquateOptions.CompoundNonConstFactorsToMultiply ) == 0 )
 					{
-						// The product minus the matched factor is built with CreateSum. With one
-						// remaining factor that gives the factor itself, so (rest + 1) * self is
-						// formed.
-						var result = self.CreateSum(
+						// The product minus the matched factor is built with CreateProduct. With
+						// one remaining factor that gives the factor itself, so (rest + 1) * self
+						// is formed.
+						var result = self.CreateProduct(
 								other.ProductList.Where( ( v, i ) => i != index ), option
 							)
 							.AddOrCompound( other.CreateOne( option ), option )
