@@ -20,7 +20,7 @@ namespace PelsaVan.Numerics.Matrixes
         internal Type GetPublicType()
         {
             Type type = this.GetType();
-            while (type.IsNotPublic)
+            while (!type.IsVisible)
                 type = type.BaseType;
             return type;
         }
