@@ -218,18 +218,42 @@ namespace PelsaVan.Numerics.Matrixes
                 // Reset runs again.
                 _selection_changed = true;
                 _swap_level = -1;
-                // _Swap goes through _selected_i, so one and other are positions in selection
-                // order.
-                _Swap(one, other);
+                // one and other are raw positions, so the swap does not go through _selected_i.
+                TypeInference.Swap(ref _indexes[one], ref _indexes[other]);
+                _sigh = -_sigh;
+                _counter.Edited();
             }
         }
         public void Sort(Comparison<int> comparison)
         {
             _selection_changed = true;
             _swap_level = -1;
-            // Sign is not changed here.
+            // Sign follows the parity change made by the sort.
+            int before = _Parity(_indexes);
             _indexes.Sort(comparison);
+            if (before != _Parity(_indexes))
+            {
+                _sigh = -_sigh;
+            }
             _counter.Edited();
+        }
+
+        private static int _Parity(int[] p)
+        {
+            int sign = 1;
+            bool[] seen = new bool[p.Length];
+            for (int i = 0; i < p.Length; i++)
+            {
+                for (int j = i; !seen[j]; j = p[j])
+                {
+                    seen[j] = true;
+                    if (j != i)
+                    {
+                        sign = -sign;
+                    }
+                }
+            }
+            return sign;
         }
 
         /// <summary>
@@ -488,7 +512,7 @@ namespace PelsaVan.Numerics.Matrixes
         }
         int ICollection<KeyValuePair<int, int>>.Count
         {
-            get { return Dim; }
+            get { return _selected_check.Count(c => c); }
         }
         bool ICollection<KeyValuePair<int, int>>.IsReadOnly
         {
