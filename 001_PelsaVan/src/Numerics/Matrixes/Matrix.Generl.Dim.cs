@@ -82,7 +82,7 @@ namespace PelsaVan.Numerics.Matrixes
                 {
                     // The reverse of Log is Power with the same base, so a value written to the
                     // result is raised back to the base to rebuild this element.
-                    var ret = Calculate(newBase, BaseInfo.Log, BaseInfo.Power);
+                    var ret = Calculate(newBase, BaseInfo.Log, (y, b) => BaseInfo.Power(b, y));
                     return ret;
                 }
                 /// <summary>
@@ -91,9 +91,9 @@ namespace PelsaVan.Numerics.Matrixes
                 /// <param name="power">べき数。</param>
                 public Generl.Dim<TDI, TDJ> Power(Generl.Dim<TDI, TDJ> power)
                 {
-                    // The reverse of Power is Log with the same exponent matrix passed as the
-                    // second argument.
-                    var ret = Calculate(power, BaseInfo.Power, BaseInfo.Log);
+                    // The reverse of Power takes the root given by the same exponent matrix
+                    // passed as the second argument.
+                    var ret = Calculate(power, BaseInfo.Power, (y, p) => BaseInfo.Power(y, BaseInfo.Reciprocal(p)));
                     return ret;
                 }
                 /// <summary>
