@@ -456,6 +456,8 @@ namespace PelsaVan.Numerics.Matrixes
             cache[2] = 0;
             cache[1] = 1;
             cache[0] = -1;
+            if (dim < 2)
+                return Indexes2.Invalid;
             return new Indexes2(0, 1);
         }
         internal static Indexes2 IndexMergeSortCore(int dim, ref int[] listA, ref int[] listB, int[] cache, bool comp)
@@ -598,7 +600,8 @@ namespace PelsaVan.Numerics.Matrixes
                 cache[3] = cache[5 + cache[1]];
                 cache[4] = cache[5 + cache[1] + 1];
                 cache[1] += 2;
-                ij = new Indexes2(listA[cache[3]], listA[cache[4]]);
+                if (cache[1] < cache[0])
+                    ij = new Indexes2(listA[cache[3]], listA[cache[4]]);
 
                 if (cache[1] >= cache[0])
                 {
@@ -679,6 +682,8 @@ namespace PelsaVan.Numerics.Matrixes
             cache[2] = 0;
             cache[1] = 1;
             *cache = -1;
+            if (dim < 2)
+                return Indexes2.Invalid;
             return new Indexes2(0, 1);
         }
         /// <summary>
@@ -749,11 +754,11 @@ namespace PelsaVan.Numerics.Matrixes
                 if (*pars == 1)
                 {
                     var
-                        idiv = (*j - *ii_1) / 2;
+                        idiv = (dim - *ii_1) / 2;
                     for (int
                         i = 0; i < idiv; i++)
                     {
-                        UnsafeSwap((*listA) + *ii_1 + i, (*listA) + *j - 1 - i);
+                        UnsafeSwap((*listA) + *ii_1 + i, (*listA) + dim - 1 - i);
                     }
                 }
 
