@@ -35,21 +35,25 @@ namespace PelsaVan.Numerics.Matrixes
 			Checker.ArgumentTrue(answer.DimI == matrix.DimJ, 1);
 			Checker.ArgumentTrue(answer.DimJ == matrix.DimI, 1);
 			// A matrix with only one row or one column takes this branch. The dimension checks
-			// above already force answer to be its transpose, and the delegate only ever reads
-			// element [0, 0].
+			// above already force answer to be its transpose, and the delegate writes the
+			// transpose divided by the squared norm.
 			if (matrix.DimI <= 1 || matrix.DimJ <= 1)
 			{
 				Checker.ArgumentTrue(matrix.DimI >= 1, 1);
 				Checker.ArgumentTrue(matrix.DimJ >= 1, 1);
-				// The delegate returns 0 when [0, 0] may equal zero, leaving answer all zeros.
-				// Otherwise it returns 1 after writing the reciprocal. For example, [[4]] gives
-				// [[0.25]].
+				// The delegate returns 0 when the squared norm may equal zero, leaving answer all
+				// zeros. Otherwise it returns 1 after writing the generalized inverse. For example,
+				// [[4]] gives [[0.25]].
 				return () =>
 				{
 					MatrixCreator.AssignValues(answer, (_, __) => 0d);
-					if (OperationInfoDouble.Info.MayEquals(matrix[0, 0], 0d))
+					double norm = 0d;
+					for (int i = 0; i < matrix.DimI; i++)
+						for (int j = 0; j < matrix.DimJ; j++)
+							norm += matrix[i, j] * matrix[i, j];
+					if (OperationInfoDouble.Info.MayEquals(norm, 0d))
 						return 0;
-					answer[0, 0] = 1 / matrix[0, 0];
+					MatrixCreator.AssignValues(answer, (i, j) => matrix[j, i] / norm);
 					return 1;
 				};
 			}
@@ -107,10 +111,9 @@ namespace PelsaVan.Numerics.Matrixes
 			{
 				if (answer.DimI == 1)
 				{
-					// A 1x1 answer from a 1x1 left operand gets no delegate here, so the caller
-					// receives null.
+					// A 1x1 answer from a 1x1 left operand is a single product.
 					if (left.DimJ == 1)
-						return null;
+						return CalculateFunction(answer, (i, j) => left[0, 0] * right[0, 0]);
 					// A 1x1 answer from a row times a column is a dot product. The array path is
 					// used only when both operands expose a one-dimensional backing array.
 					var cc = left as IComposite<double[]>;
