@@ -363,7 +363,7 @@ namespace PelsaVan.Numerics.Matrixes
             // This holds max plus every pair sharing a row or column index with it. For n = DimMin
             // that is n(n-1) - (n-2)(n-3) = 4n-6 pairs. Example for n 4: 10 of the 12 ordered
             // pairs.
-            Indexes2[] ij = new Indexes2[(this.DimMin - 2) * 4 + 2];
+            Indexes2[] ij = new Indexes2[Math.Max(0, (this.DimMin - 2) * 4 + 2)];
             // Every ordered off-diagonal pair of a DimMin square. Pairs beyond the used size stay
             // Invalid, and Invalid sorts last.
             Indexes2[] ijdonotleffet = new Indexes2[this.DimMin * (this.DimMin - 1)];
@@ -429,6 +429,8 @@ namespace PelsaVan.Numerics.Matrixes
                 for (it = 0; it < this.MaxIteration; it++)
                 {
                     // ヤコビ法
+                    if (que_queue.Count == 0)
+                        break;
                     Indexes2 max = que_queue.Dequeue();
                     // Iteration stops as soon as the head of the queue falls under the threshold.
                     // This relies on the queue staying sorted.
@@ -490,7 +492,7 @@ namespace PelsaVan.Numerics.Matrixes
         {
             T[] Ba = new T[this.DimMin];
             T[] Bb = new T[this.DimMin - 1];
-            T[,] Q = new T[this.DimMin, this.DimMin];
+            T[,] Q = new T[this.MaxDimI, this.MaxDimI];
             T[,] LL = new T[this.DimMin, this.DimMin];
             Matrix<T>.Generl.Array temp_Q = new Matrix<T>.Generl.Array(Q);
 
@@ -498,6 +500,8 @@ namespace PelsaVan.Numerics.Matrixes
             {
                 IEditableMatrix<T> temp_L = this.MatrixL;
                 IEditableMatrix<T> temp_R = this.MatrixR;
+                Int32 temp_use_dim_i = this.UseDimI;
+                Int32 temp_use_dim_j = this.UseDimJ;
                 Int32 dim;
 
                 try
@@ -548,6 +552,8 @@ namespace PelsaVan.Numerics.Matrixes
                         // finally puts the caller's L and R back even on an exception.
                         this.MatrixL = temp_Q;
                         this.MatrixR = null;
+                        this.UseDimI = dim;
+                        this.UseDimJ = dim;
 
                         // The fourth root of the threshold is the level at which an off-diagonal
                         // entry counts as large enough to stop searching and shift at once.
@@ -605,7 +611,7 @@ namespace PelsaVan.Numerics.Matrixes
                                     // When stalled, a block near the bottom is forced, cycling
                                     // downward with same_count. Example for dim 5: j is 3, 2, 1,
                                     // then 3 again, with i = j+1.
-                                    j = dim - 2 - same_count % (dim - 2);
+                                    j = dim > 2 ? dim - 2 - same_count % (dim - 2) : 0;
                                     i = j + 1;
                                 }
                                 if (this.InnerIteration < ++same_count)
@@ -735,6 +741,8 @@ namespace PelsaVan.Numerics.Matrixes
                             }
                         }
 
+                        this.UseDimI = temp_use_dim_i;
+                        this.UseDimJ = temp_use_dim_j;
                         this.IterationResult = it;
 
                         // それぞれを平方根で割って単位行列の組み合わせに変形
@@ -826,6 +834,8 @@ namespace PelsaVan.Numerics.Matrixes
                 {
                     this.MatrixL = temp_L;
                     this.MatrixR = temp_R;
+                    this.UseDimI = temp_use_dim_i;
+                    this.UseDimJ = temp_use_dim_j;
                 }
 
                 this.SvdFinalize();
@@ -920,7 +930,7 @@ namespace PelsaVan.Numerics.Matrixes
                     // No usable column is left. The returned value is smaller than the next pivot
                     // index, so the caller's loop stops.
                     if (col <= pivotColJ)
-                        return pivotDimI - 1;
+                        return pivotDimI;
 
                     dim_L = this._f.x0;
                     for (Int32 j = pivotDimI; j < this.UseDimI; j++)
@@ -1036,7 +1046,7 @@ namespace PelsaVan.Numerics.Matrixes
                     }
 
                     if (row <= pivotRowI)
-                        return pivotDimJ - 1;
+                        return pivotDimJ;
 
                     dim_R = this._f.x0;
                     for (Int32 j = pivotDimJ; j < this.UseDimJ; j++)
