@@ -564,9 +564,9 @@ namespace PelsaVan.Numerics.Matrixes
                         {
                             for (int j = 0; j < UseDimI; ++j)
                             {
-                                // LL[j, i] uses the new LL[j, i+1], so this order matters too.
-                                LL[j, i + 1] = Ba[i] * LL[j, i] + p11 * LL[j, i + 1];
-                                LL[j, i] = LL[j, i] + Bb[i] * LL[j, i + 1];
+                                // L[j, i] uses the new L[j, i+1], so this order matters too.
+                                L[j, i + 1] = Ba[i] * L[j, i] + p11 * L[j, i + 1];
+                                L[j, i] = L[j, i] + Bb[i] * L[j, i + 1];
                             }
                         }
 
@@ -634,9 +634,9 @@ namespace PelsaVan.Numerics.Matrixes
                 {
                     if (i <= 0)
                     {
-                        // pivotDimI - 1 is below the pivotCheckRank returned on success in both
+                        // pivotDimI is below the pivotCheckRank returned on success in both
                         // callers, so they can tell failure from success.
-                        return pivotDimI - 1;
+                        return pivotDimI;
                     }
 
                     uku = 0.0;
@@ -804,7 +804,7 @@ namespace PelsaVan.Numerics.Matrixes
                 {
                     if (i <= 0)
                     {
-                        return pivotDimJ - 1;
+                        return pivotDimJ;
                     }
 
                     uku = 0.0;
@@ -1035,7 +1035,7 @@ namespace PelsaVan.Numerics.Matrixes
                     for (int i = dim, row_i = 0; row_i < i; ++row_i)
                     {
                         // The returned value replaces the loop bound: it stays i on success and
-                        // becomes row_i - 1 on failure, which ends the pass.
+                        // becomes row_i on failure, which ends the pass.
                         i = this.UnsafeLeftTransformImpl(pAij, pL0i, pRj0, pH, pu, row_i, row_i, i, true);
                         pAij += _dim_j_limit + 1; // A[row_i + 1, row_i + 1];
                         pRj0 += _dim_j_limit;
