@@ -141,13 +141,13 @@ namespace PelsaVan.Numerics.Matrixes
             {
                 // Power is the reverse of Log, so a value written to the result goes back to the
                 // source through the given base.
-                var ans = Calculate(newBase, BaseInfo.Log, BaseInfo.Power);
+                var ans = Calculate(newBase, BaseInfo.Log, (v, b) => BaseInfo.Power(b, v));
                 return ans;
             }
             public Vector Power(Vector power)
             {
-                // Log is the reverse of Power.
-                var ans = Calculate(power, BaseInfo.Power, BaseInfo.Log);
+                // The root is the reverse of Power.
+                var ans = Calculate(power, BaseInfo.Power, (v, p) => BaseInfo.Power(v, BaseInfo.Reciprocal(p)));
                 return ans;
             }
             public Vector Exp()
@@ -295,8 +295,8 @@ namespace PelsaVan.Numerics.Matrixes
                     creater.AssignFunction = ans => Info.Calculator.TransposeFunction(ans, this);
                     var zero = OperationInfo.Zero<T>();
                     Func<T, T> op = OperationInfo.Func<T>.NullOrConjugate;
-                    creater.Getter = op != null ? (Func<int, int, T>)((i, j) => (j == 0) ? op(GetItemCore(j, i)) : zero) :
-                                                 (i, j) => (j == 0) ? GetItemCore(j, i) : zero;
+                    creater.Getter = op != null ? (Func<int, int, T>)((i, j) => (i == 0) ? op(GetItemCore(j, i)) : zero) :
+                                                 (i, j) => (i == 0) ? GetItemCore(j, i) : zero;
                     return creater.Create(DimObjectJ, DimObjectI);
                 }
                 protected Generl.Square<TDI> DiagonalImpl()
