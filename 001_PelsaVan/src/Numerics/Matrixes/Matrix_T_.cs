@@ -457,7 +457,7 @@ namespace PelsaVan.Numerics.Matrixes
          /// </summary>
          public Scalar Log(Scalar newBase)
          {
-            var ans = Calculate(newBase, BaseInfo.Log, BaseInfo.Power);
+            var ans = Calculate(newBase, BaseInfo.Log, (v, b) => BaseInfo.Power(b, v));
             return ans;
          }
          /// <summary>
@@ -465,7 +465,9 @@ namespace PelsaVan.Numerics.Matrixes
          /// </summary>
          public Scalar Power(Scalar power)
          {
-            var ans = Calculate(power, BaseInfo.Power, BaseInfo.Log);
+            var pow = BaseInfo.Power;
+            var rcp = BaseInfo.Reciprocal;
+            var ans = Calculate(power, pow, (v, p) => pow(v, rcp(p)));
             return ans;
          }
          /// <summary>
