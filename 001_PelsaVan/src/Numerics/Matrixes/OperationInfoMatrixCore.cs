@@ -206,8 +206,8 @@ namespace PelsaVan.Numerics.Matrixes
                 Select(pair => pair.Key ? pair.Value : zero).ToArray()).
                 ToArray();
             var dimI = data.Length;
-            // Max throws on an empty sequence, so text that yields no rows does not reach the
-            // creator.
+            // Text that yields no rows does not reach the creator.
+            if (dimI == 0) { result = null; return false; }
             var dimJ = data.Select(line => line.Length).Max();
             // Ragged rows are padded with zero up to the longest row. For rows of lengths 3 and 1,
             // the 2x3 result has (1,1) and (1,2) set to zero.
