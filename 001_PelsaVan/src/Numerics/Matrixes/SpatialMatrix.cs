@@ -106,7 +106,7 @@ namespace PelsaVan.Numerics.Matrixes
         public static SpatialMatrix operator -( SpatialMatrix left, SpatialMatrix right ) => left.Add( right.ToMinus() );
         public static SpatialMatrix operator *( SpatialMatrix left, SpatialMatrix right ) => left.Multiply( right );
         public static SpatialMatrix operator *( Double left, SpatialMatrix right ) => right.Multiply( left );
-        public static SpatialMatrix operator /( Double left, SpatialMatrix right ) => right.Multiply( 1d / left );
+        public static SpatialMatrix operator /( Double left, SpatialMatrix right ) => right.ToInverse().Multiply( left );
         public static SpatialMatrix operator *( SpatialMatrix left, Double right ) => left.Multiply( right );
         public static SpatialMatrix operator /( SpatialMatrix left, Double right ) => left.Multiply( 1d / right );
         public static SpatialMatrix operator ~( SpatialMatrix value ) => value.Transpose( true );
