@@ -164,11 +164,15 @@ namespace PelsaVan.Numerics.Matrixes
 		{
 			if (this.Equals(other)) { return 0; }
 
-			// Unequal vectors are ordered by length. Ties in length fall through to 1 regardless
-			// of argument order.
+			// Unequal vectors are ordered by length. Ties in length are ordered by X, then Y, then
+			// Z.
 			int c = this.Abs().CompareTo(other.Abs());
 			if (c != 0) { return c; }
-			return 1;
+			c = this.X.CompareTo(other.X);
+			if (c != 0) { return c; }
+			c = this.Y.CompareTo(other.Y);
+			if (c != 0) { return c; }
+			return this.Z.CompareTo(other.Z);
 		}
 
 		/// <summary>
