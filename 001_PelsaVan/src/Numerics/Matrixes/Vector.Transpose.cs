@@ -60,8 +60,8 @@ namespace PelsaVan.Numerics.Matrixes {
 				/// Log reverses through Power: for x = log_b(a), writing x back stores b^x into the
 				/// source.
 				/// </summary>
-				public Matrix<T>.VecTrs.Dim<TDJ> Log(Matrix<T>.VecTrs.Dim<TDJ> newBase) => Calculate(newBase, BaseInfo.Log, BaseInfo.Power);
-				public Matrix<T>.VecTrs.Dim<TDJ> Power(Matrix<T>.VecTrs.Dim<TDJ> power) => Calculate(power, BaseInfo.Power, BaseInfo.Log);
+				public Matrix<T>.VecTrs.Dim<TDJ> Log(Matrix<T>.VecTrs.Dim<TDJ> newBase) => Calculate(newBase, BaseInfo.Log, (v, nb) => BaseInfo.Power(nb, v));
+				public Matrix<T>.VecTrs.Dim<TDJ> Power(Matrix<T>.VecTrs.Dim<TDJ> power) => Calculate(power, BaseInfo.Power, (v, p) => BaseInfo.Power(v, BaseInfo.Reciprocal(p)));
 				public Matrix<T>.VecTrs.Dim<TDJ> Exp() => Calculate(BaseInfo.Exp, BaseInfo.Ln);
 				/// <summary>
 				/// The reverse squares the written value, so writing 3 stores 9. Sign is lost,
