@@ -157,6 +157,8 @@ namespace PelsaVan.Numerics.Matrixes
             // dimI - 1 must be a valid row index of the current vector, so the new length may not
             // exceed DimI. For example, with DimI = 5, dimI = 3 checks index 2 and passes. dimJ is
             // never used, because a vector always has one column.
+            if (dimI == int.MaxValue)
+               dimI = this.DimI;
             Checker.ArgumentInnerRange(this.DimI, dimI - 1);
             // Builds the row indexes for the requested length, limited by the current DimI.
             var ii = new DistinctIndexes(dimI, this.DimI);
