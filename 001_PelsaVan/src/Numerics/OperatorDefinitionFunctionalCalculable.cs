@@ -81,10 +81,11 @@ namespace PelsaVan.Numerics {
         /// <summary>この値の余弦を返します。</summary>
         [SuppressMessage("Microsoft.Naming", "CA1716:予約されている言語キーワードが識別子と競合しています", Scope = "member", Target = "System.Math.Cos(System.Double)")]
         public virtual T Cos() {
-            // The value SinToCosPlus returns is never negative, so the sign is chosen from the
-            // sign of the argument.
-            if(this >= (T)(OperatorDefinitionNumeric<T>)0) return SinToCosPlus(Sin());
-            return -(OperatorDefinitionNumeric<T>)SinToCosPlus(Sin());
+            // This uses cos x = 1 − 2·sin²(x/2), so the sign follows the quadrant of the
+            // argument.
+            T half = (OperatorDefinitionNumeric<T>)this / (OperatorDefinitionNumeric<T>)2;
+            T sinHalf = half.Sin();
+            return (OperatorDefinitionNumeric<T>)1 - (OperatorDefinitionNumeric<T>)((OperatorDefinitionNumeric<T>)2 * (OperatorDefinitionNumeric<T>)(sinHalf * sinHalf));
         }
 
         /// <summary>この値の正接を返します。</summary>
@@ -94,19 +95,21 @@ namespace PelsaVan.Numerics {
 
         /// <summary>この値の逆正弦値を返します。</summary>
         public virtual T Asin() {
-            // The inverse sine is taken as the arc cosine of sqrt(1 − x²).
+            // The inverse sine is taken as the arc cosine of sqrt(1 − x²), with the sign of x.
             var cos_pluss = SinToCosPlus(Cast);
-            return cos_pluss.Acos();
+            if(this >= (T)(OperatorDefinitionNumeric<T>)0) return cos_pluss.Acos();
+            return -(OperatorDefinitionNumeric<T>)cos_pluss.Acos();
         }
 
         /// <summary>この値の逆正接値を返します。</summary>
         [SuppressMessage("Microsoft.Naming", "CA1716:予約されている言語キーワードが識別子と競合しています", Scope = "member", Target = "PelsaVan.Numerics.OperatorDefinitionFunctionalCalculable`1.Asin", MessageId = "Const")]
         [SuppressMessage("Microsoft.Naming", "CA1716:予約されている言語キーワードが識別子と競合しています", Scope = "member", Target = "PelsaVan.Numerics.OperatorDefinitionFunctionalCalculable`1.Acos", MessageId = "Const")]
         public virtual T Atan() {
-            // The inverse tangent is taken as the arc cosine of the cosine derived from the
-            // tangent.
+            // The inverse tangent is taken as the arc cosine of the magnitude of the cosine
+            // derived from the tangent, with the sign of the tangent.
             T cos = TanToCos(Cast);
-            return cos.Acos();
+            if(this >= (T)(OperatorDefinitionNumeric<T>)0) return cos.Acos();
+            return -(OperatorDefinitionNumeric<T>)((T)(-(OperatorDefinitionNumeric<T>)cos)).Acos();
         }
 
         /// <summary>この値の双曲線正弦値を返します。</summary>
