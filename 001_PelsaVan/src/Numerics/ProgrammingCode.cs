@@ -78,7 +78,7 @@ namespace PelsaVan.Numerics {
         /// </summary>
         /// <returns>ハッシュ コード値。</returns>
         public override int GetHashCode() {
-            return Expression.GetHashCode();
+            return GetType().GetHashCode() ^ Expression.Decompose().Count;
         }
     }
 }
