@@ -420,10 +420,11 @@ namespace PelsaVan
                     // comes from extra wide columns, scaled by the excess over the character
                     // count. The result is a number of characters, not columns.
                     var start = -trim - (value.GetWidth() - value.Length) * -trim / value.Length;
-                    // The estimate is kept between 1 and Length. At least one character is removed
-                    // on each pass, so the recursion moves toward a fitting width.
+                    // The estimate is kept between 1 and Length - 1, or 0 for a single character.
+                    // At least one character is removed on each pass, so the recursion moves
+                    // toward a fitting width.
                     start = start > 0 ? start : 1;
-                    start = start < value.Length ? start : value.Length;
+                    start = start < value.Length ? start : value.Length - 1;
                     // Only Right keeps the tail. Every other over-width alignment keeps the head
                     // on this path, including Center and HorizontalDock.
                     switch (align.HorizontalOverWidth())
