@@ -114,10 +114,10 @@ namespace PelsaVan.Reflection {
 		/// <param name="statement">Statement.</param>
 		public static bool IsBlockCode(string statement) {
 			Checker.ArgumentNotNull(statement);
-			// This is a plain prefix test, so "format(x)" matches "for" and "done" matches "do".
+			// A keyword only counts when the next character cannot continue an identifier, so "format(x)" does not match "for".
 			var keywords = new string[]{"{", "if", "for", "while", "do", "switch", "return"};
 			foreach(var keyword in keywords){
-				if (statement.StartsWith(keyword)){
+				if (statement.StartsWith(keyword) && (keyword == "{" || statement.Length == keyword.Length || !(char.IsLetterOrDigit(statement[keyword.Length]) || statement[keyword.Length] == '_'))){
 					return true;
 				}
 			}
@@ -134,7 +134,7 @@ namespace PelsaVan.Reflection {
 			Checker.ArgumentNotNull(statement);
 			// The pattern needs a character on each side of '=', so "a=b" matches and "a==b" does
 			// not. Compound forms like "a+=b" match as well.
-			var result = (!CSharpFunctionCompiler<object>.IsBlockCode(statement)) && statement.ContainsMatch(@"[^=]=[^=]");
+			var result = (!CSharpFunctionCompiler<object>.IsBlockCode(statement)) && statement.ContainsMatch(@"([^=!<>]|<<|>>)=[^=>]");
 			return result;
 		}
 
