@@ -174,7 +174,7 @@ namespace PelsaVan.Reflection
             }
 
             this.NextItem(newClass, optionEditor)
-                .NextItem(newClass.Name);
+                .NextItem(newClass.Name.ReplaceByRegexWithoutTags("`.+", ""));
             if (newClass.IsEnum)
             {
                 if (newClass.GetEnumUnderlyingType() != null)
@@ -201,11 +201,12 @@ namespace PelsaVan.Reflection
                 }
 
                 // The base type is put first because C# requires the base class to come before
-                // interfaces. Nulls are removed, and object is excluded since it is implicit.
+                // interfaces. Nulls are removed, and object and ValueType are excluded since they are implicit.
                 Type[] args = newClass.SafeGetInterfaces()
                     .ConcatInFirst(newClass.BaseType)
                     .Where()
                     .Except(typeof(object))
+                    .Except(typeof(ValueType))
                     .ToArray();
                 if (args.Length > 0)
                 {
@@ -488,6 +489,7 @@ namespace PelsaVan.Reflection
                     NextItem(attr);
                 }
                 attr = GetGenericAttributeText(gene.GenericParameterAttributes & GenericParameterAttributes.NotNullableValueTypeConstraint);
+                var valueType = attr != null;
                 if (attr != null)
                 {
                     next.Invoke();
@@ -495,13 +497,17 @@ namespace PelsaVan.Reflection
                 }
                 foreach (var item in gene.GetGenericParameterConstraints())
                 {
+                    if (valueType && item == typeof(ValueType))
+                    {
+                        continue;
+                    }
                     next.Invoke();
                     NextItem(item);
                 }
                 // new() is written after every type constraint because C# requires it to be the
                 // final constraint.
                 attr = GetGenericAttributeText(gene.GenericParameterAttributes & GenericParameterAttributes.DefaultConstructorConstraint);
-                if (attr != null)
+                if (attr != null && !valueType)
                 {
                     next.Invoke();
                     NextItem(attr);
@@ -688,7 +694,7 @@ namespace PelsaVan.Reflection
                     (method is MethodInfo ? MemberOptions.Method : default(MemberOptions))
                     | (method is ConstructorInfo ? MemberOptions.Constructor : default(MemberOptions))
                     | (method.IsAbstract ? MemberOptions.Abstract : default(MemberOptions))
-                    | (method.IsVirtual ? MemberOptions.Virtual : default(MemberOptions))
+                    | (method.IsVirtual && !method.IsAbstract ? MemberOptions.Virtual : default(MemberOptions))
                     | (method.IsStatic ? MemberOptions.Static : default(MemberOptions))
                     | (method.IsPublic ? MemberOptions.Public : default(MemberOptions))
                     | (method.IsPrivate ? MemberOptions.Private : default(MemberOptions))
