@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Linq.Expressions;
+using System.Globalization;
 
 using PelsaVan.Reflection;
 using PelsaVan.Text;
@@ -171,7 +172,7 @@ namespace PelsaVan.Reflection
                      LiteralizeToCSharpCode(v, float.IsPositiveInfinity) ??
                      LiteralizeToCSharpCode(v, float.IsNegativeInfinity);
 
-            return tc ?? value.ToString() + "F";
+            return tc ?? value.ToString("R", CultureInfo.InvariantCulture) + "F";
         }
         private static string Literalize(double value)
         {
@@ -187,7 +188,7 @@ namespace PelsaVan.Reflection
             if(CheckLiteralize(value, Math.PI)) return "System.Math.PI";
 
 
-            var tmp = value.ToString();
+            var tmp = value.ToString("R", CultureInfo.InvariantCulture);
             // A whole number prints without a point, so "3" becomes "3.0" and is still read back
             // as a double rather than an int.
             if(!tmp.Contains('.') && !tmp.Contains('E') && !tmp.Contains('e')) tmp += ".0";
@@ -195,7 +196,7 @@ namespace PelsaVan.Reflection
         }
         private static string Literalize(decimal value)
         {
-            return value.ToString() + "M";
+            return value.ToString(CultureInfo.InvariantCulture) + "M";
         }
 
         /// <summary>
