@@ -21,7 +21,7 @@ namespace PelsaVan.Reflection
             _declaring_type = owner;
         }
 
-        public ClrCodeType(ClrCodeTypeCore def, Type[] typeArguments) : base(def, typeArguments) { }
+        public ClrCodeType(ClrCodeTypeCore def, Type[] typeArguments) : base(def, typeArguments) { _declaring_type = def.DeclaringType; }
         #endregion
 
         /// <summary>
@@ -66,9 +66,9 @@ namespace PelsaVan.Reflection
 
         public override bool Equals(object o) => o is Type casted && Equals(casted);
         /// <summary>
-        /// The hash keeps the base behaviour and is not derived from the fields compared in Equals.
+        /// The hash is derived from the name and namespace, which Equals also compares.
         /// </summary>
-        public override int GetHashCode() => base.GetHashCode();
+        public override int GetHashCode() => Name.GetHashCode() ^ (Namespace?.GetHashCode() ?? 0);
         #endregion
 
         #region actual impl
@@ -123,7 +123,7 @@ namespace PelsaVan.Reflection
         public sealed override string AssemblyQualifiedName => "";
         public sealed override Guid GUID => Guid.Empty;
         protected sealed override ConstructorInfo GetConstructorImpl(BindingFlags bindingAttr, Binder binder, CallingConventions callConvention, Type[] types, ParameterModifier[] modifiers) => null;
-        public sealed override ConstructorInfo[] GetConstructors(BindingFlags bindingAttr) => null;
+        public sealed override ConstructorInfo[] GetConstructors(BindingFlags bindingAttr) => new ConstructorInfo[0];
         public sealed override EventInfo GetEvent(string name, BindingFlags bindingAttr) => null;
         public sealed override EventInfo[] GetEvents(BindingFlags bindingAttr) => new EventInfo[0];
         public sealed override FieldInfo GetField(string name, BindingFlags bindingAttr) => null;
