@@ -79,12 +79,12 @@ namespace PelsaVan.Reflection
             if (@return == typeof(void))
             {
                 var action = __actions[p.Length];
-                return new DelegateInfo(action.Delegate.ChangeGenerics(p), @return, p);
+                return new DelegateInfo(action.Delegate.ChangeGenerics(p), @return, p, action);
             }
             var func = __funcs[p.Length];
             // Func lists the parameters first and the return type last, e.g. (int, string)
             // returning bool gives Func<int, string, bool>.
-            return new DelegateInfo(func.Delegate.ChangeGenerics(p.ConcatItem(@return).ToArray()), @return, p);
+            return new DelegateInfo(func.Delegate.ChangeGenerics(p.ConcatItem(@return).ToArray()), @return, p, func);
         }
         #endregion
         #region FromDelegateType
