@@ -250,9 +250,9 @@ namespace PelsaVan.Reflection
             if (op == null)
             {
                 format = format ?? Text.NumberFormats.DefaultDouble;
-                // The fallback lambda formats the TClass instance itself, not the property value,
+                // The fallback lambda formats the property value read from the TClass instance,
                 // and shows the NaN symbol for null.
-                return value => (value == null ? format.Format.NaNSymbol : value.ToString()).ToString(format.Length, format.Style.Alignment(), "*");
+                return obj => { T value = property.Get(obj); return (value == null ? format.Format.NaNSymbol : value.ToString()).ToString(format.Length, format.Style.Alignment(), "*"); };
             }
             format = format ?? op.OutputFormat;
             return obj => op.ToString(property.Get(obj), format);
