@@ -335,9 +335,8 @@ namespace PelsaVan.Reflection {
                 if(!innerType[i].IsMatchedGemerics(definedArgs[i])) return null;
             }
             // Rejects a generic struct given itself as an argument, such as Nullable<Nullable<T>>.
-            // As written, GetGenericTypeDefinition throws for any non-generic argument here, so
-            // this line only succeeds when every argument is generic.
-            if(sample.IsValueType && innerType.Any(inner => inner.GetGenericTypeDefinition() == sample)) return null;
+            // A non-generic argument is compared as itself, so it never matches here.
+            if(sample.IsValueType && innerType.Any(inner => inner.ToGenericTypeDefinition() == sample)) return null;
 
             try {
                 return sample.MakeGenericType(innerType);
@@ -375,10 +374,9 @@ namespace PelsaVan.Reflection {
             Checker.NotNull(sample);
             Checker.ArgumentNotNull(innerType);
 
-            // For a method that isn't a generic definition, GetGenericMethodDefinition throws
-            // unless the method is generic, so the non-generic branch below is only reached for
-            // generic definitions.
-            if(!sample.IsGenericMethodDefinition) sample = sample.GetGenericMethodDefinition();
+            // A closed generic method is reduced to its definition, and a non-generic method is
+            // kept as it is and handled by the branch below.
+            if(!sample.IsGenericMethodDefinition) sample = sample.ToGenericMethodDefinition();
             if(!sample.IsGenericMethod) return innerType.Length == 0 ? sample : null;
 
             var genericParameters = sample.GetGenericArguments();
@@ -643,7 +641,7 @@ namespace PelsaVan.Reflection {
             // null and the return type is never checked.
             var changedGenerics = getParameterTypes(def).ZipKey(parameters).Where(pair => pair.Value != null)
                     .Aggregate(originalGenerics, (gene, pair) => gene == null ? null : gene.ChangeGenericArguments(pair.Key, pair.Value, ValueConvertible(GenericParameterAttributes.Contravariant, true)))
-                .Cache().IfNotNull(gene => gene.ChangeGenericArguments(getReturnType(def), returns, ValueConvertible(GenericParameterAttributes.Covariant, true)));
+                .Cache().IfNotNull(gene => returns == null ? gene : gene.ChangeGenericArguments(getReturnType(def), returns, ValueConvertible(GenericParameterAttributes.Covariant, true)));
             var result = changedGenerics.Cache()
                 .IfNotNull(gene => changeGenericsAll(origine, gene.Values.ToArrayCast()));
             return result;
@@ -842,13 +840,14 @@ namespace PelsaVan.Reflection {
             return result;
         }
         /// <summary>
-        /// Returns true unless Expression.Convert throws InvalidOperationException. Other
+        /// Returns false when Expression.Convert throws InvalidOperationException. Other
         /// exceptions propagate to the caller.
         /// </summary>
         private static bool IsConvertible(Type from, Type to) {
             try {
                 if(Expression.Convert(Expression.Parameter(from), to) == null) return false;
             } catch(InvalidOperationException) {
+                return false;
             }
             return true;
         }
@@ -1029,10 +1028,10 @@ namespace PelsaVan.Reflection {
                     && (g_dest.IsInterface || g_dest.Inherits(typeof(Delegate)))) {
                     var args_dest = dest.GetGenericArguments();
                     var args_sub = subType.GetGenericArguments();
-                    if(dest.GetGenericArguments().All(param =>
+                    if(g_dest.GetGenericArguments().All(param =>
                         args_dest[param.GenericParameterPosition] == args_sub[param.GenericParameterPosition]
-                        || param.GenericParameterAttributes.ConstraintOut() && args_dest[param.GenericParameterPosition].IsDownCastableTo(args_sub[param.GenericParameterPosition])
-                        || param.GenericParameterAttributes.ConstraintIn() && args_sub[param.GenericParameterPosition].IsDownCastableTo(args_dest[param.GenericParameterPosition]))) return true;
+                        || param.GenericParameterAttributes.ConstraintOut() && args_sub[param.GenericParameterPosition].IsDownCastableTo(args_dest[param.GenericParameterPosition])
+                        || param.GenericParameterAttributes.ConstraintIn() && args_dest[param.GenericParameterPosition].IsDownCastableTo(args_sub[param.GenericParameterPosition]))) return true;
                 }
             }
 
@@ -1089,7 +1088,7 @@ namespace PelsaVan.Reflection {
         }
 
         /// <summary>
-        /// The shallowest subclass that has a public parameterless constructor is tried first. A
+        /// The deepest subclass that has a public parameterless constructor is tried first. A
         /// failed construction is skipped, and null comes back when nothing can be created.
         /// </summary>
         public static object CreateInstance(this Type superType) { return superType.CreateInstance(t => -t.InheritanceLevel()); }
