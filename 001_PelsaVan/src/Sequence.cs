@@ -90,6 +90,7 @@ namespace PelsaVan
                 bool added = true;
                 // A value another enumeration already stored is yielded without being tested
                 // again.
+                lock (primeNumbers)
                 if (!primeNumbers.Contains(cand))
                 {
                     added = false;
@@ -212,7 +213,7 @@ namespace PelsaVan
             // 　　　i=-1になったら終了
             // 　　　CurrentIndex:i以下を更新する
             //         CurrentIndex以降で、一つ前のindexに対して大きい値になるようにする
-            var c = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Range(0, dim));
+            var c = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Range(0, rank));
             for (; ; )
             {
                 // The same array is yielded each time and then changed in place, so callers must
@@ -222,9 +223,9 @@ namespace PelsaVan
                 var m = rank - 1;
                 while (0 <= i)    // i(0:rank-1):slot_index, indexes[i](0:dim-1):slot value
                 {
-                    // A slot that has reached dim-1 cannot grow, so the carry moves to the slot
-                    // before it.
-                    if (dim - 1 <= c[i])
+                    // Slot i cannot grow past dim-rank+i, because the slots after it need larger
+                    // values below dim, so the carry moves to the slot before it.
+                    if (dim - rank + i <= c[i])
                     {
                         // i番目の繰り上がり
                         m = c[i] - 1;
