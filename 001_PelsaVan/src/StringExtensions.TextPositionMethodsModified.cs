@@ -57,9 +57,9 @@ namespace PelsaVan
             int start = text.IndexOfLineStart(lineIndex);
             if (start < 0) { return IndexRange.Invalid; }
 
-            // The search starts at start + 1, so a line that begins with '\n' is not cut at its
+            // The search starts at start, so a line that begins with '\n' is cut at its
             // own first char.
-            int end = text.IndexOf('\n', start + 1);
+            int end = text.IndexOf('\n', start);
             if (end < 0) { end = text.Length; }
             // End is inclusive: it is moved back from the '\n' and past any '\r' chars. An empty
             // line gives end = start - 1.
