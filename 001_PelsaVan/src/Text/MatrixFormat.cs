@@ -101,12 +101,12 @@ namespace PelsaVan.Text
                         rowmax = Math.Max(rowmax,a.CountLine());
                         // Width is measured per line of a multi-line cell, not over the whole
                         // string.
-                        var max = ((a.Split(Chars.LineSeparators))).Select(s => s.Length).Max();
+                        var max = Math.Max(((a.Split(Chars.LineSeparators))).Select(s => s.Length).Max(), 1);
                         values[index] = values.ContainsKey(index)?Math.Max(values[index], max): max;
                         index++;
                     }
                 }
-                lines.Enqueue(rowmax);
+                lines.Enqueue(Math.Max(rowmax, 1));
             }
             return new MatrixFormat(values.Values, lines, textAlign, separator, lineSeparator);
         }
