@@ -505,9 +505,9 @@ namespace PelsaVan.Text
 				pattern += @"(\,[0-9]{3})*";
 			if ( style.AllowDecimalPoint() )
 				pattern += @"(\.[0-9]*|)";
-			// The exponent sign is required here, so "1e5" matches only as "1" and "5".
+			// The exponent part and its sign are optional, so "1", "1e5" and "1e-5" all match whole.
 			if ( style.AllowExponent() )
-				pattern += @"(e|E)(\+|\-)[0-9]+";
+				pattern += @"((e|E)(\+|\-|)[0-9]+|)";
 			// The currency option prepends an optional backslash.
 			if ( style.AllowCurrencySymbol() )
 				pattern = @"(\\|)" + pattern;
