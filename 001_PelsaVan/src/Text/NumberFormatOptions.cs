@@ -336,12 +336,12 @@ namespace PelsaVan.Text
             var front = baseString.Length - intervalIndex;
             if (front >= 0)
             {
-                result.Append(baseString, front, intervalIndex);
+                result.Insert(0, baseString.Substring(front, intervalIndex));
                 front -= intervalIndex;
                 while (front >= 0)
                 {
-                    result.Append(insertString);
-                    result.Append(baseString, front, intervalIndex);
+                    result.Insert(0, insertString);
+                    result.Insert(0, baseString.Substring(front, intervalIndex));
                     front -= intervalIndex;
                 }
             }
@@ -349,7 +349,10 @@ namespace PelsaVan.Text
             // the leftover head length, 0 to intervalIndex - 1. For "12345678" with interval 3 the
             // head is "12", length 2. If the string was shorter than one interval, this length is
             // the whole string.
-            result.Append(baseString, 0, intervalIndex + front);
+            var headLength = intervalIndex + front;
+            if (headLength > 0 && baseString.Length > headLength)
+                result.Insert(0, insertString);
+            result.Insert(0, baseString.Substring(0, headLength));
             return StaticStringBuilder.ReturnString(result);
         }
         #endregion
