@@ -79,6 +79,9 @@ namespace PelsaVan.Text{
 			if ( x == null ) {
 				return y == null;
 			}
+			if ( y == null ) {
+				return false;
+			}
 			var res = !Compare( x, y, option ).IsAbsolutelyDifferent;
 			return res;
 		}
