@@ -175,7 +175,8 @@ namespace PelsaVan
             var core = Core;
             // Equality and hashing are taken from the wrapped writer, so two wrappers around the
             // same writer compare equal and give the same hash.
-            return core.Equals( obj );
+            var other = obj as TextWriter<TWriter>;
+            return core.Equals( other != null ? other.Core : obj );
         }
 
         /// <summary>
