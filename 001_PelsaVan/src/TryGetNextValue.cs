@@ -438,7 +438,7 @@ namespace PelsaVan
 
 			// After first returns false once, it is never called again and every later call goes
 			// to second.
-			return delegate( out T value ) { return !fist_mode ? second( out value ) : ( fist_mode = first( out value ) ); };
+			return delegate( out T value ) { if ( fist_mode && ( fist_mode = first( out value ) ) ) return true; return second( out value ); };
 		}
 
 		/// <summary>
