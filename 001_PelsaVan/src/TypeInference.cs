@@ -695,8 +695,8 @@ namespace PelsaVan
       Checker.ArgumentTrue(array is Array);
 
       var array_cast = (Array)(object)(array as IList);
-      // Makes an array with the same element type and the same length in each dimension; elements
-      // are not copied, so the result holds default values.
+      // Makes an array with the same element type and the same length in each dimension, then
+      // copies the elements into it.
       var result
       =
       (TArray)(object)(
@@ -710,6 +710,7 @@ namespace PelsaVan
           .ToArray()
         )
       );
+      System.Array.Copy(array_cast, (Array)(object)result, array_cast.Length);
       return result;
     }
 
