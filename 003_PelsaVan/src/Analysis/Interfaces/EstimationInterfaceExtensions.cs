@@ -319,7 +319,8 @@ namespace PelsaVan.Analysis.Interfaces
 
 			var selector = ValueConverters.ValueDeserializer<T>();
 			for (int i = 0; i < indexes.Length; i++)
-				self.Simplex(0).Parameters[i] = selector(values[indexes[i]]);
+				if (0 <= indexes[i] && indexes[i] < values.Length)
+					self.Simplex(0).Parameters[i] = selector(values[indexes[i]]);
 			// The cost is recomputed before the result is updated, so the stored cost matches the
 			// loaded values.
 			self.Simplex(0).UadateValue();
@@ -496,7 +497,8 @@ namespace PelsaVan.Analysis.Interfaces
 		{
 			// The layout steps are produced lazily. Each call draws one more step of the
 			// relaxation.
-			using (var enumor = LocateNodes(self, baseNode1, baseNode2, edgeLength, nodeRepulsion, bounds, randam).GetEnumerator()) {
+			var enumor = LocateNodes(self, baseNode1, baseNode2, edgeLength, nodeRepulsion, bounds, randam).GetEnumerator();
+			{
 				return (g) => {
 					float size;
 					Dictionary<string, PointF> location;
@@ -619,11 +621,11 @@ namespace PelsaVan.Analysis.Interfaces
 					bound_radius = (bounds.Size.Width + bounds.Size.Height) / 2;
 				}
 
-				var li = graphEdges[rand.Next(0, graphEdges.Length)];
-				var lj = graphEdges[rand.Next(0, graphEdges.Length)];
+				var li = graphEdges.Length > 0 ? graphEdges[rand.Next(0, graphEdges.Length)] : default;
+				var lj = graphEdges.Length > 0 ? graphEdges[rand.Next(0, graphEdges.Length)] : default;
 				// When two random edges cross, an endpoint of each is swapped, and the swap is
 				// undone unless the total crossing count falls.
-				if (result.CrossCheck(li, lj)) {
+				if (graphEdges.Length > 0 && result.CrossCheck(li, lj)) {
 					//varying head
 					var keyi = (t & 1) == 0 ? li.HeadNode.Name : li.TailNode.Name;
 					var keyj = (t & 2) == 0 ? lj.HeadNode.Name : lj.TailNode.Name;
