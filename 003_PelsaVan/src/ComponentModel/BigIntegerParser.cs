@@ -35,9 +35,8 @@ namespace PelsaVan.ComponentModel {
             Checker.ArgumentNotNull(s, 1, null);
             Checker.ArgumentNotNull(format, 1, null);
 
-            // Whitespace, punctuation and separators map to -1 and other characters to -2, but the
-            // filter below drops both, so unknown characters are skipped rather than failing the
-            // parse.
+            // Whitespace, punctuation and separators map to -1 and are skipped; other characters
+            // map to -2 and fail the parse.
             var figures =
                 s.Select(c => {
                     if ('0' <= c && c <= '7') {
@@ -50,7 +49,7 @@ namespace PelsaVan.ComponentModel {
                         return -2;
                     }
                 })
-                .Where(f => f >= 0);
+                .Where(f => f != -1);
             // A string with no octal figure at all gives false and a zero result.
             return ToExInt(figures, 8, out result);
         }
