@@ -112,7 +112,7 @@ namespace PelsaVan.ComponentModel
         /// </summary>
         public static Single ToFloat(this Int32 i1)
         {
-            return (Single)i1.ToDouble(0);
+            return BitConverter.ToSingle(BitConverter.GetBytes(i1), 0);
         }
         /// <summary>
         /// 轉換為 System.Double。
@@ -170,7 +170,7 @@ namespace PelsaVan.ComponentModel
         /// </summary>
         public static IEnumerable<Byte> ToBytes(this Single value)
         {
-            return ((Int32)(BitConverter.DoubleToInt64Bits((Double)value) >> 32)).ToBytes();
+            return BitConverter.ToInt32(BitConverter.GetBytes(value), 0).ToBytes();
         }
         /// <summary>
         /// 轉換為 System.Byte[] (有順序排列)。
