@@ -156,9 +156,18 @@ namespace PelsaVan.ComponentModel
 			public static BigInteger Log(BigInteger value, BigInteger @base)
 			{
 				// The base is converted to double and the floating result is truncated toward
-				// zero. A NaN or infinite result, as for a zero or negative value, makes the
+				// zero, then moved by one when rounding put it across an exact power of the base.
+				// A NaN or infinite result, as for a zero or negative value, makes the
 				// conversion throw OverflowException.
-				return (BigInteger)BigInteger.Log(value, (double)@base);
+				var result = (BigInteger)BigInteger.Log(value, (double)@base);
+				if (@base > 1 && result >= 0)
+				{
+					if (Power(@base, result) > value)
+						result--;
+					else if (Power(@base, result + 1) <= value)
+						result++;
+				}
+				return result;
 			}
 
 			#endregion
@@ -572,8 +581,8 @@ namespace PelsaVan.ComponentModel
 			sin = Function.Sin;
 			cos = Function.Cos;
 			tan = Function.Tan;
-			asin = Function.Acos;
-			acos = Function.Asin;
+			asin = Function.Asin;
+			acos = Function.Acos;
 			atan = Function.Atan;
 			sinh = Function.Sinh;
 			cosh = Function.Cosh;
