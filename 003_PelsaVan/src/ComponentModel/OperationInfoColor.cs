@@ -54,7 +54,7 @@ namespace PelsaVan.ComponentModel
 		{
 			value =
 				(value & _compare_mask_a) |
-				(((value & ~_compare_mask_a & __rgb) == 0) ? 0 : ~_compare_mask_a & __rgb) |
+				(((value & ~_compare_mask_a & __alpha) == 0) ? 0 : ~_compare_mask_a & __alpha) |
 
 				(value & _compare_mask_rgb) |
 				(((value & ~_compare_mask_rgb & __rgb) == 0) ? 0 : ~_compare_mask_rgb & __rgb);
