@@ -344,8 +344,8 @@ namespace PelsaVan.ComponentModel
 			sin = Complex.Sin;
 			cos = Complex.Cos;
 			tan = Complex.Tan;
-			asin = Complex.Acos;
-			acos = Complex.Asin;
+			asin = Complex.Asin;
+			acos = Complex.Acos;
 			atan = Complex.Atan;
 			sinh = Complex.Sinh;
 			cosh = Complex.Cosh;
