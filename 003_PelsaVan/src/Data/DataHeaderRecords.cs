@@ -84,7 +84,7 @@ namespace PelsaVan.Data {
 
 		#region Enumerator
 		System.Collections.Generic.IEnumerator<DataHeaderRecord> System.Collections.Generic.IEnumerable<DataHeaderRecord>.GetEnumerator() {
-			return TypeInference.ReturnAs<System.Collections.Generic.IEnumerable<DataHeaderRecord>>(this).GetEnumerator();
+			for (int i = 0; i < this._header_items.Dim; i++) yield return this._header_items[i];
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
