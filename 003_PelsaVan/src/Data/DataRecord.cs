@@ -87,9 +87,9 @@ namespace PelsaVan.Data {
 			if (dr == null) return;
 
 			int max;
-			// Loops to the larger of the two counts, so dr must have at least as many values as
-			// this record or indexing dr may fail.
-			max = Math.Max(base.Count, dr.Count);
+			// Loops to the smaller of the two counts, so only values present in both records
+			// are copied.
+			max = Math.Min(base.Count, dr.Count);
 			for (int i = 0; i < max; i++) {
 				var a = dr[i];
 				var ca = this.GetValue(i);
