@@ -85,7 +85,7 @@ namespace PelsaVan.Data {
 				// label; the first match wins when names repeat.
 				var ri = table.Columns.OfType<DataRelationIndexColumnCore>()
 					.FirstOrDefault(cl=>cl.RelationTable.Name==this.RelationTable);
-				var column = ri.Table.Columns.OfType<DataColumnCore<T>>()
+				var column = ri.RelationTable.Columns.OfType<DataColumnCore<T>>()
 					.FirstOrDefault(cl=>cl.Label.Name==this.RelationColumn);
 				return new DataRelationColumn<T>(ri,column);
 			}
