@@ -60,9 +60,9 @@ namespace PelsaVan.Data
       /// </summary>
       public sealed override bool IsValid(int item, int i)
       {
-         // Values from -1 up to and including the related table's record count pass, e.g. -1 to 5
+         // Values from -1 up to but not including the related table's record count pass, e.g. -1 to 4
          // for five records.
-         var b = -1 <= item && item <= _related_table.RecordCount;
+         var b = -1 <= item && item < _related_table.RecordCount;
          return b;
       }
    }
