@@ -46,10 +46,14 @@ namespace PelsaVan.Data {
 			set {
 				if (this.IsSizeFixed == value) return;
 
-				// The list is turned into an array-backed list before fixing, so the container
-				// stays fixed-size even when value is false.
-				if (this._tables.Type.IsFixedSize() == false) {
-					this._tables = this._tables.ToEditableList(TensorTypes.Array);
+				// The list is turned into an array-backed list before fixing, and back into a
+				// growable list when value is false.
+				if (value && this._tables.Type.IsFixedSize() == false) {
+					this._tables = this._tables.ToArray().ToEditableList(TensorTypes.Array);
+				} else if (value == false && this._tables.Type.IsFixedSize()) {
+					var growable = Containers.EditableList<DataTableCore>();
+					foreach (var table in this._tables) growable.Add(table);
+					this._tables = growable;
 				}
 
 				foreach (var table in this._tables) {
