@@ -197,9 +197,9 @@ namespace PelsaVan.Data
                 // dereferenced while null.
                 builder.Definition(builder.Members, args =>
                 {
-                    builder.NextReturns().NextItem(args[0].Name).NextItem(ExpressionType.Equal, true).
+                    builder.NextReturns().NextParenthesis(() => builder.NextItem(typeof(object))).NextItem(args[0].Name).NextItem(ExpressionType.Equal, true).
                         NextValue(null).NextItem(ExpressionType.Conditional, true).NextParenthesis(() =>
-                            builder.NextItem(args[1].Name).NextItem(ExpressionType.Equal, true).NextValue(null))
+                            builder.NextParenthesis(() => builder.NextItem(typeof(object))).NextItem(args[1].Name).NextItem(ExpressionType.Equal, true).NextValue(null))
                         .NextItem(ExpressionType.Conditional, false).NextParenthesis(() => builder.NextItem(args[0].Name).
                         NextRef(ref_equals, () => builder.NextItem(args[1].Name)));
                 });
