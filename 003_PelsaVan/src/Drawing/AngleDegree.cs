@@ -49,6 +49,8 @@ namespace PelsaVan.Drawing
                 degree -= Math.Floor(degree);
                 degree *= FullRotateDegree;
                 degree -= MaxDegree;
+                if (degree <= MinDegree)
+                    degree = MaxDegree;
             }
 
             _deg = degree;
