@@ -108,7 +108,8 @@ namespace PelsaVan.Drawing
             {
                 // EndGraphicsEditCore runs even if the action throws, so edits made through the
                 // Graphics are always read back into the byte buffer.
-                action(BeginGraphicsEditCore());
+                using (var g = BeginGraphicsEditCore())
+                    action(g);
             }
             finally
             {
@@ -297,11 +298,11 @@ namespace PelsaVan.Drawing
                 return Enumerable.Range(0, _byte_data.Length / dindex)
                     .Select(i =>
                     {
-                        int rc = _byte_data[i];
+                        int rc = _byte_data[i * dindex];
                         for (var k = 1; k < dindex; k++)
                         {
                             rc <<= 8;
-                            rc |= _byte_data[i + k];
+                            rc |= _byte_data[i * dindex + k];
                         }
                         return rc;
                     });
