@@ -28,10 +28,10 @@ namespace PelsaVan.Drawing {
 				this.Colors = wrapper.ColorsArray ?? this.ColorsArray;
 			}
 			if (wrapper.ImageMethod != null) {
-				// Clearing first disposes this style's own image. The wrapper's image instance is
-				// then shared rather than rebuilt.
+				// Clearing first disposes this style's own image. The wrapper's image is then
+				// copied so each style owns and disposes its own instance.
 				this.ImageMethod = null;
-				this._image = wrapper.Image;
+				this._image = wrapper.Image == null ? null : (Image)wrapper.Image.Clone();
 				this._image_ref = wrapper.ImageMethod;
 			}
 			// Type is applied last so the earlier setters' cache resets do not matter.
