@@ -40,15 +40,18 @@ namespace PelsaVan.Drawing {
 				// the linear gradient path.
 				if (points != null && points.Where(p => p.IsValid()).Skip(1).Any()) {
 					var remakedPoints = points;
-					// When the outline has zero total length, RemakedColors returns nulls, and
-					// those nulls reach the PathGradientBrush.
+					// When the outline has zero total length, RemakedColors returns nulls, and a
+					// solid brush of the first colour is used.
 					var remakedColors = this.RemakedColors(points, out remakedPoints);
-					var pathGradientBrush = new PathGradientBrush(remakedPoints);
-					pathGradientBrush.SurroundColors = remakedColors;
-					if (this.WrapMode != null) {
-						pathGradientBrush.WrapMode = this.WrapMode.Value;
+					if (remakedColors != null) {
+						var pathGradientBrush = new PathGradientBrush(remakedPoints);
+						pathGradientBrush.SurroundColors = remakedColors;
+						if (this.WrapMode != null) {
+							pathGradientBrush.WrapMode = this.WrapMode.Value;
+						}
+						return pathGradientBrush;
 					}
-					return pathGradientBrush;
+					return new SolidBrush(this.ColorsArray[0]);
 				}
 			}
 			Color foreColor = this.Color ?? DrawingMaterials.DefaultColor;
@@ -126,7 +129,7 @@ namespace PelsaVan.Drawing {
 			resPoints[cpInd] = points[pointInd];
 
 			var miss = new HashSet<Int32>();
-			while (colorInd < ColorsArray.Length - 1 && pointInd < dists.Length - 1) {
+			while (colorInd < ColorsArray.Length - 1 && pointInd < dists.Length - 1 || colorInd < ColorsArray.Length - 2) {
 				++cpInd;
 				var colorPart = (Single)(colorInd + 1) / (ColorsArray.Length - 1);
 				var distPart = dists[pointInd] / totalDist;
@@ -161,6 +164,8 @@ namespace PelsaVan.Drawing {
 					resColors[cpInd] = ColorsArray[colorInd].Toward(ColorsArray[colorInd + 1], (distPart - colorRange) / (colorPart - colorRange), this.BlendMode ?? ColorBlendMode.Lab);
 				}
 			}
+			resColors[cpCount - 1] = ColorsArray[ColorsArray.Length - 1];
+			resPoints[cpCount - 1] = points[points.Length - 1];
 			if (miss.Count > 0) {
 				resColors = resColors.Where((_, i) => !miss.Contains(i)).ToArray();
 				remakedPoints = resPoints.Where((_, i) => !miss.Contains(i)).ToArray();
