@@ -110,14 +110,14 @@ namespace PelsaVan.Drawing
 		public T LineType() { return this.Get( ChartAxisType.LineType ); }
 		public T LineSubColor() { return this.Get( ChartAxisType.LineSubColor ); }
 		/// <summary>
-		/// LineSubStartLocation and LineSubStartX read LineStartX, and LineSubEndLocation and
-		/// LineSubEndX read LineEndZ, not keys of their own.
+		/// LineSubStartLocation and LineSubStartX read LineSubStartX, and LineSubEndLocation and
+		/// LineSubEndX read LineSubEndX.
 		/// </summary>
-		public T LineSubStartLocation() { return Get( ChartAxisType.LineStartX ); }
-		public T LineSubStartX() { return this.Get( ChartAxisType.LineStartX ); }
+		public T LineSubStartLocation() { return Get( ChartAxisType.LineSubStartX ); }
+		public T LineSubStartX() { return this.Get( ChartAxisType.LineSubStartX ); }
 		public T LineSubStartY() { return this.Get( ChartAxisType.LineSubStartY ); }
-		public T LineSubEndLocation() { return Get( ChartAxisType.LineEndZ ); }
-		public T LineSubEndX() { return this.Get( ChartAxisType.LineEndZ ); }
+		public T LineSubEndLocation() { return Get( ChartAxisType.LineSubEndX ); }
+		public T LineSubEndX() { return this.Get( ChartAxisType.LineSubEndX ); }
 		public T LineSubEndY() { return this.Get( ChartAxisType.LineSubEndY ); }
 		public T LineSubWidth() { return this.Get( ChartAxisType.LineSubWidth ); }
 		public T LineSubType() { return this.Get( ChartAxisType.LineSubType ); }
