@@ -24,7 +24,7 @@ namespace PelsaVan.Drawing
 		void ISerializable.GetObjectData( SerializationInfo info, StreamingContext context )
 		{
 			info.AddValue( __default, DefaultValue, typeof( T ) );
-			info.AddValue( __list, this._list, typeof( KeyValuePair<ChartAxisType, T>[] ) );
+			info.AddValue( __list, this._list.ToArray(), typeof( KeyValuePair<ChartAxisType, T>[] ) );
 		}
 
 		private ChartAxesList( SerializationInfo info, StreamingContext context )
@@ -44,7 +44,7 @@ namespace PelsaVan.Drawing
 			: base( copy.DefaultValue )
 		{
 			this._list = copy.AsEnumerable().ToDictionary();
-			this._surroundings = copy._surroundings;
+			this._surroundings = null;
 		}
 		#endregion
 
@@ -257,7 +257,7 @@ namespace PelsaVan.Drawing
 				if ( this._surroundings == null )
 				{
 					// Built on first access and cached. It captures the DefaultValue present at
-					// that moment; a clone shares this cached instance with the source.
+					// that moment; a clone builds its own instance on its first access.
 					this._surroundings = FromDelegate( this.TryGetValueSurroundings, this.DefaultValue );
 				}
 				return this._surroundings;
