@@ -484,8 +484,8 @@ namespace PelsaVan.Drawing
 
             if ( information_label != null )
             {
-                this.Label += information_label + " X";
-                axisY.Label += information_label + " Y";
+                this.Label = this._label ?? information_label + " X";
+                axisY.Label = axisY._label ?? information_label + " Y";
             }
             this.Unit = this.Unit ?? information_unit;
             axisY.Unit = axisY.Unit ?? information_unit;
@@ -758,7 +758,7 @@ namespace PelsaVan.Drawing
                 if ( (this.Options & ChartAxialValueOptions.ManualScale) == 0 )
                 {
                     this._cross = target.Cross;
-                    this._calc = target.CalculationOptions;
+                    this.CalculationOptions = target.CalculationOptions;
                 }
 
                 this.SetMinMax( target.MinimumValue, target.MaximumValue );
@@ -839,7 +839,7 @@ namespace PelsaVan.Drawing
             Checker.ArgumentNotNull( g, 1 );
             Checker.ArgumentTrue( ladarSimplexCount > 0, 1 );
             Checker.ArgumentTrue( ladarSimplexCount > ladarIndex, 1 );
-            Checker.ArgumentTrue( ladarIndex > 0, 1 );
+            Checker.ArgumentTrue( ladarIndex >= 0, 1 );
 
             var format = FormatForDraw();
 
@@ -905,7 +905,7 @@ namespace PelsaVan.Drawing
                             }
                             else
                             {
-                                if ( (option & ChartAxialFormatOptions.ManualAlignment) == ChartAxialFormatOptions.ManualAlignment )
+                                if ( (option & ChartAxialFormatOptions.NoScaleSubLines) == ChartAxialFormatOptions.NoScaleSubLines )
                                     continue;
                                 style = scalePen;
                             }
@@ -932,7 +932,7 @@ namespace PelsaVan.Drawing
                         }
                         else
                         {
-                            if ( (option & ChartAxialFormatOptions.ManualAlignment) == ChartAxialFormatOptions.ManualAlignment )
+                            if ( (option & ChartAxialFormatOptions.NoScaleSubLines) == ChartAxialFormatOptions.NoScaleSubLines )
                                 continue;
                             style = scalePen;
                         }
@@ -1167,7 +1167,7 @@ namespace PelsaVan.Drawing
                                     }
                                     else
                                     {
-                                        if ( (option & ChartAxialFormatOptions.ManualAlignment) == ChartAxialFormatOptions.ManualAlignment )
+                                        if ( (option & ChartAxialFormatOptions.NoScaleSubLines) == ChartAxialFormatOptions.NoScaleSubLines )
                                             continue;
                                         style = axis.DrawingScaleLine();
                                     }
@@ -1197,7 +1197,7 @@ namespace PelsaVan.Drawing
                                 }
                                 else
                                 {
-                                    if ( (option & ChartAxialFormatOptions.ManualAlignment) == ChartAxialFormatOptions.ManualAlignment )
+                                    if ( (option & ChartAxialFormatOptions.NoScaleSubLines) == ChartAxialFormatOptions.NoScaleSubLines )
                                         continue;
                                     style = axis.DrawingScaleLine();
                                 }
