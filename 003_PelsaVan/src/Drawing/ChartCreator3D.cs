@@ -582,9 +582,9 @@ namespace PelsaVan.Drawing
             // (2 * Width).
             var scale_w = _campus_width / 2 / _width_h;
 
-            // Y is negated because screen y grows downward. Height is scaled by Height/Width so
+            // Y is negated because screen y grows downward. Height uses the same scale as width so
             // the aspect ratio matches CampusArea.
-            point = new PointF((float)((scaledAxisPointStart.X + _width_h) * scale_w), (float)((-scaledAxisPointStart.Y + _height_h) * scale_w * _height_h / _width_h))
+            point = new PointF((float)((scaledAxisPointStart.X + _width_h) * scale_w), (float)((-scaledAxisPointStart.Y + _height_h) * scale_w))
                 + _campus_offset
                 ;
         }
