@@ -102,7 +102,8 @@ namespace PelsaVan.Drawing
                         g.DrawPlot(pP2.X, pP2.Y, rc.StyleSub);
                     }
                 }
-                // Labels are drawn only when noText is true.
+                // noText holds CheckPlotOptions' value_text (the ValueText option), so labels
+                // are drawn only when it is true.
                 if (noText)
                 {
                     pltP3 = this.ToImagePoint(rc.Points.X);
@@ -266,12 +267,12 @@ namespace PelsaVan.Drawing
             if (Double.IsNaN(record.Values.SubColor))
                 return false;
             // NaN marks a cell that has no sum yet.
-            if (Single.IsNaN(main))
-                main = 0;
-            main += (Single)record.Values.SubColor;
-            // Sub is set to count², so dividing by count leaves the record count per cell for the
+            if (Single.IsNaN(sub))
+                sub = 0;
+            sub += (Single)record.Values.SubColor;
+            // Main is set to count², so dividing by count leaves the record count per cell for the
             // counter axis.
-            sub = count * count;
+            main = count * count;
             return true;
         }
 
