@@ -155,7 +155,7 @@ namespace PelsaVan.Drawing
 					// The stored transparent slot holds an opaque copy of the color. Only
 					// TransparentColorIndex strips its alpha.
 					var c = System.Drawing.Color.FromArgb(value.Value.ToArgb() | unchecked((int)0xFF000000));
-					this.Add(c, true);
+					this.TransparentColorIndex = this.Add(c, true);
 				}
 				else
 					this.TransparentColorIndex = -1;
@@ -342,7 +342,7 @@ namespace PelsaVan.Drawing
 				int value;
 				if (dict.TryGetValue(tocolor, out value))
 					return value;
-				var res = clusters.Select(cls => cls.Center).Indexed().MinBy(cand => distance(cand.Element, color)).SelectIndex().FirstOrDefault();
+				var res = clusters.Select(cls => cls.Center).Indexed().MinBy(cand => distance(cand.Element, color)).SelectIndex().Select(i => i + skip_color).FirstOrDefault();
 				return res;
 			};
 		}
@@ -515,7 +515,7 @@ namespace PelsaVan.Drawing
 		{
 			// Only the first ten valid entries feed the hash, each shifted by its position, so
 			// order matters as it does in Equals.
-			var pre = (from c in this.Take(10).Select((_, i) => _ToArgbX(_.Element.Value).GetHashCode() << i) select c).Aggregate((a, b) => a ^ b);
+			var pre = (from c in this.Take(10).Select((_, i) => _ToArgbX(_.Element.Value).GetHashCode() << i) select c).Aggregate(0, (a, b) => a ^ b);
 			return pre;
 		}
 
