@@ -1023,7 +1023,7 @@ namespace PelsaVan.Drawing
             var q = value - p;
             // If value > 0, the pair is pushed apart; if value < 0, it is pulled together. An odd
             // value is split unevenly, for example 5 becomes p = 2 and q = 3.
-            if (a > b ^ value > 0)
+            if (a > b)
             {
                 a += p;
                 b -= q;
@@ -1164,7 +1164,7 @@ namespace PelsaVan.Drawing
         public static double DistanceAhsvHexagonalPyramid(this Color a, Color b)
         {
             var distance = DistanceHsvHexagonalPyramid(a, b) *
-                Math.Min(a.A, b.A) + Math.Abs(a.A + b.A);
+                Math.Min(a.A, b.A) + Math.Abs(a.A - b.A);
             return distance;
         }
 
