@@ -24,9 +24,15 @@ namespace PelsaVan.Drawing
         /// </summary>
         private static IEnumerable<Type> GetKnownTypes()
         {
+            yield return typeof(DataColoringLoopHue);
+
             yield return typeof(DataColoringLoopHueAlpha);
 
             yield return typeof(DataColoringLoopHueLight);
+
+            yield return typeof(DataColoringLightHue);
+
+            yield return typeof(DataColoringLight);
         }
 
         private float _max_hue = 0.75f;
