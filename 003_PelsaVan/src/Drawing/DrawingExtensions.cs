@@ -898,10 +898,11 @@ namespace PelsaVan.Drawing
             // Points that are not finite are removed first, so the result can be shorter than the
             // input.
             var array = points.Where(p => p.IsValid()).ToArray();
+            var src = (PointF[])array.Clone();
             for (int i = 1; i < array.Length; i++)
             {
-                var dx = array[i].X - array[i - 1].X;
-                var dy = array[i].Y - array[i - 1].Y;
+                var dx = src[i].X - src[i - 1].X;
+                var dy = src[i].Y - src[i - 1].Y;
                 // Segments whose squared length is below the threshold are treated as coincident
                 // points and left unshifted, which avoids dividing by a near-zero length.
                 var s = dx * dx + dy * dy;
@@ -912,10 +913,10 @@ namespace PelsaVan.Drawing
                     // (10,0) with offset 2 moves by (0, -2).
                     var dvx = dy * offset / s;
                     var dvy = -dx * offset / s;
-                    // Both ends of each segment move, so an inner point collects the shifts of
-                    // both segments that meet at it.
-                    array[i] = array[i].Add(dvx, dvy);
-                    array[i - 1] = array[i - 1].Add(dvx, dvy);
+                    // Both ends of each segment move from their original place, so an inner point
+                    // takes the shift of the later segment that meets at it.
+                    array[i] = src[i].Add(dvx, dvy);
+                    array[i - 1] = src[i - 1].Add(dvx, dvy);
                 }
             }
             return array;
