@@ -308,7 +308,7 @@ namespace PelsaVan.Drawing
 				set
 				{
 					if( value == null ) {
-						if( _additional != null ) {
+						if( AdditionalStyleDefined && _additional != null ) {
 							_additional.Dispose();
 						}
 						_additional	= default(T);
