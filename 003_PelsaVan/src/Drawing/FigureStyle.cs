@@ -316,10 +316,10 @@ namespace PelsaVan.Drawing
             {
                 // Bit tests on the index choose the brush pattern from the hatch flags.
                 var brushType = (type & FigureIndexType.TwinLineHorizontalHatch) == 0
-                    ? ((type & FigureIndexType.TwinLineHorizontalHatch) == 0
+                    ? ((type & FigureIndexType.WideLineVerticalHatch) == 0
                         ? BrushIndexType.LargeCheckeredPattern
                         : BrushIndexType.Outline)
-                    : ((type & FigureIndexType.TwinLineHorizontalHatch) == 0
+                    : ((type & FigureIndexType.WideLineVerticalHatch) == 0
                         ? BrushIndexType.VerticalHorizontalHatch
                         : BrushIndexType.LargeGrid);
 
