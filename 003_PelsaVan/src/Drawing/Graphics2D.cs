@@ -81,12 +81,16 @@ namespace PelsaVan.Drawing
 
             StringFormat fmt = new StringFormat();
             fmt.FormatFlags = StringFormatFlags.DirectionVertical;
-            fmt.SetMeasurableCharacterRanges(chs);
             // Characters are measured in a vertical layout, so the box is given swapped: the text
             // height as width and four times the text width as height, which leaves room for the
             // run.
             RectangleF layout = new RectangleF(0, 0, fontAndRec.Value.Size.Height, fontAndRec.Value.Size.Width * 4);
-            var regions = g.MeasureCharacterRanges(s, fontAndRec.Key, layout, fmt);
+            var regions = chs.Select((c, i) => new { c, i }).GroupBy(a => a.i / 32)
+                .SelectMany(grp =>
+                {
+                    fmt.SetMeasurableCharacterRanges(grp.Select(a => a.c).ToArray());
+                    return g.MeasureCharacterRanges(s, fontAndRec.Key, layout, fmt);
+                }).ToArray();
             // Bounds come back in vertical coordinates, so Top/Left and Height/Width are swapped
             // back into horizontal form.
             var ranges = regions.Select(r => r.GetBounds(g)).Select(r => new RectangleF(r.Top, r.Left, r.Height, r.Width)).ToArray();
@@ -776,7 +780,10 @@ namespace PelsaVan.Drawing
             public sealed override void DrawString(string s, float x, float y, TextStyle style = null)
             { foreach (var g in _g_origin.Where()) { g.DrawString(s, x, y, style); } }
             public sealed override RectangleF DrowStringRange(string s, float x, float y, TextStyle style = null)
-            { return _g_origin.ConcatItem((Graphics2D)this).First().DrowStringRange(s, x, y, style); }
+            {
+                var first = _g_origin.ConcatItem((Graphics2D)this).First();
+                return first == this ? base.DrowStringRange(s, x, y, style) : first.DrowStringRange(s, x, y, style);
+            }
             public sealed override void DrawImage(Image image, float x, float y, AreaStyle area = null)
             { foreach (var g in _g_origin.Where()) { g.DrawImage(image, x, y, area); } }
 
