@@ -342,7 +342,8 @@ namespace PelsaVan.Drawing
 						format.Guid == ImageFormat.Wmf.Guid)
 				{
 					var mimage = GetMetaImage();
-					mimage.WriteTo(s.GetWriter(), format);
+					using (var writer = s.GetWriter())
+						mimage.WriteTo(writer, format);
 					return true;
 				}
 				else
