@@ -595,9 +595,10 @@ namespace PelsaVan.Drawing
                             _sorted_by_min_x.Remove(_sorted_by_front.RemoveLast().Value);
                         }
                         double min_x = Math.Min(line._front_on_axis.X, line._back_on_axis.X);
-                        // Only active lines whose smaller X is below this line's smaller X are
-                        // tested, so each pair is compared from one side only.
-                        bool v(KeyValuePair<double, Line> pair) => pair.Key < min_x;
+                        double max_x = Math.Max(line._front_on_axis.X, line._back_on_axis.X);
+                        // Only active lines whose smaller X is not above this line's larger X are
+                        // tested, so lines whose X ranges cannot overlap are skipped.
+                        bool v(KeyValuePair<double, Line> pair) => pair.Key <= max_x;
                         foreach (var line2 in _sorted_by_min_x.KeyValuePairs().Where(v).SelectValue())
                         {
                             var l1_1 = line._back_on_axis;
@@ -791,6 +792,7 @@ namespace PelsaVan.Drawing
             double down_state_v = Parameters.ViewpointDistance;
             SpatialVector down_state_c = Parameters.Center;
             double down_state_w = Parameters.Width;
+            double down_state_aspect = Parameters.Height / Parameters.Width;
             var param_form = new Graphics3DParametersForm(Parameters, true);
             bool ready_to_create = true;
             MetaImageBuilder update(bool fast)
@@ -809,6 +811,7 @@ namespace PelsaVan.Drawing
                     down_state_v = Parameters.ViewpointDistance;
                     down_state_c = Parameters.Center;
                     down_state_w = Parameters.Width;
+                    if (Parameters.Width > 0) { down_state_aspect = Parameters.Height / Parameters.Width; }
                 }
                 try
                 {
@@ -841,7 +844,7 @@ namespace PelsaVan.Drawing
                                 // or above, and height is scaled to keep the aspect ratio.
                                 Parameters.ViewpointDistance = Math.Max(0, down_state_v - wy * 100);
                                 double wid = Math.Max(0, down_state_w - wx);
-                                Parameters.Height = wid * (Parameters.Height / Parameters.Width);
+                                Parameters.Height = wid * down_state_aspect;
                                 Parameters.Width = wid;
                                 break;
                         }
