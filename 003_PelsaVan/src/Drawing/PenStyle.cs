@@ -172,7 +172,7 @@ namespace PelsaVan.Drawing
 			// A negative type stops here, so only the color is applied.
 			if ((int)type < 0) { return; }
 			// An unset width starts at 0.5 before the Wide and Twin scaling is applied.
-			if (!TypeInference.IsNormal(this.Width)) { this.TotalWidth = 0.5f; }
+			if (!TypeInference.IsNormal(this.Width)) { this.Width = 0.5f; }
 			if ((type & PenIndexType.Wide) != 0) { this.TotalWidth *= 7; }
 			this.DashPattern = DashStyle((int)type);
 			if ((type & PenIndexType.Twin) != 0) {
@@ -402,7 +402,7 @@ namespace PelsaVan.Drawing
 		public void Draw(Action<Pen, float> draw, PointF[] points = null) {
 			Checker.ArgumentNotNull(draw, 1);
 			foreach (var pen_style in this.DefinedStyles()) {
-				var pen = this.SetProperties(new Pen(DrawingMaterials.DefaultBrush, this.Width.Valid(DrawingMaterials.DefaultPen.Width)));
+				var pen = pen_style.SetProperties(new Pen(DrawingMaterials.DefaultBrush, pen_style.Width.Valid(DrawingMaterials.DefaultPen.Width)));
 				pen_style.Brush.Draw((Brush br) => {
 					pen.Brush = br;
 					// Each defined style is drawn at its own slide offset, with 0 used when the
