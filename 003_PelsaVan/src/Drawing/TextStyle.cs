@@ -133,12 +133,11 @@ namespace PelsaVan.Drawing
 				if (this.Format == null) { return DrawingMaterials.DefaultFormat; }
 
 				var cache = this._cache;
-				if (cache == null) {
-					if (this._aligh == this.Area.Alignment) {
-						cache = this.SetCache(new StringFormat(this.Format.Value));
-						if (this.Area.Alignment != null) {
-							cache.SetTextAlignment(this.Area.Alignment.Value);
-						}
+				if (cache == null || this._aligh != this.Area.Alignment) {
+					this._aligh = this.Area.Alignment;
+					cache = this.SetCache(new StringFormat(this.Format.Value));
+					if (this.Area.Alignment != null) {
+						cache.SetTextAlignment(this.Area.Alignment.Value);
 					}
 				}
 				return cache;
