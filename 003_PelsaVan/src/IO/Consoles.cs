@@ -128,7 +128,7 @@ namespace PelsaVan.IO
 			get { return __default; }
 			// Null is ignored, and the shared default instance is kept; only its streams are
 			// swapped.
-			set { if(value != null) { __default.Out = value.Out; __default.In = value.In; } }
+			set { if(value != null) { __default.Out = value.Out; __default.In = value.In; __default_table = null; } }
 		}
 		/// <summary>
 		/// 最初の Out に設定された TextEditor インスタンスを返します。
@@ -327,6 +327,7 @@ namespace PelsaVan.IO
 					Console.WindowWidth = bufferWidth;
 				}
 				catch(Exception e) { Checker.Inform(e, ErrorInternal); }
+			__default_table = null;
 			Default.Out = writer;
 			return writer;
 		}
@@ -362,8 +363,8 @@ namespace PelsaVan.IO
 					// through to the custom command.
 					case "CD": foreach(var _ in dir.GetRelativeDirectories(cmds.FirstArgument)) { dir = _; return true; } break;
 					case "EX":
-					foreach(var file in dir.GetRelativeFiles(cmds.MainCommand).Where(f => f.Exists))
-						file.ProcessStart(cmds.Arguments.ToSingleString(" "));
+					foreach(var file in dir.GetRelativeFiles(cmds.FirstArgument).Where(f => f.Exists))
+						file.ProcessStart(cmds.Arguments.Skip(1).ToSingleString(" "));
 					return true;
 				}
 				// カスタム
@@ -662,7 +663,7 @@ namespace PelsaVan.IO
 				case Scale.Major: default: take = new[] { 0, 2, 4, 5, 7, 9, 11 }; break;
 			}
 			var start_with_tonic = __octave_list.SkipWhile(x => x <= tonic).ConcatInFirst(tonic).ToArray();
-			return TypeInference.Cache(TypeInference.ToReadOnlyVector(Sequence.Loop().SelectMany(i => take.Select(ii => ii + i * 12)).Where(i => i < start_with_tonic.Length).Take(limit).Select(i => start_with_tonic[i]).ToArray())).WithKey(scale);
+			return TypeInference.Cache(TypeInference.ToReadOnlyVector(Sequence.Loop().SelectMany(i => take.Select(ii => ii + i * 12)).TakeWhile(i => i < start_with_tonic.Length).Take(limit).Select(i => start_with_tonic[i]).ToArray())).WithKey(scale);
 		}
 		/// <summary>
 		/// 指定した半音の分だけ音を上げます。
