@@ -81,7 +81,7 @@ namespace PelsaVan.IO
 				.Where(pair => pair.Key.Substring(kind.Name.Length).All(char.IsDigit))
 				.SelectValues(ToLoadingFile)
 				.Where(pair => pair.Value != null)
-				.OrderBy(pair => pair.Key)
+				.OrderBy(pair => pair.Key.Length).ThenBy(pair => pair.Key)
 				.SelectValue();
 		}
 
