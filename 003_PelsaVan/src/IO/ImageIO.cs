@@ -37,7 +37,7 @@ namespace PelsaVan.IO
                 var top = GetImageIO(topFormat);
                 // The same de-duplication for topFormat. An IO with a null Format, such as the
                 // catch-all, is dropped here too.
-                list = list.Where(io => io.Format != null && io.Format.Guid != top.Format.Guid).ConcatInFirst(top);
+                list = list.Where(io => io.Format != null && (top.Format == null || io.Format.Guid != top.Format.Guid)).ConcatInFirst(top);
             }
             return list.ToArray();
         }
@@ -239,9 +239,12 @@ namespace PelsaVan.IO
 			{
 				try
 				{
-					// The stream is disposed when this using block ends, while the returned Image
-					// is still in use.
-					Image result = Image.FromStream(stream);
+					// The data is copied to a memory stream that stays open while the returned
+					// Image is still in use.
+					var memory = new System.IO.MemoryStream();
+					stream.CopyTo(memory);
+					memory.Position = 0;
+					Image result = Image.FromStream(memory);
 					return result;
 				}
 				catch (System.IO.IOException e)
@@ -282,7 +285,7 @@ namespace PelsaVan.IO
 
         /// <summary>
         /// Catch-all IO. It writes by picking the IO that matches the target file's extension, and
-        /// falls back to itself when there is no match.
+        /// returns false when there is no match.
         /// </summary>
         private sealed class ImageIOAny : ImageIO
         {
@@ -301,6 +304,10 @@ namespace PelsaVan.IO
                 // When the extension is unknown, this resolves to this same instance, whose Format
                 // is null.
                 var io = GetImageIO(GetImageFormat(streamInfo.File));
+                if (io == this)
+                {
+                    return false;
+                }
                 return io.Write(streamInfo, data);
             }
         }
