@@ -110,7 +110,8 @@ namespace PelsaVan.IO
 					.Case ( ( PropertyInfo prop ) => Expression.Parameter ( prop.PropertyType, prop.Name ) )
 					.Case ( ( FieldInfo field ) => Expression.Parameter ( field.FieldType, field.Name ) )
 					.Result )
-				.Where ();
+				.Where ()
+				.ToArray ();
 
 			var body = MakeExpression ( dataType, ex_parameters, maxNest );
 
@@ -402,18 +403,19 @@ namespace PelsaVan.IO
 			if ( selectMethod is MethodInfo )
 			{
 				Expression ex = Expression.Call ( selectMethod as MethodInfo, args );
+				var instance = Expression.Variable ( ex.Type );
 
 				var initporal = initializing
 					.SelectKeys ( prop => prop.GetSetMethod () )
 					.Where ( ini => ini.Key != null && ini.Key.GetParameters ().Length == 1 )
-					.Select ( ini => Expression.Call ( ini.Key, ini.Value ) )
-					.ConcatInFirst<Expression> ( ex )
+					.Select ( ini => Expression.Call ( instance, ini.Key, ini.Value ) )
+					.ConcatInFirst<Expression> ( Expression.Assign ( instance, ex ) )
 					.ToArray ();
 
 				// With a static factory method, the setter calls are put in a block with the
 				// factory call; a single call is returned unchanged.
 				if ( initporal.Length > 1 )
-					ex = Expression.Block ( initporal );
+					ex = Expression.Block ( new[] { instance }, initporal.Concat ( new Expression[] { instance } ) );
 
 				return ex;
 			}
