@@ -161,6 +161,7 @@ namespace PelsaVan.IO
         public override void WriteLine(uint value)
         {
             base.Write(OperationInfoConverter.ToString(value, _int_format));
+            WriteLine();
         }
 
         /// <summary>
@@ -170,6 +171,7 @@ namespace PelsaVan.IO
         public override void WriteLine(ulong value)
         {
             base.Write(OperationInfoConverter.ToString(value, _int_format));
+            WriteLine();
         }
 
         #endregion delegated
