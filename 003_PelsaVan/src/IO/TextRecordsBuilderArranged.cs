@@ -68,6 +68,16 @@ namespace PelsaVan.IO
           {
             this._core[index] = text;
           }).
+          Case<IEnumerable<String>>(list =>
+          {
+            // A flat sequence of strings keeps one string per cell along the starting record.
+            foreach (var text in list)
+            {
+              this._core[index] = text;
+              this.Grow(index);
+              index = index.Offset(0, 1);
+            }
+          }).
           Case<IEnumerable<IEnumerable>>(table =>
           {
             // Each inner sequence fills one record to the right of the start cell, and the next
@@ -78,6 +88,7 @@ namespace PelsaVan.IO
               foreach (var obj in record)
               {
                 this._core[tail] = obj;
+                this.Grow(tail);
                 tail = tail.Offset(0, 1);
               }
               index = index.Offset(1, 0);
@@ -89,6 +100,7 @@ namespace PelsaVan.IO
             foreach (var obj in list)
             {
               this._core[index] = obj;
+              this.Grow(index);
               index = index.Offset(0, 1);
             }
           }).
@@ -124,6 +136,13 @@ namespace PelsaVan.IO
     public Object Element(Int32 record, Int32 column)
     {
       return Element(new Indexes2(record, column));
+    }
+    private void Grow(Indexes2 index)
+    {
+      this._max1record = Math.Max(index.I + 1, this._max1record);
+      this._min_record = Math.Min(index.I, this._min_record);
+      this._max1column = Math.Max(index.J + 1, this._max1column);
+      this._min_column = Math.Min(index.J, this._min_column);
     }
 
     #endregion
