@@ -116,7 +116,7 @@ namespace PelsaVan.IO
         /// <param name="value">テキストストリームに書き込む 4 バイト符号なし整数。</param>
         public override void WriteLine(uint value)
         {
-            base.Write(OperationInfoConverter.ToString(value, _int_format));
+            base.WriteLine(OperationInfoConverter.ToString(value, _int_format));
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace PelsaVan.IO
         /// <param name="value">テキストストリームに書き込む 8 バイト符号なし整数。</param>
         public override void WriteLine(ulong value)
         {
-            base.Write(OperationInfoConverter.ToString(value, _int_format));
+            base.WriteLine(OperationInfoConverter.ToString(value, _int_format));
         }
     }
     
