@@ -234,7 +234,9 @@ namespace PelsaVan.IO
                     }
                     if (alignment != null) {
                         iE.SetStyle(IF.Style.Alignment(alignment.Value));
-                        rE.SetStyle(RF.Style.Alignment(alignment.Value));
+                        rE.SetStyle(((valueLength > 0) && (options & TextWriterOptions.FormatedNumberExp) != 0
+                            ? RF.Style | ExtendedNumberStyles.ExponentialNotation
+                            : RF.Style).Alignment(alignment.Value));
                     }
                     IF = iE;
                     RF = rE;
