@@ -70,6 +70,7 @@ namespace PelsaVan.Net
                     try
                     {
                         s = new string(en.GetChars(data));
+                        encode = en;
                     }
                     catch (Exception ex)
                     {
