@@ -12,7 +12,7 @@ namespace PelsaVan.Net
         /// Tag body: quoted values may contain "&gt;", which therefore does not end the tag inside
         /// quotes.
         /// </summary>
-        static readonly string __tag_inner = "(\"[^\"]*\"|'[^']*'|[^'\">]|[\\r\\n\\s]+)*";
+        static readonly string __tag_inner = "(\"[^\"]*\"|'[^']*'|[^'\">\\s]|[\\r\\n\\s])*";
         static readonly Regex __tag_str = new Regex("<([_a-zA-Z]+)" + __tag_inner + ">");
         static readonly Regex __tag = new Regex("<" + __tag_inner + ">");
         static readonly Regex __title = new Regex("<title" + __tag_inner + ">((.|\r|\n)*?)</title>");
