@@ -27,7 +27,17 @@ namespace PelsaVan.Runtime.Serialization
 
         protected sealed override Type GetData(SerializationInfo info, StreamingContext context)
         {
-            var type = Type.GetType(info.GetString(__ClassName));
+            var type_name = info.GetString(__ClassName);
+            var type = Type.GetType(type_name);
+            if (type == null && type_name != null)
+            {
+                foreach (var ass in ModuleInfoExtensions.GetAssemblies(CompilerOptions.CompoundAllAssemblies))
+                {
+                    type = ass.GetTypes().Where(t => t.FullName == type_name).FirstOrDefault();
+                    if (type != null)
+                        break;
+                }
+            }
             return type;
         }
         protected sealed override void SetData(SerializationInfo info, StreamingContext context)
