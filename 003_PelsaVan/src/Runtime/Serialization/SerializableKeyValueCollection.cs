@@ -50,7 +50,7 @@ namespace PelsaVan.Runtime.Serialization {
 								t.GetConstructors().OfType<MethodBase>()
 									.Concat(t.GetMethods()))
 										.Where(method =>
-											method.IsPublic && method.IsStatic)
+											method.IsPublic && (method.IsStatic || method is ConstructorInfo))
 												.Select(method => {
 													var parameters = method.GetParameters();
 													var arguments = new object[parameters.Length];
@@ -71,8 +71,8 @@ namespace PelsaVan.Runtime.Serialization {
 														else
 															return default(PelsaVan.Collections.Generic.LinedUpDistinctSet<TKey, TValue, T>);
 													}
-														return method.Invoke(null, arguments) as PelsaVan.Collections.Generic.LinedUpDistinctSet<TKey, TValue, T>;
-												}).FirstOrDefault();
+														return (method is ConstructorInfo ? ((ConstructorInfo)method).Invoke(arguments) : method.Invoke(null, arguments)) as PelsaVan.Collections.Generic.LinedUpDistinctSet<TKey, TValue, T>;
+												}).FirstOrDefault(s => s != null);
 			// Fails when no usable factory exists, so a type without a fitting public static
 			// method cannot be restored.
 			Checker.ArgumentTrue(set != null);
