@@ -122,38 +122,42 @@ namespace PelsaVan.Windows.Forms
 		{
 			get
 			{
-				try
+				lock (this._lock_key)
 				{
-					// The buffer holds fixed output up to _cache_length, then the prompt and the
-					// line being typed.
-					var length = this._cache_length;
-					if (this._reading_line)
+					try
 					{
-						// Adds the prompt once when input starts and nothing has been typed yet.
-						if (this._builder.Length == length) this._builder.Append(this._next_waight);
-						length += this._next_waight.Length + this._reading_length;
+						// The buffer holds fixed output up to _cache_length, then the prompt and the
+						// line being typed.
+						var length = this._cache_length;
+						if (this._reading_line)
+						{
+							// Adds the prompt once when input starts and nothing has been typed yet.
+							if (this._builder.Length == length) this._builder.Append(this._next_waight);
+							length += this._next_waight.Length + this._reading_length;
+						}
+						var text = this._builder.ToString(0, length);
+						return text;
 					}
-					var text = this._builder.ToString(0, length);
-					return text;
+					catch (Exception e) { this.ConsoleError(e); }
+					return this._builder.ToString();
 				}
-				catch (Exception e) { this.ConsoleError(e); }
-				return this._builder.ToString();
 			}
 			set
 			{
 				// Edits are ignored unless a line is being read, and also when they would cut into
 				// the fixed output.
 				if (!this._reading_line || this._closed || value == null || value.Length < this._cache_length) return;
+				lock (this._lock_key)
 				try
 				{
 					var read_index = value.LastIndexOf(this._next_waight);
-					// A match at index 0 is not counted, so that case falls through to the next
-					// search.
-					if (read_index > 0) read_index += this._next_waight.Length;
+					// When the full prompt is not found, the search falls through to the prompt
+					// without its space.
+					if (read_index >= 0) read_index += this._next_waight.Length;
 					else
 					{
 						read_index = value.LastIndexOf(this._next_check);
-						if (read_index > 0) read_index += this._next_check.Length;
+						if (read_index >= 0) read_index += this._next_check.Length;
 						else read_index = value.Length;
 					}
 					this._reading_length = value.Length - read_index;
