@@ -349,7 +349,7 @@ namespace PelsaVan.Windows.Forms
                 {
                     // A caller-supplied files array takes priority. The files are looked up
                     // through the IOs only when none is given.
-                    if (files == null)
+                    if (files == null || files.Length == 0)
                     {
                         fileIOs.Eval(io => io.ResetLastAccess(IO.FileOpenOptions.Select));
                         var addFiles = fileIOs.GetFiles(null, null, IO.FileOpenOptions.Select);
@@ -519,14 +519,14 @@ namespace PelsaVan.Windows.Forms
             // a converter is required.
             if (propertyInfo.PropertyType == typeof(T1))
             {
-                getter = propertyInfo.GetGetMethod().ToDelegate<Func<T1>>();
-                setter = propertyInfo.GetSetMethod().ToDelegate<Action<T1>>();
+                getter = propertyInfo.GetGetMethod().ToDelegate<Func<T1>>(control);
+                setter = propertyInfo.GetSetMethod().ToDelegate<Action<T1>>(control);
             }
             else
             {
                 Checker.ArgumentNotNull(converter);
-                var s_getter = propertyInfo.GetGetMethod().ToDelegate<Func<T2>>();
-                var s_setter = propertyInfo.GetSetMethod().ToDelegate<Action<T2>>();
+                var s_getter = propertyInfo.GetGetMethod().ToDelegate<Func<T2>>(control);
+                var s_setter = propertyInfo.GetSetMethod().ToDelegate<Action<T2>>(control);
                 getter = () => converter.Convert(s_getter());
                 setter = ss => s_setter(converter.Convert(ss));
             }
