@@ -19,7 +19,7 @@ namespace PelsaVan.Windows.Forms
 		{
 			Checker.ArgumentNotNull(form);
 			this._result = null;
-			this._func = func;
+			this._func = func == null ? null : new Func<DialogResult>(() => this._answer = func());
 			this._answer = default(DialogResult);
 
 			AsyncCallback dialogMethod = null;
@@ -34,8 +34,8 @@ namespace PelsaVan.Windows.Forms
 			try
 			{
 				// The dialog function runs asynchronously, with the form passed as the async
-				// state; the callback reads the answer field, which is filled in only by
-				// CloseWeit.
+				// state; the answer field is filled in by the function before the callback
+				// reads it.
 				this._result = this._func.BeginInvoke(dialogMethod, form);
 			}
 			catch (Exception)
