@@ -305,6 +305,7 @@ namespace PelsaVan.Windows.Forms
             {
                 this._params.SetDefaultType(
                     (Graphics3DParameters.DefaultType)this.comboBox_reset.SelectedItem);
+                this.SetToControls();
                 if (this.ParameterChanged != null)
                     this.ParameterChanged();
             }
