@@ -139,8 +139,8 @@ namespace PelsaVan.Windows.Forms
                     int c = selections.Left;
                     foreach (var col in cols)
                     {
-                        // Negative columns belong to the row header and are skipped without
-                        // advancing c.
+                        // Negative columns belong to the row header; their values are skipped
+                        // while c still advances.
                         if (0 <= c)
                         {
                             matrix.SetItem(c, r, col);
@@ -152,6 +152,7 @@ namespace PelsaVan.Windows.Forms
                             // 3 and 4.
                             if (1 < selections.Width && selections.Right <= c) break;
                         }
+                        else c++;
                     }
                     r++;
                     // Rows follow the same rule: a taller selection clips the paste, and a single
