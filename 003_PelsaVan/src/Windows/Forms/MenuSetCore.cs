@@ -157,6 +157,11 @@ namespace PelsaVan.Windows.Forms
             // The timer takes one shot every 50 ms while continuous capture is on.
             timer.Tick += (_, __) => { CameraTake(); };
             timer.Interval = 50;
+            this.PageInfo.Closed += () =>
+            {
+                timer.Stop();
+                timer.Dispose();
+            };
             _take_video.ValueChanged += () =>
             {
                 // Continuous capture turns auto save on with it, so each frame is saved to a file.
