@@ -25,7 +25,7 @@ namespace PelsaVan.Windows.Forms
 		{
 			// The current file type is only a fallback after the declared types; the first binder
 			// whose Base is a TKind wins, or null if none is.
-			var first = _file_types.ConcatItem(CurrentFileType).Select(kind => kind.Base as TKind).Where(kind => kind != null).FirstOrDefault();
+			var first = _file_types.ConcatItem(CurrentFileType).Where(binder => binder != null).Select(kind => kind.Base as TKind).Where(kind => kind != null).FirstOrDefault();
 			return first;
 		}
 
