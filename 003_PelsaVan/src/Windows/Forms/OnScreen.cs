@@ -167,6 +167,7 @@ namespace PelsaVan.Windows.Forms
 			if (kind.IsEdge())
 			{
 				this._window.IsMaximized = true;
+				this._maximized = true;
 				// Reaching the top or bottom edge only marks the window maximized, without
 				// resizing it here.
 				if (kind.Top() || kind.Bottom()) return;
@@ -180,6 +181,7 @@ namespace PelsaVan.Windows.Forms
 				return;
 			}
 			this._window.IsMaximized = false;
+			this._maximized = false;
 			// Leaving an edge restores the size cached when the mouse went down before moving to
 			// the tracked point.
 			this._window.OnScreenSize = this._form_size;
