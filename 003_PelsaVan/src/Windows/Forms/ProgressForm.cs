@@ -56,7 +56,8 @@ namespace PelsaVan.Windows.Forms
             // Elapsed runs off the UI thread, so Close is marshalled with Invoke. Close only takes
             // effect after Stop has unhooked the FormClosing handler; until then the close is
             // cancelled and the work aborted.
-            timer.Elapsed += (_, __) => { this.Invoke(new Action(() => { this.Close(); })); };
+            timer.AutoReset = false;
+            timer.Elapsed += (_, __) => { timer.Dispose(); this.Invoke(new Action(() => { this.Close(); })); };
             timer.Enabled = true;
         }
 
@@ -147,7 +148,7 @@ namespace PelsaVan.Windows.Forms
                     if (tnt == 0)
                         bar.Value = 256;
                     else
-                        bar.Value = cnt * 256 / tnt;
+                        bar.Value = (int)((long)cnt * 256 / tnt);
                 }
             }
             catch (Exception ex) { Checker.Inform(ex); }
