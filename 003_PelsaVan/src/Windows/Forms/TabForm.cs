@@ -443,6 +443,7 @@ namespace PelsaVan.Windows.Forms
 			lock (typeof(TabForm)) {
 				new_form._prev = this;
 				new_form._next = this._next;
+				if (this._next != null) { this._next._prev = new_form; }
 				this._next = new_form;
 			}
 		}
@@ -489,7 +490,7 @@ namespace PelsaVan.Windows.Forms
 
 		private void _closeAllToolStripMenuItem_Click(object sender, EventArgs e) {
 			try {
-				var all_close = WindowTabs.All((panel) => panel.TabPageMenu.PageInfo.ClosePage());
+				var all_close = AllTabs.ToArray().All((panel) => panel.TabPageMenu.PageInfo.ClosePage());
 				if (all_close) {
 					// Pages are cleared before each close so OnClosing finds no pages to ask
 					// again.
