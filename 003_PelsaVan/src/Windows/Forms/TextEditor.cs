@@ -269,6 +269,7 @@ namespace PelsaVan.Windows.Forms
             }
             internal sealed override void CoreImplReplace(IndexRange range, string replacement)
             {
+                CorrectSelection(false, null, ref range);
                 CorrectText(_correct_index_in, ref replacement, false);
                 CompositeBase.Replace(range, replacement);
             }
