@@ -331,7 +331,8 @@ namespace PelsaVan.Xml
                 switch (item.NodeType)
                 {
                     case XmlNodeType.Element:
-                        if (item.Name == name) matchFlag = true;
+                        if (item is XmlChainCache) { if (item.Name == name) myTag += item.GetCurrentNode().InnerText; }
+                        else if (item.Name == name) matchFlag = true;
                         break;
 
                     case XmlNodeType.Text:
@@ -339,7 +340,7 @@ namespace PelsaVan.Xml
                         break;
 
                     // EndElement nodes show up only in streamed child sequences; in the DOM-based
-                    // cache they never appear, so the flag stays set for later text siblings.
+                    // cache they never appear, so element text is read there directly instead.
                     case XmlNodeType.EndElement:
                         matchFlag = false;
                         break;
@@ -462,9 +463,9 @@ namespace PelsaVan.Xml
 
         /// <summary>
         /// Each read builds a new array; a node with no attribute collection, such as a document,
-        /// is not handled here.
+        /// gives the shared empty list.
         /// </summary>
-        public sealed override ReadOnlyVector<XmlChain> Attributes { get { return Enumerable.Range(0, this._owner.Attributes.Count).Select(i => (XmlChain) (XmlNode) this._owner.Attributes[i]).ToArray().ToReadOnlyVector(); } }
+        public sealed override ReadOnlyVector<XmlChain> Attributes { get { return this._owner.Attributes == null ? __null_list : Enumerable.Range(0, this._owner.Attributes.Count).Select(i => (XmlChain) (XmlNode) this._owner.Attributes[i]).ToArray().ToReadOnlyVector(); } }
 
         public sealed override string LocalName { get { return this._owner.LocalName; } }
 
