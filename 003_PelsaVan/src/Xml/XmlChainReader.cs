@@ -108,9 +108,9 @@ namespace PelsaVan.Xml
                 if (addAttribute && reader.AttributeCount > 0)
                 {
                     var list = new List<XmlChain>(reader.AttributeCount);
-                    // Attributes get this node appended to the parent chain, so their depth is one
+                    // Attributes get this node in front of the parent chain, so their depth is one
                     // below the element.
-                    var chain = parents.ConcatItem(this).ToArray().ToReadOnlyVector();
+                    var chain = parents.ConcatInFirst<XmlChain>(this).ToArray().ToReadOnlyVector();
                     // 遅延読みで自身に譲渡する
                     while (reader.MoveToNextAttribute())
                     {
@@ -158,11 +158,11 @@ namespace PelsaVan.Xml
                 // Only the node the reader currently sits on can gather its children in place; any
                 // other node falls back to a full rescan.
                 if (_reader != null) if (_reader.SetChildren(this)) return _child_nodes;
-                var check = Parents.ConcatItem<XmlChain>(this);
-                // Fallback filters every streamed node by an exact parent chain, which restarts
-                // reading from the beginning.
+                var check = Parents.ConcatInFirst<XmlChain>(this).ToArray();
+                // Fallback takes every streamed node whose parent chain ends with this node's, the
+                // same descendants SetChildren gives, and restarts reading from the beginning.
                 var xChno = from node in _owner.GetChildNodes()
-                            where node.Parents.SequenceEqual(check)
+                            where node.Parents.Count >= check.Length && node.Parents.Skip(node.Parents.Count - check.Length).SequenceEqual(check)
                             select node;
                 return xChno;
             }
@@ -181,19 +181,22 @@ namespace PelsaVan.Xml
                 XmlChainReadCache _cache;
                 public static IEnumerable<XmlChain> GetNodesCore(XmlChainReader owner)
                 {
+                    var pending = false;
                     using (var xml = new Reader(owner))
-                        while (xml.MoveNext())
+                        while (pending || xml.MoveNext())
                         {
+                            var current = xml._cache;
                             // After yielding, the consumer may have called SetChildren, which
                             // moves the reader past this node's subtree.
-                            yield return xml._cache;
+                            yield return current;
                             // 前の子がキャッシュされていたら回す
-                            if (xml._cache._child_nodes != null)
+                            pending = current._child_nodes != null;
+                            if (pending)
                             {
-                                foreach (var child in xml._cache._child_nodes) yield return child;
-                                // The node is yielded again so enumeration continues in order
-                                // after the children that were consumed.
-                                yield return xml._cache;
+                                foreach (var child in current._child_nodes) yield return child;
+                                // The node that ended the scan is already read, so the next pass
+                                // yields it without moving the reader.
+                                pending = xml._cache != null;
                             }
                         }
                 }
