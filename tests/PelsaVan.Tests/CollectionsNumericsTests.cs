@@ -159,6 +159,15 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
+		public void ArrayCopyHoldsTheSourceElements()
+		{
+			var source = new double[,] { { 1, 2 }, { 3, 4 } };
+			var copy = source.ToArrayCopy();
+			Assert.NotSame(source, copy);
+			Assert.Equal(source, copy);
+		}
+
+		[Fact]
 		public void TreeCreateTreesLinksRecordsToTheirBranches()
 		{
 			var data = new[]

@@ -294,6 +294,36 @@ namespace PelsaVan.Tests
 			Assert.Equal("Y", new string(found[1].Item2['*']));
 		}
 
+		[Fact]
+		public void GreedyRunMayEndOnTheLastItem()
+		{
+			// "a" then any item once or twice, as many as possible; the input ends after one.
+			var pattern = new[]
+			{
+				new KeyValuePair<MatchingPatternTypes, char>(MatchingPatternTypes.Equal, 'a'),
+				new KeyValuePair<MatchingPatternTypes, char>(MatchingPatternTypes.Any | (MatchingPatternTypes)0x04 | MatchingPatternTypes.RepeatAsLong, '*'),
+			};
+			var found = "xab".ToCharArray().PatternMatching(pattern, EqualityComparer<char>.Default).ToArray();
+			Assert.Equal(new[] { "ab" }, found.Select(match => new string(match.Item1)));
+		}
+
+		[Fact]
+		public void TakeLastInReverseGivesTheLastItemsNewestFirst()
+		{
+			Assert.Equal(new[] { 5, 4 }, Enumerable.Range(1, 5).TakeLast(2, true));
+		}
+
+		[Fact]
+		public void ConcatenatedGettersReadTheSecondAfterTheFirst()
+		{
+			var getter = new[] { 1, 2 }.TryGetNextDelegate().Concat(new[] { 3 }.TryGetNextDelegate());
+			var read = new List<int>();
+			int value;
+			while (getter(out value))
+				read.Add(value);
+			Assert.Equal(new[] { 1, 2, 3 }, read);
+		}
+
 		sealed class Key
 		{
 			public int Value;
