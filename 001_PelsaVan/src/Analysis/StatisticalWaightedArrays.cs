@@ -53,6 +53,7 @@ namespace PelsaVan.Analysis
         {
             _waight_array = copy._waight_array.ToArray();
             _waight = DataCollections.ToDataVector<double>(copy._waight, _waight_array);
+            _valid_count = copy._valid_count;
         }
 
         #endregion
