@@ -202,6 +202,17 @@ namespace PelsaVan.Tests
 			Assert.Equal(4, line.Points.Count());
 		}
 
+		[Fact]
+		public void InterpolatedLineKeepsItsPointsWhenShiftedByZero()
+		{
+			var line = new Interpolating2DLine<double>();
+			line[0] = 1;
+			line[2] = 3;
+			line.AddX(0);
+			Assert.Equal(2, line.Points.Count());
+			Assert.Equal(2, line[1.0].Next, 9);
+		}
+
 		// L6 random numbers
 
 		[Fact]
@@ -211,7 +222,8 @@ namespace PelsaVan.Tests
 			var mt = new RandomMersenneTwister19937(5489);
 			var n = 0;
 			for (var i = 0; i < 10000; i++) n = mt.Next();
-			Assert.Equal(4123659995u, (uint)n);
+			// Next() keeps the low 31 bits of the output word, so it is never negative.
+			Assert.Equal(4123659995u & 0x7FFFFFFFu, (uint)n);
 			var mt64 = new RandomMersenneTwister19937For64Bit(5489L);
 			var l = 0L;
 			for (var i = 0; i < 10000; i++) l = mt64.NextInt64();
@@ -243,6 +255,16 @@ namespace PelsaVan.Tests
 			var single = new DownhillSimplexMethod<double>(new ExpressionFunction<double>(x => (x - 3) * (x - 3) + 1), true);
 			single.UpdateResult();
 			Assert.Equal(3, single[0][0], 5);
+		}
+
+		[Fact]
+		public void ZeroCostRestoresTheParameterValues()
+		{
+			var function = new ExpressionFunction<double>((x, y) => (x - 1) * (x - 1) + (y - 2) * (y - 2) + 3);
+			function.Parameters[0].Value = 5;
+			function.Parameters[1].Value = 7;
+			Assert.Equal(8, function.CalculateZeroCost(true), 9);
+			Assert.Equal(new double[] { 5, 7 }, function.Parameters.Select(p => p.Value).ToArray());
 		}
 
 		[Fact]

@@ -120,6 +120,14 @@ namespace PelsaVan.Tests
 			Assert.Equal(1 - Math.Tanh(1) * Math.Tanh(1), Derivative(x => Math.Tanh(x), 1), 9);
 		}
 
+		[Fact]
+		public void TailCallsRebindAllParametersAtOnce()
+		{
+			// Every argument of the tail call reads the parameters as they were before the call.
+			Expression<Func<Func<int, int, int>, Expression<Func<int, int, int>>>> gcd = f => (a, b) => b == 0 ? a : f(b, a % b);
+			Assert.Equal(6, gcd.RecursiveTuple(true).Item1(12, 18));
+		}
+
 		// L14 run-time C# compilation
 
 		[Fact]
