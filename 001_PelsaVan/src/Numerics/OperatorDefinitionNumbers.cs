@@ -143,13 +143,13 @@ namespace PelsaVan.Numerics
 		/// 任意の底に対する対数
 		/// </summary>
 		public TNumbers Log(TNumbers newBase)
-		{ return Calculate(newBase, OperationInfo.Func<T>.Log, OperationInfo<T>.Info.Power); }
+		{ return Calculate(newBase, OperationInfo.Func<T>.Log, (v, b) => OperationInfo<T>.Info.Power(b, v)); }
 
 		/// <summary>
 		/// べき乗
 		/// </summary>
 		public TNumbers Power(TNumbers power)
-		{ return Calculate(power, OperationInfo.Func<T>.Power, OperationInfo<T>.Info.Log); }
+		{ return Calculate(power, OperationInfo.Func<T>.Power, (v, p) => OperationInfo<T>.Info.Power(v, OperationInfo.Func<T>.Reciprocal(p))); }
 
 		/// <summary>
 		/// 指数関数

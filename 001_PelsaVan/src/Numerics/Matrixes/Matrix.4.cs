@@ -175,13 +175,13 @@ namespace PelsaVan.Numerics.Matrixes
                 {
                     // newBase supplies the base per element; Power is the matching inverse,
                     // mapping base and result back to the argument.
-                    var ans = Calculate(newBase, BaseInfo.Log, BaseInfo.Power);
+                    var ans = Calculate(newBase, BaseInfo.Log, (v, b) => BaseInfo.Power(b, v));
                     return ans;
                 }
 
                 public new Square<TDI> Power(Square<TDI> power)
                 {
-                    var ans = Calculate(power, BaseInfo.Power, BaseInfo.Log);
+                    var ans = Calculate(power, BaseInfo.Power, (v, p) => BaseInfo.Power(v, BaseInfo.Reciprocal(p)));
                     return ans;
                 }
 

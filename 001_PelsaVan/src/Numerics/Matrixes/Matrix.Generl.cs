@@ -63,13 +63,13 @@ namespace PelsaVan.Numerics.Matrixes
 			#endregion
 			#region Log
 			public Generl Log(Generl newBase) {
-				var val = Calculate(newBase, BaseInfo.Log, BaseInfo.Power);
+				var val = Calculate(newBase, BaseInfo.Log, (v, b) => BaseInfo.Power(b, v));
 				return val;
 			}
 			#endregion
 			#region Power
 			public Generl Power(Generl power) {
-				var val = Calculate(power, BaseInfo.Power, BaseInfo.Log);
+				var val = Calculate(power, BaseInfo.Power, (v, p) => BaseInfo.Power(v, BaseInfo.Reciprocal(p)));
 				return val;
 			}
 			#endregion

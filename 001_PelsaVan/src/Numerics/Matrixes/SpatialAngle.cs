@@ -156,8 +156,8 @@ namespace PelsaVan.Numerics.Matrixes
 		}
 		public static SpatialAngle operator /(double left, SpatialAngle right)
 		{
-			// The scalar on the left becomes a divisor, so 2 / a gives a * 0.5.
-			return right.Multiply(1 / left);
+			// Each angle divides the scalar, e.g. 6 / (1,2,3) = (6,3,2).
+			return new SpatialAngle(left / right.Yaw, left / right.Pitch, left / right.Roll);
 		}
 		public static SpatialAngle operator *(SpatialAngle left, double right)
 		{
