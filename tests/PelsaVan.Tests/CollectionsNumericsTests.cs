@@ -62,6 +62,14 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
+		public void RowMatrixGetsTheGeneralInverse()
+		{
+			// A one-row matrix takes the double calculator's vector branch: its transpose over the squared norm.
+			Matrix<double>.Generl r = new double[,] { { 2, 1, 2 } };
+			Near(new double[,] { { 2 / 9d }, { 1 / 9d }, { 2 / 9d } }, r.Inverse());
+		}
+
+		[Fact]
 		public void SingularMatrixHasNoInverseByElimination()
 		{
 			Matrix<double>.Generl singular = new double[,] { { 1, 2 }, { 2, 4 } };
@@ -81,6 +89,31 @@ namespace PelsaVan.Tests
 			Near(new double[,] { { 4, -2, 1 }, { 3, 6, -4 }, { 2, 1, 8 } }, svd.U.MultiplyMatrix(svd.D).MultiplyMatrix(svd.Vt));
 			Assert.True(svd.D[0, 0] >= svd.D[1, 1] && svd.D[1, 1] >= svd.D[2, 2] && svd.D[2, 2] > 0);
 			Near(0, svd.D[0, 1]);
+		}
+
+		[Fact]
+		public void ShiftedQRDecomposesATallMatrix()
+		{
+			// float takes the generic decomposer; the singular values of this 3x2 are 10.1914 and 0.36714.
+			var a = new float[,] { { 1, 2 }, { 3, 4 }, { 5, 7 } };
+			var decomposer = MatrixCalculator<float>.Decomposer(a);
+			decomposer.Method = SingularValueDecompositionMethod.QRShiftMethod;
+			Assert.Equal(2, decomposer.SingularValueDecomposition()());
+			var values = new[] { Math.Abs(a[0, 0]), Math.Abs(a[1, 1]) }.OrderBy(v => v).ToArray();
+			Assert.Equal(0.36714, values[0], 3);
+			Assert.Equal(10.1914, values[1], 3);
+		}
+
+		[Fact]
+		public void QRDecompositionReturnsTheRank()
+		{
+			// Pivoting needs R. float takes the generic decomposer, double the array routines.
+			var rank1 = MatrixCalculator<float>.Decomposer(new float[,] { { 1, 2, 3 }, { 2, 4, 6 }, { 3, 6, 9 } });
+			rank1.MatrixR = new float[3, 3];
+			Assert.Equal(1, rank1.QRDecomposition());
+			var zero = MatrixCalculator<double>.Decomposer(new double[3, 3]);
+			zero.MatrixR = new double[3, 3];
+			Assert.Equal(0, zero.QRDecomposition());
 		}
 
 		[Fact]

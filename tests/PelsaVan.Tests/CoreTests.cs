@@ -128,6 +128,21 @@ namespace PelsaVan.Tests
 			Assert.Equal(6, gcd.RecursiveTuple(true).Item1(12, 18));
 		}
 
+		[Fact]
+		public void EquatingGathersLikeTerms()
+		{
+			var x = Expression.Parameter(typeof(double), "x");
+			var y = Expression.Parameter(typeof(double), "y");
+			var z = Expression.Parameter(typeof(double), "z");
+			var option = EquateOptions.CompoundFactorsToMultiply | EquateOptions.CompoundSumToMultiply | EquateOptions.Reduce01 | EquateOptions.ReduceConst | EquateOptions.ReduceConstAdd;
+			// x + x becomes a multiple of x.
+			var twice = EquivalentExpressions.FromExpression(Expression.Add(x, x), option).Equate(option);
+			Assert.Equal(ExpressionType.Multiply, twice.MakeExpression().NodeType);
+			// x*y*z + x becomes (y*z + 1)*x, which keeps the value.
+			var sum = EquivalentExpressions.FromExpression(Expression.Add(Expression.Multiply(Expression.Multiply(x, y), z), x), option).Equate(option);
+			Assert.Equal(32, Expression.Lambda<Func<double, double, double, double>>(sum.MakeExpression(), x, y, z).Compile()(2, 3, 5), 9);
+		}
+
 		// L14 run-time C# compilation
 
 		[Fact]
