@@ -354,7 +354,7 @@ namespace PelsaVan
 			// まだ等しい場合
 			if (value == 0)
 				// ハッシュ値で比較
-				value = x.GetHashCode() - y.GetHashCode();
+				value = x.GetHashCode().CompareTo(y.GetHashCode());
 
 			// 上の比較でもまだ等しい場合
 			if (value == 0)
