@@ -216,9 +216,7 @@ namespace PelsaVan.Analysis
                 if (rt != 0)
                 { return rt; }
 
-                // Hash subtraction can overflow and flip sign, so this tie-break is not guaranteed
-                // antisymmetric.
-                rt = x.ValueType.GetHashCode() - y.ValueType.GetHashCode();
+                rt = x.ValueType.GetHashCode().CompareTo(y.ValueType.GetHashCode());
                 if (rt != 0)
                 { return rt; }
 

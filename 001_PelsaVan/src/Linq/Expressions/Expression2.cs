@@ -1136,7 +1136,7 @@ namespace PelsaVan.Linq.Expressions
 					// separate instances from ever comparing equal.
 					var diff = StringComparer.Ordinal.Compare(x_param.Name, y_param.Name);
 					if (diff == 0)
-						diff = x_param.GetHashCode() - y_param.GetHashCode();
+						diff = x_param.GetHashCode().CompareTo(y_param.GetHashCode());
 					if (diff != 0)
 						return diff;
 
@@ -1166,7 +1166,7 @@ namespace PelsaVan.Linq.Expressions
 
 					// there are same datas.
 					if (diff == 0)
-						diff = x_const.GetHashCode() - y_const.GetHashCode();
+						diff = x_const.GetHashCode().CompareTo(y_const.GetHashCode());
 					if (diff != 0)
 						return diff;
 
