@@ -162,6 +162,36 @@ namespace PelsaVan.Tests
 			Assert.False(cross.ContainsKey("b", 2));
 		}
 
+		// A value taken from either end of a distinct pool is forgotten, so it can be added again.
+		[Fact]
+		public void DistinctPoolForgetsValuesTakenFromItsEnds()
+		{
+			var pool = new SearchTreePool<int, string>(null, EqualityComparer<string>.Default);
+			pool[1] = "a"; pool[2] = "b";
+			Assert.Equal("a", pool.RemoveFirst().Value);
+			Assert.Equal("b", pool.RemoveLast().Value);
+			int key;
+			Assert.False(pool.TryGetKey("b", out key));
+			pool[3] = "a";
+			Assert.True(pool.TryGetKey("a", out key));
+			Assert.Equal(3, key);
+		}
+
+		// Empty slots (null, or a default equal to a stored value) belong to no value.
+		[Fact]
+		public void VectorDistinctSetLeavesEmptySlotsOutOfItsIndex()
+		{
+			var words = new VectorDistinctSet<string>(3, null);
+			words[0] = "a"; words[1] = "b";
+			Assert.False(words.ContainsIndex(2));
+			Assert.True(words.Swap(0, 1));
+			Assert.Equal(new[] { "b", "a", null }, words);
+			var numbers = new VectorDistinctSet<int>(3, 0);
+			numbers[2] = 0; numbers[1] = 5;
+			Assert.False(numbers.Swap(0, 1));
+			Assert.Equal(2, numbers.IndexOf(0));
+		}
+
 		[Fact]
 		public void GridCollectionReadsRowsAndColumns()
 		{

@@ -218,6 +218,15 @@ namespace PelsaVan.Tests
 			Assert.Equal("00FF", OperationInfoConverter.ToString<int>(255, NumberFormats.Hex(4)));
 		}
 
+		// A number always written with its sign carries one sign, also when it is negative.
+		[Fact]
+		public void SignedNumbersCarryOneSign()
+		{
+			var signed = new NumberFormat((System.Globalization.NumberFormatInfo)null, ExtendedNumberStyles.SignStricted);
+			Assert.Equal("-5", OperationInfoConverter.ToString<decimal>(-5m, signed));
+			Assert.Equal("+5", OperationInfoConverter.ToString<decimal>(5m, signed));
+		}
+
 		// L17 table writers
 
 		private static string WriteTable(Func<TextWriter, TableWriter> create, params object[][] rows)
@@ -273,6 +282,16 @@ namespace PelsaVan.Tests
 			Assert.True(((IComparer<int>)back[1]).Compare(2, 10) < 0); // by value, not by text
 			Assert.True(((IEqualityComparer<int>)back[2]).Equals(7, 7));
 			Assert.False(((IEqualityComparer<int>)back[2]).Equals(7, 8));
+		}
+
+		// A comparer made of an ordering hashes the values it calls equal alike, so a hash set keeps one.
+		[Fact]
+		public void OrderingComparersHashEqualValuesAlike()
+		{
+			var ignoreCase = Comparer<string>.Create((x, y) => string.Compare(x, y, StringComparison.OrdinalIgnoreCase));
+			Assert.Single(new HashSet<string>(new[] { "A", "a" }, ignoreCase.ToEquality()));
+			var fromComparison = new Comparison<string>((x, y) => ignoreCase.Compare(x, y)).ToComparer();
+			Assert.Single(new HashSet<string>(new[] { "A", "a" }, (IEqualityComparer<string>)fromComparison));
 		}
 
 		// L18 bit logic
