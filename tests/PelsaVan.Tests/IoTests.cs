@@ -186,6 +186,15 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
+		public void ArrangedRecordsBuilderSpreadsSequencesOverCells()
+		{
+			var grid = new TextRecordsBuilderArranged();
+			grid[new Indexes2(0, 0)] = new List<string> { "ab", "cd" };
+			grid[new Indexes2(1, 0)] = new[] { new object[] { 1, 2, 3 }, new object[] { 4 } };
+			Assert.Equal(new[] { new[] { "ab", "cd", "" }, new[] { "1", "2", "3" }, new[] { "4", "", "" } }, grid.CoreText.ToArray());
+		}
+
+		[Fact]
 		public void TextWritersWriteTablesJointlyAndErrors()
 		{
 			var table = new StringWriter();
@@ -248,6 +257,15 @@ namespace PelsaVan.Tests
 			Assert.Equal("x.html", html.GetTag("a").Single().GetLinkPath("href"));
 			Assert.Contains("one\r\ntwo", html.Text);
 			Assert.DoesNotContain("var a", html.Text);
+		}
+
+		[Fact]
+		public void HtmlTagsPassAnUnclosedTagWithALoneApostrophe()
+		{
+			var html = new HtmlText("<p>a <word" + string.Concat(Enumerable.Repeat("   word", 8)) + " ' b</p>");
+			var tags = System.Threading.Tasks.Task.Run(() => html.Tags.Select(tag => tag.TagName).ToArray());
+			Assert.True(tags.Wait(10000), "tags still searched after 10 s");
+			Assert.Equal(new[] { "p" }, tags.Result);
 		}
 
 		/// <summary>Serves the pages at http://localhost:port/ until disposed.</summary>
@@ -354,6 +372,19 @@ namespace PelsaVan.Tests
 			Assert.Equal(3.0, RoundTrip(SerializableFunction.FromStaticMethod<Func<double, double>>(Math.Sqrt)).Invoke(9.0));
 			Assert.Equal(9, RoundTrip(SerializableFunction.FromExpression<Func<int, int>>(x => x * x)).Invoke(3));
 			Assert.Equal(5, RoundTrip(SerializableFunction.FromCode<Func<int, int>>("return x => x + 1;")).Invoke(4));
+		}
+
+		[Fact]
+		public void TypesOfOtherAssembliesSurviveSerialization()
+		{
+			Assert.Equal(typeof(Bitmap), RoundTrip(typeof(Bitmap).ToSerializable()).Item);
+		}
+
+		[Fact]
+		public void LinedUpDictionarySurvivesSerialization()
+		{
+			var dictionary = new PelsaVan.Collections.Generic.LinedUpDictionary<string, int> { { "b", 2 }, { "a", 1 } };
+			Assert.Equal(new[] { "b=2", "a=1" }, RoundTrip(dictionary.ToSerializable()).Item.Select(pair => pair.Key + "=" + pair.Value).ToArray());
 		}
 
 		[Fact]
