@@ -24,8 +24,8 @@ namespace PelsaVan.Drawing
 
             // The new bitmap is filled white so unset pixels start opaque white rather than
             // transparent black.
-            var g = Graphics.FromImage(pic);
-            g.FillRectangle(Brushes.White, 0, 0, width, height);
+            using (var g = Graphics.FromImage(pic))
+                g.FillRectangle(Brushes.White, 0, 0, width, height);
 
             return pic;
         }
