@@ -408,6 +408,19 @@ namespace PelsaVan.Tests
 			Assert.Equal(AccessTypes.OutOfRange, grid.Access(2, 0));
 		}
 
+		[Fact]
+		public void DataSetTakesTablesAgainOnceItsSizeIsFreed()
+		{
+			var set = new DataSet();
+			new DataTable("a", set);
+			set.IsSizeFixed = true;
+			Assert.True(set.IsSizeFixed);
+			set.IsSizeFixed = false;
+			new DataTable("b", set);
+			Assert.False(set.IsSizeFixed);
+			Assert.Equal(new[] { "a", "b" }, set.GetTables().Select(t => t.Name).ToArray());
+		}
+
 		// Numbers found wrong by use
 
 		[Fact]

@@ -168,6 +168,21 @@ namespace PelsaVan.Tests
 			Assert.NotEqual(toIndex(Color.Black), toIndex(Color.White));
 			Assert.True(table[toIndex(Color.White)].R > 200);
 		}
+		[Fact]
+		public void D2_PathGradientGivesEveryColourStopAPlace()
+		{
+			var style = new BrushStyle { Type = BrushStyleType.PathGradient, Colors = new[] { Color.Red, Color.Lime, Color.Blue, Color.Yellow, Color.Black } };
+			// a closed triangle: the stops at 3/4 and at the end lie on its last side
+			var triangle = new[] { new PointF(0, 0), new PointF(10, 0), new PointF(5, 8), new PointF(0, 0) };
+			using (var brush = (System.Drawing.Drawing2D.PathGradientBrush)style.CreateBrush(triangle))
+			{
+				Assert.DoesNotContain(brush.SurroundColors, c => c.A == 0);
+				Assert.Equal(Color.Black.ToArgb(), brush.SurroundColors.Last().ToArgb());
+			}
+			// an outline of no length has no gradient: the first colour fills it
+			using (var brush = style.CreateBrush(new[] { new PointF(3, 3), new PointF(3, 3) }))
+				Assert.Equal(Color.Red.ToArgb(), ((SolidBrush)brush).Color.ToArgb());
+		}
 		static int Inked(BitmapBuilder bmp)
 		{
 			var first = bmp[0, 0].ToArgb();

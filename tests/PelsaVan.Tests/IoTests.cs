@@ -388,6 +388,17 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
+		public void ChartAxesListSurvivesSerialization()
+		{
+			var list = new ChartAxesList<double>(1.5);
+			list[ChartAxisType.X] = 3;
+			list[ChartAxisType.Y] = 4;
+			var back = RoundTrip(list);
+			Assert.Equal(new[] { 3.0, 4.0 }, new[] { back[ChartAxisType.X], back[ChartAxisType.Y] });
+			Assert.Equal(1.5, back.DefaultValue);
+		}
+
+		[Fact]
 		public void ConvertersWriteNumbersAndKeepTheSignOfZero()
 		{
 			Assert.Equal("42", ValueConverters.StringConverter<int>().Convert(42).Trim());
