@@ -227,6 +227,12 @@ namespace PelsaVan.Tests
 			Assert.Equal("+5", OperationInfoConverter.ToString<decimal>(5m, signed));
 		}
 
+		[Fact]
+		public void DigitsAreGroupedFromTheRight()
+		{
+			Assert.Equal("12,345,678", "12345678".InsertEachInterval(",", 3));
+		}
+
 		// L17 table writers
 
 		private static string WriteTable(Func<TextWriter, TableWriter> create, params object[][] rows)
@@ -267,6 +273,15 @@ namespace PelsaVan.Tests
 		{
 			Assert.Equal(5, PelsaVan.Runtime.Serialization.SerializableFunction.FromCode<Func<int, int>>("return x => x + 1;").Invoke(4));
 			Assert.Equal(4, PelsaVan.Runtime.Serialization.SerializableFunction.FromCode<Func<string, int>>("return s => s.Length;").Invoke("abcd"));
+		}
+
+		// A generic interface or delegate casts along the variance of its parameters.
+		[Fact]
+		public void GenericInterfacesAndDelegatesCastByVariance()
+		{
+			Assert.True(typeof(List<string>).IsDownCastableTo(typeof(IEnumerable<object>)));
+			Assert.False(typeof(IEnumerable<object>).IsDownCastableTo(typeof(IEnumerable<string>)));
+			Assert.True(typeof(Action<object>).IsDownCastableTo(typeof(Action<string>)));
 		}
 
 		// The default converter and comparers, made of the type's operation set, round-trip as serializable.

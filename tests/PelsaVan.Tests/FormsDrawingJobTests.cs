@@ -156,6 +156,15 @@ namespace PelsaVan.Tests
 			Assert.Equal(127, Color.Black.Toward(Color.White, 0.5f, ColorBlendMode.Rgb).G);
 		}
 
+		// The operation info of colors tells them apart by their RGB bits.
+		[Fact]
+		public void D2_ColorOperationInfoKeepsTheRgbBits()
+		{
+			var info = OperationInfo<Color>.Info;
+			Assert.False(info.Equals(Color.Red, Color.Blue));
+			Assert.Equal(unchecked((int)0xff123456), info.ConstInt(unchecked((int)0xff123456)).ToArgb());
+		}
+
 		[Fact]
 		public void D2_ColorIndexTableMergesSamplesIntoItsSize()
 		{

@@ -236,6 +236,15 @@ namespace PelsaVan.Tests
 			Assert.Equal(new long[] { 1L << 40, -1 }, bytes.GetArrayLong());
 		}
 
+		// A float keeps all of its bits through the bytes.
+		[Fact]
+		public void FloatBytesReadBackWhole()
+		{
+			var bytes = Containers.EditableList<byte>();
+			bytes.Set(1.1f);
+			Assert.Equal(1.1f, bytes.GetFloat());
+		}
+
 		#endregion
 		#region D5 web and xml
 
