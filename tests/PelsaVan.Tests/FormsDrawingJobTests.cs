@@ -71,6 +71,30 @@ namespace PelsaVan.Tests
 			foreach (var file in settings) file.Delete();
 		}
 
+		[Fact]
+		public void W1_CloseAllAsksThePagesOfEveryWindow()
+		{
+			var closed = new List<int>();
+			var made = 0;
+			System.Func<PageInfo, Control> maker = info => { var index = made++; info.Closed += () => closed.Add(index); return new TextBox(); };
+			var form = WindowForms.TabPage(maker).AddPage(maker).AddPage(maker);
+			form.Show();
+			Application.DoEvents();
+			var tabs = form.Controls.OfType<TabControl>().Single();
+			System.Func<string, ToolStripItem> menu = name => tabs.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Name == name);
+			// the last page goes to a new window, twice: three windows with one page each
+			for (var i = 0; i < 2; i++)
+			{
+				tabs.SelectedIndex = tabs.TabCount - 1;
+				menu("_divideFormToolStripMenuItem").PerformClick();
+				Application.DoEvents();
+			}
+			menu("_closeAllToolStripMenuItem").PerformClick();
+			Application.DoEvents();
+			Assert.Equal(new[] { 0, 1, 2 }, closed.OrderBy(i => i).ToArray());
+			foreach (var name in new[] { "TabForm.Style", "TextBox.Style" }) PelsaVan.IO.Files.InitializerFile(name).Delete();
+		}
+
 		static BitmapBuilder32bpp Stripes(int width, int height, params Color[] rows)
 		{
 			var bmp = BitmapBuilder.CreateArgb(width, height);
@@ -273,6 +297,23 @@ namespace PelsaVan.Tests
 			console.Out.WriteLine("hello");
 			Assert.True(Eventually(() => Descendants(form()).OfType<TextBoxBase>().Any(box => box.Text.Contains("hello"))));
 			// the console runs its own UI thread: it is closed before the next window is made
+			form().Invoke(new System.Action(form().Close));
+			Assert.True(Eventually(() => form() == null));
+		}
+		[Fact]
+		public void D8_TheConsoleWindowReadsALineTypedBeforeAnyOutput()
+		{
+			var console = WindowForms.ConsoleImitation();
+			System.Func<Form> form = () => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "ConsoleForm");
+			Assert.True(Eventually(() => form() != null && form().IsHandleCreated));
+			string line = null;
+			new System.Threading.Thread(() => line = console.In.ReadLine()) { IsBackground = true }.Start();
+			// nothing was written, so the prompt stands at the very start of the box
+			System.Func<TextBoxBase> box = () => Descendants(form()).OfType<TextBoxBase>().Single();
+			Assert.True(Eventually(() => box().Text == "\u3000> "));
+			form().Invoke(new System.Action(() => box().Text = "\u3000> abc\r\n"));
+			Assert.True(Eventually(() => line != null));
+			Assert.Equal("abc", line);
 			form().Invoke(new System.Action(form().Close));
 			Assert.True(Eventually(() => form() == null));
 		}

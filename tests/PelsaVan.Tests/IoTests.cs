@@ -349,13 +349,37 @@ namespace PelsaVan.Tests
 			var items = "";
 			// The reader gives the nodes as it reads them; a node's children are read while it is the current one.
 			foreach (var node in Files.Xml().Load(Temp("c.xml")).GetChildNodes())
-				if (node.Name == "root")
+				if (node.NodeType == System.Xml.XmlNodeType.Element && node.Name == "root")
 				{
 					id = node.ValueAs("id", 0);
 					items = node.ValueAs("item", "");
 				}
 			Assert.Equal(7, id);
 			Assert.Equal("56", items);
+		}
+
+		[Fact]
+		public void XmlChainStreamGoesOnThroughTheChildrenReadOfANode()
+		{
+			File.WriteAllText(Temp("d.xml").FullName, "<root><item>5</item><item>6</item></root>");
+			var elements = new List<string>();
+			foreach (var node in Files.Xml().Load(Temp("d.xml")).GetChildNodes())
+			{
+				if (node.NodeType != System.Xml.XmlNodeType.Element) continue;
+				elements.Add(node.Name);
+				if (node.Name == "root") Assert.Equal("56", node.ValueAs("item", ""));
+			}
+			Assert.Equal(new[] { "root", "item", "item" }, elements);
+		}
+
+		[Fact]
+		public void XmlChainBuiltInMemoryGivesItsValues()
+		{
+			var doc = XmlChain.NewDocument().AddNode("root", root => root
+				.AddNode("item", "5")
+				.AddNode("item", "6"));
+			Assert.Null(doc.GetAttribute("id"));
+			Assert.Equal("56", doc.GetChildNodes().Single(node => node.Name == "root").ValueAs("item", ""));
 		}
 
 		#endregion
