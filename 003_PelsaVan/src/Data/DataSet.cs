@@ -51,9 +51,7 @@ namespace PelsaVan.Data {
 				if (value && this._tables.Type.IsFixedSize() == false) {
 					this._tables = this._tables.ToArray().ToEditableList(TensorTypes.Array);
 				} else if (value == false && this._tables.Type.IsFixedSize()) {
-					var growable = Containers.EditableList<DataTableCore>();
-					foreach (var table in this._tables) growable.Add(table);
-					this._tables = growable;
+					this._tables = Containers.EditableList(this._tables);
 				}
 
 				foreach (var table in this._tables) {
