@@ -27,13 +27,20 @@ namespace PelsaVan.Runtime.Serialization
 
         protected sealed override Type GetData(SerializationInfo info, StreamingContext context)
         {
-            var type_name = info.GetString(__ClassName);
-            var type = Type.GetType(type_name);
-            if (type == null && type_name != null)
+            return FindType(info.GetString(__ClassName));
+        }
+        /// <summary>
+        /// Looks the name up with Type.GetType, then among the program's assemblies.
+        /// </summary>
+        internal static Type FindType(string type_name)
+        {
+            Type type = Type.GetType(type_name);
+            if (type == null)
             {
                 foreach (var ass in ModuleInfoExtensions.GetAssemblies(CompilerOptions.CompoundAllAssemblies))
                 {
-                    type = ass.GetTypes().Where(t => t.FullName == type_name).FirstOrDefault();
+                    var ts = ass.GetTypes();
+                    type = ts.Where(t => t.FullName == type_name).FirstOrDefault();
                     if (type != null)
                         break;
                 }
@@ -65,19 +72,9 @@ namespace PelsaVan.Runtime.Serialization
             var met_name = info.GetString(__MethodName);
             if (type_name == null || met_name == null)
                 return null;
-            Type type = Type.GetType(type_name);
+            Type type = SerializableType.FindType(type_name);
             if (type == null)
-            {
-                foreach (var ass in ModuleInfoExtensions.GetAssemblies(CompilerOptions.CompoundAllAssemblies))
-                {
-                    var ts = ass.GetTypes();
-                    type = ts.Where(t => t.FullName == type_name).FirstOrDefault();
-                    if (type != null)
-                        break;
-                }
-                if (type == null)
-                    return null;
-            }
+                return null;
             var method = type.GetMethod(met_name);
             return method;
         }
