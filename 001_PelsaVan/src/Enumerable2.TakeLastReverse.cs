@@ -45,7 +45,7 @@ namespace PelsaVan
                         while (@enum.MoveNext())
                         {
                             items.Enqueue(@enum.Current);
-                            // With a count of 0 every push is popped again, which leaves the
+                            // With a count of 0 every item is dequeued again, which leaves the
                             // result empty.
                             if (items.Count > _count)
                             {

@@ -443,14 +443,14 @@ namespace PelsaVan.Linq.Expressions
             // and Where() drops it. The remaining assignments rebind the parameters, and the loop
             // built in VisitStart then runs the body again in place of the recursive call.
             var temps = node.Arguments.Select((arg, i) => ReferenceEquals(arg, this._parameters[i]) ? null : System.Linq.Expressions.Expression.Variable(this._parameters[i].Type)).ToArray();
-            var exprs = node.Arguments.Select((arg, i) => temps[i] == null ? null : System.Linq.Expressions.Expression.Assign(temps[i]!, arg)).Concat(temps.Select((temp, i) => temp == null ? null : System.Linq.Expressions.Expression.Assign(this._parameters[i], temp))).Where().ToArray();
+            var exprs = node.Arguments.Select((arg, i) => temps[i] == null ? null : System.Linq.Expressions.Expression.Assign(temps[i], arg)).Concat(temps.Select((temp, i) => temp == null ? null : System.Linq.Expressions.Expression.Assign(this._parameters[i], temp))).Where().ToArray();
             this._convert_invokation = true;
             switch (exprs.Length)
             {
             case 0: return System.Linq.Expressions.Expression.Empty();
             case 1: return exprs[0];
             default:
-                var exWrap = System.Linq.Expressions.Expression.Block(temps.Where(temp => temp != null)!, exprs);
+                var exWrap = System.Linq.Expressions.Expression.Block(temps.Where(), exprs);
                 return exWrap;
             }
         }
