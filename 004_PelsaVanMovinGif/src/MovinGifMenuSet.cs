@@ -327,9 +327,22 @@ namespace PelsaVan.MovinGif
 					.Cast<string>()
 					.Select(p => p.ToFile())
 					.Where(f => f != null && f.Exists)
-					.ZipValue(f => (ImageData)DotNetDrawing.Image.FromFile(f.FullName))
+					.ZipValue(f => LoadImageOrNull(f))
+					.Where(pair => pair.Value != null)
 					.ToArray();
 				if (files.Length > 0) FromGifImage(files, PasteAdd);
+			}
+		}
+
+		static ImageData LoadImageOrNull(FileInfo f)
+		{
+			try
+			{
+				return (ImageData)DotNetDrawing.Image.FromFile(f.FullName);
+			}
+			catch (Exception)
+			{
+				return null;
 			}
 		}
 
