@@ -241,6 +241,11 @@ namespace PelsaVan.Tests
 			Item("Paste").PerformClick();
 			Assert.True(Pump(() => grid.Items.RowCount == 4), "rows: " + grid.Items.RowCount + _err);
 			Assert.Equal(new object[] { 100, 200, 500, 100 }, Enumerable.Range(0, 4).Select(r => Cell(grid, 2, r)));
+
+			// A copied file list pastes its images and skips a file that is no image.
+			Clipboard.SetFileDropList(new System.Collections.Specialized.StringCollection { Write("notes.txt", new byte[] { 0x61 }).FullName, StillPng("c.png", Color.Blue).FullName });
+			Item("Paste").PerformClick();
+			Assert.True(Pump(() => grid.Items.RowCount == 5), "rows: " + grid.Items.RowCount + _err);
 		}
 
 		[Fact]
