@@ -95,7 +95,7 @@ namespace PelsaVan.Reflection
 
             // For a value type, no argument may itself be built from this same definition.
             if (IsValueType)
-                Checker.ArgumentTrue(typeArguments.All(cand => !cand.IsGenericType || cand.IsGenericTypeDefinition || cand.GetGenericTypeDefinition() != def));
+                Checker.ArgumentTrue(typeArguments.All(cand => cand.ToGenericTypeDefinition() != def));
         }
 
 

@@ -54,10 +54,7 @@ namespace PelsaVan.IO
         // The _max1 fields hold one past the highest index, and the _min fields start at 0.
         // Setting (2, 3) on an empty grid gives 3 records and 4 columns. A negative index pulls
         // the lower bound below 0.
-        this._max1record = Math.Max(index.I + 1, this._max1record);
-        this._min_record = Math.Min(index.I, this._min_record);
-        this._max1column = Math.Max(index.J + 1, this._max1column);
-        this._min_column = Math.Min(index.J, this._min_column);
+        this.Grow(index);
         #endregion
 
         var my = value;
