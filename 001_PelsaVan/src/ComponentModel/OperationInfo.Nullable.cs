@@ -222,13 +222,12 @@ namespace PelsaVan.ComponentModel
                 if (x.HasValue && y.HasValue) {
                     return new T?(func(x.Value, y.Value));
                 }
-                var x2 = x;
-                if (!x2.HasValue) {
+                if (!x.HasValue) {
                     return y;
                 }
                 // Reached only when x has a value and y does not, so GetValueOrDefault returns the
                 // value of x itself rather than the default of T.
-                return new T?(x2.GetValueOrDefault());
+                return new T?(x.GetValueOrDefault());
             };
         }
 

@@ -135,8 +135,7 @@ namespace PelsaVan.ComponentModel
 
 			if (!IsValid(value))
 			{
-				var tpx = OperationInfoConverter.ToString(format.Format.NaNSymbol, format.Length, format.Style.Alignment(), "*");
-				return tpx;
+				return OperationInfoConverter.ToString(format.Format.NaNSymbol, format.Length, format.Style.Alignment(), "*");
 			}
 			var negative = Compare(value, ConstInt(0)) < 0;
 			var result = (string)null;
@@ -209,8 +208,7 @@ namespace PelsaVan.ComponentModel
 					// 符号をいつもつける
 					result = (negative ? "-" : "+") + result;
 			}
-			var resu = OperationInfoConverter.ToString(result, format.Length, format.Style.Alignment(), "*");
-			return resu;
+			return OperationInfoConverter.ToString(result, format.Length, format.Style.Alignment(), "*");
 		}
 
 		protected string ToStringCore<TParse>(T value, NumberFormat format, NumericalParser<TParse> parser, IValueConverter<T, TParse> converter, T minNaN)

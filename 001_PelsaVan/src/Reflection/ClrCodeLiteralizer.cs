@@ -165,12 +165,11 @@ namespace PelsaVan.Reflection
         }
         private static string Literalize(float value)
         {
-            var v = (float)value;
             // NaN and the infinities have no literal form. They map to the named constants, for
             // example "System.Single.NaN".
-            var tc = LiteralizeToCSharpCode(v, float.IsNaN) ??
-                     LiteralizeToCSharpCode(v, float.IsPositiveInfinity) ??
-                     LiteralizeToCSharpCode(v, float.IsNegativeInfinity);
+            var tc = LiteralizeToCSharpCode(value, float.IsNaN) ??
+                     LiteralizeToCSharpCode(value, float.IsPositiveInfinity) ??
+                     LiteralizeToCSharpCode(value, float.IsNegativeInfinity);
 
             return tc ?? value.ToString("R", CultureInfo.InvariantCulture) + "F";
         }

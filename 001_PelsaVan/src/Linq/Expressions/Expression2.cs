@@ -983,8 +983,7 @@ namespace PelsaVan.Linq.Expressions
 
 			// The constant keeps the node's static type, so a null value of a reference type still
 			// yields a typed constant.
-			var echo = Expression.Constant(node.ToValue(), node.Type);
-			return echo;
+			return Expression.Constant(node.ToValue(), node.Type);
 		}
 
 		/// <summary>
@@ -1028,9 +1027,7 @@ namespace PelsaVan.Linq.Expressions
 
 			// Change to public.
 			var replacer = new ExpressionVisitorToPublicMembers(informChange ?? Console.Out, isChangable);
-			var sordid = replacer.Visit(node);
-
-			return sordid;
+			return replacer.Visit(node);
 		}
 
 		/// <summary>
