@@ -28,11 +28,11 @@ namespace PelsaVan.ComponentModel
 
 		public override double ConstInt(int value)
 		{
-			return (double)value;
+			return value;
 		}
 		public override double ConstReal(double value)
 		{
-			return (double)value;
+			return value;
 		}
 		public override double ConstInvalid()
 		{

@@ -22,7 +22,7 @@ namespace PelsaVan.ComponentModel
 
 		public override float ConstInt(int value)
 		{
-			return (float)value;
+			return value;
 		}
 		public override float ConstReal(double value)
 		{

@@ -169,7 +169,7 @@ namespace PelsaVan.Linq.Expressions
                 // A change in body type retypes the break label. A remapped break label instead
                 // forces the body to its type.
                 if (!TypeEquals(bo, bo_visit)) { bo_visit = bo; br = GetTypeConverter(bo.Type).VisitLabelTargetConvert(br); label_before = br; }
-                else if (br != null && (object)br != label_before) { label_before = br; bo = GetTypeConverter(br.Type).Visit(bo); bo_visit = bo; }
+                else if (br != null && br != label_before) { label_before = br; bo = GetTypeConverter(br.Type).Visit(bo); bo_visit = bo; }
                 else break;
             }
             // Expression.Loop is rebuilt whenever the body type differs from the original.

@@ -349,7 +349,7 @@ namespace PelsaVan.Linq.Expressions
     {
         protected override System.Linq.Expressions.Expression VisitMethodCall(MethodCallExpression node)
         {
-            var fundamental = ((Expression)node).ToFundamentalFunction();
+            var fundamental = node.ToFundamentalFunction();
             if (fundamental.IsUnary())
             {
                 var ex = System.Linq.Expressions.Expression.MakeUnary
