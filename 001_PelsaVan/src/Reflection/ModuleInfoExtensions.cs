@@ -809,10 +809,10 @@ namespace PelsaVan.Reflection {
                 if((options & (TypeStringFormats.WithDeclaringType | TypeStringFormats.WithNamespace)) != 0 && type.DeclaringType != null) {
                     // The declaring type is rendered without its namespace or generic arguments,
                     // so the namespace is added only once, at the outer level.
-                    var vdx = type.DeclaringType.ToTypeString(
+                    var declaringTypeName = type.DeclaringType.ToTypeString(
                         (options | TypeStringFormats.WithDeclaringType | TypeStringFormats.WithoutGenericParameter) & ~TypeStringFormats.WithNamespace
                         , null);
-                    if(ignoredNamespaces == null || !ignoredNamespaces.Contains(vdx)) prefix = vdx + ".";
+                    if(ignoredNamespaces == null || !ignoredNamespaces.Contains(declaringTypeName)) prefix = declaringTypeName + ".";
                 }
                 if((options & TypeStringFormats.WithNamespace) != 0 && type.Namespace != null && type.Namespace.Length > 0)
                     if(ignoredNamespaces == null || !ignoredNamespaces.Contains(type.Namespace)) prefix = type.Namespace + "." + prefix;
