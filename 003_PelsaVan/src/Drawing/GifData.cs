@@ -73,7 +73,7 @@ namespace PelsaVan.Drawing
 				// Only the low 3 bits of size are used, and the table holds 2^(size+1) entries.
 				// For example, size 7 gives 256 entries and 768 bytes, and size 0 gives 2 entries
 				// and 6 bytes.
-				int length = ( 1 << ( size & 0x07 ) + 1 ) * 3;
+				int length = ( 1 << ( size & __mask_SizeOfGlobalColorTable ) + 1 ) * 3;
 				_data = new byte[ length ];
 			}
 
@@ -836,42 +836,42 @@ namespace PelsaVan.Drawing
 				{
 					// Disposal is bits 2 to 4 of the packed byte, which is at index 1 after the
 					// length byte.
-					int value = BitLogic.GetBitRange( DataCore[ 0 ][ 1 ], __mask_DisposalMothod );
+					int value = BitLogic.GetBitRange( DataCore[ 0 ][ __index_PackedFields ], __mask_DisposalMothod );
 					return ( DisposalMethod ) value;
 				}
 				set
 				{
-					byte d = DataCore[ 0 ][ 1 ];
+					byte d = DataCore[ 0 ][ __index_PackedFields ];
 					d = ( byte ) BitLogic.SetBitRange( d, __mask_DisposalMothod, ( int ) value );
-					DataCore[ 0 ][ 1 ] = d;
+					DataCore[ 0 ][ __index_PackedFields ] = d;
 				}
 			}
 			public bool UserInputFlag
 			{
 				get
 				{
-					bool value = BitLogic.GetBit( DataCore[ 0 ][ 1 ], __shift_UserInputFlag );
+					bool value = BitLogic.GetBit( DataCore[ 0 ][ __index_PackedFields ], __shift_UserInputFlag );
 					return value;
 				}
 				set
 				{
-					byte d = DataCore[ 0 ][ 1 ];
+					byte d = DataCore[ 0 ][ __index_PackedFields ];
 					d = ( byte ) BitLogic.SetBit( d, __shift_UserInputFlag, value );
-					DataCore[ 0 ][ 1 ] = d;
+					DataCore[ 0 ][ __index_PackedFields ] = d;
 				}
 			}
 			public bool TransparentColorFlag
 			{
 				get
 				{
-					bool value = BitLogic.GetBit( DataCore[ 0 ][ 1 ], __shift_TransparentColorFlag );
+					bool value = BitLogic.GetBit( DataCore[ 0 ][ __index_PackedFields ], __shift_TransparentColorFlag );
 					return value;
 				}
 				set
 				{
-					byte d = DataCore[ 0 ][ 1 ];
+					byte d = DataCore[ 0 ][ __index_PackedFields ];
 					d = ( byte ) BitLogic.SetBit( d, __shift_TransparentColorFlag, value );
-					DataCore[ 0 ][ 1 ] = d;
+					DataCore[ 0 ][ __index_PackedFields ] = d;
 				}
 			}
 			public int DelayTimeCentSec
@@ -879,12 +879,12 @@ namespace PelsaVan.Drawing
 				get
 				{
 					// Hundredths of a second, little-endian at indexes 2 and 3.
-					int value = DataCore[ 0 ][ 2 ] | DataCore[ 0 ][ 3 ] << 8;
+					int value = DataCore[ 0 ][ __index_DelayTime ] | DataCore[ 0 ][ 3 ] << 8;
 					return value;
 				}
 				set
 				{
-					DataCore[ 0 ][ 2 ] = ( byte ) ( value & 0xff );
+					DataCore[ 0 ][ __index_DelayTime ] = ( byte ) ( value & 0xff );
 					DataCore[ 0 ][ 3 ] = ( byte ) ( value >> 8 & 0xff );
 				}
 			}
@@ -892,11 +892,11 @@ namespace PelsaVan.Drawing
 			{
 				get
 				{
-					return DataCore[ 0 ][ 4 ];
+					return DataCore[ 0 ][ __index_TransparentColorIndex ];
 				}
 				set
 				{
-					DataCore[ 0 ][ 4 ] = value;
+					DataCore[ 0 ][ __index_TransparentColorIndex ] = value;
 				}
 			}
 
