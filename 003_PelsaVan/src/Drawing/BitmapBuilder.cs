@@ -239,23 +239,23 @@ namespace PelsaVan.Drawing
         private long GetPixelInt64(int x, int y)
         {
             int by;
-            var bitIndex = Math.DivRem(PixelBitIndex(x, y), __byte_bit, out by);
-            var data = BitConverter.ToInt64(_byte_data, bitIndex);
+            var byteIndex = Math.DivRem(PixelBitIndex(x, y), __byte_bit, out by);
+            var data = BitConverter.ToInt64(_byte_data, byteIndex);
             return data;
         }
 
         private int GetPixelInt32(int x, int y)
         {
             int by;
-            var bitIndex = Math.DivRem(PixelBitIndex(x, y), __byte_bit, out by);
-            var data = BitConverter.ToInt32(_byte_data, bitIndex);
+            var byteIndex = Math.DivRem(PixelBitIndex(x, y), __byte_bit, out by);
+            var data = BitConverter.ToInt32(_byte_data, byteIndex);
             return data & _bpp_mask;
         }
 
         protected int GetPixelInt(int x, int y)
         {
             int rem;
-            var bitIndex = Math.DivRem(PixelBitIndex(x, y), __byte_bit, out rem);
+            var byteIndex = Math.DivRem(PixelBitIndex(x, y), __byte_bit, out rem);
             var data=0;
             switch (_bpp)
             {
@@ -267,10 +267,10 @@ namespace PelsaVan.Drawing
                 case 24:
                     // The bytes are read little-endian, lowest address as the low byte, which
                     // matches how SetPixelInt writes them.
-                    data=((_byte_data[bitIndex + 2]<<16) + (_byte_data[bitIndex + 1]<<8) + _byte_data[bitIndex]);
+                    data=((_byte_data[byteIndex + 2]<<16) + (_byte_data[byteIndex + 1]<<8) + _byte_data[byteIndex]);
                     return data & _bpp_mask;
                 case 16:
-                    var sdata = BitConverter.ToInt16(_byte_data, bitIndex);
+                    var sdata = BitConverter.ToInt16(_byte_data, byteIndex);
                     return sdata & _bpp_mask;
                 case 8:
                 default:
@@ -279,7 +279,7 @@ namespace PelsaVan.Drawing
                     // (high nibble) and remainder 4 shifts by 0. At 1 bpp, remainder 0 shifts by
                     // 7.
                     rem = (__byte_bit - rem - _bpp)%__byte_bit;
-                    data = _byte_data[bitIndex];
+                    data = _byte_data[byteIndex];
                     data >>= rem;
                     return data & _bpp_mask;
             }
@@ -331,14 +331,14 @@ namespace PelsaVan.Drawing
         protected void SetPixelInt(int x, int y, int value)
         {
             int rem;
-            var bitIndex = Math.DivRem(PixelBitIndex(x, y), __byte_bit, out rem);
+            var byteIndex = Math.DivRem(PixelBitIndex(x, y), __byte_bit, out rem);
             // A negative coordinate gives a negative index, and the write is silently ignored.
-            if (bitIndex < 0)
+            if (byteIndex < 0)
                 return;
 
             if (_bpp < 8)		// 1bit, 4bit
             {
-                if (_byte_data.Length <= bitIndex)
+                if (_byte_data.Length <= byteIndex)
                     return;
                 // The same MSB-first shift as in GetPixelInt. Only the target pixel's bits in the
                 // byte are replaced; its neighbours are kept.
@@ -346,19 +346,19 @@ namespace PelsaVan.Drawing
                 value <<= rem;
                 var mask = _bpp_mask << rem;
                 value &= mask;
-                var data = value | (_byte_data[bitIndex] & ~mask);
-                _byte_data[bitIndex] = (byte)(data & 0xFF);
+                var data = value | (_byte_data[byteIndex] & ~mask);
+                _byte_data[byteIndex] = (byte)(data & 0xFF);
             }
             else
             {
                 // Values are written low byte first, for _bpp / 8 bytes. The end is clamped to the
                 // buffer length so that a write near the end never overruns.
-                var maxIndex = Math.Min(_byte_data.Length, bitIndex + _bpp /  __byte_bit);
-                while (bitIndex < maxIndex)
+                var maxIndex = Math.Min(_byte_data.Length, byteIndex + _bpp /  __byte_bit);
+                while (byteIndex < maxIndex)
                 {
-                    _byte_data[bitIndex] = (byte)(value & 0xFF);
+                    _byte_data[byteIndex] = (byte)(value & 0xFF);
                     value >>= __byte_bit;
-                    ++bitIndex;
+                    ++byteIndex;
                 }
             }
         }
