@@ -301,7 +301,7 @@ namespace PelsaVan.Drawing
                         int rc = _byte_data[i * dindex];
                         for (var k = 1; k < dindex; k++)
                         {
-                            rc <<= 8;
+                            rc <<= __byte_bit;
                             rc |= _byte_data[i * dindex + k];
                         }
                         return rc;
@@ -336,7 +336,7 @@ namespace PelsaVan.Drawing
             if (byteIndex < 0)
                 return;
 
-            if (_bpp < 8)		// 1bit, 4bit
+            if (_bpp < __byte_bit)		// 1bit, 4bit
             {
                 if (_byte_data.Length <= byteIndex)
                     return;

@@ -86,7 +86,7 @@ namespace PelsaVan.Drawing
 		{
 			// PixelBitIndex gives a bit offset; dividing by 8 turns it into the byte index of the
 			// pixel's first (blue) byte.
-			return PixelBitIndex(x, y) / 8;
+			return PixelBitIndex(x, y) / __byte_bit;
 		}
 
         /// <summary>位置指定により指定位置値を取得します。</summary>
