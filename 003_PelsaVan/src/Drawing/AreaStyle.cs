@@ -139,7 +139,7 @@ namespace PelsaVan.Drawing
 			// missing size never reaches the alignment step.
 			size = size.IsValid() ? size : Size.IsValid() ? Size : SizeF.Empty;
 			var align = Alignment ?? default(TextAlignment);
-			var rot = (RotateFlipType)(Rotation ?? RotateFlipType.RotateNoneFlipNone);
+			var rot = Rotation ?? RotateFlipType.RotateNoneFlipNone;
 			// The size is rotated or flipped before alignment, so alignment uses the drawn extent;
 			// a 90° turn swaps width and height.
 			size = rot.RotateFlip(size);
@@ -162,7 +162,7 @@ namespace PelsaVan.Drawing
 			var vy = y;
 			size = size.IsValid() ? size : Size.IsValid() ? Size : SizeF.Empty;
 			var align = Alignment ?? default(TextAlignment);
-			var rot = (RotateFlipType)(Rotation ?? RotateFlipType.RotateNoneFlipNone);
+			var rot = Rotation ?? RotateFlipType.RotateNoneFlipNone;
 			size = rot.RotateFlip(size);
 			align.Align(size, ref vx, ref vy);
 

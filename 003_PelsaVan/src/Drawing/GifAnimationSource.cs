@@ -145,7 +145,7 @@ namespace PelsaVan.Drawing {
 			var sources = frames.Select( ( source, i ) => {
 				// The shared table is written only for frames whose image uses the same table
 				// object as the global table.
-				var local_table = (Object)this._global_table != null && Object.ReferenceEquals( this._global_table, source.Image.ColorIndexTable ) ? common_table : null;
+				var local_table = this._global_table != null && Object.ReferenceEquals( this._global_table, source.Image.ColorIndexTable ) ? common_table : null;
 				GifData data;
 				if( useDNetCodec ) {
 					data = GifData.FromImageSaveMethod( source.Image.Bitmap() );
@@ -177,7 +177,7 @@ namespace PelsaVan.Drawing {
 				lower.TransparentColorIndex = uppder.TransparentColorIndex;
 				// A frame that shares the global table object gets no local table; every other
 				// frame gets its own table.
-				lower.LocalColorTable = (Object)common_table != null && Object.ReferenceEquals( this._global_table, uppder.ColorIndexTable ) ? null : GifData.ColorTable.FromIndexTable( uppder.ColorIndexTable );
+				lower.LocalColorTable = common_table != null && Object.ReferenceEquals( this._global_table, uppder.ColorIndexTable ) ? null : GifData.ColorTable.FromIndexTable( uppder.ColorIndexTable );
 			}
 			progress.Complete();
 

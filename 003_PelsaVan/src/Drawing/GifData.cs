@@ -1673,7 +1673,7 @@ namespace PelsaVan.Drawing
 		{
 			get
 			{
-				return ( byte ) 0x3b;
+				return 0x3b;
 			}
 		}
 
