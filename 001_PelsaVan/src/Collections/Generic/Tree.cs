@@ -47,13 +47,13 @@ namespace PelsaVan.Collections.Generic {
             Checker.ArgumentNotNull(idSelector, 1, null);
             Checker.ArgumentNotNull(subIDSelector, 1, null);
             Checker.ArgumentNotNull(itemSelector, 1, null);
-            var dzf = data.Select(obj => new {
+            var records = data.Select(obj => new {
                 Object = obj,
                 ID = idSelector(obj),
                 SubID = subIDSelector(obj).ToArray(),
             });
             // Each record ID must be unique, since the records are keyed by it.
-            var dict_data = dzf.ZipKey(obj => obj.ID).ToDictionary();
+            var dict_data = records.ZipKey(obj => obj.ID).ToDictionary();
             // Every ID that is named only as a child reference gets an empty slot first. A child
             // ID with no record of its own will therefore hit an empty slot and become a Loop,
             // not a missing-key lookup.
@@ -81,7 +81,7 @@ namespace PelsaVan.Collections.Generic {
             };
             // Trees are built lazily, one per input record, in input order. Invoking any function
             // can fill slots that the other functions then share.
-            var tree = dzf.Select(obj => new Func<Tree<TItem>>(() => factory(obj.ID)));
+            var tree = records.Select(obj => new Func<Tree<TItem>>(() => factory(obj.ID)));
             return tree;
         }
         public static IEnumerable<IDataVector<string>> CreateData(IEnumerable<Tree<string>> trees) {
