@@ -72,7 +72,7 @@ namespace PelsaVan.Collections.Generic
 		private LinedUpDistinctSet(
 			System.Runtime.Serialization.SerializationInfo info,
 			System.Runtime.Serialization.StreamingContext context)
-			: this(equalityComparer: OperationInfoConverter.Get<IEqualityComparer<TKey>>(info, "KeyComparer"))
+			: this(equalityComparer: OperationInfoConverter.Get<IEqualityComparer<TKey>>(info, __key_comparer))
 		{
 			var collection = OperationInfoConverter.Get<KeyValuePair<TKey, TValue>[]>(info, __data);
 			foreach (var item in collection)

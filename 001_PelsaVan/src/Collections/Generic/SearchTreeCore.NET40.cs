@@ -973,7 +973,7 @@ namespace PelsaVan.Collections.Generic
 		/// <param name="info"> シリアライズを行うときに必要情報を格納する SerializationInfo です。 </param>
 		/// <param name="context"> シリアライズの変換元、変換先を定義する StreamingContext です。 </param>
 		protected SearchTree(SerializationInfo info, StreamingContext context)
-			: this(OperationInfoConverter.Get<IComparer<TKey>>(info,"KeyComparer"))
+			: this(OperationInfoConverter.Get<IComparer<TKey>>(info,__key_comparer))
 		{
 			var datas = OperationInfoConverter.Get<T[]>(info,__data);
 			foreach (var data in datas)

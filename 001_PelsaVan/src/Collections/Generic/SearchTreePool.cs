@@ -62,12 +62,12 @@ namespace PelsaVan.Collections.Generic
         }
 
         /// <summary>
-        /// The constructor reads the comparers by literal names, which must stay equal to the
-        /// constants GetObjectData writes. Values are re-added through SetImpl, so the count and
+        /// The constructor reads the comparers by the same constants GetObjectData writes.
+        /// Values are re-added through SetImpl, so the count and
         /// the distinct index are rebuilt.
         /// </summary>
         private SearchTreePool(SerializationInfo info, StreamingContext context)
-            : this(info.Get<IComparer<TKey>>("KeyComparer"), info.Get<IEqualityComparer<T>>("ValueComparer"))
+            : this(info.Get<IComparer<TKey>>(__key_comparer), info.Get<IEqualityComparer<T>>(__value_comparer))
         {
             var pairs = info.Get<KeyValuePair<TKey, T>[]>(__data);
 
