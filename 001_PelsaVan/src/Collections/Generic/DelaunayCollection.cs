@@ -46,7 +46,7 @@ namespace PelsaVan.Collections.Generic
             _y = yValueSelector;
             // The collection itself is the comparer, so two nodes with equal X and Y count as the
             // same entry whatever their items.
-            _nodes = new SearchTreeCollection<Node>((IComparer<Node>)this);
+            _nodes = new SearchTreeCollection<Node>(this);
             // Three nodes at infinite coordinates form a triangle that encloses every finite
             // point, so each added point always falls inside some existing triangle.
             var infX = new Node(double.PositiveInfinity, 0, default(T));
