@@ -124,7 +124,7 @@ namespace PelsaVan.Collections.Generic
             get
             {
                 // This is null unless the tree itself exposes a key comparer.
-                var withComparer = (object)_tree as IWithComparer<TKey>;
+                var withComparer = _tree as IWithComparer<TKey>;
                 return withComparer == null ? null : withComparer.Comparer;
             }
         }
