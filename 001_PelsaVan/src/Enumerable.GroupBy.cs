@@ -61,7 +61,7 @@ namespace PelsaVan
             }
 		}
 
-#if PELSAVAN_REPEATS // repeat of GroupByCount in Enumerable2.7.cs (kept there, checks its arguments); not built
+#if PELSAVAN_REPEATS // repeat of GroupByCount in Enumerable2.ZipAndAggregateGroup.cs (kept there, checks its arguments); not built
 		/// <summary>
 		/// Each group starts at the current item and takes up to length more, so a group holds
 		/// length + 1 items, with fewer at the end. ToArray drains the inner sequence before the
@@ -80,7 +80,7 @@ namespace PelsaVan
 		}
 #endif
 
-#if PELSAVAN_REPEATS // repeat of GroupByCountCore in Enumerable2.7.cs (kept there); not built
+#if PELSAVAN_REPEATS // repeat of GroupByCountCore in Enumerable2.ZipAndAggregateGroup.cs (kept there); not built
 		/// <summary>
 		/// The current item is always yielded, even when length is zero or negative.
 		/// </summary>

@@ -209,7 +209,7 @@ namespace PelsaVan
 			}
 		}
 
-#if PELSAVAN_REPEATS // repeat of SkipLast in Enumerable2.6.cs (kept there, checks its arguments); not built
+#if PELSAVAN_REPEATS // repeat of SkipLast in Enumerable2.SelectAndFilter.cs (kept there, checks its arguments); not built
 		/// <summary>
 		/// 返回序列中除最后 count 个元素之外的所有元素。
 		/// </summary>
@@ -239,7 +239,7 @@ namespace PelsaVan
 		#endregion
 
 		#region Reset
-#if PELSAVAN_REPEATS // repeat of Reset in Enumerable2.7.cs (kept there, tries IEnumerator.Reset first); not built
+#if PELSAVAN_REPEATS // repeat of Reset in Enumerable2.ZipAndAggregateGroup.cs (kept there, tries IEnumerator.Reset first); not built
 		/// <summary>
 		/// 强制将一个枚举数重置。成功返回新的枚举数；失败返回 null 。
 		/// </summary>
@@ -333,7 +333,7 @@ namespace PelsaVan
 		#endregion
 
 		#region Merge
-#if PELSAVAN_REPEATS // repeat of Merge in Enumerable2.7.cs (kept there, checks its arguments); not built
+#if PELSAVAN_REPEATS // repeat of Merge in Enumerable2.ZipAndAggregateGroup.cs (kept there, checks its arguments); not built
 		/// <summary>
 		/// 按照指定的方法合并两个有序序列。
 		/// </summary>
@@ -732,7 +732,7 @@ namespace PelsaVan
 			return Enumerable2.ZipOffset<TSource, IEnumerable<TSource>>(sources, indexes, OperationInfoConverter.NoChange<IEnumerable<TSource>>());
 		}
 
-#if PELSAVAN_REPEATS // repeat of ZipOffset in Enumerable2.7.cs (kept there: sliding windows its callers use); not built
+#if PELSAVAN_REPEATS // repeat of ZipOffset in Enumerable2.ZipAndAggregateGroup.cs (kept there: sliding windows its callers use); not built
 		/// <summary>
 		/// 将序列中的每个值作为多个序列的首值，返回相应个数的序列。
 		/// </summary>

@@ -37,7 +37,7 @@ namespace PelsaVan
             return sequence.Except(remove.Select(keySelector), keySelector);
         }
 
-#if PELSAVAN_REPEATS // repeat of Except in Enumerable2.6.cs (kept there; this one calls itself for ever); not built
+#if PELSAVAN_REPEATS // repeat of Except in Enumerable2.SelectAndFilter.cs (kept there; this one calls itself for ever); not built
         public static IEnumerable<TSource> Except<TSource, TKey>(this IEnumerable<TSource> sequence, IEnumerable<TKey> remove, Func<TSource, TKey> keySelector)
         {
             if (sequence == null) throw new ArgumentNullException("sequence");
