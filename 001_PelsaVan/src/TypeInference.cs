@@ -851,13 +851,13 @@ namespace PelsaVan
 
       // An IList<T> is preferred, found directly or as a composite base, so edits reach the
       // underlying list when the mode allows.
-      var base_list = items as IList<T> ?? items.GetBase((IList<T> check) => true) as IList<T>;
+      var base_list = items as IList<T> ?? items.GetBase((IList<T> check) => true);
       if (base_list != null)
         return ToEditableList(base_list, editModeMask);
 
 
 
-      var base_vector = items as IVector<T> ?? items.GetBase((IVector<T> check) => true) as IVector<T>;
+      var base_vector = items as IVector<T> ?? items.GetBase((IVector<T> check) => true);
       if (base_vector != null)
         return ToEditableList(base_vector, editModeMask);
 
@@ -992,7 +992,6 @@ namespace PelsaVan
         var dict
         =
           (
-            (IDictionary<TKey, TValue>)
             items.GetBaseCore((IDictionary<TKey, TValue> d) =>
               d.EditMode<TKey, TValue>() == default(TensorTypes)
               &&
