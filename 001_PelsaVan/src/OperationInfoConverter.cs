@@ -530,12 +530,11 @@ namespace PelsaVan
             if (type == FundamentalFunction.Default) { t = TypeInference.Func<T>(info.ConstInvalid); }
             // The first non-null mapping wins, and the order of the chain decides which delegate
             // shape comes back. A value in none of the switches yields null.
-            var u = t
+            return t
                 ?? type.ToUnaryDelegate<T>()
                 ?? type.ToBinaryDelegate<T>()
                 ?? (Delegate)type.ToBinaryBooleanDelegate<T>()
                 ?? type.ToBinaryIntegerDelegate<T>();
-            return u;
         }
 
         /// <summary>

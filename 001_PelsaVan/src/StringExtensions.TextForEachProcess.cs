@@ -47,7 +47,7 @@ namespace PelsaVan
         {
             Checker.NotNull(text);
             var rx = Regex(pattern, options);
-            var s = rx.Replace(text, replacement); return s;
+            return rx.Replace(text, replacement);
         }
 
 
@@ -61,7 +61,7 @@ namespace PelsaVan
         {
             Checker.NotNull(text);
             var rx = Regex(pattern, options);
-            var s = rx.Replace(text, evaluator); return s;
+            return rx.Replace(text, evaluator);
         }
 
         /// <summary>一致した先頭から指定回数のみ、文字列の一部またはすべてを指定する方法で置き換える。</summary>
