@@ -21,7 +21,7 @@ namespace PelsaVan.Tests
 		static readonly double[] A = { 2, 4, 4, 4, 5, 5, 7, 9 };
 		static readonly double[] B = { 1, 3, 2, 5, 4, 6, 8, 9 };
 
-		// L1 distributions
+		// distributions
 
 		[Fact]
 		public void DistributionsGiveTheUpperTailProbabilities()
@@ -51,7 +51,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(0.0195814, Statistics.CorrelationTTest<double>(0.6, 12), 6);
 		}
 
-		// L2 descriptive statistics, weights, aggregation, percentiles, histograms
+		// descriptive statistics, weights, aggregation, percentiles, histograms
 
 		[Fact]
 		public void StatisticalArraysGiveMeansVariancesAndCorrelation()
@@ -127,7 +127,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(Enumerable.Range(0, 11).Select(i => i * 10.0), d.Core.ClassKeys);
 		}
 
-		// L3 clustering
+		// clustering
 
 		[Fact]
 		public void KMeansSplitsSeparatedGroups()
@@ -161,7 +161,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(new[] { "0,0;1,0", "0,100;1,100" }, top.SubClusters.Select(c => string.Join(";", c.BaseElements.Select(v => string.Join(",", v)))).OrderBy(t => t).ToArray());
 		}
 
-		// L4 Fourier transform
+		// Fourier transform
 
 		[Fact]
 		public void FourierTransformMatchesTheDft()
@@ -184,7 +184,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(new double[] { 0, 0, -7, 1, 0, 0, 7, -1 }, cells.Select(c => Math.Round(c.Imaginary, 9)).ToArray());
 		}
 
-		// L5 interpolated line
+		// interpolated line
 
 		[Fact]
 		public void InterpolatedLineInterpolatesIntegratesAndListsItsPoints()
@@ -213,7 +213,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(2, line[1.0].Next, 9);
 		}
 
-		// L6 random numbers
+		// random numbers
 
 		[Fact]
 		public void GeneratorsReproduceTheReferenceSequences()
@@ -239,7 +239,7 @@ namespace PelsaVan.Tests
 			Assert.All(Enumerable.Range(0, 1000).Select(_ => xor.Next(3, 7)), i => Assert.InRange(i, 3, 6));
 		}
 
-		// L7 cost minimisation
+		// cost minimisation
 
 		[Fact]
 		public void DownhillSimplexFindsTheMinimum()
@@ -311,7 +311,7 @@ namespace PelsaVan.Tests
 			}
 		}
 
-		// L8 regression and logit estimation
+		// regression and logit estimation
 
 		[Fact]
 		public void MultipleRegressionMatchesLeastSquares()
@@ -356,7 +356,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(0, simplex[0][1], 4);
 		}
 
-		// L9 graphs
+		// graphs
 
 		[Fact]
 		public void ShortestPathsFollowTheCheapestEdges()
@@ -383,7 +383,7 @@ namespace PelsaVan.Tests
 			}
 		}
 
-		// D6 data tables
+		// data tables
 
 		[Fact]
 		public void DataTableAddsColumnsAndRecordsFromTheSetterRow()
@@ -420,8 +420,6 @@ namespace PelsaVan.Tests
 			Assert.False(set.IsSizeFixed);
 			Assert.Equal(new[] { "a", "b" }, set.GetTables().Select(t => t.Name).ToArray());
 		}
-
-		// Numbers found wrong by use
 
 		[Fact]
 		public void DifferenceOfAveragesIsPairedWithinATableAndWelchForUnequalVariances()

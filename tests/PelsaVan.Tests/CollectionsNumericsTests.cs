@@ -22,7 +22,7 @@ namespace PelsaVan.Tests
 		static readonly double[,] I3 = { { 1, 0, 0 }, { 0, 1, 0 }, { 0, 0, 1 } };
 		static Matrix<double>.Generl M() => new double[,] { { 4, -2, 1 }, { 3, 6, -4 }, { 2, 1, 8 } };
 
-		// L11 matrix algebra
+		// matrix algebra
 		[Fact]
 		public void MatrixInverseTransposeMultiplyAndDeterminant()
 		{
@@ -134,7 +134,7 @@ namespace PelsaVan.Tests
 			Near(5, new SpatialVector(3, 4, 0).Abs());
 		}
 
-		// L19 collections
+		// collections
 		[Fact]
 		public void SearchTreeKeepsKeysInOrderAndFindsNeighbours()
 		{
@@ -245,7 +245,7 @@ namespace PelsaVan.Tests
 			Assert.Same(trees[1], trees[0].Branches.First());
 		}
 
-		// L5 interpolation
+		// interpolation
 		[Fact]
 		public void SplineTakesTheGivenEndSecondDerivatives()
 		{
@@ -281,7 +281,7 @@ namespace PelsaVan.Tests
 			Assert.InRange(spline[2.5], 15.0, 16.0);
 		}
 
-		// L10 Delaunay triangulation
+		// Delaunay triangulation
 		[Fact]
 		public void DelaunayAddsAndRemovesPoints()
 		{

@@ -28,7 +28,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(0, StaticStringBuilder.Take().Length);
 		}
 
-		// L12 complex numbers and generic arithmetic
+		// complex numbers and generic arithmetic
 
 		[Fact]
 		public void ComplexNumbersMultiplyInTheirOwnArithmetic()
@@ -84,7 +84,7 @@ namespace PelsaVan.Tests
 			Assert.False("x1".TryParse(out wrong));
 		}
 
-		// L13 symbolic expressions
+		// symbolic expressions
 
 		private static double Derivative(Expression<Func<double, double>> f, double at)
 		{
@@ -143,7 +143,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(32, Expression.Lambda<Func<double, double, double, double>>(sum.MakeExpression(), x, y, z).Compile()(2, 3, 5), 9);
 		}
 
-		// L14 run-time C# compilation
+		// run-time C# compilation
 
 		[Fact]
 		public void CSharpCodeIsCompiledAndRunAtRunTime()
@@ -155,7 +155,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(3, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
 		}
 
-		// L15 Checker, Assert, TestSuiteInvoker, MethodTimer
+		// Checker, Assert, TestSuiteInvoker, MethodTimer
 
 		public static void PassingSuiteMethod() { }
 		public static void FailingSuiteMethod() { throw new InvalidOperationException(); }
@@ -191,7 +191,7 @@ namespace PelsaVan.Tests
 			}
 		}
 
-		// L16 string search, replace and split; phrase comparison; number formats
+		// string search, replace and split; phrase comparison; number formats
 
 		[Fact]
 		public void StringsAreSearchedReplacedAndSplit()
@@ -233,7 +233,7 @@ namespace PelsaVan.Tests
 			Assert.Equal("12,345,678", "12345678".InsertEachInterval(",", 3));
 		}
 
-		// L17 table writers
+		// table writers
 
 		private static string WriteTable(Func<TextWriter, TableWriter> create, params object[][] rows)
 		{
@@ -309,7 +309,7 @@ namespace PelsaVan.Tests
 			Assert.Single(new HashSet<string>(new[] { "A", "a" }, (IEqualityComparer<string>)fromComparison));
 		}
 
-		// L18 bit logic
+		// bit logic
 
 		[Fact]
 		public void BitFieldsAndBitVectors()
@@ -322,7 +322,7 @@ namespace PelsaVan.Tests
 			Assert.Equal("10100000", string.Concat(bits.Select(b => b ? "1" : "0")));
 		}
 
-		// L20 Enumerable2 LINQ extensions and pattern matching
+		// Enumerable2 LINQ extensions and pattern matching
 
 		[Fact]
 		public void ZipOffsetGivesSlidingWindowsKeyedByOffset()

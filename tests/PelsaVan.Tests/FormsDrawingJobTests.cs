@@ -10,9 +10,9 @@ namespace PelsaVan.Tests
 {
 	using Assert = Xunit.Assert;
 
-	public class W1MenuSet : MenuSetCore<TextBox>
+	public class SampleMenuSet : MenuSetCore<TextBox>
 	{
-		public W1MenuSet(PageInfo page) : base(page) { }
+		public SampleMenuSet(PageInfo page) : base(page) { }
 		public int Runs;
 		[MenuStripItem(0, 1, "Job")] public void Run() { Runs++; }
 		[MenuStripItem(1, 1, "Job", ValueExportable = true)] public bool Flag { get; set; }
@@ -34,14 +34,14 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void W1_TabPageItemsRunTheirMembersAndKeepSettings()
+		public void TabPageItemsRunTheirMembersAndKeepSettings()
 		{
 			// the window and its pages read their settings at load and write them on export and on close: none are left from a run before
-			var settings = new[] { "TabForm.Style", "TextBox.Style", "W1MenuSet.Setting", "TabPageMenu.W1MenuSet.Setting", "MatrixGridView.Style", "MatrixGridMenuSet.Setting", "TabPageMenu.MatrixGridMenuSet.Setting" }
+			var settings = new[] { "TabForm.Style", "TextBox.Style", "SampleMenuSet.Setting", "TabPageMenu.SampleMenuSet.Setting", "MatrixGridView.Style", "MatrixGridMenuSet.Setting", "TabPageMenu.MatrixGridMenuSet.Setting" }
 				.Select(name => PelsaVan.IO.Files.InitializerFile(name)).ToArray();
 			foreach (var file in settings) file.Delete();
-			W1MenuSet set = null;
-			var form = WindowForms.TabPage(info => set = new W1MenuSet(info), "W1");
+			SampleMenuSet set = null;
+			var form = WindowForms.TabPage(info => set = new SampleMenuSet(info), "Sample");
 			form.Show();
 			Application.DoEvents();
 			var items = Items(form).ToArray();
@@ -72,7 +72,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void W1_CloseAllAsksThePagesOfEveryWindow()
+		public void CloseAllAsksThePagesOfEveryWindow()
 		{
 			var closed = new List<int>();
 			var made = 0;
@@ -105,7 +105,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void D3_GifEncodeAndDecodeRoundTrip()
+		public void GifEncodeAndDecodeRoundTrip()
 		{
 			// black is also the padding of the GIF colour table
 			var rows = new[] { Color.Black, Color.Lime, Color.Blue, Color.Yellow };
@@ -129,7 +129,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void D3_InterlacedGifRowsComeBackInImageOrder()
+		public void InterlacedGifRowsComeBackInImageOrder()
 		{
 			// rows stored in the interlaced order 0, 2, 1, 3; the interlace flag then says so
 			var rows = new[] { Color.Red, Color.Lime, Color.Blue, Color.Yellow };
@@ -142,7 +142,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void D3_AnimationSourceRoundTrip()
+		public void AnimationSourceRoundTrip()
 		{
 			var frames = new[] { Color.Red, Color.Blue, Color.Lime }.Select(c => (BitmapBuilder)Stripes(4, 4, c, Color.White)).ToArray();
 			var source = GifAnimationSource.Create(frames);
@@ -154,7 +154,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(Color.White.ToArgb(), back[2].Image[0, 1].ToArgb());
 		}
 		[Fact]
-		public void D3_CommonTableIsTheSharedOneWhenFrameZeroKeepsItsOwn()
+		public void CommonTableIsTheSharedOneWhenFrameZeroKeepsItsOwn()
 		{
 			var frames = new[] { Color.Red, Color.Blue, Color.Lime }.Select(c => (BitmapBuilder)Stripes(4, 4, c, Color.White)).ToArray();
 			var source = GifAnimationSource.Create(frames, new ColorTableMergeArguments(), null, 0);
@@ -163,7 +163,7 @@ namespace PelsaVan.Tests
 			Assert.Same(source[1].Image.ColorIndexTable, source.GlobalColorTable);
 		}
 		[Fact]
-		public void D2_ColorConversions()
+		public void ColorConversions()
 		{
 			int h = 0, sat, val;
 			Color.Red.ToHsv(ref h, out sat, out val);
@@ -182,7 +182,7 @@ namespace PelsaVan.Tests
 
 		// The operation info of colors tells them apart by their RGB bits.
 		[Fact]
-		public void D2_ColorOperationInfoKeepsTheRgbBits()
+		public void ColorOperationInfoKeepsTheRgbBits()
 		{
 			var info = OperationInfo<Color>.Info;
 			Assert.False(info.Equals(Color.Red, Color.Blue));
@@ -190,7 +190,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void D2_ColorIndexTableMergesSamplesIntoItsSize()
+		public void ColorIndexTableMergesSamplesIntoItsSize()
 		{
 			var table = new ColorIndexTable(2);
 			var samples = new[] { Color.Black, Color.FromArgb(10, 10, 10), Color.White, Color.FromArgb(245, 245, 245) };
@@ -202,7 +202,7 @@ namespace PelsaVan.Tests
 			Assert.True(table[toIndex(Color.White)].R > 200);
 		}
 		[Fact]
-		public void D2_PathGradientGivesEveryColourStopAPlace()
+		public void PathGradientGivesEveryColourStopAPlace()
 		{
 			var style = new BrushStyle { Type = BrushStyleType.PathGradient, Colors = new[] { Color.Red, Color.Lime, Color.Blue, Color.Yellow, Color.Black } };
 			// a closed triangle: the stops at 3/4 and at the end lie on its last side
@@ -235,7 +235,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void D1_ChartsDrawToABitmapAndAMetafile()
+		public void ChartsDrawToABitmapAndAMetafile()
 		{
 			var points = Enumerable.Range(0, 20).Select(i => new PointF(i, i * i)).ToArray();
 			var plot = Unrotated(points.ChartPlot(p => p.X, p => p.Y));
@@ -253,7 +253,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void D1_FilledAnd3DChartsDraw()
+		public void FilledAnd3DChartsDraw()
 		{
 			// each bar stands on 0 in the middle of its label's slot
 			var filled = Unrotated(new[] { "a", "b", "a", "c" }.ChartFilled(t => t));
@@ -281,7 +281,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void D8_ProgressShowsAFormAndTheConsoleWindowShowsWhatIsWritten()
+		public void ProgressShowsAFormAndTheConsoleWindowShowsWhatIsWritten()
 		{
 			var progress = PelsaVan.Analysis.Interfaces.ProgressControls.Create();
 			progress.CompleteCloseInterval = 0;
@@ -301,7 +301,7 @@ namespace PelsaVan.Tests
 			Assert.True(Eventually(() => form() == null));
 		}
 		[Fact]
-		public void D8_TheConsoleWindowReadsALineTypedBeforeAnyOutput()
+		public void TheConsoleWindowReadsALineTypedBeforeAnyOutput()
 		{
 			var console = WindowForms.ConsoleImitation();
 			System.Func<Form> form = () => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "ConsoleForm");
@@ -334,7 +334,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void D9_DialogsGiveBackTheirItem()
+		public void DialogsGiveBackTheirItem()
 		{
 			Assert.Equal("abc", Pick(WindowForms.TextInput(), "abc"));
 			Assert.Null(Pick(WindowForms.TextInput(), "abc", "Cansel"));
@@ -343,7 +343,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(Color.Red.ToArgb(), Pick(WindowForms.ColorBrowser(), Color.Red).ToArgb());
 			Assert.True(Pick(WindowForms.Check("sure?"), true));
 
-			var dir = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p4-d9-" + System.Guid.NewGuid().ToString("N")));
+			var dir = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dialogs-" + System.Guid.NewGuid().ToString("N")));
 			var file = new System.IO.FileInfo(System.IO.Path.Combine(dir.FullName, "a.txt"));
 			System.IO.File.WriteAllText(file.FullName, "a");
 			Assert.Equal(file.FullName, Pick(WindowForms.FileBrowser(new PelsaVan.IO.FileKind("Text", "txt")), file, user: f => Descendants(f).OfType<ListView>().Single().Items.Cast<ListViewItem>().Single(i => i.Text == "a.txt").Selected = true).FullName);
@@ -352,7 +352,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void D9_ImageViewAndSplashWindows()
+		public void ImageViewAndSplashWindows()
 		{
 			var view = Stripes(8, 8, Color.Red).ImageView("text", "title");
 			view.Show();
@@ -373,7 +373,7 @@ namespace PelsaVan.Tests
 			finally { hook.SetValue(null, before); }
 		}
 		[Fact]
-		public void W1_GridRowSelectionSpansTheDataColumns()
+		public void GridRowSelectionSpansTheDataColumns()
 		{
 			var items = new PelsaVan.Collections.Generic.GridCollection<string>(true);
 			for (var r = 0; r < 2; r++)
@@ -394,7 +394,7 @@ namespace PelsaVan.Tests
 			form.Close();
 		}
 		[Fact]
-		public void D2_AngleShortFormDropsTrailingZeroUnits()
+		public void AngleShortFormDropsTrailingZeroUnits()
 		{
 			Assert.Equal("12˙30'", new AngleDegree(12.5).ToString());
 			Assert.Equal("10˙", new AngleDegree(10).ToString());

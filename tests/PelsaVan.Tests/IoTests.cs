@@ -40,7 +40,7 @@ namespace PelsaVan.Tests
 
 	public class IoTests : IDisposable
 	{
-		readonly DirectoryInfo _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "p5io" + Guid.NewGuid().ToString("N")));
+		readonly DirectoryInfo _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "io-" + Guid.NewGuid().ToString("N")));
 		public void Dispose() { _dir.Delete(true); }
 		FileInfo Temp(string name) { return new FileInfo(Path.Combine(_dir.FullName, name)); }
 
@@ -65,7 +65,7 @@ namespace PelsaVan.Tests
 			Assert.Empty(wrong);
 		}
 
-		#region D4 file IO
+		#region file IO
 
 		[Fact]
 		public void TextValueFilesWriteAndReadBackTheirRows()
@@ -246,7 +246,7 @@ namespace PelsaVan.Tests
 		}
 
 		#endregion
-		#region D5 web and xml
+		#region web and xml
 
 		[Fact]
 		public void RelativeLinksResolveAgainstThePage()
@@ -383,7 +383,7 @@ namespace PelsaVan.Tests
 		}
 
 		#endregion
-		#region D7 numbers, converters, serializable functions
+		#region numbers, converters, serializable functions
 
 		[Fact]
 		public void BigIntegerNotationsReadBackWhatTheyWrite()

@@ -104,7 +104,7 @@ namespace PelsaVan.Tests
 		static object Cell(MatrixGridView grid, int c, int r) => grid.Items.GetItem(c, r);
 
 		[Fact]
-		public void M1_StartShowsTheGridPageWithItsMenusAndTools()
+		public void StartShowsTheGridPageWithItsMenusAndTools()
 		{
 			WindowForms.ShowSplashWindow();
 			var grid = Open();
@@ -117,7 +117,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void M2_DroppedStillAndAnimatedImagesBecomeRows()
+		public void DroppedStillAndAnimatedImagesBecomeRows()
 		{
 			var grid = Open();
 			var files = new[] { StillPng("a.png", Color.Red).FullName, AnimatedGif("b.gif").FullName };
@@ -132,7 +132,7 @@ namespace PelsaVan.Tests
 			Assert.EndsWith("b.gif", (string)Cell(grid, 1, 2));
 		}
 		[Fact]
-		public void M2_CtrlOLoadsTheChosenFilesInPlaceOfTheRows()
+		public void CtrlOLoadsTheChosenFilesInPlaceOfTheRows()
 		{
 			var grid = Open();
 			// A text file named as an image is skipped; ImageMagick's block order still gives frames.
@@ -155,7 +155,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void M3_CtrlSWritesAGifWithTheRowsFramesAndDelays()
+		public void CtrlSWritesAGifWithTheRowsFramesAndDelays()
 		{
 			var grid = Open();
 			Answer(new KeyValuePair<IFileKind, IEnumerable<FileInfo>>(Files.ImagesIO().Last(), new[] { StillPng("a.png", Color.Red), AnimatedGif("b.gif") }));
@@ -196,7 +196,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void M4_SaveImagesWritesOneNumberedFilePerRow()
+		public void SaveImagesWritesOneNumberedFilePerRow()
 		{
 			var grid = Open();
 			Load(grid, 3, StillPng("a.png", Color.Red), AnimatedGif("b.gif"));
@@ -206,7 +206,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void M4_RowEditsIntervalsDisposalAndTransparentColour()
+		public void RowEditsIntervalsDisposalAndTransparentColour()
 		{
 			var grid = Open();
 			Load(grid, 3, StillPng("a.png", Color.Red), AnimatedGif("b.gif"));
@@ -232,7 +232,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void M4_PasteWithoutSelectionAppendsAfterTheLastRow()
+		public void PasteWithoutSelectionAppendsAfterTheLastRow()
 		{
 			var grid = Open();
 			Load(grid, 3, StillPng("a.png", Color.Red), AnimatedGif("b.gif"));
@@ -260,7 +260,7 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
-		public void M5_VideoCaptureOpensTheFramesOnANewPage()
+		public void VideoCaptureOpensTheFramesOnANewPage()
 		{
 			Open();
 			var pages = _form.Controls(true).OfType<MatrixGridView>().Count();
@@ -276,7 +276,7 @@ namespace PelsaVan.Tests
 			Assert.InRange(Enumerable.Range(0, page.Items.RowCount).Sum(r => (int)Cell(page, 2, r)), 1, recording.ElapsedMilliseconds);
 		}
 		[Fact]
-		public void M4_LoopPaletteAndTransparencyOptionsShapeTheAnimation()
+		public void LoopPaletteAndTransparencyOptionsShapeTheAnimation()
 		{
 			var grid = Open();
 			Load(grid, 3, StillPng("a.png", Color.Red), AnimatedGif("b.gif"));

@@ -81,7 +81,7 @@ namespace PelsaVan.Tests
 				typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { args });
 		}
 
-		// O1 start
+		// start
 
 		[Fact]
 		public void StartShowsTheRenamerPageWithTheMenusAndToolButtonsOfItsAttributes()
@@ -113,7 +113,7 @@ namespace PelsaVan.Tests
 				Assert.Contains(name, names);
 		}
 
-		// O2 adding files
+		// adding files
 
 		[Fact]
 		public void DroppedFilesAppearOneNamePerLineAndLaterDropsAppendUntilCleared()
@@ -132,7 +132,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(new[] { "d.txt" }, Lines(menu));
 		}
 
-		// O3 renaming
+		// renaming
 
 		[Fact]
 		public void SaveRenamesOnDiskCreatingFoldersNumberingClashesAndDeletingEmptiedFolders()
@@ -200,7 +200,7 @@ namespace PelsaVan.Tests
 			Assert.Equal("data", Read("y.txt"));
 		}
 
-		// O4 editing rules
+		// editing rules
 
 		[Fact]
 		public void TypedNamesAreCorrectedAndKeepTheirLine()
@@ -245,7 +245,7 @@ namespace PelsaVan.Tests
 			Assert.Equal(new[] { "a.txt", "b.txt" }, Lines(menu));
 		}
 
-		// O5 file tags
+		// file tags
 
 		[Fact]
 		public void FileTagsInsertTheDateAndSizeOfTheFileOnTheCaretLine()
@@ -280,7 +280,7 @@ namespace PelsaVan.Tests
 			Assert.Equal("1.5TB", size(3L << 39));
 		}
 
-		// O6 text editor mode
+		// text editor mode
 
 		[Fact]
 		public void WithNoFilesThePageOpensEditsUndoesAndSavesText()
