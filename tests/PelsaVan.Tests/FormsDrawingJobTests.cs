@@ -175,7 +175,7 @@ namespace PelsaVan.Tests
 			Assert.InRange(white.X, 99.5, 100.5);
 			// L* 50 lies at sRGB 119, not at the RGB middle 127
 			var grey = Color.Black.Toward(Color.White, 0.5f, ColorBlendMode.Lab);
-			Assert.InRange((int)grey.G, 117, 121);
+			Assert.InRange(grey.G, 117, 121);
 			Assert.Equal(grey.R, grey.B);
 			Assert.Equal(127, Color.Black.Toward(Color.White, 0.5f, ColorBlendMode.Rgb).G);
 		}
