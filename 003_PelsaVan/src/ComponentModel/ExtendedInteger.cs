@@ -75,9 +75,9 @@ namespace PelsaVan.ComponentModel
         /// <param name="selector">計算選取函數。</param>
         public static String ExNumberSigned(this BigInteger a, Int32 notation, Func<Int32, String> selector = null)
         {
-            var valueOF = a < 0;
-            if (valueOF) a = -a;
-            return (valueOF ? '-' : '+') + a.ExNumber(notation, selector);
+            var negative = a < 0;
+            if (negative) a = -a;
+            return (negative ? '-' : '+') + a.ExNumber(notation, selector);
         }
 
         #endregion

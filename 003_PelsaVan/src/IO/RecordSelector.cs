@@ -405,7 +405,7 @@ namespace PelsaVan.IO
 				Expression ex = Expression.Call ( selectMethod as MethodInfo, args );
 				var instance = Expression.Variable ( ex.Type );
 
-				var initporal = initializing
+				var statements = initializing
 					.SelectKeys ( prop => prop.GetSetMethod () )
 					.Where ( ini => ini.Key != null && ini.Key.GetParameters ().Length == 1 )
 					.Select ( ini => Expression.Call ( instance, ini.Key, ini.Value ) )
@@ -414,8 +414,8 @@ namespace PelsaVan.IO
 
 				// With a static factory method, the setter calls are put in a block with the
 				// factory call; a single call is returned unchanged.
-				if ( initporal.Length > 1 )
-					ex = Expression.Block ( new[] { instance }, initporal.Concat ( new Expression[] { instance } ) );
+				if ( statements.Length > 1 )
+					ex = Expression.Block ( new[] { instance }, statements.Concat ( new Expression[] { instance } ) );
 
 				return ex;
 			}
@@ -613,11 +613,11 @@ namespace PelsaVan.IO
 				.Where ( prop => !prop.Info.Equals ( upperProperties ) )
 				.ToArray ();
 
-			var businessNumber = AddSelectorCore ( props.Length );
+			var children = AddSelectorCore ( props.Length );
 
 			// Each loop pass needs its own _base, because each child's setter must see its own
 			// nested list.
-			for ( int i = 0; i < businessNumber.Length; i++ )
+			for ( int i = 0; i < children.Length; i++ )
 			{
 				var _base = AddSelectorCore ( -1 );
 
@@ -631,12 +631,12 @@ namespace PelsaVan.IO
 
 				// Pairs the property getter with the child column so the parent's write-back can
 				// pass the property value on.
-				businessNumber[i] = body.Get.Cache ().WithValue ( selctor );
+				children[i] = body.Get.Cache ().WithValue ( selctor );
 
 				_base = AddSelectorCore ( selctor, maxNest - 1, upperProperties.ConcatItem ( body.Info ) );
 			}
 
-			return businessNumber;
+			return children;
 		}
 
 		private ColumnSelector AddSelectorCore ( IDataHead head, Action<Object, IList<String>> setter )
