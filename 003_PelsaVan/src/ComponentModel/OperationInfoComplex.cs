@@ -62,7 +62,7 @@ namespace PelsaVan.ComponentModel
 		{
 			// Only the real part is floored, using the double rules; the imaginary part is
 			// ignored.
-			var floor = ((OperationInfo<double>)OperationInfoDouble.Info).Floor(value.Real);
+			var floor = OperationInfoDouble.Info.Floor(value.Real);
 			return floor;
 		}
 		#endregion

@@ -55,7 +55,7 @@ namespace PelsaVan.IO
 		{
 			// Sorted ascending by numeric value, because GetScale's SkipWhile and BeepMusic's
 			// Skip(40).Take(30) pick notes by position and assume rising pitch.
-			__octave_list = TypeInference.ToReadOnlyVector(((Octave[])typeof(Octave).GetEnumValues().Cast<Octave>().OrderBy(o => (long)o).ToArray()));
+			__octave_list = TypeInference.ToReadOnlyVector(typeof(Octave).GetEnumValues().Cast<Octave>().OrderBy(o => (long)o).ToArray());
 			Error = TextWriters.ErrorInformer(TextWriterOptions.CompoundConsoleErrorInformer, new TextWriter[0]);
 			Console.SetOut(__original.Out);
 		}
