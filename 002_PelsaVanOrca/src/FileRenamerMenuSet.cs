@@ -26,7 +26,7 @@ namespace PelsaVan.Orca
 		public FileRenamerMenuSet(PageInfo page) : base(page, false)
 		{
 			DeleteEmptyDirectory = true;
-			_line_keeper = ((TextEditor.Composite)Editor).CompositeBase as FileTextCorrector;
+			_line_keeper = Editor.CompositeBase as FileTextCorrector;
 
 			SetLinerEdit();
 
@@ -51,7 +51,7 @@ namespace PelsaVan.Orca
 
 			page.Loaded += () =>
 			{
-				((Form)page.Window).Icon = MYResourceOrca.Icon;
+				page.Window.Icon = MYResourceOrca.Icon;
 
 				// The page may load with empty text, so the drop hint is shown again.
 				if (Editor.TextLength == 0)

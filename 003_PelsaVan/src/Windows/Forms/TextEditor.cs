@@ -347,8 +347,8 @@ namespace PelsaVan.Windows.Forms
             {
                 // With no valid selection the whole text is used as the range; the range is only
                 // written back when the caller passed a valid selection.
-                var range = selection.IsValid ? selection : IndexRange.FromLength(((StringSource)text).Text.Length);
-                if(CorrectSelection(forOut, text == null ? null : ((StringSource)text).Text, ref range) && text != null)
+                var range = selection.IsValid ? selection : IndexRange.FromLength(text.Text.Length);
+                if(CorrectSelection(forOut, text == null ? null : text.Text, ref range) && text != null)
                 {
                     switch(forOut ? _correct_index_out : _correct_index_in)
                     {
