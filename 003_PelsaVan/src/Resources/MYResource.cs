@@ -40,8 +40,7 @@ namespace PelsaVan.Resources
         public static object GetObject(string name)
         {
             // Returns null when no resource has this name.
-            var a = __resources.GetObject(name);
-            return a;
+            return __resources.GetObject(name);
         }
         #endregion
     }

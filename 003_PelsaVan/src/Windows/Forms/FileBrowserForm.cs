@@ -24,8 +24,7 @@ namespace PelsaVan.Windows.Forms
 		{
 			get
 			{
-				var lvi = this._listView_file.MultiSelect ? this._files.FirstOrDefault() : this._file;
-				return lvi;
+				return this._listView_file.MultiSelect ? this._files.FirstOrDefault() : this._file;
 			}
 			set
 			{
