@@ -259,11 +259,11 @@ namespace PelsaVan.Orca
 			Rename();
 		}
 
-		const string File = "ADD";
+		const string AddLabel = "ADD";
 		const string RenameLabel = "RENAME";
 
 		[MenuStripItem(65, 0, -1)]
-		[ToolStripItem(1, File, indexOrca,
+		[ToolStripItem(1, AddLabel, indexOrca,
 			"Renamer", BaseStrip = StripPlace.MENU_BASE_DRAG)]
 		public void AddFilesForRename()
 		{
