@@ -262,7 +262,7 @@ namespace PelsaVan.Orca
 		const string AddLabel = "ADD";
 		const string RenameLabel = "RENAME";
 
-		[MenuStripItem(65, 0, -1)]
+		[MenuStripItem(65, indexFile, -1)]
 		[ToolStripItem(1, AddLabel, indexOrca,
 			"Renamer", BaseStrip = StripPlace.MENU_BASE_DRAG)]
 		public void AddFilesForRename()
@@ -277,7 +277,7 @@ namespace PelsaVan.Orca
 		}
 
 
-		[MenuStripItem(66, 0, -1)]
+		[MenuStripItem(66, indexFile, -1)]
 		[ToolStripItem(2, RenameLabel, indexOrca)]
 		public void Rename()
 		{
@@ -349,14 +349,14 @@ namespace PelsaVan.Orca
 
 		const string Clear = "CLEAR";
 		[ToolStripItem(3, Clear, indexOrca)]
-		[MenuStripItem(67, 0, -1)]
+		[MenuStripItem(67, indexFile, -1)]
 		public void ClearFilesForRename()
 		{
 			SetFiles(null);
 		}
 
 		const string Ext = "EXT";
-		[MenuStripItem(260, 16, -1)]
+		[MenuStripItem(260, indexEdit, -1)]
 		public ToolStripItem KeepLine
 		{
 			get
@@ -366,7 +366,7 @@ namespace PelsaVan.Orca
 		}
 
 		[ToolStripItem(5, Ext, indexOrca)]
-		[MenuStripItem(261, 16, -1)]
+		[MenuStripItem(261, indexEdit, -1)]
 		public ValueWatcher<bool> ShowExtension
 		{
 			get
@@ -375,7 +375,7 @@ namespace PelsaVan.Orca
 			}
 		}
 
-		[MenuStripItem(262, 16, -1)]
+		[MenuStripItem(262, indexEdit, -1)]
 		[ToolStripItem(6, "DIR", indexOrca)]
 		public void DirectoryLevel()
 		{
@@ -387,32 +387,32 @@ namespace PelsaVan.Orca
 		}
 
 		[ToolStripItem(7, indexOrca)]
-		[MenuStripItem(263, 16, -1)]
+		[MenuStripItem(263, indexEdit, -1)]
 		public ValueTextBinderInt DirectoryLevelBox
 		{
 			get { return _dir_level; }
 		}
 
-		[MenuStripItem(264, 16, -1)]
+		[MenuStripItem(264, indexEdit, -1)]
 		public bool DeleteEmptyDirectory { get; set; }
 
 
-		[MenuStripItem(1, 207, "FileTags", 16)]
+		[MenuStripItem(1, 207, "FileTags", indexEdit)]
 		public void InsertFileDate()
 		{
 			InsertFileCore(f => f.GetUpdateDate());
 		}
-		[MenuStripItem(2, 207, 16)]
+		[MenuStripItem(2, 207, indexEdit)]
 		public void InsertFileTime()
 		{
 			InsertFileCore(f => f.GetUpdateTime());
 		}
-		[MenuStripItem(3, 207, 16)]
+		[MenuStripItem(3, 207, indexEdit)]
 		public void InsertFileSize()
 		{
 			InsertFileCore(f => f.GetSize());
 		}
-		[MenuStripItem(4, 207, 16)]
+		[MenuStripItem(4, 207, indexEdit)]
 		public void InsertMP3Title()
 		{
 			InsertFileCore(f => f.GetMP3Tag(FileInfoText.FileTagIndex.Title));

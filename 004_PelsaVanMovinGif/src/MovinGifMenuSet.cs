@@ -198,7 +198,7 @@ namespace PelsaVan.MovinGif
 
 
 		/// <summary>File MenuTab</summary>
-		[MenuStripItem(2, 0, -1, -1, Shortcut = Keys.O | Keys.Control)]
+		[MenuStripItem(2, indexFile, -1, -1, Shortcut = Keys.O | Keys.Control)]
 		public void LoadImageFiles()
 		{
 			var images = Files.ImagesIO();
@@ -213,7 +213,7 @@ namespace PelsaVan.MovinGif
 			});
 		}
 
-		[MenuStripItem(3, 0, -1, -1, Shortcut = Keys.S | Keys.Control)]
+		[MenuStripItem(3, indexFile, -1, -1, Shortcut = Keys.S | Keys.Control)]
 		public void SaveGifFile()
 		{
 			var io = Files.GifData();
@@ -224,7 +224,7 @@ namespace PelsaVan.MovinGif
 		}
 
 
-		[MenuStripItem(4, 0, -1, -1)]
+		[MenuStripItem(4, indexFile, -1, -1)]
 		public void SaveImages()
 		{
 			var file = Files.ImagesIO().GetFile();
@@ -434,25 +434,25 @@ namespace PelsaVan.MovinGif
 		public ValueWatcher<int> LoopCount { get { return _loop; } }
 
 
-		[MenuStripItem(1, __cell_color, "CellColor", 32, -1)]
+		[MenuStripItem(1, __cell_color, "CellColor", indexVisual, -1)]
 		public void Background()
 		{
 			var c = ControlBackColor;
 			ControlBackColor = DesktopGraphicUserInterfaces.ShowDialogSelectOrDefault(WindowForms.ColorBrowser(), c, c, PageInfo.Window);
 		}
-		[MenuStripItem(2, __cell_color, 32, -1)]
+		[MenuStripItem(2, __cell_color, indexVisual, -1)]
 		public void Text()
 		{
 			var c = CellForeColor;
 			CellForeColor = DesktopGraphicUserInterfaces.ShowDialogSelectOrDefault(WindowForms.ColorBrowser(), c, c, PageInfo.Window);
 		}
-		[MenuStripItem(3, __cell_color, 32, -1)]
+		[MenuStripItem(3, __cell_color, indexVisual, -1)]
 		public void Selected()
 		{
 			var c = CellSelectionBackColor;
 			CellSelectionBackColor = DesktopGraphicUserInterfaces.ShowDialogSelectOrDefault(WindowForms.ColorBrowser(), c, c, PageInfo.Window);
 		}
-		[MenuStripItem(4, __cell_color, 32, -1)]
+		[MenuStripItem(4, __cell_color, indexVisual, -1)]
 		public void SelectedText()
 		{
 			var c = CellSelectionForeColor;
@@ -460,7 +460,7 @@ namespace PelsaVan.MovinGif
 		}
 
 		/// <summary>[Main] Appearance Menu</summary>
-		[MenuStripItem(8, 32, -1, -1)]
+		[MenuStripItem(8, indexVisual, -1, -1)]
 		public void BackColor()
 		{
 			var c = Content.BackColor;
@@ -468,7 +468,7 @@ namespace PelsaVan.MovinGif
 		}
 
 		/// <summary>[Main] Appearance Menu</summary>
-		[MenuStripItem(9, 32, -1, -1)]
+		[MenuStripItem(9, indexVisual, -1, -1)]
 		public void Font()
 		{
 			var dialog = new FontDialog();
@@ -490,7 +490,7 @@ namespace PelsaVan.MovinGif
 		}
 
 
-		[MenuStripItem(2057, 32, -1, -1, ValueExportable = true)]
+		[MenuStripItem(2057, indexVisual, -1, -1, ValueExportable = true)]
 		public bool DataIndexBar
 		{
 			get { return Content.IsIndexControlVisible; }

@@ -491,7 +491,7 @@ namespace PelsaVan.Windows.Forms
         #endregion
 
         #region MENU
-        [MenuStripItem(0, 32, -1, -1)]
+        [MenuStripItem(0, indexVisual, -1, -1)]
         public void Font()
         {
             try
@@ -529,7 +529,7 @@ namespace PelsaVan.Windows.Forms
             }
         }
 
-        [MenuStripItem(1, 32, -1, -1)]
+        [MenuStripItem(1, indexVisual, -1, -1)]
         public void DefaultBackgroundColor()
         {
             var original = ControlBackgroundColor;
@@ -537,7 +537,7 @@ namespace PelsaVan.Windows.Forms
                 WindowForms.ColorBrowser().ShowDialogSelectOrDefault(original, original, PageInfo.Window);
         }
 
-        [MenuStripItem(2, 32, -1, -1)]
+        [MenuStripItem(2, indexVisual, -1, -1)]
         public void DefaultTextColor()
         {
             var original = ControlTextColor;
@@ -545,7 +545,7 @@ namespace PelsaVan.Windows.Forms
                 WindowForms.ColorBrowser().ShowDialogSelectOrDefault(original, original, PageInfo.Window);
         }
 
-        [MenuStripItem(3, 32, -1, -1)]
+        [MenuStripItem(3, indexVisual, -1, -1)]
         public void ColoringDialog()
         {
             var result =
@@ -559,7 +559,7 @@ namespace PelsaVan.Windows.Forms
             }
         }
 
-        [MenuStripItem(65, 32, -1, -1, Shortcut = Keys.F3 | Keys.Alt)]
+        [MenuStripItem(65, indexVisual, -1, -1, Shortcut = Keys.F3 | Keys.Alt)]
         public bool Coloring
         {
             get { return Content.CanColoring; }
@@ -577,7 +577,7 @@ namespace PelsaVan.Windows.Forms
             }
         }
 
-        [MenuStripItem(66, 32, -1, -1, Shortcut = Keys.F5 | Keys.Alt)]
+        [MenuStripItem(66, indexVisual, -1, -1, Shortcut = Keys.F5 | Keys.Alt)]
         public bool IndicateHistory
         {
             get { return Content.ManualyColoring; }

@@ -162,7 +162,7 @@ namespace PelsaVan.Windows.Forms
             }
         }
 
-        [MenuStripItem(1, __cell_color, "CellColor", 32, -1)]
+        [MenuStripItem(1, __cell_color, "CellColor", indexVisual, -1)]
         public void Background()
         {
             var now = this.ControlBackColor;
@@ -170,34 +170,34 @@ namespace PelsaVan.Windows.Forms
             this.ControlBackColor = DesktopGraphicUserInterfaces.ShowDialogSelectOrDefault(WindowForms.ColorBrowser(), now, now, PageInfo.Window);
         }
 
-        [MenuStripItem(2, __cell_color, 32, -1)]
+        [MenuStripItem(2, __cell_color, indexVisual, -1)]
         public void Text()
         {
             var now = this.CellForeColor;
             this.CellForeColor = DesktopGraphicUserInterfaces.ShowDialogSelectOrDefault(WindowForms.ColorBrowser(), now, now, PageInfo.Window);
         }
 
-        [MenuStripItem(3, __cell_color, 32, -1)]
+        [MenuStripItem(3, __cell_color, indexVisual, -1)]
         public void Selected()
         {
             var now = this.CellSelectionBackColor;
             this.CellSelectionBackColor = DesktopGraphicUserInterfaces.ShowDialogSelectOrDefault(WindowForms.ColorBrowser(), now, now, PageInfo.Window);
         }
 
-        [MenuStripItem(4, __cell_color, 32, -1)]
+        [MenuStripItem(4, __cell_color, indexVisual, -1)]
         public void SelectedText()
         {
             var now = this.CellSelectionForeColor;
             this.CellSelectionForeColor = DesktopGraphicUserInterfaces.ShowDialogSelectOrDefault(WindowForms.ColorBrowser(), now, now, PageInfo.Window);
         }
 
-        [MenuStripItem(8, 32)]
+        [MenuStripItem(8, indexVisual)]
         public void BackColor()
         {
             var now = Content.BackColor;
             Content.BackColor = DesktopGraphicUserInterfaces.ShowDialogSelectOrDefault(WindowForms.ColorBrowser(), now, now, PageInfo.Window);
         }
-        [MenuStripItem(2057, 32, ValueExportable = true)]
+        [MenuStripItem(2057, indexVisual, ValueExportable = true)]
         public bool DataIndexBar
         {
             get { return Content.IsIndexControlVisible; }
