@@ -162,7 +162,7 @@ namespace PelsaVan.Analysis
 
 		private uint YMag01(int i)
 		{
-			var a = _mt[i] & __upper_mask | _mt[(i + 1) % 624] & __lower_mask;
+			var a = _mt[i] & __upper_mask | _mt[(i + 1) % __n] & __lower_mask;
 			return (a >> 1) ^ (((a & 0x1U) == 0U) ? 0U : __matrix_a);
 		}
 		private void Initialize(uint seed)
@@ -218,7 +218,7 @@ namespace PelsaVan.Analysis
 				// State regeneration is split in two at n - m so that the indexes stay within the
 				// array without a modulo.
 				for (k = 0; k < __nmm; ++k) _mt[k] = _mt[k + __m] ^ YMag01(k);
-				for (k = __nmm; k < 624u; ++k) _mt[k] = _mt[k - __nmm] ^ YMag01(k);
+				for (k = __nmm; k < __n; ++k) _mt[k] = _mt[k - __nmm] ^ YMag01(k);
 				_mti = 0;
 			}
 			var y = _mt[_mti++];
