@@ -345,8 +345,8 @@ namespace PelsaVan.Analysis.Interfaces
             {
                 Console.WriteLine();
 
-                var isChago = Consoles.ReadValue(false, "allow long calcuration");
-                if (isChago)
+                var allowLongCalcuration = Consoles.ReadValue(false, "allow long calcuration");
+                if (allowLongCalcuration)
                 {
                     this.ResultContents |= CostMinimizationResults.IsAllExportDemandComplexFunction;
                 }
@@ -388,7 +388,7 @@ namespace PelsaVan.Analysis.Interfaces
                         this.UpdateParametersCount = Consoles.ReadValue(1d, "update parameters count (average)");
                     }
                     // The Hessian check defaults to whatever was answered for long calculation.
-                    this.CheckHessian = Consoles.ReadValue(isChago, "check hessian");
+                    this.CheckHessian = Consoles.ReadValue(allowLongCalcuration, "check hessian");
 
                     Console.WriteLine();
                 }
