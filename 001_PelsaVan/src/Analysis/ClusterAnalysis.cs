@@ -42,7 +42,7 @@ namespace PelsaVan.Analysis
 
 	public static partial class ProgressObservers
 	{
-		public static Func<long, long, DateTime, TimeSpan> CreateIntoxAlgylBeautyEveLawAcidity(double stepCount)
+		public static Func<long, long, DateTime, TimeSpan> CreateRemainingPeriodEstimator(double stepCount)
 		{
 			// The window holds stepCount timestamps; each call reports the time for the last
 			// stepCount steps, scaled to the steps remaining.
