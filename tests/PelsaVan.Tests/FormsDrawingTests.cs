@@ -19,7 +19,7 @@ namespace PelsaVan.Tests
 		[StatusStripItem(1, "Busy")] public bool State { get; set; }
 	}
 
-	public class FormsDrawingJobTests
+	public class FormsDrawingTests
 	{
 		static IEnumerable<ToolStripItem> Items(Control control)
 		{
