@@ -274,8 +274,6 @@ namespace PelsaVan
             try
             {
                 method();
-
-                Fault("the method did NOT throw any exception");
             }
             catch (Exception e)
             {
@@ -294,6 +292,8 @@ namespace PelsaVan
                 Fault("the method did NOT throw " + type.ToTypeString() + " but " + e.GetType().ToTypeString());
                 throw e;
             }
+
+            Fault("the method did NOT throw any exception");
         }
 
         /// <summary>

@@ -175,6 +175,9 @@ namespace PelsaVan.Tests
 			try
 			{
 				Assert.ThrowsAny<Exception>(() => PelsaVan.Assert.True(false, "broken"));
+				// A method that throws nothing fails the check, and with a type the message says so.
+				Assert.ThrowsAny<Exception>(() => PelsaVan.Assert.ThrowException(() => { }));
+				Assert.Contains("any exception", Assert.ThrowsAny<Exception>(() => PelsaVan.Assert.ThrowException(() => { }, typeof(InvalidOperationException))).Message);
 				Assert.Null(TestSuiteInvoker.Invoke(typeof(CoreTests).GetMethod("PassingSuiteMethod")));
 				Assert.IsType<InvalidOperationException>(TestSuiteInvoker.Invoke(typeof(CoreTests).GetMethod("FailingSuiteMethod")).InnerException);
 				var runs = 0;
