@@ -212,6 +212,9 @@ namespace PelsaVan.Tests
 			words.Sort(ValueComparers.DefaultStringComparer);
 			Assert.Equal(new[] { "Alpha", "ALPHA2", "beta", "gamma" }, words);
 			Assert.Equal(0, ValueComparers.DefaultStringComparer.Compare("Abc", "aBC"));
+			// Strings a comparer deems equal hash alike, so a keyed set keeps one of them.
+			Assert.Single(new HashSet<string>(new[] { "Abc", "aBC" }, ValueComparers.DefaultStringComparer));
+			Assert.Single(new HashSet<string>(new[] { "foo", "foo bar" }, new StringPhraseComparer()));
 		}
 
 		[Fact]

@@ -63,9 +63,14 @@ namespace PelsaVan.Text
 
         public sealed override int GetHashCode(string obj)
         {
-            // Null hashes to 0. Any other string uses the ordinary ordinal hash, which ignores the
-            // option, so strings that the option treats as equal can still hash differently.
-            return obj == null ? 0 : obj.GetHashCode();
+            // Null hashes to 0. With only letter-ignoring flags a string hashes as the option
+            // compares it, without the ignored letters and upper-cased when case is ignored; any
+            // dividing, word or phrase flag can make strings of differing words equal, so then
+            // all strings hash alike.
+            if (obj == null) return 0;
+            if ((_option & ~StringCompareOptions.AllLetterIgnoreMode) != 0) return 1;
+            var folded = _option.Remove(obj);
+            return (_option.IgnoreCase() ? folded.ToUpper() : folded).GetHashCode();
         }
     }
 
