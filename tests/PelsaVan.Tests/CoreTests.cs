@@ -215,6 +215,10 @@ namespace PelsaVan.Tests
 			// Strings a comparer deems equal hash alike, so a keyed set keeps one of them.
 			Assert.Single(new HashSet<string>(new[] { "Abc", "aBC" }, ValueComparers.DefaultStringComparer));
 			Assert.Single(new HashSet<string>(new[] { "foo", "foo bar" }, new StringPhraseComparer()));
+			// A replace that matched nothing leaves an empty record; an edit made on top of it is kept.
+			var none = (StringChangedRanges)Activator.CreateInstance(typeof(StringChangedRanges), BindingFlags.NonPublic | BindingFlags.Instance, null,
+				new object[] { StringSource.FromOrigin("abc"), StringSearchArgs.FromPattern("x"), StringEditArgs.FromPattern("y"), default(IndexRange) }, null);
+			Assert.Equal("X", none.Replace(new IndexRange(1, 1), "X").Ranges.Single().TextInResult);
 		}
 
 		[Fact]

@@ -212,9 +212,15 @@ namespace PelsaVan.Text
 			using(var old_enumer = old.GetEnumerator())
 				using(var new_enumer = @new.GetEnumerator())
 				{
-					// If either list is empty nothing is merged; Combine has already returned
-					// early when the second list is empty.
-					if(!old_enumer.MoveNext() || !new_enumer.MoveNext())
+					// An empty first list passes the second list's ranges through as they are;
+					// Combine has already returned early when the second list is empty.
+					if(!old_enumer.MoveNext())
+					{
+						while(new_enumer.MoveNext())
+							yield return TypeInference.KeyValuePair(false, new_enumer.Current);
+						yield break;
+					}
+					if(!new_enumer.MoveNext())
 						yield break;
 
 					while(true)
