@@ -380,6 +380,11 @@ namespace PelsaVan.Tests
 				Assert.Equal(7, paths.TryGetShortestPath(od("C", "A")).Cost);
 				Assert.Equal(4, paths.TryGetShortestPath(od("E", "B")).Cost);
 				Assert.Equal(new[] { "A-C", "C-B", "B-D", "D-E" }, paths.GetPathEdges(od("A", "E")).Select(e => e.Name).ToArray());
+				// Isolated nodes stay in the whole graph, and a graph with no edges gives no paths.
+				var lone = Graph.FromRecords(new[] { "X", "Y" }, edges.Take(0), e => e.Item1, e => e.Item2, n => n);
+				Assert.Equal(2, lone.ShortestPaths(e => e.Item3, type).WholeGraph.CountNode);
+				Assert.Empty(lone.ShortestPaths(e => e.Item3, type).AllShortestPaths());
+				Assert.Equal(2, lone.DivideToNonconnectedSubGraphs().Length);
 			}
 		}
 

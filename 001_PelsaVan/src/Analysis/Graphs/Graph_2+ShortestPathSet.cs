@@ -46,9 +46,9 @@ namespace PelsaVan.Analysis.Graphs
             protected ShortestPathSetCore(Graph<TNodeData, TEdgeData> graph)
             {
                 Checker.ArgumentNotNull(graph);
-                // A non-SubGraph is rebuilt from its edges, which drops isolated nodes and fails
-                // on a graph with no edges.
-                this._graph = (graph as SubGraph) ?? (SubGraph.FromEdges(graph.Edges));
+                // A non-SubGraph is rebuilt from its edges and nodes, so isolated nodes stay and a
+                // graph with no edges gives an empty SubGraph.
+                this._graph = (graph as SubGraph) ?? (new SubGraph(graph.Edges, graph.Nodes, graph));
             }
 
             /// <summary>

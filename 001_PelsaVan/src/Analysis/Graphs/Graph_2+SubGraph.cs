@@ -52,7 +52,7 @@ namespace PelsaVan.Analysis.Graphs
                 var edges = node_list.SelectMany(node => node.OutgoingEdges.Concat(node.IncomingEdges)).
                     Distinct().Where(edge => node_list.Contains(edge.HeadNode) && node_list.Contains(edge.TailNode));
 
-                var ret = (SubGraph.FromEdges(edges));
+                var ret = new SubGraph(edges, node_list);
                 return ret;
             }
             public static SubGraph FromEdges(IEnumerable<Edge> edges)
@@ -62,15 +62,16 @@ namespace PelsaVan.Analysis.Graphs
                 return sub;
             }
 
-            private SubGraph(IEnumerable<Edge> edges)
+            internal SubGraph(IEnumerable<Edge> edges, IEnumerable<Node> nodes = null, Graph<TNodeData, TEdgeData> owner = null)
             {
-                // At least one edge is required, so an isolated node cannot form a SubGraph
-                // through this path.
+                // The given nodes are kept besides the edges' ends, so isolated nodes stay; with
+                // no owner given, at least one edge or node is required.
                 var ed = edges.Where().Distinct().ToArray();
-                Checker.ArgumentTrue(ed.Length > 0);
-                // The owner comes from the first edge, and edges from any other graph are dropped
-                // silently.
-                this._owner = ed[0].Graph;
+                var nd = (nodes ?? Enumerable.Empty<Node>()).ToArray();
+                Checker.ArgumentTrue(owner != null || ed.Length > 0 || nd.Length > 0);
+                // The owner comes from the first edge (or node), and edges from any other graph
+                // are dropped silently.
+                this._owner = owner ?? (ed.Length > 0 ? ed[0].Graph : nd[0].Graph);
 
                 this._edge_list = ed.Where(edge => ReferenceEquals(edge.Graph, this._owner)).ZipKey(edge => edge.Name).ToDictionary()!.ToReadOnlyDictionary();
 
@@ -79,10 +80,10 @@ namespace PelsaVan.Analysis.Graphs
                     this._edge_list.Values.Select(edge => edge.TailNode)
                 };
 
-                // The three sequences are head nodes, tail nodes, and both combined, giving head,
-                // tail and all node indexes. Nodes are keyed by name, which is unique within the
-                // owner graph.
-                var conv = l.ConcatItem(l.SelectMany()).Select(items => items.Distinct().ZipKey(edge => edge.Name).
+                // The three sequences are head nodes, tail nodes, and both combined with the given
+                // nodes, giving head, tail and all node indexes. Nodes are keyed by name, which is
+                // unique within the owner graph.
+                var conv = l.ConcatItem(l.SelectMany().Concat(nd)).Select(items => items.Distinct().ZipKey(edge => edge.Name).
                     ToDictionary()!.ToReadOnlyDictionary()).ToArray();
 
                 this._head_node_list = conv[0];
