@@ -30,6 +30,7 @@ namespace PelsaVan.Tests
 			Near(I3, m.MultiplyMatrix(m.Inverse()));
 			Near(new double[,] { { 4, 3, 2 }, { -2, 6, 1 }, { 1, -4, 8 } }, m.Transpose());
 			Near(263, m.Determinant()[0, 0]);
+			Near(I3, new double[] { 1, 2, 3 }.ToAssignableVector().AsVector.Diagonal() ^ 0);
 		}
 
 		[Fact]

@@ -156,8 +156,13 @@ namespace PelsaVan.Numerics.Matrixes
                         // product.
                         if (0 < power) imm = imm.MultiplyMatrix(imm);
                     }
-                    // Power 0 skips the loop and returns null, not an identity matrix.
-                    return ans;
+                    // Power 0 skips the loop, so the identity matrix of the same size is returned.
+                    if (ans != null) return ans;
+                    var c = Info.Creator;
+                    T one = OperationInfo.One<T>(), zero = OperationInfo.Zero<T>();
+                    c.Type = ValueReferenceType.Constant;
+                    c.Getter = (i, j) => i == j ? one : zero;
+                    return c.CreateSquare(DimObjectI, DimObjectI);
                 }
                 protected Matrix<TResult>.Generl.Square<TDI> CalculateImpl2<TResult>(Func<T, TResult> calc, Func<TResult, T> reverse = null)
                 {
