@@ -34,6 +34,19 @@ namespace PelsaVan.Tests
 		}
 
 		[Fact]
+		public void FunctionalMatrixWithoutAssignerCopiesIntoAnArray()
+		{
+			var c = OperationInfoMatrix<double>.Info.Creator;
+			// The source counter is one edit ahead of the target's, so the copy is due.
+			c.EditCounter = PelsaVan.Numerics.EditCounter.Create();
+			c.EditCounter.Edited();
+			c.Getter = (i, j) => i + 10 * j;
+			var target = new Matrix<double>.Generl.Array(new double[2, 2], PelsaVan.Numerics.EditCounter.Create());
+			target.Assign(c.Create(2, 2));
+			Near(new double[,] { { 0, 10 }, { 1, 11 } }, target);
+		}
+
+		[Fact]
 		public void DeterminantCountsTheSignOfRowSwapsOnBothPaths()
 		{
 			Matrix<double>.Generl swap = new double[,] { { 0, 1 }, { 1, 0 } };

@@ -40,12 +40,12 @@ namespace PelsaVan.Numerics.Matrixes
 			return this._type;
 		}
 		/// <summary>
-		/// The assigner defaults to null, and this calls it without a check, so a null assigner
-		/// throws here when a copy is requested rather than at construction.
+		/// The assigner defaults to null; without one this returns null, and the base
+		/// AssignFunction falls back to an element-by-element copy.
 		/// </summary>
 		protected sealed override Func<int> AssignFunctionImpl(PelsaVan.Collections.Generic.IEditableMatrix<T> target)
 		{
-			return this._assigner(target);
+			return this._assigner?.Invoke(target);
 		}
 		#endregion
 
@@ -99,7 +99,7 @@ namespace PelsaVan.Numerics.Matrixes
 		}
 		protected sealed override Func<int> AssignFunctionImpl(PelsaVan.Collections.Generic.IEditableMatrix<T> target)
 		{
-			return this._assigner(target);
+			return this._assigner?.Invoke(target);
 		}
 		#endregion
 
@@ -152,7 +152,7 @@ namespace PelsaVan.Numerics.Matrixes
 		}
 		protected sealed override Func<int> AssignFunctionImpl(PelsaVan.Collections.Generic.IEditableMatrix<T> target)
 		{
-			return this._assigner(target);
+			return this._assigner?.Invoke(target);
 		}
 		#endregion
 
@@ -205,7 +205,7 @@ namespace PelsaVan.Numerics.Matrixes
 		}
 		protected sealed override Func<int> AssignFunctionImpl(PelsaVan.Collections.Generic.IEditableMatrix<T> target)
 		{
-			return this._assigner(target);
+			return this._assigner?.Invoke(target);
 		}
 		#endregion
 

@@ -46,9 +46,9 @@ namespace PelsaVan.Numerics.Matrixes
 		}
 		protected sealed override Func<int> AssignFunctionImpl(PelsaVan.Collections.Generic.IEditableMatrix<T> target)
 		{
-			// The assigner is optional in the constructor but is called without a null check, so
-			// copying with a null assigner throws at this point.
-			return this._assigner(target);
+			// The assigner is optional in the constructor; without one this returns null, and the
+			// base AssignFunction falls back to an element-by-element copy.
+			return this._assigner?.Invoke(target);
 		}
 		#endregion
 
@@ -110,7 +110,7 @@ namespace PelsaVan.Numerics.Matrixes
 		}
 		protected sealed override Func<int> AssignFunctionImpl(PelsaVan.Collections.Generic.IEditableMatrix<T> target)
 		{
-			return this._assigner(target);
+			return this._assigner?.Invoke(target);
 		}
 		#endregion
 
@@ -171,7 +171,7 @@ namespace PelsaVan.Numerics.Matrixes
 		}
 		protected sealed override Func<int> AssignFunctionImpl(PelsaVan.Collections.Generic.IEditableMatrix<T> target)
 		{
-			return this._assigner(target);
+			return this._assigner?.Invoke(target);
 		}
 		#endregion
 
@@ -232,7 +232,7 @@ namespace PelsaVan.Numerics.Matrixes
 		}
 		protected sealed override Func<int> AssignFunctionImpl(PelsaVan.Collections.Generic.IEditableMatrix<T> target)
 		{
-			return this._assigner(target);
+			return this._assigner?.Invoke(target);
 		}
 		#endregion
 
