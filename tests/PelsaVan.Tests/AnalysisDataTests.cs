@@ -200,6 +200,8 @@ namespace PelsaVan.Tests
 			Assert.Equal(32.0 / 3, line.SquareDefiniteIntegral(0, 2), 9);
 			Assert.Equal(1, line.IntegralInverse(0, 1), 9);
 			Assert.Equal(4, line.Points.Count());
+			// The jump at 4 gives two points with the same X; a sorted set keeps both.
+			Assert.Equal(4, new SortedSet<Point<double>>(line.Points).Count);
 		}
 
 		[Fact]

@@ -164,12 +164,14 @@ namespace PelsaVan.Analysis
 
         public int CompareTo(Point<T> other)
         {
-            // Ordering looks only at X, so points with the same X compare as 0 even when Y
-            // differs, yet == finds them unequal.
+            // Orders by X and then by Y, so only points that == finds equal compare as 0.
             IComparable ci = X as IComparable;
             int left = ci != null ? ci.CompareTo(other.X) : (Object.Equals(X, other.X) ? 0 : 1);
+            if(left != 0) { return left; }
+            IComparable cy = Y as IComparable;
+            int right = cy != null ? cy.CompareTo(other.Y) : (Object.Equals(Y, other.Y) ? 0 : 1);
 
-            return left;
+            return right;
         }
 
         public int CompareTo(Object obj)
@@ -262,8 +264,8 @@ namespace PelsaVan.Analysis
 
         public int CompareTo(Edge<T> other)
         {
-            // Inherits Point ordering, so edges are ordered by origin X and then destination X; Y
-            // values are ignored.
+            // Inherits Point ordering, so edges are ordered by origin (X, then Y) and then by
+            // destination.
             int left = Origin.CompareTo(other.Origin);
             if(left != 0) { return left; }
             int right = Destination.CompareTo(other.Destination);
