@@ -64,6 +64,14 @@ namespace PelsaVan.Tests
 			Assert.Equal(0.9254290, values.CorrelationCoefficient(0, 1), 6);
 			// One-sample z test of the mean 5 against 4: z = 1/(s/√n) = 1.3229.
 			Assert.Equal(0.0929382, values.TestDifferenceOfAverageValue(0, 4.0), 6);
+			// A snapshot without series 0 numbers B and C as 0 and 1.
+			var C = new double[] { 3, 1, 4, 1, 5, 9, 2, 6 };
+			var three = new StatisticalArrays(new IDataVector<double>[] { A.ToDataVector("A"), B.ToDataVector("B"), C.ToDataVector("C") });
+			three.Update();
+			Assert.Equal(three.DifferenceFluctuation(1, 2), three.Cache(0).DifferenceFluctuation(0, 1), 9);
+			var rows = A.Select((a, i) => new[] { a, B[i], C[i] }).ToArray();
+			var core = rows.CalculateStatisticalValues((r, name, i) => r[i], 3);
+			Assert.Equal(core.DifferenceFluctuation(1, 2), core.Cache(0).DifferenceFluctuation(0, 1), 9);
 		}
 
 		[Fact]

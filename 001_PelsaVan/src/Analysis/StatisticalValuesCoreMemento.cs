@@ -242,8 +242,8 @@ namespace PelsaVan.Analysis
         }
 
         /// <summary>
-        /// Snapshot with one series removed; the differences dictionary is copied unchanged, as in
-        /// StatisticalValuesMemento.
+        /// Snapshot with one series removed; the differences dictionary drops the removed series
+        /// and renumbers the others, as in StatisticalValuesMemento.
         /// </summary>
         public StatisticalValuesCoreMemento(StatisticalValuesCore<T> copy, int removeIndex)
             : base(copy.Dim - 1)
@@ -261,7 +261,9 @@ namespace PelsaVan.Analysis
 
             _data_types = keep.Select(i => copy.GetDataType(i)).ToArray();
 
-            _differences_fluctuation = copy.DifferenceFluctuationDictionary();
+            _differences_fluctuation = copy.DifferenceFluctuationDictionary()
+                                           .Where(p => p.Key.I != removeIndex && p.Key.J != removeIndex)
+                                           .ToDictionary(p => new Indexes2(Array.IndexOf(keep, p.Key.I), Array.IndexOf(keep, p.Key.J)), p => p.Value);
         }
 
         public sealed override bool Update(EditCounter source = null)

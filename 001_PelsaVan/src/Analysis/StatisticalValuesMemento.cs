@@ -24,8 +24,8 @@ namespace PelsaVan.Analysis
         }
 
         /// <summary>
-        /// Snapshot with one series removed. Note that the differences dictionary is copied
-        /// unchanged, so its keys still use the indexes from before the removal.
+        /// Snapshot with one series removed. The differences dictionary drops the pairs with the
+        /// removed series and renumbers the others as the remaining series are.
         /// </summary>
         public StatisticalValuesMemento(StatisticalValues<T> copy, int removeIndex)
             : base(copy, removeIndex)
@@ -36,7 +36,9 @@ namespace PelsaVan.Analysis
                                     .Select(i => copy.GetDataType(i))
                                     .ToArray();
 
-            _differences_fluctuation = copy.DifferenceFluctuationDictionary();
+            _differences_fluctuation = copy.DifferenceFluctuationDictionary()
+                                           .Where(p => p.Key.I != removeIndex && p.Key.J != removeIndex)
+                                           .ToDictionary(p => new Indexes2(p.Key.I > removeIndex ? p.Key.I - 1 : p.Key.I, p.Key.J > removeIndex ? p.Key.J - 1 : p.Key.J), p => p.Value);
         }
 
         public sealed override T DifferenceFluctuation(int indexI, int indexJ)
