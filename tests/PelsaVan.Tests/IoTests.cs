@@ -117,6 +117,15 @@ namespace PelsaVan.Tests
 			var data = new List<string> { "x", "y" };
 			Files.SerialXml<List<string>>().Save(data, Temp("a.xml"));
 			Assert.Equal(data, Files.SerialXml<List<string>>().Load(Temp("a.xml")));
+
+			// The binary serializer kind reads back its own type, but builds no other type a file names.
+			Func<Type, object> serial = type => Activator.CreateInstance(Files.GetFileKindTypes(type).First(kind => kind.Name.StartsWith("BinarySerializerIO")),
+				System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { "Serial", new[] { "bin" } }, null);
+			var map = (IFileIO<Dictionary<string, int>>)serial(typeof(Dictionary<string, int>));
+			map.Write(StreamInfo.FromFile(Temp("a.bin")), new Dictionary<string, int> { { "x", 1 } });
+			Assert.Equal(1, map.Read(StreamInfo.FromFile(Temp("a.bin")), null)["x"]);
+			((IFileIO<List<string>>)serial(typeof(List<string>))).Write(StreamInfo.FromFile(Temp("b.bin")), data);
+			Assert.Null(map.Read(StreamInfo.FromFile(Temp("b.bin")), null));
 		}
 
 		[Fact]

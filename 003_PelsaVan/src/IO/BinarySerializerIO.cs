@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -18,7 +20,8 @@ namespace PelsaVan.IO
 
 		public void OnDeserialization( object sender )
 		{
-			_serializer = new BinaryFormatter();
+			// Reading binds only the types a file of T can hold (see ExpectedTypesBinder).
+			_serializer = new BinaryFormatter { Binder = new ExpectedTypesBinder() };
 		}
 
 		public bool Write( StreamInfo streamInfo, T data )
@@ -58,6 +61,48 @@ namespace PelsaVan.IO
 				}
 			}
 			return @default;
+		}
+
+		/// <summary>
+		/// Binds only T and the types reachable from it: element types, generic arguments with their
+		/// default comparers and key-value pairs (as the generic collections store them), and the
+		/// types of serialized fields. Any other type in the file stops the read.
+		/// </summary>
+		sealed class ExpectedTypesBinder : SerializationBinder
+		{
+			readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
+
+			internal ExpectedTypesBinder()
+			{
+				Add( typeof( T ) );
+			}
+			void Add( Type type )
+			{
+				if( type == null || type.FullName == null || _types.ContainsKey( type.FullName ) )
+					return;
+				_types.Add( type.FullName, type );
+				Add( type.GetElementType() );
+				var args = type.IsGenericType ? type.GetGenericArguments() : Type.EmptyTypes;
+				foreach( var arg in args )
+				{
+					Add( arg );
+					Add( typeof( EqualityComparer<> ).MakeGenericType( arg ).GetProperty( "Default" ).GetValue( null ).GetType() );
+					Add( typeof( Comparer<> ).MakeGenericType( arg ).GetProperty( "Default" ).GetValue( null ).GetType() );
+				}
+				if( args.Length == 2 )
+					Add( typeof( KeyValuePair<,> ).MakeGenericType( args ) );
+				for( var t = type; t != null && t.IsSerializable; t = t.BaseType )
+					foreach( var field in t.GetFields( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ) )
+						if( !field.IsNotSerialized )
+							Add( field.FieldType );
+			}
+			public override Type BindToType( string assemblyName, string typeName )
+			{
+				Type type;
+				if( _types.TryGetValue( typeName, out type ) )
+					return type;
+				throw new SerializationException( "Not a type expected in the file: " + typeName );
+			}
 		}
 	}
 }
