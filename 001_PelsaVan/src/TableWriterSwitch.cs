@@ -105,10 +105,10 @@ namespace PelsaVan {
         /// すべてのシステム リソースを解放する。
         /// </summary>
         public override void Close() {
-            // The plain writer is closed first, then the table writer, whose Close may still flush
-            // a pending row.
-            _base_writer.Close();
+            // The table writer is closed first, so its Close can still flush a pending row into
+            // the shared writer, then the plain writer.
             _table_writer.Close();
+            _base_writer.Close();
         }
 
 

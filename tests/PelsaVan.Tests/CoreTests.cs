@@ -266,6 +266,12 @@ namespace PelsaVan.Tests
 			var whole = new StringWriter();
 			TableWriters.Xsv(whole, XsvFormat.Csv).WriteTable(new[] { new[] { "a", "b" }, new[] { "1", "2" } });
 			Assert.Equal("a,b\n1,2\n", whole.ToString().Replace("\r\n", "\n"));
+			// Closing a switch writer still writes the row its table writer holds.
+			var pending = new StringWriter();
+			var expanded = TableWriters.Matrix(pending, format, true);
+			expanded.WriteNextTableItems(new object[] { "1", "22" });
+			expanded.Close();
+			Assert.Equal("  1 22\n", pending.ToString().Replace("\r\n", "\n"));
 		}
 
 		// A catcher inside a cell is doubled when written and read back single.
