@@ -55,9 +55,9 @@ namespace PelsaVan
                 }
                 else
                 {
-                    // On a miss the selector is still invoked, with the default value of TValue,
-                    // and its result is handed back alongside false.
-                    value = _selector(innerValue);
+                    // On a miss the selector is not invoked; the default value of TResult is handed
+                    // back alongside false.
+                    value = default(TResult);
                     return false;
                 }
             }
@@ -100,9 +100,8 @@ namespace PelsaVan
                 }
                 else
                 {
-                    // A miss still calls the selector, passing the default value and the requested
-                    // key.
-                    value = _selector(innerValue, key);
+                    // A miss does not call the selector and hands back the default value.
+                    value = default(TResult);
                     return false;
                 }
             }

@@ -355,6 +355,9 @@ namespace PelsaVan.Tests
 			var pairs = new[] { 1, 2, 3 }.ComposeKeys(v => "k" + v).SelectValues(v => v * 10).ToArray();
 			Assert.Equal("k2", pairs[1].Key);
 			Assert.Equal(20, pairs[1].Value);
+			var words = new Dictionary<int, string> { { 1, "a" } };
+			Assert.False(words.SelectValues(w => w.Length).TryGetValue(2, out var length));
+			Assert.False(words.SelectValues((string w, int k) => w.Length + k).TryGetValue(2, out length));
 		}
 
 		[Fact]
