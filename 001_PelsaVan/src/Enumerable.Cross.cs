@@ -135,7 +135,8 @@ namespace PelsaVan
 		}
 
 		/// <summary>
-		/// Without a comparer, Distinct uses the default equality of CrossKey.
+		/// Each item is paired with its own key; without a comparer, the keys are grouped by the
+		/// default equality of CrossKey.
 		/// </summary>
 		private static TAccumulate AggregateByKey<TSource, TOuterKey, TInnerKey, TKey, TAccumulate>
 			(this IEnumerable<TSource> source, Func<TSource, TOuterKey> outerKeySelector, Func<TSource, TInnerKey> innerKeySelector,
@@ -143,12 +144,12 @@ namespace PelsaVan
 		{
 			if (comparer == null)
 			{
-				return source.Select(a => CrossKey.Create(outerKeySelector(a), innerKeySelector(a))).Distinct().Zip(source, CrossKey.Create)
+				return source.Select(a => CrossKey.Create(outerKeySelector(a), innerKeySelector(a))).Zip(source, CrossKey.Create)
 					.AggregateByKey(a => a.Key, seed, (s, i, innerKey) => func(s, i));
 			}
 			else
 			{
-				return source.Select(a => CrossKey.Create(outerKeySelector(a), innerKeySelector(a))).Distinct(comparer).Zip(source, CrossKey.Create)
+				return source.Select(a => CrossKey.Create(outerKeySelector(a), innerKeySelector(a))).Zip(source, CrossKey.Create)
 						.AggregateByKey(a => a.Key, seed, (s, i, innerKey) => func(s, i), comparer);
 			}
 		}
