@@ -40,7 +40,7 @@ namespace PelsaVan
 		public static IEnumerable<CrossKeyGroup<TSource, TKey>> GroupJoin2<TSource, TOuterKey, TInnerKey, TKey>
 			(this IEnumerable<TSource> outer, IEnumerable<TSource> inner, Func<TSource, TOuterKey> outerKeySelector, Func<TSource, TInnerKey> innerKeySelector, Func<TOuterKey, TInnerKey, TKey> keySelector, IEqualityComparer<TKey> comparer)
 		{
-			return outer.GroupJoin2(inner, outerKeySelector, innerKeySelector, (x, y) => TypeInference.CrossKey(keySelector(x, y), x, y), TypeInference.CrossKey<TSource, TKey>, default(CrossKeyComparer<TKey>));
+			return outer.GroupJoin2(inner, outerKeySelector, innerKeySelector, (x, y) => TypeInference.CrossKey(keySelector(x, y), x, y), TypeInference.CrossKey<TSource, TKey>, comparer == null ? null : comparer.ToComparer().ToComparer());
 		}
 
 		public static IEnumerable<CrossKeyGroup<TSource, TKey>> GroupJoin2<TSource, TOuterKey, TInnerKey, TKey>
