@@ -111,10 +111,10 @@ namespace PelsaVan
 
             TResult[] result = new TResult[args_array.Length];
 
+            var loop = new AggregateAsParallelCore<TSource>(current, source_loop_complete);
+
             Func<int, AggregateAsParallelCore<TSource>> set_work = i =>
             {
-                var loop = new AggregateAsParallelCore<TSource>(current, source_loop_complete);
-
                 var th = new Thread(() =>
                 {
                     result[i] = aggregation(args_array[i], loop);
