@@ -213,6 +213,10 @@ namespace PelsaVan.Tests
 			Assert.Equal(new[] { new[] { "a", "c" }, new[] { "b", "d" } }, grid.Columns().Select(column => column.ToArray()));
 			var byColumns = new GridCollection<string>(new[] { new[] { "a", "b" }, new[] { "c", "d" } }, false, true);
 			Assert.Equal("c", byColumns[1, 0]);
+			// A column made without an update function leaves the record as it was.
+			var records = new GridCollection<string[], string>(new[] { new[] { "a" } }, new[] { GridCollection<string[], string>.CreateSelector("A", r => r[0]) });
+			records[0, 0] = "x";
+			Assert.Equal("a", records[0, 0]);
 		}
 
 		[Fact]

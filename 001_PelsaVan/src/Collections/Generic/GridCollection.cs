@@ -404,9 +404,9 @@ namespace PelsaVan.Collections.Generic
 
             public TRecord Update(TRecord row, T item)
             {
-                // Without an update function this returns default(TRecord), which the indexer then
-                // stores in place of the row. CanUpdate reports whether an update function exists.
-                if (_from_2 == null) { return default(TRecord); }
+                // Without an update function this returns the row unchanged, so the indexer stores
+                // the same record back. CanUpdate reports whether an update function exists.
+                if (_from_2 == null) { return row; }
                 return _from_2(row, item);
             }
 
