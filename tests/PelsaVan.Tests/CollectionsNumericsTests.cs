@@ -261,6 +261,12 @@ namespace PelsaVan.Tests
 			Assert.Equal("a", trees[0].Item);
 			Assert.Equal(new[] { "b", "c" }, trees[0].Branches.Select(b => b.Item));
 			Assert.Same(trees[1], trees[0].Branches.First());
+			// DivideTo splits the nodes with branches even when a leaf has the top priority, and past a single-branch node.
+			var tree = Tree.Create(Tree.Create("x"), Tree.Create(new[] { Tree.Create("p"), Tree.Create("q") }, "y"));
+			var divided = System.Threading.Tasks.Task.Run(() => tree.DivideTo(3, t => t.Branches.Count == 0 ? 1 : 0));
+			Assert.True(divided.Wait(10000));
+			Assert.Equal(new[] { "x", "p", "q" }, divided.Result.Select(t => t.Item));
+			Assert.Equal(new[] { "p", "q" }, Tree.Create(new[] { tree.Branches[1] }, "r").DivideTo(2).Select(t => t.Item));
 		}
 
 		// interpolation

@@ -117,7 +117,12 @@ namespace PelsaVan.Collections.Generic {
             // result can therefore exceed count when several nodes tie or one node has many
             // branches.
             while (trees.Count < count) {
-                var selected = trees.MaxBy(pair => pair.Value).ToArrayCast();
+                // Only nodes with branches can split, so the top nodes are taken among them.
+                var selected = trees.Where(pair => pair.Key.Branches.Count > 0).MaxBy(pair => pair.Value).ToArrayCast();
+                // When no remaining node has branches, nothing can split further, so the loop ends.
+                if (selected.Length == 0) {
+                    break;
+                }
                 // A false divideWhile for the first top node stops splitting early.
                 if (divideWhile != null && !divideWhile(selected[0].Key)) {
                     break;
@@ -131,11 +136,6 @@ namespace PelsaVan.Collections.Generic {
                     foreach (var branch in maxKey.Branches) {
                         trees.Add(branch, priority(branch));
                     }
-                }
-                // When every remaining node was a top node, and none of them had branches, nothing
-                // can split further, so the loop ends.
-                if (selected.Length == trees.Count) {
-                    break;
                 }
             }
             // The pieces are returned in the pre-order of this tree, not in priority order.
