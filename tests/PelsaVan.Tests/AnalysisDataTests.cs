@@ -421,6 +421,9 @@ namespace PelsaVan.Tests
 			Assert.Equal(AccessTypes.Editable, grid.Access(1, 1));
 			Assert.Equal(AccessTypes.OutOfRange, grid.Access(0, 2));
 			Assert.Equal(AccessTypes.OutOfRange, grid.Access(2, 0));
+			// a record appended with its own line takes that line
+			((IGridCollectionRows<IEnumerable<string>>)table).InsertRow(-1, new[] { "Bob", "50" });
+			Assert.Equal("Bob|50", string.Join("|", table.EnumerateRecord().Last().Select(cell => cell.ValueText)));
 		}
 
 		[Fact]

@@ -65,10 +65,10 @@ namespace PelsaVan.Data {
 		}
 
 		protected sealed override void RecordInsertImpl(int index, IEnumerable<string> newLine) {
-			// Only a negative index is handled: it appends a new record using the setter row's
-			// current text; newLine is replaced by that text.
+			// Only a negative index is handled: newLine is written into the setter row (with no
+			// newLine, the setter row's current text is kept) and a record is appended from it.
 			if (index < 0) {
-				newLine = this._setter.Select(a => a.ValueText);
+				newLine = newLine ?? this._setter.Select(a => a.ValueText);
 				foreach (var item in newLine.Indexed()) {
 					this._setter[item.Index].ValueText = item.Element;
 				}
