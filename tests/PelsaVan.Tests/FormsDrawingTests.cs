@@ -376,7 +376,7 @@ namespace PelsaVan.Tests
 		public void GridRowSelectionSpansTheDataColumns()
 		{
 			var items = new PelsaVan.Collections.Generic.GridCollection<string>(true);
-			for (var r = 0; r < 2; r++)
+			for (var r = 0; r < 40; r++)
 				for (var c = 0; c < 3; c++)
 					items[c, r] = "x";
 			var grid = new MatrixGridView { Items = items, Dock = DockStyle.Fill };
@@ -391,6 +391,12 @@ namespace PelsaVan.Tests
 			view.ClearSelection();
 			view.Rows[1].Selected = true;
 			Assert.Equal(new Rectangle(0, 1, 3, 1), grid.SelectionIndexRange);
+			// a click on the view scrolled by 5 rows reports the data row
+			var clicked = new List<int>();
+			grid.CellClicked += (c, r) => clicked.Add(r);
+			grid.IndexOffset = 5;
+			typeof(DataGridView).GetMethod("OnCellClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { new DataGridViewCellEventArgs(1, 2) });
+			Assert.Equal(new[] { 7 }, clicked);
 			form.Close();
 		}
 		[Fact]

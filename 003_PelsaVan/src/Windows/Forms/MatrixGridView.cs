@@ -239,7 +239,7 @@ private void ControlIndexValidated(object sender, EventArgs e) {
 			// An empty handler suppresses the grid's default error dialog when a value does not
 			// fit a cell type.
 			view.DataError+=(s,e)=>{};
-			view.CellClick+=(s,e)=>OnCellClicked(e.ColumnIndex-1,e.RowIndex);
+			view.CellClick+=(s,e)=>OnCellClicked(e.ColumnIndex-1,e.RowIndex+_index_offset.Value);
 			this.BackColorChanged+=(_,__)=>{
 				view.BackgroundColor	=this.BackColor;
 				dataIndexBar.BackColor	=this.BackColor;
