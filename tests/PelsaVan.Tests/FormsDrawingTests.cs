@@ -397,6 +397,11 @@ namespace PelsaVan.Tests
 			grid.IndexOffset = 5;
 			typeof(DataGridView).GetMethod("OnCellClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { new DataGridViewCellEventArgs(1, 2) });
 			Assert.Equal(new[] { 7 }, clicked);
+			// a whole column selected on the scrolled view spans all the data rows
+			view.SelectionMode = DataGridViewSelectionMode.FullColumnSelect;
+			view.ClearSelection();
+			view.Columns[1].Selected = true;
+			Assert.Equal(new Rectangle(0, 0, 1, 40), grid.SelectionIndexRange);
 			form.Close();
 		}
 		[Fact]

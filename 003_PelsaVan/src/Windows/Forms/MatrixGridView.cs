@@ -274,7 +274,7 @@ private void ControlIndexValidated(object sender, EventArgs e) {
 				var ie=view.SelectedCells.Cast<DataGridViewCell>();
 				if(!ie.Any())return Rectangle.Empty;
 
-				int x=0							;int width =ValidRowCount	;
+				int x=-_index_offset.Value		;int width =ValidRowCount	;
 				int y=1							;int height=view.ColumnCount-1;
 
 				if(view.SelectionMode!=DataGridViewSelectionMode.FullColumnSelect){
