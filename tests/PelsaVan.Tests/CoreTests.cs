@@ -226,6 +226,9 @@ namespace PelsaVan.Tests
 		{
 			Assert.Equal("1234.50", OperationInfoConverter.ToString<double>(1234.5, NumberFormats.Real(2)));
 			Assert.Equal("00FF", OperationInfoConverter.ToString<int>(255, NumberFormats.Hex(4)));
+			// A round trip cut to the length keeps whole integer digits or gives up.
+			Assert.Null(OperationInfoDouble.TryRoundTrip(true, 1234567.0, 5));
+			Assert.Equal("12345", OperationInfoDouble.TryRoundTrip(true, 12345.0, 5));
 		}
 
 		// A number always written with its sign carries one sign, also when it is negative.

@@ -58,8 +58,8 @@ namespace PelsaVan.ComponentModel
 		{
 			if (!tryRound) return null;
 			var org = value.ToString();
-			if (length < 0 || org.Length < length) return org;
-			if (!(org.Contains('E') || org.Contains('e')) && org.IndexOf('.') <= length - 2)
+			if (length < 0 || org.Length <= length) return org;
+			if (!(org.Contains('E') || org.Contains('e')) && 0 <= org.IndexOf('.') && org.IndexOf('.') <= length - 2)
 			{
 				var text = org.Substring(0, length);
 				return text;
