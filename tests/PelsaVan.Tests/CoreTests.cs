@@ -40,6 +40,8 @@ namespace PelsaVan.Tests
 			var root = new Complex<double>(-4, 0).Sqrt();
 			Assert.Equal(0, root.Real, 9);
 			Assert.Equal(2, root.Imaginary, 9);
+			// Composite formatting passes no provider; the default format is used.
+			Assert.Equal(product.ToString((NumberFormat)null), string.Format("{0}", product));
 		}
 
 		[Fact]

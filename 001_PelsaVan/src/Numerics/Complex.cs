@@ -159,9 +159,9 @@ namespace PelsaVan.Numerics {
         /// </exception>
         public string ToString(String format, IFormatProvider formatProvider) {
             // The format string is not used; only the provider's NumberFormat for TComplex
-            // matters. A null formatProvider throws here.
+            // matters. A null formatProvider, like one without that format, gives the default.
             string text = ToString(
-                (formatProvider.GetFormat(typeof(TComplex)) as NumberFormat), null, null
+                (formatProvider?.GetFormat(typeof(TComplex)) as NumberFormat), null, null
             );
             return text;
         }
