@@ -92,6 +92,8 @@ namespace PelsaVan.Tests
 			// float takes the generic calculator; the general inverse still gives the pseudo-inverse.
 			Matrix<float>.Generl singularF = new float[,] { { 1, 2 }, { 2, 4 } };
 			Assert.True(float.IsNaN(singularF.Inverse(MatrixInverseMethod.GaussJordan)[1, 1]));
+			// An inverse view is not editable, so it is copied even when changing it is allowed.
+			Assert.Equal(1f, singularF.Inverse().Inverse(MatrixInverseMethod.AllowBaseChange)[0, 0], 4);
 			Near(0.04, singular.Inverse()[0, 0]);
 		}
 

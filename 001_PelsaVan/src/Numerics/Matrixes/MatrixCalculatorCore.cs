@@ -184,7 +184,7 @@ namespace PelsaVan.Numerics.Matrixes
 					{
 						Action cache_value = ()=>{};
 						var source = value as IEditableMatrix<T>;
-						if((method & MatrixInverseMethod.AllowBaseChange) == 0)
+						if(((method & MatrixInverseMethod.AllowBaseChange) == 0) || (source == null))
 						{
 							source = new Matrix<T>.Generl.Array(value.DimI, value.DimJ);
 							cache_value = ()=>AssignValues(source, value);
