@@ -157,7 +157,7 @@ namespace PelsaVan.Linq.Expressions
 				}
 				// IsEmpty is filtered again because the rewrite can leave void defaults that the
 				// earlier filter did not see.
-				body = Expression.Block (body.Variables, body_exs.Where (ex => !IsEmpty (ex)));
+				body = Expression.Block (body.Variables, body_exs.Where (ex => !IsEmpty (ex)).DefaultIfEmpty (Expression.Empty ()));
 			}
 
 			if (check != null && body != null) {
