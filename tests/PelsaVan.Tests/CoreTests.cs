@@ -155,6 +155,11 @@ namespace PelsaVan.Tests
 			var sum = Expression.Variable(typeof(int), "sum");
 			var block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(3)), sum);
 			Assert.Equal(3, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
+			// An assignment before a do-while loop is written too.
+			var end = Expression.Label();
+			var loop = Expression.Loop(Expression.Block(Expression.PreIncrementAssign(sum), Expression.IfThen(Expression.GreaterThanOrEqual(sum, Expression.Constant(3)), Expression.Break(end))), end);
+			block = Expression.Block(new[] { sum }, Expression.Block(Expression.Assign(sum, Expression.Constant(5)), loop), sum);
+			Assert.Equal(6, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
 		}
 
 		// Checker, Assert, TestSuiteInvoker, MethodTimer

@@ -160,7 +160,7 @@ namespace PelsaVan.Linq.Expressions
 				body = Expression.Block (body.Variables, body_exs.Where (ex => !IsEmpty (ex)).DefaultIfEmpty (Expression.Empty ()));
 			}
 
-			if (check != null && body != null) {
+			if (check != null && body != null && (prev == null || continuation != null)) {
 				if (prev != null && continuation != null) {
 					var prev_def = ParenthesisInner (prev);
 					if (definePrev) {
@@ -184,7 +184,7 @@ namespace PelsaVan.Linq.Expressions
 			}
 
 			// do-while
-			else if (do_check != null && body != null) {
+			else if (do_check != null && body != null && prev == null) {
 				_code.NextItem ("do");
 				Visit (body);
 				_code.NextItem ("while ").NextParenthesis (ParenthesisInner (do_check)).EndStatement ();
