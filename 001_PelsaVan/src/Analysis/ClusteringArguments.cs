@@ -110,7 +110,7 @@ namespace PelsaVan.Analysis
                 // Null falls back to the default first and then to the current value, so it never
                 // clears an existing delegate.
                 _distance = value ?? DefaultDistance() ?? _distance;
-                Checker.StateTrue(_aggregator != null);
+                Checker.StateTrue(_distance != null);
             }
         }
         public Func<IEnumerable<T>, TCenter> CenterAggregator
