@@ -106,6 +106,11 @@ namespace PelsaVan.Tests
 			Assert.Equal(7, v.ValidDataCount);
 			Assert.Equal(8, v.DataCount);
 			Assert.Equal(183, aggregators[1].Sum, 9);
+			// The per-item updater on a fresh aggregator counts each item once in the sum.
+			var fresh = new StatisticalAggregator("u");
+			var updator = typeof(StatisticalAggregator.Organizer).GetMethod("UpdatorCore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).MakeGenericMethod(typeof(double));
+			((IEnumerable<KeyValuePair<double, double>>)updator.Invoke(fresh.Core, new object[] { fresh, new[] { 1.0, 2, 3 }.Select(x => new KeyValuePair<double, double>(1, x)), (Func<double, double>)(x => x) })).ToArray();
+			Assert.Equal(6, fresh.Sum, 9);
 		}
 
 		[Fact]

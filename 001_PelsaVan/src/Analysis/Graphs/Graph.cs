@@ -482,7 +482,7 @@ namespace PelsaVan
 						}
 						if ((this.AggregationMethods & AggregationMethods.Sum) != 0)
 						{
-							this.SetValueCore(sender, this.Name + "-Sum", Sum(sender.Sum, 0));
+							this.SetValueCore(sender, this.Name + "-Sum", Sum(0, 0));
 						}
 						// Max and Min are refreshed only after a value was actually added, so a
 						// NaN-weighted item never overwrites them.
