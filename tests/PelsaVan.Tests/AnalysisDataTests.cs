@@ -106,11 +106,13 @@ namespace PelsaVan.Tests
 			Assert.Equal(7, v.ValidDataCount);
 			Assert.Equal(8, v.DataCount);
 			Assert.Equal(183, aggregators[1].Sum, 9);
-			// The per-item updater on a fresh aggregator counts each item once in the sum.
+			// The per-item updater on a fresh aggregator counts each item once in the sum and the data count.
 			var fresh = new StatisticalAggregator("u");
 			var updator = typeof(StatisticalAggregator.Organizer).GetMethod("UpdatorCore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).MakeGenericMethod(typeof(double));
 			((IEnumerable<KeyValuePair<double, double>>)updator.Invoke(fresh.Core, new object[] { fresh, new[] { 1.0, 2, 3 }.Select(x => new KeyValuePair<double, double>(1, x)), (Func<double, double>)(x => x) })).ToArray();
 			Assert.Equal(6, fresh.Sum, 9);
+			Assert.Equal(3, fresh.ValidDataCount);
+			Assert.Equal(3, fresh.DataCount);
 		}
 
 		[Fact]

@@ -457,6 +457,7 @@ namespace PelsaVan
 						// item exactly once.
 						var previous_valid_data_count =
 							sender._data_count_valid + ((!this.UseCache || calc_cache == null) ? 0 : calc_cache.Count());
+						var previous_data_count = sender._data_count;
 						var updated = false;
 						// An item whose weight is NaN is not accumulated. Without UseCache it is
 						// also not counted as valid and Max and Min are not touched, but DataCount
@@ -505,7 +506,7 @@ namespace PelsaVan
 						if ((this.AggregationMethods & AggregationMethods.DataCount) != 0)
 						{
 							// Counts every item, valid or not.
-							this.SetValueCore(sender, this.Name + "-DataCount", sender._data_count + 1);
+							this.SetValueCore(sender, this.Name + "-DataCount", previous_data_count + 1);
 						}
 
 						// The item is passed on unchanged, so a chained aggregator sees the same
