@@ -403,6 +403,17 @@ namespace PelsaVan.Tests
 				Assert.Empty(lone.ShortestPaths(e => e.Item3, type).AllShortestPaths());
 				Assert.Equal(2, lone.DivideToNonconnectedSubGraphs().Length);
 			}
+			// A matrix whose diagonal cells are all zero still links row 0 to another node.
+			var fromMatrix = Graph.FromMatrix(3, new OneEdgeFill());
+			Assert.Equal(3, fromMatrix.CountNode);
+			Assert.NotSame(fromMatrix.Edges.Single().HeadNode, fromMatrix.Edges.Single().TailNode);
+		}
+
+		class OneEdgeFill : PelsaVan.ComponentModel.IOPInfoProvider<double>
+		{
+			public double zero { get { return 0; } }
+			public bool MayEquals(double one, double other) { return one == other; }
+			public void Random(double[,] matrix, double rate) { matrix[0, 1] = 2; }
 		}
 
 		// data tables

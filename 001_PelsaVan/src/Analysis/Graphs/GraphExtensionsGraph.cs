@@ -52,7 +52,7 @@ namespace PelsaVan.Analysis.Graphs
 		/// </summary>
 		public static Graph<T, T> FromMatrix<T>(int tensor_dimention, PelsaVan.ComponentModel.IOPInfoProvider<T> info, Func<string, int, string> nodeNameSelector = null, Func<T, bool> validValue = null)
 		{
-			if (nodeNameSelector == null) nodeNameSelector = (name, i) => name;
+			if (nodeNameSelector == null) nodeNameSelector = (name, i) => name + "#" + i;
 			// By default a cell forms an edge only when it does not compare equal to zero.
 			if (validValue == null) { var _zero = info.zero; validValue = v => !info.MayEquals(v, _zero); };
 
