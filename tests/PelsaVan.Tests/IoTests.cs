@@ -412,6 +412,8 @@ namespace PelsaVan.Tests
 		public void SerializableFunctionsSurviveSerialization()
 		{
 			Assert.Equal(3.0, RoundTrip(SerializableFunction.FromStaticMethod<Func<double, double>>(Math.Sqrt)).Invoke(9.0));
+			// Math.Abs is overloaded: the stored parameter types pick Abs(double)
+			Assert.Equal(2.0, RoundTrip(SerializableFunction.FromStaticMethod<Func<double, double>>(Math.Abs)).Invoke(-2.0));
 			Assert.Equal(9, RoundTrip(SerializableFunction.FromExpression<Func<int, int>>(x => x * x)).Invoke(3));
 			Assert.Equal(5, RoundTrip(SerializableFunction.FromCode<Func<int, int>>("return x => x + 1;")).Invoke(4));
 		}

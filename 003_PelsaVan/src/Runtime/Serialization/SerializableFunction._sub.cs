@@ -57,7 +57,8 @@ namespace PelsaVan.Runtime.Serialization
     {
         private const String
             __MethodClass = "ClassName",
-            __MethodName = "MethodName";
+            __MethodName = "MethodName",
+            __MethodParameters = "MethodParameters";
         private SerializableMethodInfo(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
@@ -75,13 +76,27 @@ namespace PelsaVan.Runtime.Serialization
             Type type = SerializableType.FindType(type_name);
             if (type == null)
                 return null;
-            var method = type.GetMethod(met_name);
+            // The parameter types pick one overload, public or not; data written before they were
+            // stored has only the name, looked up as then, or else among the non-public methods.
+            String parameters = null;
+            foreach (SerializationEntry entry in info)
+                if (entry.Name == __MethodParameters)
+                    parameters = (String)entry.Value;
+            const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+            var method = parameters == null
+                ? type.GetMethod(met_name) ?? type.GetMethod(met_name, flags)
+                : type.GetMethods(flags).FirstOrDefault(m => m.Name == met_name && ParameterTypes(m) == parameters);
             return method;
         }
         protected sealed override void SetData(SerializationInfo info, StreamingContext context)
         {
             info.AddValue(__MethodClass, Item.DeclaringType.FullName);
             info.AddValue(__MethodName, Item.Name);
+            info.AddValue(__MethodParameters, ParameterTypes(Item));
+        }
+        static String ParameterTypes(MethodInfo method)
+        {
+            return String.Join(";", method.GetParameters().Select(p => p.ParameterType.ToString()));
         }
     }
 }
