@@ -152,6 +152,10 @@ namespace PelsaVan.Tests
 			var back = anm.ToSource();
 			Assert.Equal(Color.Blue.ToArgb(), back[1].Image[0, 0].ToArgb());
 			Assert.Equal(Color.White.ToArgb(), back[2].Image[0, 1].ToArgb());
+			// without the second control extension the blue image follows the red one directly and is no frame
+			var gce = Enumerable.Range(0, bytes.Length - 8).Where(i => bytes[i] == 0x21 && bytes[i + 1] == 0xF9 && bytes[i + 8] == 0x2C).ElementAt(1);
+			var cut = (GifData.Animation)GifData.FromByteStream(bytes.Take(gce).Concat(bytes.Skip(gce + 8)).ToArray());
+			Assert.Equal(Color.Lime.ToArgb(), cut.ToSource()[1].Image[0, 0].ToArgb());
 		}
 		[Fact]
 		public void CommonTableIsTheSharedOneWhenFrameZeroKeepsItsOwn()

@@ -1108,7 +1108,7 @@ namespace PelsaVan.Drawing
 				// when the element right before it is a control extension, so every frame has a
 				// non-null control block.
 				_frames = gce_img_blocks.Select( ( b, i ) => TypeInference.Cache( b as ImageBlock ).WithIndex( i ) )
-					.Where( i => i.Element != null && i.Index >= 1 )
+					.Where( i => i.Element != null && i.Index >= 1 && gce_img_blocks[ i.Index - 1 ] is GifData.GraphicControlExtension )
 					.Select( i => new AnimationFrame( i.Element, gce_img_blocks[ i.Index - 1 ] as GifData.GraphicControlExtension ) )
 					.ToArray( ).ToReadOnlyVector( );
 
