@@ -296,8 +296,9 @@ namespace PelsaVan.Orca
 				}
 			} catch(Exception e)
 			{
-				// Errors are only written out; the return value does not report them.
+				// Errors are written out, and false tells the caller the rename failed.
 				Console.WriteLine(e.Message);
+				ret = false;
 			}
 
 			return ret;
@@ -330,6 +331,7 @@ namespace PelsaVan.Orca
 			} catch(Exception e)
 			{
 				Console.WriteLine(e.Message);
+				return false;
 			}
 
 			return true;

@@ -198,6 +198,20 @@ namespace PelsaVan.Tests
 			Assert.Equal("data", Read("a.txt"));
 			Assert.Equal("data", Read("x.txt"));
 			Assert.Equal("data", Read("y.txt"));
+
+			// a failed copy or move (here a file q stands where their folder goes) is tried again
+			// after q has moved away
+			menu.ClearFilesForRename();
+			menu.DirectoryLevelBox.Value = 1;
+			var c = Make("s/c.txt", "c");
+			Drop(c);
+			Drop(c);
+			Drop(Make("s/b.txt", "b"), Make("s/q", "q"));
+			EditLine(menu, 0, "s/q/x.txt");
+			EditLine(menu, 2, "s/q/b.txt");
+			EditLine(menu, 3, "s/r");
+			menu.Rename();
+			Assert.Equal(new[] { "c", "b", "q" }, new[] { "s/q/x.txt", "s/q/b.txt", "s/r" }.Select(Read));
 		}
 
 		// editing rules
