@@ -10,7 +10,7 @@ namespace PelsaVan.Drawing
 {
     /// <summary>
     /// A metafile recorder: drawing goes through Graphics until Finalize, after which the recorded
-    /// bytes or Metafile can be read; WriteTo reopens drawing afterwards.
+    /// bytes or Metafile can be read; WriteTo finalizes too, so drawing ends before a write.
     /// </summary>
     [Serializable]
     public class MetaImageBuilder : PelsaVanCore.NonElement, IDisposable, IDeserializationCallback
@@ -116,7 +116,8 @@ namespace PelsaVan.Drawing
             {
                 _meta_file.Save(stream, format ?? ImageFormat.Emf);
             }
-            // Drawing can continue after a write, but it appends through a new Graphics.
+            // A finished metafile takes no new Graphics: SetGraphics leaves Graphics null, so after
+            // a write IsEditable is false and nothing more can be drawn.
             SetGraphics();
         }
         public void Dispose()
