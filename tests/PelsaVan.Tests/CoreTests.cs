@@ -346,6 +346,9 @@ namespace PelsaVan.Tests
 			Assert.Equal(1, BitLogic.ModAdd(-7, 4));
 			BitVector bits = (byte)5;
 			Assert.Equal("10100000", string.Concat(bits.Select(b => b ? "1" : "0")));
+			// Vectors order as unsigned numbers: a word with its top bit set is the larger.
+			Assert.True(((BitVector)int.MinValue).CompareTo(1) > 0);
+			Assert.True(((BitVector)1L).CompareTo(long.MinValue) < 0);
 		}
 
 		// Enumerable2 LINQ extensions and pattern matching

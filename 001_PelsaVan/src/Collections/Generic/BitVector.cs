@@ -1568,9 +1568,9 @@ namespace PelsaVan.Collections.Generic
 
 				for (; i >= 0; i--)
 				{
-					// Int32.CompareTo is signed, so a word with its top bit set compares as
-					// smaller.
-					var result = this._data[i].CompareTo(other_array._data[i]);
+					// The words are compared as unsigned, so a word with its top bit set compares
+					// as larger.
+					var result = ((uint)this._data[i]).CompareTo((uint)other_array._data[i]);
 
 					if (result != 0)
 					{
@@ -1965,7 +1965,7 @@ namespace PelsaVan.Collections.Generic
 
 				for (; i >= 0; i--)
 				{
-					var result = this._data[i].CompareTo(other_array._data[i]);
+					var result = ((ulong)this._data[i]).CompareTo((ulong)other_array._data[i]);
 
 					if (result != 0)
 					{
