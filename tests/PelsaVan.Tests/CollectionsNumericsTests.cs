@@ -239,6 +239,11 @@ namespace PelsaVan.Tests
 			var list = ExpandingList<int>.Create(i => -i, new List<int> { 10, 20, 30 });
 			Assert.Equal(-5, list[5]);
 			Assert.Equal(new[] { 10, 20, 30, -3, -4, -5 }, list.Take(10));
+			// A read-only list reads past its end too; only its override part stays empty.
+			var readOnly = ExpandingList<int>.Create(i => -i, new List<int> { 10, 20 }.AsReadOnly());
+			Assert.Equal(-4, readOnly[4]);
+			Assert.Equal(new[] { 10, 20 }, readOnly);
+			Assert.Equal(0, new[] { 1, 2 }.ToExpandingList()[3]);
 		}
 
 		[Fact]

@@ -94,15 +94,16 @@ namespace PelsaVan.Collections.Generic
         T value;
         // The data part is tried first; the override part only covers indices beyond it.
         if( ReadTo( index, out value ) ) return value;
-        int overIndex = ExistsAt( index );
+        int overIndex = ExistsAt( index, !_over.IsReadOnly );
         if( overIndex >= 0 )
           value = _over[ overIndex ];
         else
         {
           // A read past the end materializes and stores the value, so later reads return the same
-          // instance instead of calling the initializer again.
+          // instance instead of calling the initializer again. An override part that cannot grow
+          // (a read-only list's, or a referred array) only returns the value.
           value = Default( index );
-          _over.Add( value );
+          if( !_over.IsReadOnly ) _over.Add( value );
         }
         return value;
       }
