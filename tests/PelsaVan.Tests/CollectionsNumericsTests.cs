@@ -330,6 +330,11 @@ namespace PelsaVan.Tests
 			Assert.Equal(5, delaunay.Edges.Count());
 			Assert.Contains(delaunay.Edges, e => new[] { e.A.Item, e.B.Item }.Contains(points[1]) && new[] { e.A.Item, e.B.Item }.Contains(points[2]));
 			Assert.Same(points[0], delaunay.GetNearNode(0.9, 0.8).Item);
+
+			// Five points on one circle: rounding must not flip their diagonals round and round.
+			var circle = new DelaunayCollection<Tuple<double, double>>(p => p.Item1, p => p.Item2);
+			foreach (var p in new[] { Tuple.Create(2.0, 5.0), Tuple.Create(3.0, 2.0), Tuple.Create(1.0, 3.0), Tuple.Create(4.0, 3.0), Tuple.Create(4.0, 4.0) }) circle.Add(p);
+			Assert.Equal(7, circle.Edges.Count());
 		}
 
 		[Fact]

@@ -350,9 +350,10 @@ namespace PelsaVan.Collections.Generic
                     circumX -= node.Back.X;
                     circumY -= node.Back.Y;
                     // isValid here means the opposite vertex Back lies strictly inside the
-                    // circumcircle, so the edge must flip. A point exactly on the circle leaves
-                    // the edge as it is.
-                    isValid = r * r > circumX * circumX + circumY * circumY;
+                    // circumcircle, so the edge must flip. A point on the circle, within the
+                    // tolerance, leaves the edge as it is; else rounding flips cocircular points
+                    // round and round.
+                    isValid = r * r > circumX * circumX + circumY * circumY + _treashould;
                 }
 
                 if (isValid)
