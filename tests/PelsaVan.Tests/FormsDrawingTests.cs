@@ -126,6 +126,11 @@ namespace PelsaVan.Tests
 							Assert.Equal(image[x, y].ToArgb(), other.GetPixel(x, y).ToArgb());
 						}
 			}
+			// a colour table passed in is the one written
+			var indexed = Stripes(3, 4, rows).ToIndexed();
+			var table = new GifData.ColorTable(7, false);
+			for (var i = 0; i < table.Count; i++) table[i] = Color.FromArgb(i, 0, 0);
+			Assert.Equal(Color.FromArgb(indexed.GetPixelIndex(1, 1), 0, 0).ToArgb(), GifData.FromIndexed(indexed, table).ToIndexedImage()[1, 1].ToArgb());
 		}
 
 		[Fact]

@@ -1338,7 +1338,7 @@ namespace PelsaVan.Drawing
 
 			// The color resolution field holds bits per pixel minus one. For example, 8 bpp gives
 			// 7.
-			var gif = new GifData( bmpIndexed.BitParPixel - 1, 0, bmpIndexed, GifData.ColorTable.FromIndexTable( bmpIndexed.ColorIndexTable ) );
+			var gif = new GifData( bmpIndexed.BitParPixel - 1, 0, bmpIndexed, table ?? GifData.ColorTable.FromIndexTable( bmpIndexed.ColorIndexTable ) );
 			return gif;
 		}
 
