@@ -54,6 +54,7 @@ namespace PelsaVan.Drawing
 					return null;
 				}
 
+				ms.Position = 0;
 				Image image = Image.FromStream( ms );
 				return image.Palette;
 			}
