@@ -1356,13 +1356,13 @@ namespace PelsaVan.Drawing
 					|| bitmap.PixelFormat == PixelFormat.Format4bppIndexed
 					|| bitmap.PixelFormat == PixelFormat.Format8bppIndexed )
 				{
-					// Indexed bitmaps are saved with the default palette, and their own colors are
-					// copied into the global table afterwards. The bitmap's palette is restored
-					// once the save is done.
+					// Indexed bitmaps are saved with the default palette (their own if none can be
+					// built), and their own colors are copied into the global table of a successful
+					// save afterwards. The bitmap's palette is restored once the save is done.
 					backup = bitmap.Palette;
 					if ( backup != null )
 					{
-						bitmap.Palette = GifData.GetDefaultColorPalette( );
+						bitmap.Palette = GifData.GetDefaultColorPalette( ) ?? backup;
 					}
 				}
 			}
@@ -1371,7 +1371,8 @@ namespace PelsaVan.Drawing
 
 			if ( backup != null )
 			{
-				gif.SetColorPalette( backup.Entries );
+				if ( gif != null )
+					gif.SetColorPalette( backup.Entries );
 				bitmap.Palette = backup;
 			}
 			return gif;
