@@ -513,22 +513,22 @@ namespace PelsaVan
 						// source.
 						yield return item;
 					}
-					// Values buffered without weight are folded into the weighted list with weight
+					// Values buffered without weight are moved into the weighted list with weight
 					// 1. The final statistics are then recomputed once over the whole buffer.
 					if (this.UseCache && (calc_cache != null || valueSrc_cache != null))
 					{
 						(calc_cache = calc_cache ?? (System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<double, double>>)TypeInference.EmptyArray<System.Collections.Generic.KeyValuePair<double, double>>())
 							.AddValues(valueSrc_cache.Select(v => new System.Collections.Generic.KeyValuePair<double, double>(1, v)));
+						valueSrc_cache = null;
 
-						// Copied to a list so the override and the count below work on one fixed
-						// snapshot.
+						// Copied to a list so the override works on one fixed snapshot.
 						var calc_cache_List = calc_cache.ToList();
 
 						this.CalcurateWithCache(sender, calc_cache_List);
 
 						if ((this.AggregationMethods & (AggregationMethods.Average | AggregationMethods.Sum | AggregationMethods.TotalWaight)) != 0)
 						{
-							var value = sender.Sum + calc_cache.Sum(p => p.Key * p.Value);
+							var value = calc_cache.Sum(p => p.Key * p.Value);
 							if ((this.AggregationMethods & AggregationMethods.Average) != 0)
 							{
 								this.SetValueCore(sender, this.Name + "-Average", Ave(value));
@@ -540,11 +540,11 @@ namespace PelsaVan
 						}
 						if ((this.AggregationMethods & AggregationMethods.Max) != 0)
 						{
-							this.SetValueCore(sender, this.Name + "-Max", Max(0, 0));
+							this.SetValueCore(sender, this.Name + "-Max", Max(double.MinValue, double.MinValue));
 						}
 						if ((this.AggregationMethods & AggregationMethods.Min) != 0)
 						{
-							this.SetValueCore(sender, this.Name + "-Min", Min(0, 0));
+							this.SetValueCore(sender, this.Name + "-Min", Min(double.MaxValue, double.MaxValue));
 						}
 						if ((this.AggregationMethods & AggregationMethods.TotalWaight) != 0)
 						{
@@ -552,7 +552,7 @@ namespace PelsaVan
 						}
 						if ((this.AggregationMethods & AggregationMethods.ValidDataCount) != 0)
 						{
-							this.SetValueCore(sender, this.Name + "-ValidDataCount", sender._data_count_valid + calc_cache_List.Count);
+							this.SetValueCore(sender, this.Name + "-ValidDataCount", sender._data_count_valid);
 						}
 					}
 				}
