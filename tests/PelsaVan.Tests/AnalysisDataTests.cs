@@ -113,11 +113,12 @@ namespace PelsaVan.Tests
 			Assert.Equal(6, fresh.Sum, 9);
 			Assert.Equal(3, fresh.ValidDataCount);
 			Assert.Equal(3, fresh.DataCount);
-			// An organizer that buffers the values counts each item once too.
+			// An organizer that buffers the values counts each item once too, and its Min is the smallest value.
 			var dist = new StatisticalAggregatorForDistribution("d");
 			((IEnumerable<KeyValuePair<double, double>>)updator.Invoke(dist.Core, new object[] { dist, new[] { 1.0, 2, 3 }.Select(x => new KeyValuePair<double, double>(1, x)), (Func<double, double>)(x => x) })).ToArray();
 			Assert.Equal(3, dist.ValidDataCount);
 			Assert.Equal(6, dist.Sum, 9);
+			Assert.Equal(1, dist.Core.Min);
 		}
 
 		[Fact]

@@ -489,11 +489,11 @@ namespace PelsaVan
 						// NaN-weighted item never overwrites them.
 						if ((this.AggregationMethods & AggregationMethods.Max) != 0 && updated)
 						{
-							this.SetValueCore(sender, this.Name + "-Max", Max(double.MinValue, 0));
+							this.SetValueCore(sender, this.Name + "-Max", Max(double.MinValue, double.MinValue));
 						}
 						if ((this.AggregationMethods & AggregationMethods.Min) != 0 && updated)
 						{
-							this.SetValueCore(sender, this.Name + "-Min", Min(double.MaxValue, 0));
+							this.SetValueCore(sender, this.Name + "-Min", Min(double.MaxValue, double.MaxValue));
 						}
 						if ((this.AggregationMethods & AggregationMethods.TotalWaight) != 0)
 						{
