@@ -244,6 +244,11 @@ namespace PelsaVan.Tests
 			Assert.Equal(-4, readOnly[4]);
 			Assert.Equal(new[] { 10, 20 }, readOnly);
 			Assert.Equal(0, new[] { 1, 2 }.ToExpandingList()[3]);
+			// A read-only list referring to a list cannot write through to it.
+			var referred = new List<int> { 1, 2 };
+			var readOnlyRef = ExpandingList<int>.Create(null, referred, null, TensorTypes.Refered | TensorTypes.EditModeReadOnly);
+			Assert.ThrowsAny<Exception>(() => readOnlyRef[0] = 5);
+			Assert.Equal(1, referred[0]);
 		}
 
 		[Fact]

@@ -163,9 +163,9 @@ namespace PelsaVan.Collections.Generic
     /// <summary>
     /// 参照用の API に渡すために使う
     /// </summary>
-    private ExpandingList( Func<int, T> @default, IList<T> referBase )
+    private ExpandingList( Func<int, T> @default, IList<T> referBase, bool @readonly )
     {
-      this._readonly = false;
+      this._readonly = @readonly;
       this._default = @default;
       DefaultSettingRefer( ref _default, ref this._readonly, referBase, TensorTypes.Refered );
       this._over = referBase;
@@ -207,7 +207,7 @@ namespace PelsaVan.Collections.Generic
           if( refer == null )
             return TypeInference.ReturnAs<ExpandingList<T>>( new Wrap( list, @default, @readonly || list.IsReadOnly ) );
           else
-            return new Simple( @default, refer );
+            return new Simple( @default, refer, @readonly );
         } ) )
         .Case( ( ( ICollection<T> collec ) =>
         {
@@ -461,8 +461,8 @@ namespace PelsaVan.Collections.Generic
     /// </summary>
     private class Simple : ExpandingList<T>
     {
-      internal Simple( Func<int, T> @default, IList<T> refer )
-        : base( @default, refer ) { }
+      internal Simple( Func<int, T> @default, IList<T> refer, bool @readonly )
+        : base( @default, refer, @readonly ) { }
       internal Simple( Func<int, T> @default, bool @readonly )
         : base( @default, @readonly ) { }
       protected sealed override bool SetTo( int index, T value, bool insert ) { return false; }
