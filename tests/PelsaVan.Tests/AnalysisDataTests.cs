@@ -274,6 +274,12 @@ namespace PelsaVan.Tests
 			Assert.Equal(3, simplex.Result.CostMin, 9);
 			Assert.Equal(1, simplex[0][0], 5);
 			Assert.Equal(2, simplex[0][1], 5);
+			// A clone keeps the settings.
+			simplex.ParameterLambda2 = 3;
+			simplex.CalculationCount = 7;
+			var clone = (DownhillSimplexMethod<double>)simplex.Clone();
+			Assert.Equal(3, clone.ParameterLambda2);
+			Assert.Equal(7, clone.CalculationCount);
 			// One parameter: a simplex of two points.
 			var single = new DownhillSimplexMethod<double>(new ExpressionFunction<double>(x => (x - 3) * (x - 3) + 1), true);
 			single.UpdateResult();

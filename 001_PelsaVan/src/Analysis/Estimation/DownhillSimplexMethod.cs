@@ -195,6 +195,12 @@ namespace PelsaVan.Analysis.Estimation
 
 			_x_n = copy._x_n;
 			_cost_zero = copy._cost_zero;
+			_lambda_1 = copy._lambda_1;
+			_lambda_2 = copy._lambda_2;
+			_lambda_1_sub = copy._lambda_1_sub;
+			_lambda_2_sub = copy._lambda_2_sub;
+			_epsilon_mul = copy._epsilon_mul;
+			_calculation_count = copy._calculation_count;
 			_new = new DownhillSimplexVector<T>( copy._new );
 			_mirror = new DownhillSimplexVector<T>( copy._mirror );
 			_simplex_list = copy._simplex_list.Select( smp => new DownhillSimplexVector<T>( smp ) ).ToArray();
