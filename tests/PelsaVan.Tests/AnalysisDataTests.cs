@@ -275,9 +275,11 @@ namespace PelsaVan.Tests
 			Assert.Equal(1, simplex[0][0], 5);
 			Assert.Equal(2, simplex[0][1], 5);
 			// A clone keeps the settings.
+			simplex.ParameterLambda1 = 0.3;
 			simplex.ParameterLambda2 = 3;
 			simplex.CalculationCount = 7;
 			var clone = (DownhillSimplexMethod<double>)simplex.Clone();
+			Assert.Equal(0.3, clone.ParameterLambda1);
 			Assert.Equal(3, clone.ParameterLambda2);
 			Assert.Equal(7, clone.CalculationCount);
 			// One parameter: a simplex of two points.

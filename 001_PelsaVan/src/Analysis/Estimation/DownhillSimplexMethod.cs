@@ -23,7 +23,7 @@ namespace PelsaVan.Analysis.Estimation
 		internal readonly T _cost_zero;
 		private readonly DownhillSimplexResult<T> _result;
 		/// <summary>
-		/// Contraction factor; must stay in (cost_zero, 1), and _lambda_1_sub is always kept equal
+		/// Contraction factor; must stay in (0, 1), and _lambda_1_sub is always kept equal
 		/// to 1 - _lambda_1 so the blend weights sum to 1.
 		/// </summary>
 		private T _lambda_1 = OperationInfo.ConstReal<T>( 0.4 );
@@ -44,7 +44,7 @@ namespace PelsaVan.Analysis.Estimation
 			{
 				// Out-of-range values are silently ignored rather than rejected, so the pair
 				// lambda/lambda_sub never goes out of step.
-				if( _f.Compare( _cost_zero, value ) < 0 &&
+				if( _f.Compare( _f.x0, value ) < 0 &&
 					_f.Compare( value, _f.p1 ) < 0 )
 				{
 					_lambda_1 = value;
