@@ -1153,7 +1153,7 @@ namespace PelsaVan.Numerics.Matrixes
             if (this._f.Info.Compare(v_0, this._f.x0) >= 0)
                 dl = this._f.n(dl);
             T head = this._f.sub(v_0, dl);
-            dim_L = this._f.add(dim_L, this._f.sub(this._f.mul(head, head), this._f.mul(v_0, v_0)));
+            dim_L = this._f.add(dim_L, this._f.sub(this._f.mul(head, this._cnjg(head)), this._f.mul(v_0, this._cnjg(v_0))));
             v_0 = head;
 
             // Hausholder行列を計算
