@@ -243,9 +243,15 @@ namespace PelsaVan.Tests
 			return chart;
 		}
 
+		// the cell of the density bitmap that a scaled point falls in
+		class Cells : ChartCreatorPlot { public Point Of(float x, float y) => ToBitMapPoint(new PointF(x, y)); }
+
 		[Fact]
 		public void ChartsDrawToABitmapAndAMetafile()
 		{
+			// the corners of the area are cells of the 400x300 density bitmap, row 0 at the top
+			Assert.Equal(new Point(0, 299), new Cells().Of(0, 0));
+			Assert.Equal(new Point(399, 0), new Cells().Of(1, 1));
 			var points = Enumerable.Range(0, 20).Select(i => new PointF(i, i * i)).ToArray();
 			var plot = Unrotated(points.ChartPlot(p => p.X, p => p.Y));
 			var bmp = plot.CreateBitmapImage();

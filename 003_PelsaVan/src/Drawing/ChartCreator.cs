@@ -2705,7 +2705,7 @@ namespace PelsaVan.Drawing
             var w = Format.AreaResolution.Width;
             var h = Format.AreaResolution.Height;
             // Y is flipped for bitmap rows; results outside the bitmap come back as (-1, -1).
-            var p = new System.Drawing.Point((int)(scaledPoint.X * w), h - (int)(scaledPoint.Y * h));
+            var p = new System.Drawing.Point((int)(scaledPoint.X * (w - 1)), h - 1 - (int)(scaledPoint.Y * (h - 1)));
 
             if (p.X < 0 || w <= p.X || p.Y < 0 || h <= p.Y)
             {
