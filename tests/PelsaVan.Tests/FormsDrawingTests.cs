@@ -333,7 +333,7 @@ namespace PelsaVan.Tests
 			Assert.True(Eventually(() => form() == null));
 		}
 		// Shows the dialog modally and presses its OK (or Cansel) button once it is up.
-		static T Pick<T>(ISelectionWindow<T> window, T initial, string button = "OK", System.Action<Form> user = null)
+		static T Pick<T>(ISelectionWindow<T> window, T initial, string button = "OK", System.Action<Form> user = null, bool select = false)
 		{
 			var form = (Form)window;
 			form.Shown += (_, __) => form.BeginInvoke(new System.Action(() =>
@@ -344,7 +344,7 @@ namespace PelsaVan.Tests
 			var guard = new Timer { Interval = 3000 };
 			guard.Tick += (_, __) => { guard.Stop(); form.DialogResult = DialogResult.Abort; };
 			guard.Start();
-			try { return window.ShowDialogSelectOrDefault(initial, default(T)); }
+			try { return select ? window.ShowDialogSelect(initial) : window.ShowDialogSelectOrDefault(initial, default(T)); }
 			finally { guard.Dispose(); }
 		}
 
@@ -363,6 +363,8 @@ namespace PelsaVan.Tests
 			System.IO.File.WriteAllText(file.FullName, "a");
 			Assert.Equal(file.FullName, Pick(WindowForms.FileBrowser(new PelsaVan.IO.FileKind("Text", "txt")), file, user: f => Descendants(f).OfType<ListView>().Single().Items.Cast<ListViewItem>().Single(i => i.Text == "a.txt").Selected = true).FullName);
 			Assert.Equal(dir.FullName.TrimEnd('/'), Pick(WindowForms.FolderBrowser(), dir).FullName.TrimEnd('/'));
+			// another folder chosen and then cancelled gives back the default
+			Assert.Equal(dir.FullName.TrimEnd('/'), Pick(WindowForms.FolderBrowser(), dir, "Cansel", f => { var tree = Descendants(f).OfType<TreeView>().Single(); tree.SelectedNode = tree.Nodes[0]; }, true).FullName.TrimEnd('/'));
 			dir.Delete(true);
 		}
 

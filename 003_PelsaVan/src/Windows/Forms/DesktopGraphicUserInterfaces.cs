@@ -683,10 +683,9 @@ namespace PelsaVan.Windows.Forms
         public static T ShowDialogSelect<T>(this ISelectionWindow<T> windowForm, T defaultItem = default(T), System.Windows.Forms.IWin32Window owner = null,
             string title = null, bool random = false, System.Drawing.Rectangle? bounds = null)
         {
-            // defaultItem serves as both the initial item and the fallback. The window's Item is
-            // returned in either case.
-            ShowDialogSelectOrDefault(windowForm, defaultItem, defaultItem, owner, title, random, bounds);
-            return windowForm.Item;
+            // defaultItem serves as both the initial item and the fallback: the window's Item is
+            // returned after OK, and defaultItem otherwise.
+            return ShowDialogSelectOrDefault(windowForm, defaultItem, defaultItem, owner, title, random, bounds);
         }
 
         public static T ShowDialogSelectOrDefault<T>(this ISelectionWindow<T> windowForm, T initialItem = default(T), T defaultResultItem = default(T),
