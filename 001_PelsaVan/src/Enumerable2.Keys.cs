@@ -37,15 +37,15 @@ namespace PelsaVan
             if (pairs == null) throw new ArgumentNullException("pairs");
             if (keySelector == null) throw new ArgumentNullException("keySelector");
 
-            // The first pair is taken from firstKeySelector and every later pair from keySelector,
-            // which gets the previous result key and an index counted from 1. A null
-            // firstKeySelector throws only once a first pair is actually enumerated.
+            // The first pair is taken from firstKeySelector, or without one from keySelector on
+            // initialKeySeed, and every later pair from keySelector, which gets the previous
+            // result key and an index counted from 1.
+            Func<Indexed<KeyValuePair<TKey, TValue>>, KeyValuePair<TKeyResult, TValue>> firstPair = first => TypeInference.KeyValuePair(firstKeySelector != null ? firstKeySelector(first.Element.Key) : keySelector(initialKeySeed, first.Element.Key, first.Index), first.Element.Value);
             return Enumerable.Concat(
                 pairs.Take(1).Pipe(PelsaVan.Enumerable2.Indexed)
-                    .Select(first => TypeInference.KeyValuePair(firstKeySelector(first.Element.Key), first.Element.Value)),
+                    .Select(firstPair),
                 pairs.Indexed()
-                    .Skip(1)
-                    .Scan((prev, indexed) => TypeInference.KeyValuePair(keySelector(prev.Key, indexed.Element.Key, indexed.Index), indexed.Element.Value), default(KeyValuePair<TKeyResult, TValue>))
+                    .Scan((prev, indexed) => TypeInference.KeyValuePair(keySelector(prev.Key, indexed.Element.Key, indexed.Index), indexed.Element.Value), default(KeyValuePair<TKeyResult, TValue>), firstPair)
                     );
         }
 
@@ -79,13 +79,14 @@ namespace PelsaVan
             if (valueSelector == null) throw new ArgumentNullException("valueSelector");
 
             // Same shape as ScanKeys, applied to values: the first value comes from
-            // firstValueSelector and the rest come from the running valueSelector.
+            // firstValueSelector (or valueSelector on the seed) and the rest come from the
+            // running valueSelector.
+            Func<Indexed<KeyValuePair<TKey, TValue>>, KeyValuePair<TKey, TValueResult>> firstPair = first => TypeInference.KeyValuePair(first.Element.Key, firstValueSelector != null ? firstValueSelector(first.Element.Value) : valueSelector(initialKeySeed, first.Element.Value, first.Index));
             return Enumerable.Concat(
                 pairs.Take(1).Pipe(PelsaVan.Enumerable2.Indexed)
-                    .Select(first => TypeInference.KeyValuePair(first.Element.Key, firstValueSelector(first.Element.Value))),
+                    .Select(firstPair),
                 pairs.Indexed()
-                    .Skip(1)
-                    .Scan((prev, indexed) => TypeInference.KeyValuePair(indexed.Element.Key, valueSelector(prev.Value, indexed.Element.Value, indexed.Index)), default(KeyValuePair<TKey, TValueResult>))
+                    .Scan((prev, indexed) => TypeInference.KeyValuePair(indexed.Element.Key, valueSelector(prev.Value, indexed.Element.Value, indexed.Index)), default(KeyValuePair<TKey, TValueResult>), firstPair)
                     );
         }
 
@@ -111,13 +112,13 @@ namespace PelsaVan
             if (valueSelector == null) throw new ArgumentNullException("valueSelector");
 
             // The keys pass through unchanged; values are built with the same first-then-scan
-            // split, and a null first selector throws once enumerated.
+            // split, and without a first selector the first value comes from the seed.
+            Func<Indexed<TKey>, KeyValuePair<TKey, TValue>> firstPair = first => TypeInference.KeyValuePair(first.Element, firstValueSelector != null ? firstValueSelector(first.Element) : valueSelector(initialKeySeed, first.Element, first.Index));
             return Enumerable.Concat(
                 keys.Take(1).Pipe(PelsaVan.Enumerable2.Indexed)
-                    .Select(first => TypeInference.KeyValuePair(first.Element, firstValueSelector(first.Element))),
+                    .Select(firstPair),
                 keys.Indexed()
-                    .Skip(1)
-                    .Scan((prev, indexed) => TypeInference.KeyValuePair(indexed.Element, valueSelector(prev.Value, indexed.Element, indexed.Index)), default(KeyValuePair<TKey, TValue>))
+                    .Scan((prev, indexed) => TypeInference.KeyValuePair(indexed.Element, valueSelector(prev.Value, indexed.Element, indexed.Index)), default(KeyValuePair<TKey, TValue>), firstPair)
                     );
         }
 
@@ -142,14 +143,14 @@ namespace PelsaVan
             if (values == null) throw new ArgumentNullException("values");
             if (keySelector == null) throw new ArgumentNullException("keySelector");
 
-            // Keys are built from values: the first comes from firstKeySelector, and later ones
-            // are scanned starting from a default key.
+            // Keys are built from values: the first comes from firstKeySelector (or keySelector on
+            // the seed), and later ones are scanned starting from that first key.
+            Func<Indexed<TValue>, KeyValuePair<TKey, TValue>> firstPair = first => TypeInference.KeyValuePair(firstKeySelector != null ? firstKeySelector(first.Element) : keySelector(initialKeySeed, first.Element, first.Index), first.Element);
             return Enumerable.Concat(
                 values.Take(1).Pipe(PelsaVan.Enumerable2.Indexed)
-                    .Select(first => TypeInference.KeyValuePair(firstKeySelector(first.Element), first.Element)),
+                    .Select(firstPair),
                 values.Indexed()
-                    .Skip(1)
-                    .Scan((prev, indexed) => TypeInference.KeyValuePair(keySelector(prev.Key, indexed.Element, indexed.Index), indexed.Element), default(KeyValuePair<TKey, TValue>))
+                    .Scan((prev, indexed) => TypeInference.KeyValuePair(keySelector(prev.Key, indexed.Element, indexed.Index), indexed.Element), default(KeyValuePair<TKey, TValue>), firstPair)
                     );
         }
     }

@@ -371,6 +371,12 @@ namespace PelsaVan.Tests
 			var words = new Dictionary<int, string> { { 1, "a" } };
 			Assert.False(words.SelectValues(w => w.Length).TryGetValue(2, out var length));
 			Assert.False(words.SelectValues((string w, int k) => w.Length + k).TryGetValue(2, out length));
+			// Running keys and values go on from the first result, or start from the seed without a first selector.
+			var sums = new[] { 1, 2, 3 }.ComposeKeys((int s, int v, int i) => s + v, 0, v => v).ScanValues((int s, int v, int i) => s + v, 10).ToArray();
+			Assert.Equal(new[] { 1, 3, 6 }, sums.Select(p => p.Key));
+			Assert.Equal(new[] { 11, 13, 16 }, sums.Select(p => p.Value));
+			Assert.Equal(new[] { 11, 14, 20 }, sums.ScanKeys((int s, int k, int i) => s + k, 10).Select(p => p.Key));
+			Assert.Equal(new[] { 1, 3, 6 }, new[] { 1, 2, 3 }.ScanValues((int s, int k, int i) => s + k, 0, k => k).Select(p => p.Value));
 		}
 
 		[Fact]
