@@ -53,6 +53,8 @@ namespace PelsaVan {
         /// ・ 値の改行文字をスペースに変換する。<br/>
         /// </remarks>
         public sealed override void Write(string text) {
+            if(text == null) return;
+
             // The separator is written before every cell except the first in a row. WriteLine sets
             // the flag back.
             if(_first_value == false && _format.Separator != null) this.Core.Write(_format.Separator);

@@ -276,6 +276,10 @@ namespace PelsaVan.Tests
 			var whole = new StringWriter();
 			TableWriters.Xsv(whole, XsvFormat.Csv).WriteTable(new[] { new[] { "a", "b" }, new[] { "1", "2" } });
 			Assert.Equal("a,b\n1,2\n", whole.ToString().Replace("\r\n", "\n"));
+			// A null text cell writes nothing, not even its separator.
+			var withNull = new StringWriter();
+			TableWriters.Xsv(withNull, XsvFormat.Csv).WriteTable(new[] { new[] { "a", null, "b" } });
+			Assert.Equal("a,b\n", withNull.ToString().Replace("\r\n", "\n"));
 			// Closing a switch writer still writes the row its table writer holds.
 			var pending = new StringWriter();
 			var expanded = TableWriters.Matrix(pending, format, true);
