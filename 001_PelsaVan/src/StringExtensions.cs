@@ -856,9 +856,9 @@ namespace PelsaVan
         {
             if (regex.RightToLeft)
             {
-                // Right-to-left matching starts from range.End, and hits left of range.Start are
+                // Right-to-left matching starts from range.Next, and hits left of range.Start are
                 // dropped.
-                MatchCollection matches = regex.Matches(text, range.End);
+                MatchCollection matches = regex.Matches(text, range.Next);
                 for (int i = 0; i < matches.Count; i++)
                 {
                     Match match = matches[i];
