@@ -804,7 +804,8 @@ namespace PelsaVan
         {
             Checker.NotNull(text);
             Checker.ArgumentNotNull(args);
-            if (Insearchable(text, ref range)) { return Enumerable.Empty<IndexRange>(); }
+            // Invalid search arguments have no searcher, so they find nothing.
+            if (Insearchable(text, ref range) || !args.IsValid) { return Enumerable.Empty<IndexRange>(); }
 
             IEnumerable<IndexRange> result;
             if (args.Option.EachLine())

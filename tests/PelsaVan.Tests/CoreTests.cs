@@ -212,6 +212,8 @@ namespace PelsaVan.Tests
 			Assert.Equal(new[] { 1, 3 }, "a-b-c".AllRangeOf("-").Select(r => r.Start));
 			// Right-to-left matching also finds the match that ends on the last char.
 			Assert.Equal(new[] { 5, 2 }, "abcabc".AllMatchOf("c", System.Text.RegularExpressions.RegexOptions.RightToLeft).Select(m => m.Index));
+			// A pattern that is not a regex finds nothing.
+			Assert.Empty("a(b".AllRangeOf(StringSearchArgs.FromPattern("(")));
 			Assert.Equal("hello there", "hello world".Replace(new IndexRange(6, 5), "there"));
 			Assert.Equal(new[] { "a", "b", "c" }, "a1b22c".SplitByRegex(@"\d+"));
 			Assert.True(StringCompareOptions.IgnoreCase.StringEquals("Abc", "aBC"));
