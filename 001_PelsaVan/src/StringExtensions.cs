@@ -1105,8 +1105,14 @@ namespace PelsaVan
                                 withNextSeparator.Append(line.Substring(lastFound.Next));
                                 // A zero-length end signal means a quoted value is still open. The
                                 // next line is appended to the value and the search goes on, so
-                                // one row can use several input lines.
-                                if (linesEnum.MoveNext())
+                                // one row can use several input lines. An empty line has nothing
+                                // to search and adds only its line separator.
+                                bool hasNext;
+                                while ((hasNext = linesEnum.MoveNext()) && linesEnum.Current.Length == 0)
+                                {
+                                    withNextSeparator.Append(lineSeparator);
+                                }
+                                if (hasNext)
                                 {
                                     withNextSeparator.Append(lineSeparator);
                                     line = linesEnum.Current;

@@ -299,6 +299,9 @@ namespace PelsaVan.Tests
 			var cells = new[] { "a, \"b\"", "say \"hi\"", "x\",y" };
 			foreach (var format in new[] { XsvFormat.CsvExtended, XsvFormat.SsvMultiLine })
 				Assert.Equal(cells, WriteTable(w => TableWriters.Xsv(w, format), cells).Split('\n').Take(1).ToSeparatedValues(format).Single());
+			// A quoted value keeps the empty line inside it.
+			var lines = new[] { "a\r\n\r\nb", "c" };
+			Assert.Equal(lines, WriteTable(w => TableWriters.Xsv(w, XsvFormat.CsvMultiLine), lines).Split('\n').ToSeparatedValues(XsvFormat.CsvMultiLine).First());
 		}
 
 		// Each compilation gets its own assembly, so functions of two delegate types both compile.
