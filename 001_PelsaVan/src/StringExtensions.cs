@@ -1143,6 +1143,8 @@ namespace PelsaVan
                         }
                     }
 
+                    // A separator that ends the line leaves an empty last value after it.
+                    if (lastFound.Length > 0 && lastFound.Next == line.Length) { valueQueue.Enqueue(""); }
                     yield return valueQueue.ToArray();
                 }
 

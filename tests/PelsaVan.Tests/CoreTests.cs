@@ -302,6 +302,8 @@ namespace PelsaVan.Tests
 			// A quoted value keeps the empty line inside it.
 			var lines = new[] { "a\r\n\r\nb", "c" };
 			Assert.Equal(lines, WriteTable(w => TableWriters.Xsv(w, XsvFormat.CsvMultiLine), lines).Split('\n').ToSeparatedValues(XsvFormat.CsvMultiLine).First());
+			// An empty last cell is read back too.
+			Assert.Equal(new[] { "x", "" }, new[] { "x," }.ToSeparatedValues(XsvFormat.CsvMultiLine).Single());
 		}
 
 		// Each compilation gets its own assembly, so functions of two delegate types both compile.
