@@ -270,8 +270,10 @@ namespace PelsaVan
                 return Invalid;
 
             int start, end;
-            if (Start <= removing.Start)
+            if (Start < removing.Start)
             {
+                if (removing.End < End)
+                    return Invalid;
                 start = Start;
                 end = Math.Min(End, removing.Start - 1);
             }

@@ -215,6 +215,9 @@ namespace PelsaVan.Tests
 			// A pattern that is not a regex finds nothing.
 			Assert.Empty("a(b".AllRangeOf(StringSearchArgs.FromPattern("(")));
 			Assert.Equal("hello there", "hello world".Replace(new IndexRange(6, 5), "there"));
+			// Removing a range from inside another splits it; removing its head leaves the tail.
+			Assert.Equal(IndexRange.Invalid, new IndexRange(0, 10).Remove(new IndexRange(3, 2)));
+			Assert.Equal(new IndexRange(3, 7), new IndexRange(0, 10).Remove(new IndexRange(0, 3)));
 			Assert.Equal(new[] { "a", "b", "c" }, "a1b22c".SplitByRegex(@"\d+"));
 			Assert.True(StringCompareOptions.IgnoreCase.StringEquals("Abc", "aBC"));
 			Assert.False(StringCompareOptions.Ordinal.StringEquals("Abc", "aBC"));
