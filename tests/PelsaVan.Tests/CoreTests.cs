@@ -106,6 +106,8 @@ namespace PelsaVan.Tests
 			Expression<Func<double, double, double>> minus = (x, y) => x - (y - 1), divide = (x, y) => x / (y / 2);
 			Assert.Equal("x - (y - 1.0)", minus.Body.ToProgrammingCodetionText());
 			Assert.Equal("x / (y / 2.0)", divide.Body.ToProgrammingCodetionText());
+			// An array element access has no indexer property.
+			Assert.Equal("arr[0]", Expression.ArrayAccess(Expression.Parameter(typeof(int[]), "arr"), Expression.Constant(0)).ToProgrammingCodetionText());
 		}
 
 		[Fact]

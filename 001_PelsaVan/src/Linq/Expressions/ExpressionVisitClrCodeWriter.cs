@@ -398,7 +398,10 @@ namespace PelsaVan.Linq.Expressions
 			// A static indexer has no instance, so the declaring type is written as its qualifier.
 			if (node.Object == null)
 				_code.NextItem (node.Indexer.DeclaringType);
-			_code.NextRef ().NextItem (node.Indexer.Name).NextParenthesis ("[", "]", node.Arguments.Select (ParenthesisInner).ToArray ());
+			// An array element access has no indexer property, so only the brackets follow.
+			if (node.Indexer != null)
+				_code.NextRef ().NextItem (node.Indexer.Name);
+			_code.NextParenthesis ("[", "]", node.Arguments.Select (ParenthesisInner).ToArray ());
 			return node;
 		}
 
