@@ -162,6 +162,9 @@ namespace PelsaVan.Tests
 			var loop = Expression.Loop(Expression.Block(Expression.PreIncrementAssign(sum), Expression.IfThen(Expression.GreaterThanOrEqual(sum, Expression.Constant(3)), Expression.Break(end))), end);
 			block = Expression.Block(new[] { sum }, Expression.Block(Expression.Assign(sum, Expression.Constant(5)), loop), sum);
 			Assert.Equal(6, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
+			// A finally body does not return, so the try's value stands.
+			block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(1)), Expression.TryFinally(sum, Expression.Assign(sum, Expression.Constant(7))));
+			Assert.Equal(1, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
 		}
 
 		// Checker, Assert, TestSuiteInvoker, MethodTimer

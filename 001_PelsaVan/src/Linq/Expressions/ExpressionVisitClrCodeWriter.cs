@@ -612,10 +612,11 @@ namespace PelsaVan.Linq.Expressions
 					VisitStatement (catch_block.Body, returns);
 				});
 			}
+			// The finally body gives no value, so it never returns.
 			VisitedFault (node.Fault, returns);
 			if (node.Finally != null) {
 				_code.NextItem ("finally").NextBlock (delegate {
-					VisitStatement (node.Finally, returns);
+					VisitStatement (node.Finally, false);
 				});
 			}
 			return node;
