@@ -165,6 +165,10 @@ namespace PelsaVan.Tests
 			// A finally body does not return, so the try's value stands.
 			block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(1)), Expression.TryFinally(sum, Expression.Assign(sum, Expression.Constant(7))));
 			Assert.Equal(1, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
+			// A fault body neither returns nor stops the exception.
+			var fault = Expression.TryFault(Expression.Divide(sum, Expression.Subtract(sum, sum)), Expression.Assign(sum, Expression.Constant(7)));
+			block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(1)), Expression.TryCatch(fault, Expression.Catch(typeof(DivideByZeroException), Expression.Add(sum, Expression.Constant(10)))));
+			Assert.Equal(17, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
 		}
 
 		// Checker, Assert, TestSuiteInvoker, MethodTimer

@@ -612,8 +612,8 @@ namespace PelsaVan.Linq.Expressions
 					VisitStatement (catch_block.Body, returns);
 				});
 			}
-			// The finally body gives no value, so it never returns.
-			VisitedFault (node.Fault, returns);
+			// The fault and finally bodies give no value, so they never return.
+			VisitedFault (node.Fault, false);
 			if (node.Finally != null) {
 				_code.NextItem ("finally").NextBlock (delegate {
 					VisitStatement (node.Finally, false);
@@ -646,6 +646,8 @@ namespace PelsaVan.Linq.Expressions
 					_code.NextItem (typeof (Exception));
 				}).NextBlock (delegate {
 					VisitStatement (fault, expectsReturn);
+					// A fault handler does not catch: the exception goes on after it.
+					_code.EndStatement ().NextItem ("throw").EndStatement ();
 				});
 			}
 		}
