@@ -169,6 +169,10 @@ namespace PelsaVan.Tests
 			var fault = Expression.TryFault(Expression.Divide(sum, Expression.Subtract(sum, sum)), Expression.Assign(sum, Expression.Constant(7)));
 			block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(1)), Expression.TryCatch(fault, Expression.Catch(typeof(DivideByZeroException), Expression.Add(sum, Expression.Constant(10)))));
 			Assert.Equal(17, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
+			// A loop whose break carries the value returns it.
+			var value = Expression.Label(typeof(int));
+			block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(0)), Expression.Loop(Expression.Block(Expression.IfThen(Expression.GreaterThanOrEqual(sum, Expression.Constant(3)), Expression.Break(value, sum)), Expression.PreIncrementAssign(sum)), value));
+			Assert.Equal(3, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
 		}
 
 		// Checker, Assert, TestSuiteInvoker, MethodTimer

@@ -135,9 +135,10 @@ namespace PelsaVan.Linq.Expressions
 			BlockExpression body = node.Body as BlockExpression;
 			LabelTarget _break = node.BreakLabel;
 
-			// A loop without a break label or a block body cannot be rewritten. It falls through
-			// and returns false, and VisitLoop then writes the raw loop form.
-			if (_break != null && body != null) {
+			// A loop without a break label, with a break that carries a value, or without a block
+			// body cannot be rewritten. It falls through and returns false, and VisitLoop then
+			// writes the raw loop form.
+			if (_break != null && _break.Type == typeof (void) && body != null) {
 				var body_exs = body.Expressions.Where (ex => !IsEmpty (ex));
 				Expression break_test;
 				// A leading "if (cond) goto break" turns into while or for. The non-break branch
