@@ -173,6 +173,12 @@ namespace PelsaVan.Tests
 			var value = Expression.Label(typeof(int));
 			block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(0)), Expression.Loop(Expression.Block(Expression.IfThen(Expression.GreaterThanOrEqual(sum, Expression.Constant(3)), Expression.Break(value, sum)), Expression.PreIncrementAssign(sum)), value));
 			Assert.Equal(3, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
+			// A for loop's block declares its other variables too.
+			var i = Expression.Variable(typeof(int), "i");
+			var j = Expression.Variable(typeof(int), "j");
+			loop = Expression.Loop(Expression.Block(Expression.IfThen(Expression.GreaterThanOrEqual(i, Expression.Constant(3)), Expression.Break(end)), Expression.Assign(j, i), Expression.AddAssign(sum, j), Expression.PreIncrementAssign(i)), end);
+			block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(0)), Expression.Block(new[] { i, j }, Expression.Assign(i, Expression.Constant(0)), loop), sum);
+			Assert.Equal(3, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
 		}
 
 		// Checker, Assert, TestSuiteInvoker, MethodTimer

@@ -112,8 +112,10 @@ namespace PelsaVan.Linq.Expressions
 				LoopExpression loop = node.Expressions [1] as LoopExpression;
 				// The name test also accepts compound assignments such as AddAssign. The
 				// definePrev flag is true only when the first expression is a plain Assign to a
-				// variable of this block, so the type is written in front of it.
-				if (loop != null && next.NodeType.ToString ().Contains (ExpressionType.Assign.ToString ())) {
+				// variable of this block, so the type is written in front of it. A block with any
+				// other variable is written plainly, since only the for form would declare it.
+				if (loop != null && next.NodeType.ToString ().Contains (ExpressionType.Assign.ToString ())
+					&& node.Variables.All (val => next.NodeType == ExpressionType.Assign && ((BinaryExpression)next).Left == val)) {
 					return WriteSpecialLoop (loop, TypeInference.Cache (next).IfIs<BinaryExpression, bool> (cache => cache.NodeType == ExpressionType.Assign && node.Variables.Contains (cache.Left), false), ref next);
 				}
 			}
