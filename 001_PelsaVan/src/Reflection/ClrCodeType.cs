@@ -99,7 +99,7 @@ namespace PelsaVan.Reflection
         public sealed override bool IsDefined(Type attributeType, bool inherit) => GetCustomAttributes(inherit).Where().Where(att => att.GetType().Inherits(attributeType)).Any();
         public sealed override object[] GetCustomAttributes(Type attributeType, bool inherit) => GetCustomAttributes(inherit).Where().Where(att => att.GetType().Inherits(attributeType)).ToArray();
         /// <summary>
-        /// Value type is decided from the base type alone, which must be set or this throws.
+        /// Value type is decided from the base type alone; a type without one is not a value type.
         /// </summary>
         protected sealed override bool IsValueTypeImpl() => BaseType.Inherits(typeof(ValueType));
         public override bool IsEnum => false;
