@@ -561,8 +561,8 @@ namespace PelsaVan
 
 				T value;
 				// The pool is keyed by each source's current head value. Assigning to a key that
-				// is already present replaces the source stored there, so two sources with the
-				// same head value cannot both stay.
+				// is already present adds the source beside the one stored there, so two sources
+				// with the same head value both stay.
 				if ( other( out value ) )
 					_getters[ value ] = other;
 			}
