@@ -102,6 +102,8 @@ namespace PelsaVan.Tests
 			Expression<Func<double, double>> f = x => x * x + 3 * x;
 			Assert.Equal("x * x + 3.0 * x", f.Body.ToProgrammingCodetionText());
 			Assert.Equal(7, Derivative(f, 2), 9);
+			// A remainder has the slope of its left side.
+			Assert.Equal(3, Derivative(x => 3 * x % 2, 1.1), 9);
 			// A right operand of - or / keeps its parentheses.
 			Expression<Func<double, double, double>> minus = (x, y) => x - (y - 1), divide = (x, y) => x / (y / 2);
 			Assert.Equal("x - (y - 1.0)", minus.Body.ToProgrammingCodetionText());

@@ -265,10 +265,10 @@ namespace PelsaVan.Linq.Expressions
 				{
 					case FundamentalFunction.Add:
 					case FundamentalFunction.Subtract:
+					case FundamentalFunction.Modulo:
 						return dl;
 					case FundamentalFunction.Multiply:
 					case FundamentalFunction.Divide:
-					case FundamentalFunction.Modulo:
 					case FundamentalFunction.ExclusiveOr:
 					case FundamentalFunction.Coalesce:
 					case FundamentalFunction.LeftShift:
