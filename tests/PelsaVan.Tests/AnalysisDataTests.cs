@@ -456,6 +456,12 @@ namespace PelsaVan.Tests
 			// a record appended with its own line takes that line
 			((IGridCollectionRows<IEnumerable<string>>)table).InsertRow(-1, new[] { "Bob", "50" });
 			Assert.Equal("Bob|50", string.Join("|", table.EnumerateRecord().Last().Select(cell => cell.ValueText)));
+			// a relation index column holds one related row index (-1: none) per row of its own table
+			var towns = new DataTable("towns", set);
+			towns.Setter.AddToTable();
+			var town = (DataRelationIndexColumnCore)Activator.CreateInstance(typeof(DataRelationIndexColumn), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object[] { towns, table }, null);
+			table.Setter.AddToTable();
+			Assert.Equal(new[] { -1, -1, -1, -1 }, town.Items.ToArray());
 		}
 
 		[Fact]

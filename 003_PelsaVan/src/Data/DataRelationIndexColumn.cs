@@ -27,6 +27,17 @@ namespace PelsaVan.Data {
 			this._indexes[i] = item;
 		}
 
+		protected internal sealed override void AddValue() {
+			// A new row of this table starts with the setter value -1 (no related row).
+			while (this._indexes.Dim < Table.RecordCount)
+				this._indexes.Add(GetSetter().Value);
+		}
+
+		protected internal sealed override void RemoveValue(int index) {
+			this._indexes.ReturnAs<IComposite<System.Collections.Generic.IList<int>>>()
+				.CompositeBase.RemoveAt(index);
+		}
+
 		#region GetScheme
 		public sealed override DataColumnCore.SchemeCore GetScheme() {
 			var ret = new Scheme(this);

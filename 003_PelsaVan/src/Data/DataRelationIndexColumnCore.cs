@@ -34,8 +34,8 @@ namespace PelsaVan.Data
       /// </summary>
       public sealed override int Dim
       {
-         // The length of this column is the record count of the related table.
-         get { return _related_table.RecordCount; }
+         // The length of this column is the record count of its own table: one related row index per row.
+         get { return Table.RecordCount; }
       }
    
       /// <summary>
