@@ -547,7 +547,14 @@ namespace PelsaVan.Linq.Expressions
 			_code.NextItem (node.NodeType, true);
 			switch (node.NodeType) {
 			case ExpressionType.NewArrayBounds:
-				_code.NextParenthesis ("[", "]", node.Expressions.Select (ParenthesisInner).ToArray ());
+				// The sizes follow the innermost element type and a jagged element's own
+				// brackets follow the sizes, as in "new int[3][]".
+				Type element = node.Type.GetElementType (), inner = element;
+				while (inner.IsArray)
+					inner = inner.GetElementType ();
+				_code.NextItem (inner).SkipSeparatorWriting (1).NextParenthesis ("[", "]", node.Expressions.Select (ParenthesisInner).ToArray ());
+				for (; element.IsArray; element = element.GetElementType ())
+					_code.SkipSeparatorWriting (1).NextItem ("[" + ','.Repeat (element.GetArrayRank () - 1) + "]");
 				break;
 			case ExpressionType.NewArrayInit:
 				_code.NextItem (node.Type).NextParenthesis ("{", "}", node.Expressions.Select (ParenthesisInner).ToArray ());
