@@ -110,6 +110,8 @@ namespace PelsaVan.Tests
 			Assert.Equal("x / (y / 2.0)", divide.Body.ToProgrammingCodetionText());
 			// An array element access has no indexer property.
 			Assert.Equal("arr[0]", Expression.ArrayAccess(Expression.Parameter(typeof(int[]), "arr"), Expression.Constant(0)).ToProgrammingCodetionText());
+			// An array length is written after the array.
+			Assert.Equal("arr.Length", Expression.ArrayLength(Expression.Parameter(typeof(int[]), "arr")).ToProgrammingCodetionText());
 			// An allocation with sizes names its element type, and a jagged element's brackets follow the sizes.
 			Assert.Equal("new int[3][]", Expression.NewArrayBounds(typeof(int[]), Expression.Constant(3)).ToProgrammingCodetionText());
 		}

@@ -896,10 +896,10 @@ namespace PelsaVan.Reflection
                 case ExpressionType.Index: return firstItem == false ? "]" : "[";
                 case ExpressionType.ArrayLength:
                     {
-                        // Written as ".Length", which reuses the member-access text so both always
-                        // match.
+                        // Written as ".Length" after the operand, which reuses the member-access
+                        // text so both always match. The prefix position writes nothing.
                         var res = GetItemText(ExpressionType.MemberAccess, true) + "Length";
-                        return res;
+                        return firstItem == false ? res : null;
                     }
                 case ExpressionType.Conditional: return firstItem == false ? ":" : "?";
                 case ExpressionType.Lambda: return "=>";

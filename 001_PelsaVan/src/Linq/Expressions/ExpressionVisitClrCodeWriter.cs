@@ -285,10 +285,11 @@ namespace PelsaVan.Linq.Expressions
 					_code.NextItem (type, true).SkipSeparatorWriting (1);
 					Visit (node.Operand, node);
 					switch (node.NodeType) {
-					// A postfix operator is written after the operand. Every other unary form is
-					// written as a prefix.
+					// A postfix operator and ".Length" are written after the operand. Every other
+					// unary form is written as a prefix.
 					case ExpressionType.PostIncrementAssign:
 					case ExpressionType.PostDecrementAssign:
+					case ExpressionType.ArrayLength:
 						_code.NextItem (node.NodeType, false);
 						break;
 					}
