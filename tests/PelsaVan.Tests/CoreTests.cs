@@ -185,6 +185,9 @@ namespace PelsaVan.Tests
 			loop = Expression.Loop(Expression.Block(Expression.IfThen(Expression.GreaterThanOrEqual(i, Expression.Constant(3)), Expression.Break(end)), Expression.Assign(j, i), Expression.AddAssign(sum, j), Expression.PreIncrementAssign(i)), end);
 			block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(0)), Expression.Block(new[] { i, j }, Expression.Assign(i, Expression.Constant(0)), loop), sum);
 			Assert.Equal(3, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
+			// A returned postfix operand keeps its space after "return".
+			block = Expression.Block(new[] { sum }, Expression.Assign(sum, Expression.Constant(2)), Expression.PostIncrementAssign(sum));
+			Assert.Equal(2, new CSharpFunctionCompiler<int>().CompiledValue(block.ToProgrammingCodetionText(ExpressionFormats.ExpectReturnState)));
 		}
 
 		// Checker, Assert, TestSuiteInvoker, MethodTimer

@@ -282,7 +282,8 @@ namespace PelsaVan.Linq.Expressions
 					if (type == ExpressionType.Not && node.Type != typeof (bool))
 						type = ExpressionType.OnesComplement;
 
-					_code.NextItem (type, true).SkipSeparatorWriting (1);
+					// Only a written prefix is joined to the operand, so "return x++" keeps its space.
+					_code.NextItem (type, true).SkipSeparatorWriting (_code.GetItemText (type, true) == null ? 0 : 1);
 					Visit (node.Operand, node);
 					switch (node.NodeType) {
 					// A postfix operator and ".Length" are written after the operand. Every other
