@@ -114,6 +114,12 @@ namespace PelsaVan.Tests
 			Assert.Equal("arr.Length", Expression.ArrayLength(Expression.Parameter(typeof(int[]), "arr")).ToProgrammingCodetionText());
 			// An allocation with sizes names its element type, and a jagged element's brackets follow the sizes.
 			Assert.Equal("new int[3][]", Expression.NewArrayBounds(typeof(int[]), Expression.Constant(3)).ToProgrammingCodetionText());
+			// A swapped parameter is swapped inside a goto's value too.
+			var p = Expression.Parameter(typeof(int), "p");
+			var q = Expression.Parameter(typeof(int), "q");
+			var ret = Expression.Label(typeof(int));
+			var body = Expression.Block(Expression.Return(ret, Expression.Add(p, Expression.Constant(1))), Expression.Label(ret, Expression.Constant(0)));
+			Assert.Equal(42, Expression.Lambda<Func<int, int>>(body.Convert(p, q), q).Compile()(41));
 		}
 
 		[Fact]

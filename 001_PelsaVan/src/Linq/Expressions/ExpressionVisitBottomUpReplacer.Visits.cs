@@ -124,10 +124,11 @@ namespace PelsaVan.Linq.Expressions
             // GotoExpression: LabelTarget, Expression
             // Label: LabelTarget
             var target = VisitLabelTarget(node.Target);
-            // When the target label was not remapped, the goto is kept as is, even if its value
-            // changed type.
-            if (Equals(target, node.Target)) return node;
-            var value = node.Value;
+            var value = Visit(node.Value);
+            if (FaultToConvert) return node;
+            // When the target label was not remapped and the value kept its type, the goto is
+            // only updated with the visited value.
+            if (Equals(target, node.Target) && TypeEquals(value, node.Value)) return node.Update(target, value);
             // A goto without a value is rebuilt with the remapped label alone.
             if (value != null && value.Type != target.Type) value = GetTypeConverter(target.Type).Visit(value);
             if (FaultToConvert) return node;
