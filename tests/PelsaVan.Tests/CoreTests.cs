@@ -120,6 +120,8 @@ namespace PelsaVan.Tests
 			var ret = Expression.Label(typeof(int));
 			var body = Expression.Block(Expression.Return(ret, Expression.Add(p, Expression.Constant(1))), Expression.Label(ret, Expression.Constant(0)));
 			Assert.Equal(42, Expression.Lambda<Func<int, int>>(body.Convert(p, q), q).Compile()(41));
+			// A loop without a continue label is visited too.
+			Assert.Equal(5, Expression.Lambda<Func<int, int>>(Expression.Loop(Expression.Break(ret, p), ret).Convert(p, q), q).Compile()(5));
 		}
 
 		[Fact]

@@ -117,7 +117,7 @@ namespace PelsaVan.Linq.Expressions
         protected override LabelTarget VisitLabelTarget(LabelTarget node)
         {
             LabelTarget node_replaced;
-            return _label_list.TryGetValue(node, out node_replaced) ? node_replaced : node;
+            return node != null && _label_list.TryGetValue(node, out node_replaced) ? node_replaced : node;
         }
         protected override Expression VisitGoto(GotoExpression node)
         {
