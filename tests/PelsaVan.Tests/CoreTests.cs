@@ -122,6 +122,9 @@ namespace PelsaVan.Tests
 			Assert.Equal(42, Expression.Lambda<Func<int, int>>(body.Convert(p, q), q).Compile()(41));
 			// A loop without a continue label is visited too.
 			Assert.Equal(5, Expression.Lambda<Func<int, int>>(Expression.Loop(Expression.Break(ret, p), ret).Convert(p, q), q).Compile()(5));
+			// A label's default value that changes type is forced to the label type.
+			var d = Expression.Parameter(typeof(double), "d");
+			Assert.Equal(2, Expression.Lambda<Func<double, int>>(Expression.Label(ret, p).Convert(p, d), d).Compile()(2.5));
 		}
 
 		[Fact]

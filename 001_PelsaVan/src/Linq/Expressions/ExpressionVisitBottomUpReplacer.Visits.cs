@@ -138,9 +138,10 @@ namespace PelsaVan.Linq.Expressions
         protected override Expression VisitLabel(LabelExpression node)
         {
             var label = VisitLabelTarget(node.Target);
-            // If the label changed type, the default value is forced to the new label type.
-            // Otherwise it is visited normally.
-            var value = label.Type != node.Type ? GetTypeConverter(label.Type).Visit(node.DefaultValue) : Visit(node.DefaultValue);
+            // If the label or the visited default value changed type, the default value is forced
+            // to the label type.
+            var value = Visit(node.DefaultValue);
+            if (value != null && (label.Type != node.Type || !TypeEquals(value, node.DefaultValue))) value = GetTypeConverter(label.Type).Visit(value);
             if (FaultToConvert) return node;
             var converted = node.Update(label, value);
             return converted;
