@@ -125,6 +125,9 @@ namespace PelsaVan.Tests
 			// A label's default value that changes type is forced to the label type.
 			var d = Expression.Parameter(typeof(double), "d");
 			Assert.Equal(2, Expression.Lambda<Func<double, int>>(Expression.Label(ret, p).Convert(p, d), d).Compile()(2.5));
+			// A comparison and a conversion are kept with the parameter swapped in them.
+			Expression<Func<int, bool>> one = v => (long)v == 1;
+			Assert.True(Expression.Lambda<Func<int, bool>>(one.Body.Convert(one.Parameters[0], q), q).Compile()(1));
 		}
 
 		[Fact]

@@ -257,8 +257,16 @@ namespace PelsaVan.Linq.Expressions
                     ?? node;
                 return converted;
             }
-            // This point is reached when there is no delegate, the conversion failed, or there is
-            // neither a fundamental operator nor a method.
+            else
+            {
+                // Any other operator, such as a comparison or an assignment, is updated only when
+                // its operands keep their types.
+                var left = Visit(node.Left);
+                var right = Visit(node.Right);
+                if (!FaultToConvert && TypeEquals(left, node.Left) && TypeEquals(right, node.Right)) return node.Update(left, node.Conversion, right);
+            }
+            // This point is reached when there is no delegate, the conversion failed, or an
+            // operand of any other operator changed type.
             _missing = true;
             return node;
         }
@@ -291,6 +299,13 @@ namespace PelsaVan.Linq.Expressions
                     , (instance, args) => node.Update(args[0]))
                     ?? node;
                 return converted;
+            }
+            else
+            {
+                // Any other operator, such as a conversion, is updated only when its operand keeps
+                // its type.
+                var value = Visit(node.Operand);
+                if (!FaultToConvert && TypeEquals(value, node.Operand)) return node.Update(value);
             }
             _missing = true;
             return node;
