@@ -728,11 +728,7 @@ namespace PelsaVan
 
                     #region 推进序列
 
-                    for (int i = 1, j = sources.Count(); i < j; i++)
-                    {
-                        seq_enumor.MoveNext();
-                        seqs = seqs.Skip(1);
-                    }
+                    seqs = seqs.Skip(1);
                     #endregion
                 }
             }
