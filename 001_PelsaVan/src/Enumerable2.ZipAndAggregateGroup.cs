@@ -718,7 +718,7 @@ namespace PelsaVan
                     {
                         Checker.ArgumentTrue(min <= offset);
 
-                        return (idx_enumor.MoveNext() ? idx_enumor.Current - 1 : 0)
+                        return (idx_enumor.MoveNext() ? idx_enumor.Current - 1 : -1)
                             - offset;
                     })
                     .ToArray();
